@@ -1,0 +1,9 @@
+namespace NorvoZo.Web.Server;
+
+enum TableColumnCollectionProperty
+{
+    /// <summary>
+    /// This is the only value, fixed at 1.
+    /// </summary>
+    CanRemove = 1
+}

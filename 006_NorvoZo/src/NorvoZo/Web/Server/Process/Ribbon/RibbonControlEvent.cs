@@ -1,0 +1,13 @@
+using System.Reflection;
+
+namespace NorvoZo.Web.Server.Process.Ribbon
+{
+    /// <summary>
+    /// Numbering starts at 1, so 0 means no event.
+    /// </summary>
+    [Obfuscation(Exclude=true)]
+    enum RibbonControlEvent
+    {
+        PropertyChanged = 1,
+    }
+}
