@@ -283,7 +283,9 @@ namespace App.Commands
       {
         // create process
         var p = new Process();
-        p.StartInfo.FileName = "NorvoZo.Web.Server.Process.exe";
+        // the worker beside this program, or the one NORVOZO_WORKER names; run through mono where the system can't run it (Linux)
+        var worker = Path.Combine(AppContext.BaseDirectory, Environment.GetEnvironmentVariable("NORVOZO_WORKER") ?? "NorvoZo.Web.Server.Process.exe");
+        p.StartInfo.FileName = OperatingSystem.IsWindows() ? worker : "mono";
         p.StartInfo.UseShellExecute = false;
         p.StartInfo.RedirectStandardError = true;
         p.StartInfo.RedirectStandardOutput = true;
@@ -297,7 +299,7 @@ namespace App.Commands
         var outgoingPipe = new AnonymousPipeServerStream(PipeDirection.Out, HandleInheritability.Inheritable);
 
         // setup StartInfo.Arguments
-        p.StartInfo.Arguments = string.Format("{0} {1}",
+        p.StartInfo.Arguments = (OperatingSystem.IsWindows() ? "" : "\"" + worker + "\" ") + string.Format("{0} {1}",
           outgoingPipe.GetClientHandleAsString(),
           incomingPipe.GetClientHandleAsString());
 
@@ -462,10 +464,10 @@ namespace App.Commands
         }
 
         ci.ReceiveQueue.Add(pack);
-      } while (pack.Header.Method != (int) NorvoZo.Web.Server.ServerCommand.Close);
+      } while (pack.Header.Command != (int) NorvoZo.Web.Server.ServerCommand.Close);
 
       // queue a Close packet if the process did not send one
-      if (!ci.ReceiveQueue.Any(p => p.Header.Method == (int) NorvoZo.Web.Server.ServerCommand.Close))
+      if (!ci.ReceiveQueue.Any(p => p.Header.Command == (int) NorvoZo.Web.Server.ServerCommand.Close))
       {
         var dp = new CommandMessage(NorvoZo.Web.Server.ServerCommand.Close);
         ci.ReceiveQueue.Add(dp);
@@ -473,7 +475,7 @@ namespace App.Commands
 
       ci.ReceiveQueue.CompleteAdding();
 
-      if (pack != null && pack.Header.Method == (int) NorvoZo.Web.Server.ServerCommand.Close)
+      if (pack != null && pack.Header.Command == (int) NorvoZo.Web.Server.ServerCommand.Close)
       {
         lock (ci.StateLock)
         {
@@ -527,7 +529,7 @@ namespace App.Commands
 
           try
           {
-            var code = (NorvoZo.Web.Server.ServerCommand) pipeMessage.Header.Method;
+            var code = (NorvoZo.Web.Server.ServerCommand) pipeMessage.Header.Command;
             switch (code)
             {
               case NorvoZo.Web.Server.ServerCommand.Close:
@@ -615,10 +617,10 @@ namespace App.Commands
           return;
 
         conInf.SendQueue.Add(pack);
-      } while (pack.Header.Method != (int) NorvoZo.Web.Server.ServerCommand.Close);
+      } while (pack.Header.Command != (int) NorvoZo.Web.Server.ServerCommand.Close);
 
       // tell the process that the client was lost if the client did not send a Close command
-      if (pack == null || pack.Header.Method != (int) NorvoZo.Web.Server.ServerCommand.Close)
+      if (pack == null || pack.Header.Command != (int) NorvoZo.Web.Server.ServerCommand.Close)
       {
         var dp = new CommandMessage(NorvoZo.Web.Server.ServerCommand.ClientConnectionLost);
         conInf.SendQueue.Add(dp);
@@ -652,7 +654,7 @@ namespace App.Commands
       conInf.NetworkStream = null;
 
       // kill the process if the client sent a Close command
-      if (pack != null && pack.Header.Method == (int) NorvoZo.Web.Server.ServerCommand.Close)
+      if (pack != null && pack.Header.Command == (int) NorvoZo.Web.Server.ServerCommand.Close)
       {
         lock (conInf.StateLock)
         {

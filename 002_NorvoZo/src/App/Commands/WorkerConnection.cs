@@ -32,6 +32,7 @@ namespace App.Commands
 
         int retryCount;
         System.Nullable<DateTime> lastRetryTime;
+        System.Nullable<DateTime> lastClientRead;
        
         public WorkerConnection(Process process, AnonymousPipeServerStream inputPipe2, AnonymousPipeServerStream outputPipe)
         {
@@ -145,6 +146,12 @@ namespace App.Commands
         {
             get { return lastRetryTime; }
             set { lastRetryTime = value; }
+        }
+        // the time of the last packet read from the client (checked by the connection watchdog)
+        public System.Nullable<DateTime> LastClientRead
+        {
+            get { return lastClientRead; }
+            set { lastClientRead = value; }
         }
     }
 }

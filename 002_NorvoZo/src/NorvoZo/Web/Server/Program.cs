@@ -7,7 +7,9 @@ namespace NorvoZo.Web.Server
     {
         static void Main()
         {             
-            ServiceBase[] ServicesToRun = new ServiceBase[] { new CommandService() };
+            // a service manager runs it as a service; elsewhere (console, Linux) the relay runs in the console
+            if (System.Environment.UserInteractive) { TXWindowsProgram.Run(); return; }
+            ServiceBase[] ServicesToRun = new ServiceBase[] { new Service() };
             ServiceBase.Run(ServicesToRun);            
         }
     }
