@@ -1,4 +1,5 @@
 using System;
+using NorvoZo.Web.Server;
 
 namespace NorvoZo.Web
 {

@@ -1,3 +1,5 @@
+using NorvoZo.Web.Server;
+
 namespace NorvoZo.Web
 {
     /// <summary>

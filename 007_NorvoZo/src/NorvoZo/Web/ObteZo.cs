@@ -891,6 +891,20 @@ namespace NorvoZo.Web
         /// <param name="url">Name of the embedded resource (without "NorvoZo.Web.").</param>
         /// <param name="root">Root directory of current asp.net application</param>
         /// <returns>Relative URI</returns>
+        /// <summary>
+        /// Reads a text resource named under "Resources." (as the Web API controller asks for it)
+        /// and gives its content type; null when there is no such resource.
+        /// </summary>
+        static internal string GetStringResourceByName(string resourceName, out string mimeType)
+        {
+            var name = resourceName.Substring("Resources.".Length);
+            mimeType = MimeMapping.GetMimeMapping(name);
+
+            if (Assembly.GetExecutingAssembly().GetManifestResourceInfo("NorvoZo.Web." + name) == null)
+                return null;
+
+            return ReadEmbeddedResource(name);
+        }
         private string LoadEmbeddedResourceUrl(string url, string root)
         {
             // Slashes become dots to form the manifest resource name. For example, "img/a.png"
@@ -1192,7 +1206,7 @@ namespace NorvoZo.Web
                 else
                 {
                     this.WaitUntilLoaded(30);
-                    return innerWebSocketHandler.TextFrameMarkerLines;
+                    return innerWebSocketHandler.TableGridLines;
                 }
             }
             set

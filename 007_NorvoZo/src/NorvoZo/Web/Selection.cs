@@ -98,7 +98,7 @@ namespace NorvoZo.Web
             // Loading needs a live connection, so it only works on selections obtained from a
             // TextPart.
             if (this._wsHandler != null)
-                this._wsHandler.Load(path, streamType, this.OwnerPart);
+                this._wsHandler.LoadBrowserText(path, streamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -110,7 +110,7 @@ namespace NorvoZo.Web
         public void Load(FileStream fileStream, StreamType streamType)
         {
             if(this._wsHandler != null)
-                this._wsHandler.Load(fileStream, streamType, this.OwnerPart);
+                this._wsHandler.LoadBrowserText(fileStream, streamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -122,7 +122,7 @@ namespace NorvoZo.Web
         public void Load(byte[] binaryData, BinaryStreamType binaryStreamType)
         {
             if (this._wsHandler != null)
-                this._wsHandler.Load(binaryData, binaryStreamType, this.OwnerPart);
+                this._wsHandler.LoadBrowserText(binaryData, binaryStreamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -134,7 +134,7 @@ namespace NorvoZo.Web
         public void Load(string stringData, StringStreamType stringStreamType)
         {
             if (this._wsHandler != null)
-                this._wsHandler.Load(stringData, stringStreamType, this.OwnerPart);
+                this._wsHandler.LoadBrowserText(stringData, stringStreamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -146,7 +146,7 @@ namespace NorvoZo.Web
         public void Save(string path, StreamType streamType)
         {
             if (this._wsHandler != null)
-                this._wsHandler.Save(path, streamType, this.OwnerPart);
+                this._wsHandler.SaveBrowserText(path, streamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -158,7 +158,7 @@ namespace NorvoZo.Web
         public void Save(FileStream fileStream, StreamType streamType)
         {
             if (this._wsHandler != null)
-                this._wsHandler.Save(fileStream, streamType, this.OwnerPart);
+                this._wsHandler.SaveBrowserText(fileStream, streamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -170,7 +170,7 @@ namespace NorvoZo.Web
         public void Save(out byte[] data, BinaryStreamType streamType)
         {
             if (this._wsHandler != null)
-                this._wsHandler.Save(out data, streamType, this.OwnerPart);
+                this._wsHandler.GetBrowserText(out data, streamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }
@@ -182,7 +182,7 @@ namespace NorvoZo.Web
         public void Save(out string stringData, StringStreamType streamType)
         {
             if (this._wsHandler != null)
-                this._wsHandler.Save(out stringData, streamType, this.OwnerPart);
+                this._wsHandler.GetBrowserText(out stringData, streamType, this.OwnerPart);
             else
                 throw new Exception(WebSocketHandler.Resources.Messages.UserCreatedSelection);
         }      

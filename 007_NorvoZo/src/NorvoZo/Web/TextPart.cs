@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System.Net.WebSockets;
+using NorvoZo.Web.Server;
 
 namespace NorvoZo.Web
 {
@@ -84,7 +85,7 @@ namespace NorvoZo.Web
         /// owner part.
         /// </summary>
         internal TextPart()
-            : this(TextPartType.Unset, -1, null)
+            : this(TextPartType.Undefined, -1, null)
 		{
 		}
 	}
@@ -143,7 +144,7 @@ namespace NorvoZo.Web
             TextPart tp = textPart as TextPart;
             if (tp == null)
                 return false;
-            object jsonResponse = this.SocketHandler.SendTextPartCommand(TextPartKind.Activate, tp.PartType, tp.Index);
+            object jsonResponse = this.SocketHandler.SendTextPartCommand(Server.TextPartCommand.Activate, tp.PartType, tp.Index);
             return (bool)((Dictionary<string, object>)jsonResponse)["CouldActivate"];
         }        
         #endregion

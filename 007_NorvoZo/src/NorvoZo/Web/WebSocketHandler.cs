@@ -275,15 +275,15 @@ namespace NorvoZo.Web
         /// </summary>
         /// <param name="serverAction"></param>
         /// <returns>Returns responses for handled actions.</returns>
-        private byte[] ProcessServerAction(ServerEventKind serverAction)
+        private byte[] ProcessServerAction(ServerEventType serverAction)
         {
             switch (serverAction)
             {
-                case ServerEventKind.ComponentsLoaded:
+                case ServerEventType.TXComponentsLoaded:
                     AreTXComponentsLoaded = true;
                     break;
 
-                case ServerEventKind.GetCommands:
+                case ServerEventType.DocumentLoaded:
                     return GetCommandsResponse();
             }
 
@@ -868,7 +868,7 @@ namespace NorvoZo.Web
                 case FileType.DataBase:
                     return m_rootDirectories.DataBaseRoot;
                 default:
-                    throw new ArgumentException(s_resources.Messages.InvalidFileType, "fileType");
+                    throw new ArgumentException(s_resources.Messages.UnknownFileType, "fileType");
             }
         }
 
@@ -890,7 +890,7 @@ namespace NorvoZo.Web
                     m_rootDirectories.DataBaseRoot = directory;
                     return;
                 default:
-                    throw new ArgumentException(s_resources.Messages.InvalidFileType, "fileType");
+                    throw new ArgumentException(s_resources.Messages.UnknownFileType, "fileType");
             }
         }
 
@@ -1272,7 +1272,7 @@ namespace NorvoZo.Web
             {
                 // An empty reply counts as an error, so the caller throws instead of returning
                 // nothing.
-                errMsg = Resources.Messages.EmptyResponse;
+                errMsg = Resources.Messages.SaveCommandNullOrEmpty;
                 return null;
             }
 
@@ -1293,7 +1293,7 @@ namespace NorvoZo.Web
             var jsonObject = deserializedObject as Dictionary<string, object>;
             if (jsonObject == null)
             {
-                errMsg = Resources.Messages.InvalidResponse;
+                errMsg = Resources.Messages.SaveCommandUnknownError;
                 return null;
             }
 
@@ -1465,7 +1465,7 @@ namespace NorvoZo.Web
 
         internal void SetSelection(Selection selection)
         {
-            this.SendSelection(SelectionMode.Position, 0, 0, selection);
+            this.SendSelection(SelectionCommand.SetStartAndLength, 0, 0, selection);
         }
 
         internal void LoadBrowserText(string path, StreamType streamType, TextPart textPart)
@@ -1645,7 +1645,7 @@ namespace NorvoZo.Web
             m_serverCommands.Add(new ServerMessage(ServerCommand.DocumentSaved, param));
         }
 
-        private void SendSelection(SelectionMode mode, int id, int contentType, Selection selection = null)
+        private void SendSelection(SelectionCommand mode, int id, int contentType, Selection selection = null)
         {
             var textPart = selection != null && selection.OwnerPart != null ? new { id = selection.OwnerPart.Index, type = selection.OwnerPart.PartType } : null;
 
@@ -1759,7 +1759,7 @@ namespace NorvoZo.Web
             return SendCommandWithInt(commandID, 0);
         }
 
-        internal object SendTextPartCommand(TextPartKind kind, TextPartType type, int index)
+        internal object SendTextPartCommand(TextPartCommand kind, TextPartType type, int index)
         {
             var txtPart = new { type = type, id = index };
             return SendCommandWithObject(ServerCommand.TextPart, (int)kind, txtPart);
@@ -1832,7 +1832,7 @@ namespace NorvoZo.Web
 
             if (cmdData == null || cmdData.Length == 0)
             {
-                errMsg = Resources.Messages.EmptyCommandResult;
+                errMsg = Resources.Messages.CommandResponseNullOrEmpty;
                 return null;
             }
 
@@ -1853,7 +1853,7 @@ namespace NorvoZo.Web
             var jsonObject = deserializedObject as Dictionary<string, object>;
             if (jsonObject == null)
             {
-                errMsg = Resources.Messages.InvalidCommandResult;
+                errMsg = Resources.Messages.CommandResponseUnknownError;
                 return null;
             }
 
@@ -1904,7 +1904,7 @@ namespace NorvoZo.Web
                     this.OnLoadTextResponseReceived(browserCmd.CommandData, (StreamType)browserCmd.TaskID, browserCmd.ContentType);
                     break;
                 case ServerCommand.ServerEvent:
-                    responsedata = ProcessServerAction((ServerEventKind)browserCmd.TaskID);
+                    responsedata = ProcessServerAction((ServerEventType)browserCmd.TaskID);
                     break;
                 case ServerCommand.SaveDocumentAs:
                     try
@@ -1915,7 +1915,7 @@ namespace NorvoZo.Web
                     }
                     catch (OutOfMemoryException outOfMemoryException)
                     {
-                        ShowExceptionDialog(s_resources.Messages.ReceivingError, s_resources.Messages.OutOfMemory + outOfMemoryException.Message);
+                        ShowExceptionDialog(s_resources.Messages.SaveAsCaption, s_resources.Messages.SaveCommandExceptionMessage + outOfMemoryException.Message);
                         break;
                     }
 
@@ -2057,7 +2057,7 @@ namespace NorvoZo.Web
         /// Establish a connection between the service and one browser client.
         /// </summary>
         /// <param name="socket">Web Socket instance.</param>
-        async Task EstablishServerConnection(WebSocket socket)
+        internal async Task EstablishServerConnection(WebSocket socket)
         {
             IPAddress serviceAddress = null;
             int servicePort = 0;

@@ -1,0 +1,44 @@
+namespace NorvoZo.Web.Properties
+{
+	[System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
+	[System.Diagnostics.DebuggerNonUserCode]
+	internal class Resources
+	{
+		private static System.Resources.ResourceManager resourceMan;
+		private static System.Globalization.CultureInfo resourceCulture;
+
+		internal Resources()
+		{
+		}
+
+		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+		internal static System.Resources.ResourceManager ResourceManager
+		{
+			get
+			{
+				if (resourceMan == null)
+				{
+					resourceMan = new System.Resources.ResourceManager("NorvoZo.Web.Properties.Resources", typeof(Resources).Assembly);
+				}
+				return resourceMan;
+			}
+		}
+
+		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+		internal static System.Globalization.CultureInfo Culture
+		{
+			get { return resourceCulture; }
+			set { resourceCulture = value; }
+		}
+
+		internal static string EXC_CANNOT_SET_PROP
+		{
+			get { return ResourceManager.GetString("EXC_CANNOT_SET_PROP", resourceCulture); }
+		}
+
+		internal static string EXC_SERVER_NOT_READY
+		{
+			get { return ResourceManager.GetString("EXC_SERVER_NOT_READY", resourceCulture); }
+		}
+	}
+}
