@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web.UI;
+using NorvoZo.DocumentServer.DataSources;
+using NorvoZo.Web;
+using NorvoZo.Web.Json;
+using NorvoZo.Web.MVC.Controllers;
+using NorvoZo.Web.Server;
+using StreamType = NorvoZo.Web.StreamType;
+using StringStreamType = NorvoZo.Web.StringStreamType;
+using BinaryStreamType = NorvoZo.Web.BinaryStreamType;
+using FileType = NorvoZo.Web.FileType;
+using Xunit;
+
+namespace NorvoZo.Tests.Web
+{
+    public class WebTests
+    {
+        static void Reply(FakeService service, Packet request, object content)
+        {
+            service.Send(request.Command, request.P3, 0, 0, new { ExcMsg = "", Content = content });
+        }
+
+        [Fact]
+        public void ObteZo_RendersEditorAndSettings_ThenWorksThroughTheHandlerItsPageConnects()
+        {
+            using (var service = new FakeService())
+            {
+                var control = new ObteZo { WebSocketHandlerPath = "/ws", ServiceAddress = IPAddress.Loopback, ServicePort = service.Port };
+                var html = new StringWriter();
+                control.RenderControl(new HtmlTextWriter(html));
+
+                Assert.Contains("<div id=\"norvoZoEditor\"", html.ToString());
+                Assert.Contains("new WebSocket(", html.ToString());
+                var json = html.ToString().Split(new[] { "var NorvoZoSettings = " }, StringSplitOptions.None)[1].Split(new[] { ";</script>" }, StringSplitOptions.None)[0];
+                var settings = (Dictionary<string, object>)JsonConvert.DeserializeObject(json);
+                Assert.Equal("/ws/", settings["WebSocketHandlerPath"]);
+                Assert.False(control.IsReady);
+
+                // the page's script connects a handler (as TXWebSocketController makes it) and names its ID
+                using (var link = new WebLink(service, new WebSocketHandler()))
+                {
+                    link.BrowserSends(new { CommandID = ServerCommand.SetConnectionID, Data = settings["WebSocketID"] });
+                    Assert.Equal(settings["WebSocketID"], service.Expect(ServerCommand.SetConnectionID).Text);
+                    service.Send(ServerCommand.ServerEvent, 0);
+                    SpinWait.SpinUntil(() => control.IsReady, 10000);
+                    Assert.True(control.IsReady);
+
+                    var load = Task.Run(() => control.LoadText("Hello", StringStreamType.PlainText));
+                    var request = service.Expect(ServerCommand.LoadText);
+                    Assert.Equal((int)StreamType.PlainText, request.P1);
+                    Assert.Equal("Hello", request.Text);
+                    service.Send(ServerCommand.LoadText, request.P1, request.P2, 0, new { excMsg = "" });
+                    Assert.True(load.Wait(10000));
+
+                    link.Handler.TableGridLines = false;
+                    Assert.False(control.TableGridLines);
+                    Assert.True(control.TextFrameMarkerLines);
+                }
+            }
+        }
+
+        [Fact]
+        public void Handler_RelaysFramesBetweenBrowserAndService()
+        {
+            using (var service = new FakeService())
+            using (var link = new WebLink(service))
+            {
+                link.BrowserSends(new { CommandID = ServerCommand.Undo, Param1 = 7, Data = "x" });
+                var packet = service.Expect(ServerCommand.Undo);
+                Assert.Equal(7, packet.P1);
+                Assert.Equal("x", packet.Text);
+
+                service.Send(ServerCommand.InputPositionChanged, 1, 2, 3, new { page = 4 });
+                var frame = link.BrowserExpects(ServerCommand.InputPositionChanged);
+                Assert.Equal(new object[] { 1, 2, 3 }, new[] { frame["Param1"], frame["Param2"], frame["Param3"] });
+                Assert.Equal(4, ((Dictionary<string, object>)frame["Data"])["page"]);
+
+                // a frame without a command ID goes to the browser's console as an error
+                link.BrowserSends("{\"Param1\":1}");
+                Assert.Equal(4, link.BrowserExpects(ServerCommand.ConsoleLog)["Param1"]);
+
+                // the service's Close ends the connection
+                service.Send(ServerCommand.Close);
+                Assert.True(link.Connection.Wait(10000));
+            }
+        }
+
+        [Fact]
+        public void Api_LoadsAndSavesText_AndReportsTheServiceError()
+        {
+            using (var service = new FakeService())
+            using (var link = new WebLink(service))
+            {
+                var save = Task.Run(() => { string text; link.Handler.SaveText(out text, StringStreamType.HTMLFormat); return text; });
+                var request = service.Expect(ServerCommand.SaveDocumentFile);
+                Assert.Equal((int)StreamType.HTMLFormat, request.P1);
+                service.Send(ServerCommand.SaveDocumentFile, request.P1, request.P2, 0, new { excMsg = "", data = Convert.ToBase64String(Encoding.UTF8.GetBytes("<p>Hi</p>")) });
+                Assert.Equal("<p>Hi</p>", save.Result);
+
+                var load = Task.Run(() => link.Handler.LoadText(new byte[] { 1, 2 }, BinaryStreamType.WordprocessingML));
+                request = service.Expect(ServerCommand.LoadText);
+                Assert.Equal(new byte[] { 1, 2 }, request.Data);
+                service.Send(ServerCommand.LoadText, request.P1, request.P2, 0, new { excMsg = "Unsupported format." });
+                Assert.True(load.Wait(10000));
+                Assert.Equal("Unsupported format.", ((Dictionary<string, object>)link.BrowserExpects(ServerCommand.ConsoleLog)["Data"])["message"]);
+            }
+        }
+
+        [Fact]
+        public void Api_SendsSettingsSelectionAndTextPartCommands_AndReturnsTheAnswers()
+        {
+            using (var service = new FakeService())
+            using (var link = new WebLink(service))
+            {
+                var handler = link.Handler;
+                handler.EditMode = EditMode.ReadAndSelect;
+                Assert.Equal((int)EditMode.ReadAndSelect, service.Expect(ServerCommand.EditMode).P1);
+                handler.ControlChars = true;
+                var visual = service.Expect(ServerCommand.DisplayVisualElement);
+                Assert.Equal(new[] { 0, 1 }, new[] { visual.P1, visual.P2 });
+
+                var printer = Task.Run(() => handler.FormattingPrinter = "PDF");
+                var request = service.Expect(ServerCommand.SetFormattingPrinter);
+                Assert.Equal("PDF", request.Text);
+                Reply(service, request, "PDF printer");
+                printer.Wait(10000);
+                Assert.Equal("PDF printer", handler.FormattingPrinter);
+
+                var selection = Task.Run(() => handler.Selection);
+                request = service.Expect(ServerCommand.Selection);
+                Assert.Equal((int)SelectionCommand.GetStartAndLength, request.P1);
+                Reply(service, request, new { Start = 2, Length = 3 });
+                Assert.Equal(new[] { 2, 3 }, new[] { selection.Result.Start, selection.Result.Length });
+
+                // the text parts: count, the first part, activate it, load text into its selection
+                var parts = Task.Run(() => handler.TextParts.First());
+                request = service.Expect(ServerCommand.TextPart);
+                Assert.Equal((int)TextPartCommand.GetTextPart, request.P1);
+                Reply(service, request, new { Type = 3, Index = 5, Section = 0, HeaderFooterType = 0 });
+                var frame = Assert.IsType<TextFrame>(parts.Result);
+
+                var activate = Task.Run(() => handler.TextParts.Activate(frame));
+                request = service.Expect(ServerCommand.TextPart);
+                Assert.Equal((int)TextPartCommand.Activate, request.P1);
+                Assert.Equal(new object[] { 3, 5 }, new[] { request.Json["type"], request.Json["id"] });
+                Reply(service, request, new { CouldActivate = true });
+                Assert.True(activate.Result);
+
+                var load = Task.Run(() => frame.Selection.Load("Frame text", StringStreamType.PlainText));
+                Reply(service, service.Expect(ServerCommand.Selection), new { Start = 0, Length = 0 });
+                request = service.Expect(ServerCommand.Selection);
+                Assert.Equal((int)SelectionCommand.Load, request.P1);
+                Assert.Equal("Frame text", Encoding.UTF8.GetString(Convert.FromBase64String((string)request.Json["DocData"])));
+                Assert.Equal(5, request.Json["id"]);
+                Reply(service, request, null);
+                Assert.True(load.Wait(10000));
+
+                // a user-made selection is sent as the new one
+                var set = Task.Run(() => handler.Selection = new Selection(1, 4));
+                Reply(service, service.Expect(ServerCommand.Selection), new { Start = 0, Length = 0 });
+                request = service.Expect(ServerCommand.Selection);
+                Assert.Equal((int)SelectionCommand.SetStartAndLength, request.P1);
+                Assert.Equal(new object[] { 1, 4 }, new[] { request.Json["start"], request.Json["length"] });
+                Assert.True(set.Wait(10000));
+            }
+        }
+
+        public enum Level { [Description("Gold member")] Gold, Silver }
+
+        public class Order
+        {
+            public string Item { get; set; }
+            public decimal Price { get; set; }
+        }
+
+        public class Customer
+        {
+            [DisplayName("CustomerName")]
+            public string Name { get; set; }
+            public Level Level { get; set; }
+            public DateTime Since { get; set; }
+            public List<Order> Orders { get; set; }
+        }
+
+        static readonly Customer[] s_customers =
+        {
+            new Customer { Name = "Ann", Level = Level.Gold, Since = new DateTime(2020, 5, 1), Orders = new List<Order> { new Order { Item = "Pen", Price = 1.5m }, new Order { Item = "Ink", Price = 12m } } },
+            new Customer { Name = "Bob", Level = Level.Silver, Orders = new List<Order>() },
+        };
+
+        [Fact]
+        public void ObjectRowAdapter_TurnsObjectsAndNestedListsIntoMergeRows()
+        {
+            var table = new ModelSerializer(s_customers, "master");
+            Assert.Equal(new[] { "customername", "level", "since", "orders" }, table.ColumnNames);
+            Assert.Equal(new[] { "orders" }, table.ChildTableNames);
+
+            var ann = table.Rows[0];
+            Assert.Equal("Ann", ann["CustomerName"]);
+            Assert.Equal("Gold member", ann["level"]);
+            Assert.Equal("Silver", table.Rows[1]["level"]);
+            Assert.Equal(string.Empty, ann["unknown"]);
+            Assert.Equal(new object[] { "Pen", "Ink" }, ann.GetChildRows("Orders").Select(r => r["item"]));
+            Assert.Empty(table.Rows[1].GetChildRows("orders"));
+            Assert.Equal(1.5m, ann.GetFieldData("Orders.Price"));
+
+            // rows read from JSON: dictionaries with nested arrays
+            var json = (object[])JsonConvert.DeserializeObject("[{\"Name\":\"Cy\",\"Tags\":[{\"Tag\":\"new\"}]}]");
+            var row = new ModelSerializer(json, "master").Rows[0];
+            Assert.Equal("Cy", row["name"]);
+            Assert.Equal("new", row.GetChildRows("tags")[0]["tag"]);
+        }
+
+        [Fact]
+        public void Api_LoadDataFromModel_SendsTheModelAsMergeData()
+        {
+            using (var service = new FakeService())
+            using (var link = new WebLink(service))
+            {
+                link.Handler.LoadDataFromModel(s_customers, System.Globalization.CultureInfo.InvariantCulture);
+                var request = service.Expect(ServerCommand.OpenFile);
+                Assert.Equal(new[] { (int)FileType.DataBase, 1, 1 }, new[] { request.P1, request.P2, request.P3 });
+
+                var data = new DataSet();
+                data.ReadXml(new StringReader(request.Text));
+                var master = data.Tables["master"];
+                Assert.Equal(2, master.Rows.Count);
+                Assert.Equal("Gold member", master.Rows[0]["level"]);
+                Assert.Equal("05/01/2020 00:00:00", master.Rows[0]["since"]);
+                var orders = master.Rows[0].GetChildRows(data.Relations[0]);
+                Assert.Equal(new object[] { "Pen", "12" }, new[] { orders[0]["item"], orders[1]["price"] });
+            }
+        }
+
+        [Fact]
+        public void Controller_ServesTheEditorResourcesByName()
+        {
+            var controller = new TXWebSocketController();
+            var script = controller.GetResource("JS.tx-document-editor.min.js");
+            Assert.Equal(HttpStatusCode.OK, script.StatusCode);
+            Assert.Contains("javascript", script.Content.Headers.ContentType.MediaType);
+            Assert.Contains("NorvoZo.Web", script.Content.ReadAsStringAsync().Result);
+            Assert.Equal(HttpStatusCode.NotFound, controller.GetResource("none.js").StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, controller.GetResource("").StatusCode);
+        }
+    }
+}
