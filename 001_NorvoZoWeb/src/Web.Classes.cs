@@ -368,7 +368,7 @@ namespace NorvoZo.Web
         {
             get
             {
-                object res = WebSocketHandler.SendCommandAndWait(ServerCommand.TextPart, (int)TextPartCommand.Count);
+                object res = WebSocketHandler.SendCommandAndWait(ServerCommand.TextPart, (int)TextPartCommand.GetCount);
                 if (res != null)
                 {
                     return (int)((Dictionary<string, object>)res)["Count"];
@@ -450,7 +450,7 @@ namespace NorvoZo.Web
                     return null;
                 }
 
-                return TextPart.FromDictionary((Dictionary<string, object>)m_wsHandler.SendCommandAndWait(ServerCommand.TextPart, (int)TextPartCommand.Item, m_iTextPart), m_wsHandler);
+                return TextPart.FromDictionary((Dictionary<string, object>)m_wsHandler.SendCommandAndWait(ServerCommand.TextPart, (int)TextPartCommand.GetTextPart, m_iTextPart), m_wsHandler);
             }
         }
         object System.Collections.IEnumerator.Current

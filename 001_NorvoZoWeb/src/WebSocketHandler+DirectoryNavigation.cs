@@ -412,9 +412,9 @@ namespace NorvoZo.Web
             switch (fileExt.ToLower())
             {
                 case ".json":
-                    return (int)DBType.Json;
+                    return (int)DataBaseType.JSON;
                 case ".xml":
-                    return (int)DBType.XML;
+                    return (int)DataBaseType.XML;
                 default:
                     return 0;
             }

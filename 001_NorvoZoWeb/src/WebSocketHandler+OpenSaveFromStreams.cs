@@ -176,10 +176,10 @@ namespace NorvoZo.Web
         }
 
         void LoadXmlDatabaseUtf8(byte[] data) =>
-            SendOpenFileCommand(FileType.DataBase, (int)DBType.XML, data);
+            SendOpenFileCommand(FileType.DataBase, (int)DataBaseType.XML, data);
 
         void LoadJsonDataUtf8(byte[] data) =>
-            SendOpenFileCommand(FileType.DataBase, (int)DBType.Json, data);
+            SendOpenFileCommand(FileType.DataBase, (int)DataBaseType.JSON, data);
 
         static void WriteTextFormatToPath(byte[] data, string path, StreamType streamType)
         {
@@ -209,7 +209,7 @@ namespace NorvoZo.Web
             var textPartData = new { TextPartType = (TextPartType)internalType, Index = index };
 
             return new Selection((System.Collections.Generic.Dictionary<string, object>)
-                SendCommandAndWait(ServerCommand.Selection, (int)SelectionCommand.GetParameters, textPartData));
+                SendCommandAndWait(ServerCommand.Selection, (int)SelectionCommand.GetStartAndLength, textPartData));
         }
 
         internal void SetSelectionBounds(Selection selection)

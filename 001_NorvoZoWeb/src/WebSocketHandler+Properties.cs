@@ -54,7 +54,7 @@ namespace NorvoZo.Web
         public bool DocumentTargetMarkers
         {
             get { return m_bDocTargetMarkers; }
-            set { m_bDocTargetMarkers = value; SendCommand(ServerCommand.DisplayVisualElement, (int)VisualElement.DocumentTargetMarkers, value ? 1 : 0); }
+            set { m_bDocTargetMarkers = value; SendCommand(ServerCommand.DisplayVisualElement, (int)VisualElement.BookmarkMarkers, value ? 1 : 0); }
         }
 
         public bool TableGridLines

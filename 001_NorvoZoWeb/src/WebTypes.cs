@@ -72,6 +72,7 @@ namespace NorvoZo.Web
 		HTMLFormat = 4,
 		RichTextFormat = 8,
 		PlainText = 16,
+		PlainTextUnicode = PlainText,
 		InternalUnicodeFormat = 32,
 		MSWord = 64,
 		XMLFormat = 128,

@@ -108,18 +108,21 @@ enum ServerCommand
     SaveDocumentFile,
     Ping,
     Pong,
+    TimeOut,
     /// <summary>
-    /// Code 97 is unused. After StringResources, codes 99 to 101 are unused.
+    /// After StringResources, codes 99 to 101 are unused.
     /// </summary>
     StringResources = 98,
     ServerEvent = 102,
     SetConnectionID,
+    SaveDocumentAs,
     /// <summary>
-    /// Code 104 is unused. LoadText becomes 107, and 108 is unused before ComponentActivationState.
+    /// LoadText is 107 and Save 108, before ComponentActivationState.
     /// </summary>
     EnableLangDetect = 105,
     ItemActivationStateChangedEvent,
     LoadText,
+    Save,
     ComponentActivationState = 109,
     /// <summary>
     /// Code 110 is unused. This run goes from 111 to ServerConsoleWriteLine at 127.
