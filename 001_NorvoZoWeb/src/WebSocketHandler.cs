@@ -335,9 +335,9 @@ namespace NorvoZo.Web
         {
             try
             {
-                // Only an open socket is closed. m_ws is cleared afterwards so loops that test
-                // m_ws stop.
-                if (m_ws != null && m_ws.State == WebSocketState.Open)
+                // An open socket is closed, and a close from the browser is answered. m_ws is
+                // cleared afterwards so loops that test m_ws stop.
+                if (m_ws != null && (m_ws.State == WebSocketState.Open || m_ws.State == WebSocketState.CloseReceived))
                 {
                     await m_ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
                     m_ws = null;
