@@ -1,3 +1,5 @@
+extern alias web;
+
 using System;
 using System.IO;
 using System.Linq;
@@ -11,7 +13,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
-using NorvoZo.Web;
+using web::NorvoZo.Web;
 using Xunit;
 
 namespace NorvoZo.Tests.Web

@@ -1,3 +1,5 @@
+extern alias web;
+
 using System;
 using System.Data;
 using System.Drawing;
@@ -7,7 +9,7 @@ using System.Linq;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading.Tasks;
-using NorvoZo.Web;
+using web::NorvoZo.Web;
 using Xunit;
 
 namespace NorvoZo.Tests.Web
@@ -95,7 +97,7 @@ namespace NorvoZo.Tests.Web
         {
             await using var session = await WebSession.StartAsync();
             var handler = session.Handler;
-            handler.EditMode = NorvoZo.Web.EditMode.ReadOnly;
+            handler.EditMode = web::NorvoZo.Web.EditMode.ReadOnly;
             Assert.Equal(3, session.ReadFrame(EditMode).Param1);
             handler.ContextMenusEnabled = false;
             Assert.Equal(0, session.ReadFrame(ContextMenusEnabled).Param1);
@@ -116,7 +118,7 @@ namespace NorvoZo.Tests.Web
             for (int i = 0; i < 100 && !handler.AreTXComponentsLoaded; i++)
                 await Task.Delay(50);
             Assert.True(handler.AreTXComponentsLoaded);
-            Assert.Equal(NorvoZo.Web.EditMode.ReadAndSelect, handler.EditMode);
+            Assert.Equal(web::NorvoZo.Web.EditMode.ReadAndSelect, handler.EditMode);
             Assert.Equal(Color.Lime.ToArgb(), handler.BackColor.ToArgb());
             Assert.Equal(Color.Navy.ToArgb(), handler.StatusBarColor.ToArgb());
             Assert.Equal((true, false, "P", "ann"), (handler.ControlChars, handler.TableGridLines, handler.FormattingPrinter, handler.UserNames.Single()));
@@ -135,7 +137,7 @@ namespace NorvoZo.Tests.Web
             var selection = await get.WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal((3, 4), (selection.Start, selection.Length));
 
-            var set = Task.Run(() => handler.Selection = new NorvoZo.Web.Selection(5, 2));
+            var set = Task.Run(() => handler.Selection = new web::NorvoZo.Web.Selection(5, 2));
             request = session.ReadFrame(Selection);
             session.SendFrame(Selection, request.Param3, 0, 0, "{\"ExcMsg\":\"\",\"Content\":{\"Start\":0,\"Length\":0}}");
             request = session.ReadFrame(Selection);
