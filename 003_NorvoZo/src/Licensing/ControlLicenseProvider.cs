@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace Licensing
 {
-    internal class ControlLicenseProvider : LicenseProvider
+    public class ControlLicenseProvider : LicenseProvider
     {        
         const int KeyOffset = 44;
         const int KeyLength = 13;
@@ -70,12 +70,18 @@ namespace Licensing
             }
 
             // Both operands are always evaluated. A missing key, or one not exactly 13 characters
-            // long, throws only when the caller allows exceptions; otherwise the Trial placeholder
-            // license, or null, is returned.
+            // long, throws only when the caller allows exceptions; otherwise ResolveLevel decides
+            // the license, and a refused one gives null.
             if ((key == null || !(key.Length == KeyLength)) & allowExceptions)
             {
                 ResourceManager resourceManager = new ResourceManager(typeof(ObteZoCore));
                 throw new LicenseException(type, instance, resourceManager.GetString("ERR_NOLICENSE") + type.FullName);
+            }
+
+            if (l != null)
+            {
+                try { ((ControlLicense)l).Level = ResolveLevel((ControlLicense)l, instance); }
+                catch (LicenseException) when (!allowExceptions) { l = null; }
             }
 
             return l;

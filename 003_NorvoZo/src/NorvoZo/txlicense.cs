@@ -138,7 +138,7 @@ namespace NorvoZo
             int iRet = 0;
 
             //if the instance is the obtezo
-            if (instance is NorvoZo.ObteZo)
+            if (instance is NorvoZo.IObteZo)
             {
                 if (context.UsageMode == LicenseUsageMode.Designtime)
                 {
@@ -175,7 +175,7 @@ namespace NorvoZo
                 }
                 else if (allowExceptions)
                 {
-                    ResourceManager rm = new ResourceManager(typeof(NorvoZo.ObteZo));
+                    ResourceManager rm = new ResourceManager(typeof(NorvoZo.ObteZoCore));
                     // The resource text is followed directly by the type name, with no separator.
                     throw new LicenseException(type, instance, rm.GetString("ERR_NOLICENSE") + type.FullName);
                 }
