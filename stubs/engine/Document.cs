@@ -1,36 +1,8 @@
-// Engine stand-in: the document's parts, view modes and page margins.
+// Engine stand-in: page margins.
 using System;
 
 namespace NorvoZo
 {
-    /// <summary>
-    /// The part of a document text belongs to.
-    /// </summary>
-    public enum TextPart
-    {
-        None = 0,
-        MainText = 1,
-        Body = MainText,
-        BodyPart = MainText,
-        BodyText = MainText,
-        HeaderFooter = 2,
-        MainTextFrame = 3,
-        ShadowCursor = 4
-    }
-
-    public enum ViewMode
-    {
-        Normal = 0,
-        PrintLayout = Normal,
-        SimpleControl = 1,
-        Draft = 2,
-        DraftLayout = Draft,
-        DraftView = Draft,
-        FloatingText = 3,
-        NormalOrdered = 4,
-        Design = 5
-    }
-
     /// <summary>
     /// Page margins in hundredths of an inch.
     /// </summary>

@@ -11,22 +11,6 @@ using NorvoZo.Barcode;
 namespace NorvoZo
 {
     /// <summary>
-    /// How a frame sits in the text; values combine.
-    /// </summary>
-    [Flags]
-    public enum FrameInsertionMode
-    {
-        AsCharacter = 0x0001,
-        DisplaceText = 0x0002,
-        DisplaceCompleteLines = 0x0004,
-        AboveTheText = 0x0008,
-        BelowTheText = 0x0010,
-        MoveWithText = 0x0020,
-        FixedOnPage = 0x0040,
-        KeepInsideMargins = 0x0080
-    }
-
-    /// <summary>
     /// A frame in the document. wa is the id the core gave it when it was inserted (0 before).
     /// </summary>
     public abstract partial class FrameBase

@@ -102,11 +102,10 @@ namespace NorvoZo
         /// </summary>
         internal void ReplaceSelection(string text)
         {
-            text = (text ?? string.Empty).Replace("\r\n", "\n").Replace('\r', '\n');
-            m_text = m_text.Substring(0, m_selStart) + text + m_text.Substring(m_selStart + m_selLength);
-            m_selStart += text.Length;
+            int start = m_selStart;
+            ReplaceRange(start, m_selLength, text);
+            m_selStart = Math.Min(start + (text ?? string.Empty).Replace("\r\n", "\n").Length, m_text.Length);
             m_selLength = 0;
-            OnChanged();
             OnSelectionChanged();
         }
 
