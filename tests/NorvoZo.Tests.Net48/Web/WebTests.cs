@@ -15,14 +15,16 @@ using NorvoZo.Web;
 using NorvoZo.Web.Json;
 using NorvoZo.Web.MVC.Controllers;
 using NorvoZo.Web.Server;
-using StreamType = NorvoZo.Web.StreamType;
-using StringStreamType = NorvoZo.Web.StringStreamType;
-using BinaryStreamType = NorvoZo.Web.BinaryStreamType;
-using FileType = NorvoZo.Web.FileType;
 using Xunit;
 
 namespace NorvoZo.Tests.Web
 {
+    using StreamType = NorvoZo.Web.StreamType;
+    using StringStreamType = NorvoZo.Web.StringStreamType;
+    using BinaryStreamType = NorvoZo.Web.BinaryStreamType;
+    using FileType = NorvoZo.Web.FileType;
+    using EditMode = NorvoZo.Web.EditMode;
+
     public class WebTests
     {
         static void Reply(FakeService service, Packet request, object content)
