@@ -41,7 +41,7 @@ namespace NorvoZo.Tests.Web
                 var html = new StringWriter();
                 control.RenderControl(new HtmlTextWriter(html));
 
-                Assert.Contains("<div id=\"norvoZoEditor\"", html.ToString());
+                Assert.Contains("<div id=\"__txWebControlTempContainer\"", html.ToString());
                 Assert.Contains("new WebSocket(", html.ToString());
                 var json = html.ToString().Split(new[] { "var NorvoZoSettings = " }, StringSplitOptions.None)[1].Split(new[] { ";</script>" }, StringSplitOptions.None)[0];
                 var settings = (Dictionary<string, object>)JsonConvert.DeserializeObject(json);
