@@ -149,8 +149,11 @@ namespace NorvoZo.Web.Server
             byte[] dataLength = BitConverter.GetBytes(data.Length);
             try
             {
-                s.Write(dataLength, 0, dataLength.Length);
-                s.Write(data, 0, data.Length);
+                // one write: the length and the packet can't be split by another thread's send
+                byte[] packet = new byte[dataLength.Length + data.Length];
+                dataLength.CopyTo(packet, 0);
+                data.CopyTo(packet, dataLength.Length);
+                s.Write(packet, 0, packet.Length);
             }
             catch
             {
