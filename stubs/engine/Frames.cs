@@ -7,20 +7,28 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms.DataVisualization.Charting;
 using NorvoZo.Barcode;
+using NorvoZo.Drawing;
 
 namespace NorvoZo
 {
     /// <summary>
-    /// A frame in the document. wa is the id the core gave it when it was inserted (0 before).
+    /// A frame in the document. wa is the id the core gave it when it was inserted (0 before);
+    /// a frame the core hands out for an id shares the stored frame's values.
     /// </summary>
-    public abstract partial class FrameBase
+    public partial class FrameBase
     {
         internal int wa;
         internal ObteZoCore m_tx;
         internal ᜀ.ᝡ m_kernelText;
+        internal TextPart m_textPart = TextPart.MainText;
+        internal FrameKind m_kind;
+        internal EngineValues m_values = new EngineValues();
 
         protected FrameBase()
         {
+            Moveable = true;
+            Sizeable = true;
+            InsertionMode = FrameInsertionMode.AsCharacter;
         }
 
         internal FrameBase(ObteZoCore tx, ᜀ.ᝡ kernelText, int id)
@@ -28,35 +36,113 @@ namespace NorvoZo
             m_tx = tx;
             m_kernelText = kernelText;
             wa = id;
+            ObteZoCore.EngineObject record = Record;
+            if (record != null && record.Frame != null)
+            {
+                m_values = record.Frame.m_values;
+                m_kind = record.Frame.m_kind;
+            }
+        }
+
+        /// <summary>
+        /// The frame with the id of the document tx.
+        /// </summary>
+        internal FrameBase(ObteZoCore tx, TextPart textPart, int id, FrameKind kind)
+            : this(tx, tx.ᜀ(), id)
+        {
+            m_textPart = textPart;
+            m_kind = kind;
         }
 
         /// <summary>
         /// The kernel object kind of the frame.
         /// </summary>
-        internal abstract ᜀ.ᝃ ObjectKind { get; }
+        internal virtual ᜀ.ᝃ ObjectKind
+        {
+            get { return (ᜀ.ᝃ)(0x0100 | (int)m_kind); }
+        }
 
         public int ID
         {
             get { return wa; }
         }
 
-        public string Name { get; set; }
+        public string Name
+        {
+            get { return m_values.Get<string>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Size in twips.
+        /// </summary>
+        public Size Size
+        {
+            get { return m_values.Get<Size>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Location in twips, relative to the paragraph or the page the frame is anchored to.
+        /// </summary>
+        public Point Location
+        {
+            get { return m_values.Get<Point>(); }
+            set { m_values.Set(value); }
+        }
+
+        public Rectangle Bounds
+        {
+            get { return new Rectangle(Location, Size); }
+        }
+
+        public HorizontalAlignment Alignment
+        {
+            get { return m_values.Get<HorizontalAlignment>(); }
+            set { m_values.Set(value); }
+        }
 
         public FrameInsertionMode InsertionMode
         {
-            get { return Record != null ? (FrameInsertionMode)Record.InsertionMode : m_insertionMode; }
-            set
-            {
-                m_insertionMode = value;
-                if (Record != null)
-                    Record.InsertionMode = (int)value;
-            }
+            get { return m_values.Get<FrameInsertionMode>(); }
+            set { m_values.Set(value); }
         }
-        private FrameInsertionMode m_insertionMode = FrameInsertionMode.AsCharacter;
 
+        /// <summary>
+        /// Distances to the text: left, top, right, bottom, in twips.
+        /// </summary>
+        public int[] TextDistances
+        {
+            get { return m_values.GetOr(new int[4]); }
+            set { m_values.Set(value); }
+        }
+
+        public bool Moveable
+        {
+            get { return m_values.Get<bool>(); }
+            set { m_values.Set(value); }
+        }
+
+        public bool Sizeable
+        {
+            get { return m_values.Get<bool>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// The text position the frame is anchored at, -1 when it is not in a document.
+        /// </summary>
         public int TextPosition
         {
             get { return Record != null ? Record.TextPosition : -1; }
+        }
+
+        /// <summary>
+        /// Moves the frame in the z-order of the document's frames.
+        /// </summary>
+        public bool ChangeZOrder(ZOrder zOrder)
+        {
+            return m_tx != null && m_tx.ChangeZOrder(wa, zOrder);
         }
 
         internal ObteZoCore.EngineObject Record
@@ -82,8 +168,167 @@ namespace NorvoZo
             m_tx = core;
             m_kernelText = kernelText;
             wa = id;
-            m_insertionMode = (FrameInsertionMode)insertionMode;
+            Record.Frame = this;
+            InsertionMode = (FrameInsertionMode)insertionMode;
             return true;
+        }
+
+        /// <summary>
+        /// Inserts the frame into the document of core (frames without a data object).
+        /// </summary>
+        internal bool Insert(ObteZoCore core, FrameInsertionMode insertionMode, int textPosition)
+        {
+            return m_tx == null && ᜀ(core, core.ᜀ(), (int)insertionMode, textPosition, Location, 0, 100, IntPtr.Zero);
+        }
+    }
+
+    /// <summary>
+    /// A frame with its own text.
+    /// </summary>
+    public partial class TextFrame : FrameBase
+    {
+        private ObteZoCore m_content = new ObteZoCore();
+
+        public TextFrame(Size size)
+        {
+            m_kind = FrameKind.TextFrame;
+            Size = size;
+            BackColor = Color.White;
+            BorderColor = Color.Black;
+            BorderWidth = 20;
+            BorderStyle = FrameStyle.Single;
+        }
+
+        internal TextFrame(ObteZoCore tx, TextPart textPart, int id)
+            : base(tx, textPart, id, FrameKind.TextFrame)
+        {
+            TextFrame stored = Record != null ? Record.Frame as TextFrame : null;
+            if (stored != null)
+                m_content = stored.m_content;
+        }
+
+        /// <summary>
+        /// The selection in the frame's text.
+        /// </summary>
+        public Selection Selection
+        {
+            get { return m_content.Selection; }
+            set { m_content.Selection = value; }
+        }
+
+        internal ObteZoCore Content
+        {
+            get { return m_content; }
+        }
+
+        public Color BackColor
+        {
+            get { return m_values.Get<Color>(); }
+            set { m_values.Set(value); }
+        }
+
+        public Color BorderColor
+        {
+            get { return m_values.Get<Color>(); }
+            set { m_values.Set(value); }
+        }
+
+        public FrameStyle BorderStyle
+        {
+            get { return m_values.Get<FrameStyle>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Border width in twips.
+        /// </summary>
+        public int BorderWidth
+        {
+            get { return m_values.Get<int>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// 0 (opaque) to 255 (transparent).
+        /// </summary>
+        public byte Transparency
+        {
+            get { return m_values.Get<byte>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Margins inside the border: left, top, right, bottom, in twips.
+        /// </summary>
+        public int[] InternalMargins
+        {
+            get { return m_values.GetOr(new int[4]); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Makes the frame's text the one that takes the input.
+        /// </summary>
+        public bool Activate()
+        {
+            return m_tx != null && m_tx.ActivateFrame(wa);
+        }
+    }
+
+    /// <summary>
+    /// An image frame.
+    /// </summary>
+    public partial class Image : FrameBase
+    {
+        private System.Drawing.Image m_image;
+
+        public Image()
+        {
+            m_kind = FrameKind.Image;
+            HorizontalScaling = 100;
+            VerticalScaling = 100;
+        }
+
+        /// <summary>
+        /// An image read from a stream (any format GDI+ reads).
+        /// </summary>
+        public Image(Stream stream)
+            : this()
+        {
+            m_image = new Bitmap(stream);
+            Size = new Size(m_image.Width * 1440 / Math.Max(1, (int)m_image.HorizontalResolution),
+                m_image.Height * 1440 / Math.Max(1, (int)m_image.VerticalResolution));
+        }
+
+        internal Image(ObteZoCore tx, TextPart textPart, int id)
+            : base(tx, textPart, id, FrameKind.Image)
+        {
+            Image stored = Record != null ? Record.Frame as Image : null;
+            if (stored != null)
+                m_image = stored.m_image;
+        }
+
+        internal System.Drawing.Image Picture
+        {
+            get { return m_image; }
+        }
+
+        /// <summary>
+        /// Horizontal scaling in percent.
+        /// </summary>
+        public int HorizontalScaling
+        {
+            get { return m_values.Get<int>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Vertical scaling in percent.
+        /// </summary>
+        public int VerticalScaling
+        {
+            get { return m_values.Get<int>(); }
+            set { m_values.Set(value); }
         }
     }
 }
@@ -99,6 +344,7 @@ namespace NorvoZo.DataVisualization
 
         public ChartFrame(Chart chart)
         {
+            m_kind = FrameKind.Chart;
             m_chart = chart;
         }
 
@@ -128,6 +374,7 @@ namespace NorvoZo.DataVisualization
 
         public BarcodeFrame(TXBarcodeControl barcode)
         {
+            m_kind = FrameKind.Barcode;
             m_barcode = barcode;
         }
 
@@ -145,6 +392,68 @@ namespace NorvoZo.DataVisualization
         public TXBarcodeControl Barcode
         {
             get { return m_barcode; }
+        }
+    }
+}
+
+namespace NorvoZo.DataVisualization
+{
+    /// <summary>
+    /// A frame that shows a drawing.
+    /// </summary>
+    public partial class DrawingFrame : FrameBase
+    {
+        private TXDrawingControl m_drawing;
+
+        public DrawingFrame(TXDrawingControl drawing)
+        {
+            m_kind = FrameKind.Drawing;
+            m_drawing = drawing;
+            if (drawing != null)
+                Size = drawing.Size;
+        }
+
+        internal DrawingFrame(ObteZoCore tx, TextPart textPart, int id, object drawing)
+            : base(tx, textPart, id, FrameKind.Drawing)
+        {
+            DrawingFrame stored = Record != null ? Record.Frame as DrawingFrame : null;
+            m_drawing = drawing as TXDrawingControl ?? (stored != null ? stored.m_drawing : null);
+        }
+
+        public TXDrawingControl Drawing
+        {
+            get { return m_drawing; }
+        }
+
+        /// <summary>
+        /// Makes the drawing the object that takes the input.
+        /// </summary>
+        public bool Activate()
+        {
+            return m_tx != null && m_tx.ActivateFrame(wa);
+        }
+
+        /// <summary>
+        /// Takes the drawing's size and redraws it.
+        /// </summary>
+        public void Refresh()
+        {
+            if (m_drawing != null)
+            {
+                Size = m_drawing.Size;
+                m_drawing.Refresh();
+            }
+            if (m_tx != null)
+                m_tx.OnChanged();
+        }
+
+        /// <summary>
+        /// Records the drawing's current state as one step the document's undo can go back to.
+        /// </summary>
+        public void AddUndoUnit()
+        {
+            if (m_tx != null)
+                m_tx.AddUndoUnit();
         }
     }
 }
@@ -207,6 +516,8 @@ namespace ᜂ
                     return ((System.Windows.Forms.Control)pᜀ).Size;
                 if (pᜀ is TXBarcodeControl)
                     return ((TXBarcodeControl)pᜀ).Size;
+                if (pᜀ is TXDrawingControl)
+                    return ((TXDrawingControl)pᜀ).Size;
                 if (pᜀ is Image)
                     return ((Image)pᜀ).Size;
                 return Size.Empty;
@@ -222,6 +533,8 @@ namespace ᜂ
                 ((Chart)pᜀ).Printing.PrintPaint(g, rect);
             else if (pᜀ is TXBarcodeControl)
                 ((TXBarcodeControl)pᜀ).Draw(g, rect);
+            else if (pᜀ is TXDrawingControl)
+                ((TXDrawingControl)pᜀ).Draw(g, rect);
             else if (pᜀ is Image)
                 g.DrawImage((Image)pᜀ, rect);
         }

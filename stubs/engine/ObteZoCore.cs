@@ -214,6 +214,8 @@ namespace NorvoZo
             internal int InsertionMode;
             internal int TextPosition;
             internal Point Location;
+            internal int ZOrder;
+            internal FrameBase Frame;
         }
 
         internal readonly SortedDictionary<int, EngineObject> m_objects = new SortedDictionary<int, EngineObject>();
@@ -273,7 +275,9 @@ namespace NorvoZo
             o.InsertionMode = insertionMode;
             o.TextPosition = textPosition < 0 ? m_selStart : Math.Min(textPosition, m_text.Length);
             o.Location = location;
+            o.ZOrder = o.Id;
             m_objects.Add(o.Id, o);
+            m_activeFrameId = o.Id;
             OnChanged();
             return o.Id;
         }
@@ -291,6 +295,88 @@ namespace NorvoZo
             if (data != null && data.Owner != null)
                 data.Owner.aan(id);
             OnChanged();
+            return true;
+        }
+
+        private int m_activeFrameId;
+
+        /// <summary>
+        /// The id of the frame last inserted or activated, 0 when there is none.
+        /// </summary>
+        internal int ActiveFrameId
+        {
+            get { return m_objects.ContainsKey(m_activeFrameId) ? m_activeFrameId : 0; }
+        }
+
+        internal bool ActivateFrame(int id)
+        {
+            if (!m_objects.ContainsKey(id))
+                return false;
+            m_activeFrameId = id;
+            OnSelectionChanged();
+            return true;
+        }
+
+        /// <summary>
+        /// The frames in z-order, the lowest first.
+        /// </summary>
+        internal List<EngineObject> FramesInZOrder()
+        {
+            List<EngineObject> frames = new List<EngineObject>(m_objects.Values);
+            frames.Sort((a, b) => a.ZOrder.CompareTo(b.ZOrder));
+            return frames;
+        }
+
+        internal bool ChangeZOrder(int id, ZOrder zOrder)
+        {
+            List<EngineObject> frames = FramesInZOrder();
+            int index = frames.FindIndex(o => o.Id == id);
+            if (index < 0)
+                return false;
+            EngineObject frame = frames[index];
+            frames.RemoveAt(index);
+            switch (zOrder)
+            {
+                case ZOrder.BringToFront: frames.Add(frame); break;
+                case ZOrder.SendToBack: frames.Insert(0, frame); break;
+                case ZOrder.BringForward: frames.Insert(Math.Min(index + 1, frames.Count), frame); break;
+                case ZOrder.SendBackward: frames.Insert(Math.Max(index - 1, 0), frame); break;
+            }
+            for (int i = 0; i < frames.Count; i++)
+                frames[i].ZOrder = i + 1;
+            OnChanged();
+            return true;
+        }
+
+        #endregion
+
+        #region Undo
+
+        private readonly Stack<KeyValuePair<string, Point>> m_undo = new Stack<KeyValuePair<string, Point>>();
+
+        /// <summary>
+        /// Records the text and the selection as one step Undo goes back to.
+        /// </summary>
+        internal void AddUndoUnit()
+        {
+            m_undo.Push(new KeyValuePair<string, Point>(m_text, new Point(m_selStart, m_selLength)));
+        }
+
+        internal bool CanUndo
+        {
+            get { return m_undo.Count > 0; }
+        }
+
+        internal bool Undo()
+        {
+            if (m_undo.Count == 0)
+                return false;
+            KeyValuePair<string, Point> step = m_undo.Pop();
+            m_text = step.Key;
+            m_selStart = step.Value.X;
+            m_selLength = step.Value.Y;
+            OnChanged();
+            OnSelectionChanged();
             return true;
         }
 
