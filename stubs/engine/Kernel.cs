@@ -164,12 +164,12 @@ namespace ᜀ
     }
 
     /// <summary>
-    /// Kernel object id of a chart or barcode frame.
+    /// Kernel object id of a chart or barcode frame (0x0100 | the FrameKind).
     /// </summary>
     internal enum ᝃ
     {
-        ᜇ = 0x0101,
-        ᜈ = 0x0102
+        ᜇ = 0x0103,
+        ᜈ = 0x0104
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace NorvoZo
     {
         private const int FindNextObject = 1239;
         private const int RemoveObjectMessage = 1237;
-        private const int LineHeightTwips = 276;
+        internal const int LineHeightTwips = 276;
 
         private string m_text = string.Empty;
         private int m_selStart;
@@ -88,6 +88,7 @@ namespace NorvoZo
         /// </summary>
         internal void Select(int start, int length)
         {
+            m_currentTable = null;
             start = Math.Max(0, Math.Min(start, m_text.Length));
             length = Math.Max(0, Math.Min(length, m_text.Length - start));
             if (start == m_selStart && length == m_selLength)

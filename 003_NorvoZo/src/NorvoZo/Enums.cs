@@ -322,6 +322,7 @@ namespace NorvoZo
         ToggleCase = 6
     }
 
+    [Flags]
     public enum MisspelledWordKind
     {
         Misspelled = 1,
