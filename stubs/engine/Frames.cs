@@ -276,6 +276,25 @@ namespace NorvoZo
     }
 
     /// <summary>
+    /// A frame for a signature.
+    /// </summary>
+    public partial class SignatureField : FrameBase
+    {
+        public SignatureField(Size size, string name, int id)
+        {
+            m_kind = FrameKind.SignatureField;
+            Size = size;
+            Name = name;
+            wa = id;
+        }
+
+        internal SignatureField(ObteZoCore tx, TextPart textPart, int id)
+            : base(tx, textPart, id, FrameKind.SignatureField)
+        {
+        }
+    }
+
+    /// <summary>
     /// An image frame.
     /// </summary>
     public partial class Image : FrameBase

@@ -134,6 +134,10 @@ namespace NorvoZo
         /// </summary>
         public int Baseline { get { return m_values.Get<int>(); } set { m_values.Set(value); } }
 
+        public AutoBaseline AutoBaseline { get { return m_values.Get<AutoBaseline>(); } set { m_values.Set(value); } }
+
+        public Capitals Capitals { get { return m_values.Get<Capitals>(); } set { m_values.Set(value); } }
+
         public int CharacterScaling { get { return m_values.GetOr(100); } set { m_values.Set(value); } }
 
         public int CharacterSpacing { get { return m_values.Get<int>(); } set { m_values.Set(value); } }

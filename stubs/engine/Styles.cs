@@ -108,6 +108,84 @@ namespace NorvoZo
             set { m_values.Set(value); }
         }
 
+        public bool Bold
+        {
+            get { return m_values.Get<bool>(); }
+            set { m_values.Set(value); }
+        }
+
+        public bool Italic
+        {
+            get { return m_values.Get<bool>(); }
+            set { m_values.Set(value); }
+        }
+
+        public bool Strikeout
+        {
+            get { return m_values.Get<bool>(); }
+            set { m_values.Set(value); }
+        }
+
+        public FontUnderlineStyle Underline
+        {
+            get { return m_values.Get<FontUnderlineStyle>(); }
+            set { m_values.Set(value); }
+        }
+
+        public Color TextBackColor
+        {
+            get { return m_values.Get<Color>(); }
+            set { m_values.Set(value); }
+        }
+
+        public int Baseline
+        {
+            get { return m_values.Get<int>(); }
+            set { m_values.Set(value); }
+        }
+
+        public AutoBaseline AutoBaseline
+        {
+            get { return m_values.Get<AutoBaseline>(); }
+            set { m_values.Set(value); }
+        }
+
+        public Capitals Capitals
+        {
+            get { return m_values.Get<Capitals>(); }
+            set { m_values.Set(value); }
+        }
+
+        public int CharacterScaling
+        {
+            get { return m_values.GetOr(100); }
+            set { m_values.Set(value); }
+        }
+
+        public int CharacterSpacing
+        {
+            get { return m_values.Get<int>(); }
+            set { m_values.Set(value); }
+        }
+
+        public System.Globalization.CultureInfo Culture
+        {
+            get { return m_values.Get<System.Globalization.CultureInfo>(); }
+            set { m_values.Set(value); }
+        }
+
+        /// <summary>
+        /// Gives the selection of the style's document this style.
+        /// </summary>
+        public bool Apply()
+        {
+            if (m_tx == null || m_tx.FindStyle(Name, m_type) == null)
+                return false;
+            m_tx.Selection.FormattingStyle = Name;
+            m_tx.OnChanged();
+            return true;
+        }
+
         /// <summary>
         /// Adds the style to the document tx; false when it has no name or the document already
         /// holds a style of that name and kind.
@@ -210,6 +288,45 @@ namespace NorvoZo
         public InlineStyle(InlineStyle style)
             : base((FormattingStyle)style)
         {
+        }
+
+        /// <summary>
+        /// Character attributes of a style; values combine.
+        /// </summary>
+        [Flags]
+        public enum Attributes
+        {
+            FontName = 0x0001,
+            FontSize = 0x0002,
+            Bold = 0x0004,
+            Italic = 0x0008,
+            Underline = 0x0010,
+            Strikeout = 0x0020,
+            ForeColor = 0x0040,
+            TextBackColor = 0x0080,
+            Baseline = 0x0100,
+            All = 0x01FF
+        }
+
+        /// <summary>
+        /// Whether none of the attributes is set on the style, so they come from the paragraph.
+        /// </summary>
+        public bool IsInheritedFromParagraph(Attributes attributes)
+        {
+            foreach (Attributes attribute in Enum.GetValues(typeof(Attributes)))
+                if (attribute != Attributes.All && (attributes & attribute) != 0 && m_values.IsSet(attribute.ToString()))
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the attributes from the style, so they come from the paragraph.
+        /// </summary>
+        public void ResetToParagraph(Attributes attributes)
+        {
+            foreach (Attributes attribute in Enum.GetValues(typeof(Attributes)))
+                if (attribute != Attributes.All && (attributes & attribute) != 0)
+                    m_values.Reset(attribute.ToString());
         }
     }
 }

@@ -196,6 +196,20 @@ namespace NorvoZo
         DashDot = 6
     }
 
+    public enum AutoBaseline
+    {
+        None = 0,
+        Superscript = 1,
+        Subscript = 2
+    }
+
+    public enum Capitals
+    {
+        Normal = 0,
+        AllCapitals = 1,
+        SmallCapitals = 2
+    }
+
     public enum HighlightMode
     {
         Never = 0,
