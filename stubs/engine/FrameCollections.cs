@@ -121,6 +121,14 @@ namespace NorvoZo
             return m_tx.AddFrame(textFrame, (FrameInsertionMode)insertionMode, textPosition, null, location);
         }
 
+        /// <summary>
+        /// Adds a text frame at a location (twips) in the document.
+        /// </summary>
+        public bool Add(TextFrame textFrame, Point location, TextFrameInsertionMode insertionMode)
+        {
+            return m_tx.AddFrame(textFrame, (FrameInsertionMode)insertionMode, m_tx.PositionAt(location), null, location);
+        }
+
         public TextFrame GetItem() { return m_tx.FindFrame(m_tx.ActiveFrameId) as TextFrame; }
 
         public TextFrame GetItem(int id) { return m_tx.FindFrame(id) as TextFrame; }
@@ -162,6 +170,14 @@ namespace NorvoZo
         public bool Add(Image image, Point location, int textPosition, ImageInsertionMode insertionMode)
         {
             return m_tx.AddFrame(image, (FrameInsertionMode)insertionMode, textPosition, null, location);
+        }
+
+        /// <summary>
+        /// Adds an image at a location (twips) in the document.
+        /// </summary>
+        public bool Add(Image image, Point location, ImageInsertionMode insertionMode)
+        {
+            return m_tx.AddFrame(image, (FrameInsertionMode)insertionMode, m_tx.PositionAt(location), null, location);
         }
 
         public Image GetItem() { return m_tx.FindFrame(m_tx.ActiveFrameId) as Image; }

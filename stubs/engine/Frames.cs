@@ -378,6 +378,15 @@ namespace NorvoZo.DataVisualization
             get { return global::ᜀ.ᝃ.ᜇ; }
         }
 
+        /// <summary>
+        /// Draws the frame again with the current state of what it shows.
+        /// </summary>
+        public void Refresh()
+        {
+            if (m_tx != null)
+                m_tx.OnChanged();
+        }
+
         public Chart Chart
         {
             get { return m_chart; }
@@ -406,6 +415,15 @@ namespace NorvoZo.DataVisualization
         internal override ᜀ.ᝃ ObjectKind
         {
             get { return global::ᜀ.ᝃ.ᜈ; }
+        }
+
+        /// <summary>
+        /// Draws the frame again with the current state of what it shows.
+        /// </summary>
+        public void Refresh()
+        {
+            if (m_tx != null)
+                m_tx.OnChanged();
         }
 
         public TXBarcodeControl Barcode

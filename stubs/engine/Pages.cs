@@ -534,6 +534,35 @@ namespace NorvoZo
         }
 
         /// <summary>
+        /// Inserts a control character at the input position; the plain text has paragraph
+        /// breaks only, so each break starts a new paragraph.
+        /// </summary>
+        public bool Add(ControlChars controlChar)
+        {
+            return Add(controlChar, m_tx.SelStart);
+        }
+
+        public bool Add(ControlChars controlChar, int textPosition)
+        {
+            if (textPosition < 0 || textPosition > m_tx.Text.Length)
+                return false;
+            m_tx.ReplaceRange(textPosition, 0, "\n");
+            m_tx.Select(textPosition + 1, 0);
+            return true;
+        }
+
+        /// <summary>
+        /// Removes a character from the text.
+        /// </summary>
+        public bool Remove(TextChar textChar)
+        {
+            if (textChar == null || textChar.Number > Count)
+                return false;
+            m_tx.ReplaceRange(textChar.Number - 1, 1, string.Empty);
+            return true;
+        }
+
+        /// <summary>
         /// The character at a point in twips; with nearest unset, only a character whose
         /// rectangle holds the point.
         /// </summary>

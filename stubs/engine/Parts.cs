@@ -1065,6 +1065,14 @@ namespace NorvoZo
         /// <summary>
         /// The first word of the kinds at or after the input position, or null.
         /// </summary>
+        /// <summary>
+        /// The word of the kinds at a 0-based text position, or null.
+        /// </summary>
+        public MisspelledWord GetItem(int textPosition, MisspelledWordKind kind)
+        {
+            return OfKind(kind).FirstOrDefault(w => textPosition >= w.Start - 1 && textPosition <= w.Start - 1 + w.Length);
+        }
+
         public MisspelledWord GetItem(MisspelledWordKind kind)
         {
             return OfKind(kind).FirstOrDefault(w => w.Start - 1 + w.Length > m_tx.SelStart);

@@ -47,6 +47,10 @@ namespace NorvoZo
 
         public string MasterPassword { get { return m_values.Get<string>(); } set { m_values.Set(value); } }
 
+        public DocumentAccessPermissions DocumentAccessPermissions { get { return m_values.Get<DocumentAccessPermissions>(); } set { m_values.Set(value); } }
+
+        public PDFImportSettings PDFImportSettings { get { return m_values.Get<PDFImportSettings>(); } set { m_values.Set(value); } }
+
         // What the load found out.
         public int BytesRead { get; internal set; }
 
@@ -73,6 +77,22 @@ namespace NorvoZo
         public PageSize PageSize { get; internal set; }
 
         public PageMargins PageMargins { get; internal set; }
+    }
+
+    /// <summary>
+    /// A certificate to sign a saved document with, and the time stamp server to ask.
+    /// </summary>
+    public partial class DigitalSignature
+    {
+        public DigitalSignature(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate, string timeServerUrl)
+        {
+            Certificate = certificate;
+            TimeServerUrl = timeServerUrl;
+        }
+
+        public System.Security.Cryptography.X509Certificates.X509Certificate2 Certificate { get; private set; }
+
+        public string TimeServerUrl { get; private set; }
     }
 
     public partial class SaveSettings
@@ -118,6 +138,12 @@ namespace NorvoZo
         public int ImageExportFilterIndex { get { return m_values.Get<int>(); } set { m_values.Set(value); } }
 
         public int ImageMaxResolution { get { return m_values.Get<int>(); } set { m_values.Set(value); } }
+
+        public CssSaveMode CssSaveMode { get { return m_values.Get<CssSaveMode>(); } set { m_values.Set(value); } }
+
+        public DocumentAccessPermissions DocumentAccessPermissions { get { return m_values.Get<DocumentAccessPermissions>(); } set { m_values.Set(value); } }
+
+        public DigitalSignature DigitalSignature { get { return m_values.Get<DigitalSignature>(); } set { m_values.Set(value); } }
 
         // What the save found out.
         public int BytesWritten { get; internal set; }

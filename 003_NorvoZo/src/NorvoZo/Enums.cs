@@ -458,6 +458,46 @@ namespace NorvoZo
         SpreadsheetML = StreamType.SpreadsheetML
     }
 
+    public enum ControlChars
+    {
+        LineBreak = 1,
+        PageBreak = 2,
+        ColumnBreak = 3,
+        SectionBreak = 4
+    }
+
+    public enum CssSaveMode
+    {
+        None = 0,
+        Inline = 1,
+        CreateFile = 2,
+        OverwriteFile = 3
+    }
+
+    [Flags]
+    public enum DocumentAccessPermissions
+    {
+        AllowNone = 0,
+        AllowPrinting = 0x01,
+        AllowHighLevelPrinting = 0x02,
+        AllowChanges = 0x04,
+        AllowContentCopying = 0x08,
+        AllowAuthoring = 0x10,
+        AllowFormFields = 0x20,
+        AllowDocumentAssembly = 0x40,
+        AllowContentAccessibility = 0x80,
+        AllowAll = 0xFF
+    }
+
+    [Flags]
+    public enum PDFImportSettings
+    {
+        GenerateLines = 0x01,
+        GenerateParagraphs = 0x02,
+        GenerateTextFrames = 0x04,
+        LoadEmbeddedFiles = 0x08
+    }
+
     public enum ImageSaveMode
     {
         SaveAsFileReference = 0,
