@@ -112,8 +112,31 @@ namespace NorvoZo
 
         internal void OnChanged()
         {
-            if (Changed != null)
+            if (m_changesSuspended > 0)
+                m_changedWhileSuspended = true;
+            else if (Changed != null)
                 Changed(this, EventArgs.Empty);
+        }
+
+        private int m_changesSuspended;
+        private bool m_changedWhileSuspended;
+
+        /// <summary>
+        /// Starts (true) or ends (false) a change made by the program: it is one undo step and
+        /// raises Changed once, at its end.
+        /// </summary>
+        internal void ᜁ(bool begin)
+        {
+            if (begin)
+            {
+                if (m_changesSuspended++ == 0)
+                    AddUndoUnit();
+            }
+            else if (m_changesSuspended > 0 && --m_changesSuspended == 0 && m_changedWhileSuspended)
+            {
+                m_changedWhileSuspended = false;
+                OnChanged();
+            }
         }
 
         internal void OnSelectionChanged()
