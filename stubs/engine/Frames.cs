@@ -1,5 +1,6 @@
-// Engine stand-in: frames (charts, barcodes) embedded in the document, and the kernel's data
-// object ᝎ that holds what a frame shows. The core keeps each inserted frame under an id.
+// Engine stand-in: frames embedded in the document (text frames, images, signatures, charts,
+// barcodes, drawings), and the kernel's data object ᝎ that holds what a chart or barcode frame
+// shows. The core keeps each inserted frame under an id.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -103,6 +103,11 @@ namespace NorvoZo
         /// </summary>
         internal void ReplaceSelection(string text)
         {
+            if (IsTrackChangesOn)
+            {
+                ReplaceSelectionTracked(text);
+                return;
+            }
             int start = m_selStart;
             ReplaceRange(start, m_selLength, text);
             m_selStart = Math.Min(start + (text ?? string.Empty).Replace("\r\n", "\n").Length, m_text.Length);

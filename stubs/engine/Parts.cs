@@ -1145,6 +1145,29 @@ namespace NorvoZo
 
     public partial class ObteZoCore
     {
+        /// <summary>
+        /// While set, replacing the selection keeps the replaced text, marked as a deletion, and
+        /// marks the new text as an insertion.
+        /// </summary>
+        internal bool IsTrackChangesOn;
+
+        private void ReplaceSelectionTracked(string text)
+        {
+            text = (text ?? string.Empty).Replace("\r\n", "\n").Replace('\r', '\n');
+            int start = m_selStart, length = m_selLength, at = start + length;
+            // Deletions that end where the text goes in keep their length; an insertion that ends
+            // there takes the new text.
+            List<TrackedChange> deletions = Items<TrackedChange>().Where(c => c.ChangeKind == ChangeKind.DeletedText && c.Start - 1 + c.Length == at).ToList();
+            ReplaceRange(at, 0, text);
+            foreach (TrackedChange deletion in deletions)
+                ((IRangeObject)deletion).RangeLength -= text.Length;
+            if (length > 0 && !Items<TrackedChange>().Any(c => c.ChangeKind == ChangeKind.DeletedText && c.Start - 1 <= start && c.Start - 1 + c.Length >= at))
+                AddItemRange(new TrackedChange(ChangeKind.DeletedText), start, length);
+            if (text.Length > 0 && !Items<TrackedChange>().Any(c => c.ChangeKind == ChangeKind.InsertedText && c.Start - 1 <= at && c.Start - 1 + c.Length >= at + text.Length))
+                AddItemRange(new TrackedChange(ChangeKind.InsertedText), at, text.Length);
+            Select(text.Length > 0 ? at + text.Length : start, 0);
+        }
+
         internal CommentedText ActiveComment;
         internal TrackedChange ActiveTrackedChange;
         internal Footnote ActiveFootnote;
