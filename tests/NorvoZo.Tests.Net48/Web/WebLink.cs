@@ -12,7 +12,7 @@ using NorvoZo.Web;
 using NorvoZo.Web.Json;
 using NorvoZo.Web.Server;
 
-namespace NorvoZo.Tests.Web
+namespace Web.Tests
 {
     /// <summary>A message of the service protocol as the service reads it.</summary>
     class Packet

@@ -17,7 +17,7 @@ using NorvoZo.Web.MVC.Controllers;
 using NorvoZo.Web.Server;
 using Xunit;
 
-namespace NorvoZo.Tests.Web
+namespace Web.Tests
 {
     using StreamType = NorvoZo.Web.StreamType;
     using StringStreamType = NorvoZo.Web.StringStreamType;
