@@ -4,7 +4,6 @@ namespace NorvoZo {
     /// <summary>
     /// Represents a TX ObteZo instance.
     /// </summary>
-    [System.ComponentModel.LicenseProviderAttribute(typeof(Internal.ObteZoLicenseProvider))]
     [System.ComponentModel.Designer("NorvoZo.ObteZoDesigner, NorvoZo.Windows.Forms.Design, Version=27.0." +
         "111.500, Culture=neutral, PublicKeyToken=6b83fe9a75cfb638")]
     public partial class ObteZo : System.Windows.Forms.Control, IFormattedText, IObteZo, System.ComponentModel.INotifyPropertyChanged {

@@ -10,8 +10,7 @@ namespace NorvoZo;
 /// fails to load and no compile error flags it.
 /// </summary>
 [Designer("NorvoZo.ObteZoDesigner, NorvoZo.Windows.Forms.Design, Version=30.0.114.500, Culture=neutral, PublicKeyToken=6b83fe9a75cfb638")]
-[LicenseProvider(typeof(ObteZoLicenseProvider))]
-public class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged
+public partial class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged
 {
 	/// <summary>
 	/// EventName and CategoryId hold keys rather than display text. Every event in this class pairs
@@ -71,30 +70,6 @@ public class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged
 		if (FormFieldTextChanged != null)
 		{
 			FormFieldTextChanged(this, e);
-		}
-	}
-
-	[EventName("EVENT_HYPERTEXTLINKCLICKED")]
-	[CategoryId("CAT_FIELDS")]
-	public event HypertextLinkEventHandler HypertextLinkClicked;
-
-	protected virtual void OnHypertextLinkClicked(HypertextLinkEventArgs e)
-	{
-		if (HypertextLinkClicked != null)
-		{
-			HypertextLinkClicked(this, e);
-		}
-	}
-
-	[EventName("EVENT_DOCUMENTLINKCLICKED")]
-	[CategoryId("CAT_FIELDS")]
-	public event DocumentLinkEventHandler DocumentLinkClicked;
-
-	protected virtual void OnDocumentLinkClicked(DocumentLinkEventArgs e)
-	{
-		if (DocumentLinkClicked != null)
-		{
-			DocumentLinkClicked(this, e);
 		}
 	}
 
@@ -255,82 +230,6 @@ public class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged
 		if (CommentStateChanged != null)
 		{
 			CommentStateChanged(this, e);
-		}
-	}
-
-	[EventName("EVENT_SUBTEXTPARTCREATED")]
-	[CategoryId("CAT_SUBTEXTPARTS")]
-	public event SubTextPartEventHandler SubTextPartCreated;
-
-	protected virtual void OnSubTextPartCreated(SubTextPartEventArgs e)
-	{
-		if (SubTextPartCreated != null)
-		{
-			SubTextPartCreated(this, e);
-		}
-	}
-
-	[CategoryId("CAT_SUBTEXTPARTS")]
-	[EventName("EVENT_SUBTEXTPARTDELETED")]
-	public event SubTextPartEventHandler SubTextPartDeleted;
-
-	protected virtual void OnSubTextPartDeleted(SubTextPartEventArgs e)
-	{
-		if (SubTextPartDeleted != null)
-		{
-			SubTextPartDeleted(this, e);
-		}
-	}
-
-	[CategoryId("CAT_SUBTEXTPARTS")]
-	[EventName("EVENT_SUBTEXTPARTCLICKED")]
-	public event SubTextPartEventHandler SubTextPartClicked;
-
-	protected virtual void OnSubTextPartClicked(SubTextPartEventArgs e)
-	{
-		if (SubTextPartClicked != null)
-		{
-			SubTextPartClicked(this, e);
-		}
-	}
-
-	/// <summary>
-	/// A double click raises this event separately from SubTextPartClicked. Handlers attached to
-	/// both should expect to run for each click in the sequence.
-	/// </summary>
-	[EventName("EVENT_SUBTEXTPARTDOUBLECLICKED")]
-	[CategoryId("CAT_SUBTEXTPARTS")]
-	public event SubTextPartEventHandler SubTextPartDoubleClicked;
-
-	protected virtual void OnSubTextPartDoubleClicked(SubTextPartEventArgs e)
-	{
-		if (SubTextPartDoubleClicked != null)
-		{
-			SubTextPartDoubleClicked(this, e);
-		}
-	}
-
-	[CategoryId("CAT_SUBTEXTPARTS")]
-	[EventName("EVENT_SUBTEXTPARTENTERED")]
-	public event SubTextPartEventHandler SubTextPartEntered;
-
-	protected virtual void OnSubTextPartEntered(SubTextPartEventArgs e)
-	{
-		if (SubTextPartEntered != null)
-		{
-			SubTextPartEntered(this, e);
-		}
-	}
-
-	[EventName("EVENT_SUBTEXTPARTLEFT")]
-	[CategoryId("CAT_SUBTEXTPARTS")]
-	public event SubTextPartEventHandler SubTextPartLeft;
-
-	protected virtual void OnSubTextPartLeft(SubTextPartEventArgs e)
-	{
-		if (SubTextPartLeft != null)
-		{
-			SubTextPartLeft(this, e);
 		}
 	}
 }

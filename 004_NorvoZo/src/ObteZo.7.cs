@@ -6,7 +6,6 @@ using NorvoZo.Windows.Forms;
 
 namespace NorvoZo
 {
-    [LicenseProvider(typeof(ObteZoLicenseProvider))]
     [Designer("NorvoZo.ObteZoDesigner, NorvoZo.Windows.Forms.Design, Version=27.0.111.500, Culture=neutral, PublicKeyToken=6b83fe9a75cfb638")]
     public partial class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged
     {

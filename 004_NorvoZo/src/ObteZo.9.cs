@@ -15,7 +15,6 @@ namespace NorvoZo
   /// Defines the interaction behaviour with the TX ObteZo
   /// </summary>
   [Designer("NorvoZo.ObteZoDesigner, NorvoZo.Windows.Forms.Design, Version=23.0.107.500, Culture=neutral, PublicKeyToken=6b83fe9a75cfb638")]
-  [LicenseProvider(typeof(LibManaged.LicenseProvider))]
   public partial class ObteZo : System.Windows.Forms.Control,
     NorvoZo.IFormattedText, LibManaged.ILibManaged, INotifyPropertyChanged 
   {

@@ -5,7 +5,6 @@ namespace NorvoZo
     using System.ComponentModel;
     using System.Windows.Forms;
 
-    [LicenseProvider(typeof(ObteZoLicenseProvider))]
     [Designer("NorvoZo.ObteZoDesigner," +
 		" NorvoZo.Windows.Forms.Design, " +
 		"Version=32.0.116.500," +
