@@ -672,6 +672,94 @@ namespace NorvoZo
                     OnSubTextPartDoubleClicked(new SubTextPartEventArgs(_core,
                         (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
                     break;
+                // The families below have their events and no case above; they are dispatched
+                // as the WPF control does. A change that cannot be tracked is made only when the
+                // event is not cancelled: Result 1 tells the engine to go on.
+                case WM.CannotTrackChange:
+                    CannotTrackChangeEventArgs ctce = new CannotTrackChangeEventArgs();
+                    OnCannotTrackChange(ctce);
+                    c.Result = (ctce.Cancel) ? IntPtr.Zero : new IntPtr(1);
+                    break;
+                case WM.TrackedChangeCreated:
+                    OnTrackedChangeCreated(new TrackedChangeEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.TrackedChangeDeleted:
+                    OnTrackedChangeDeleted(new TrackedChangeEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, true));
+                    break;
+                case WM.TrackedChangeChanged:
+                    OnTrackedChangeChanged(new TrackedChangeEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.TrackedChangeStateChanged:
+                    OnTrackedChangeStateChanged(new TrackedChangeEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.CommentCreated:
+                    OnCommentCreated(new CommentEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.CommentDeleted:
+                    OnCommentDeleted(new CommentEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, true));
+                    break;
+                case WM.CommentedTextEntered:
+                    OnCommentedTextEntered(new CommentEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.CommentedTextLeft:
+                    OnCommentedTextLeft(new CommentEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.CommentTextChanged:
+                    OnCommentChanged(new CommentEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.CommentStateChanged:
+                    OnCommentStateChanged(new CommentEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.DocumentTargetCreated:
+                    OnDocumentTargetCreated(new DocumentTargetEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.DocumentTargetDeleted:
+                    OnDocumentTargetDeleted(new DocumentTargetEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, true));
+                    break;
+                case WM.TableOfContentsCreated:
+                    OnTableOfContentsCreated(new TableOfContentsEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.TableOfContentsDeleted:
+                    OnTableOfContentsDeleted(new TableOfContentsEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, true));
+                    break;
+                case WM.TableOfContentsEntered:
+                    OnTableOfContentsEntered(new TableOfContentsEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.TableOfContentsLeft:
+                    OnTableOfContentsLeft(new TableOfContentsEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id, false));
+                    break;
+                case WM.FormFieldCheckChanged:
+                    OnFormFieldCheckChanged(new CheckFormFieldEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id));
+                    break;
+                case WM.FormFieldDateChanged:
+                    OnFormFieldDateChanged(new DateFormFieldEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id));
+                    break;
+                case WM.FormFieldSelectionChanged:
+                    OnFormFieldSelectionChanged(new SelectionFormFieldEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id));
+                    break;
+                case WM.FormFieldTextChanged:
+                    OnFormFieldTextChanged(new TextFormFieldEventArgs(_core,
+                        (TextPart)MessageStats.Index, (int)MessageStats.Id));
+                    break;
             }
         }
         #endregion

@@ -423,7 +423,7 @@ namespace NorvoZo
       };
 
       // The return value comes from proc, not from the event arguments.
-      return proc.AdaptFontEvent;
+      return _core.AdaptFontEvent;
     }
 
 
@@ -687,19 +687,19 @@ namespace NorvoZo
         // A transparent back color is accepted only in NormalOrdered view mode. Any other mode
         // throws.
         if (viewmode != ViewMode.NormalOrdered) throw new Exception(
-          dr.GetString("ERR_TRANSPARENT"));
+          resources.GetString("ERR_TRANSPARENT"));
 
         SetStyle(ControlStyles.UserPaint, true);
         SetStyle(ControlStyles.SupportsTransparentBackColor, true);
 
-        proc.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 0x8000, 0);
+        _core.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 0x8000, 0);
       }
       else
       {
         SetStyle(ControlStyles.UserPaint, false);
         SetStyle(ControlStyles.SupportsTransparentBackColor, false);
 
-        proc.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 1, 0);
+        _core.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 1, 0);
       }
     }
 
