@@ -214,25 +214,28 @@ namespace NorvoZo
             set { _core.InputPosition = value; }
         }
 
-        public CommentCollection Comments
-        {
-            get { return _core.Comments; }
-        }
-
-        public SubTextPartCollection SubTextParts
-        {
-            get { return _core.SubTextParts; }
-        }
-
-        public TextCharCollection TextChars
-        {
-            get { return _core.TextChars; }
-        }
-
-        public ImageCollection Images
-        {
-            get { return _core.Images; }
-        }
+        // The objects of the main text (IFormattedText), as the core holds them.
+        public ParagraphCollection Paragraphs { get { return _core.ParagraphCollection; } }
+        public LineCollection Lines { get { return _core.Lines; } }
+        public TextCharCollection TextChars { get { return _core.TextChars; } }
+        public TableCollection Tables { get { return _core.Tables; } }
+        public ImageCollection Images { get { return _core.Images; } }
+        public FrameCollection Frames { get { return _core.Frames; } }
+        public NorvoZo.DataVisualization.BarcodeCollection Barcodes { get { return _core.Barcodes; } }
+        public TextFieldCollection TextFields { get { return _core.TextFields; } }
+        public ApplicationFieldCollection ApplicationFields { get { return _core.ApplicationFields; } }
+        public FormFieldCollection FormFields { get { return _core.FormFields; } }
+        public HypertextLinkCollection HypertextLinks { get { return _core.HypertextLinks; } }
+        public DocumentLinkCollection DocumentLinks { get { return _core.DocumentLinks; } }
+        public DocumentTargetCollection DocumentTargets { get { return _core.DocumentTargets; } }
+        public SubTextPartCollection SubTextParts { get { return _core.SubTextParts; } }
+        public CommentCollection Comments { get { return _core.Comments; } }
+        public TrackedChangeCollection TrackedChanges { get { return _core.TrackedChanges; } }
+        public EditableRegionCollection EditableRegions { get { return _core.EditableRegions; } }
+        public TableOfContentsCollection TablesOfContents { get { return _core.TablesOfContents; } }
+        public MisspelledWordCollection MisspelledWords { get { return _core.MisspelledWords; } }
+        public TextField[] GetTextFields(TextFieldType textFieldType) { return _core.GetTextFields(textFieldType); }
+        public int Find(string text, int start, FindOptions options) { return _core.Find(text, start, options); }
 
         public override string Text
         {

@@ -36,6 +36,7 @@ namespace NorvoZo
                     if (value != IntPtr.Zero)
                     {
                         formsWindows[value] = this;
+                        m_notifiedItems = new List<IDocumentObject>(m_items);
                         Changed += NotifyChanged;
                         SelectionChanged += NotifySelectionChanged;
                     }
@@ -61,16 +62,8 @@ namespace NorvoZo
         }
 
         /// <summary>
-        /// Suppresses (true) or resumes (false) the notifications to the control window.
-        /// </summary>
-        internal void ᜁ(bool suppress)
-        {
-            m_suppressNotifications = suppress;
-        }
-
-        /// <summary>
         /// Sends a notification to the control window and answers the control's result: 0 when
-        /// there is no window or notifications are suppressed.
+        /// there is no window or notifications are suppressed (while ResetContents works).
         /// </summary>
         internal int Notify(WM code, TextPart textPart, int id)
         {
@@ -98,14 +91,94 @@ namespace NorvoZo
             }
         }
 
+        // The kinds of document objects the control is told about: the notification when one is
+        // created, deleted, entered by the input position and left (0: none).
+        private static readonly Type[] notifiedKinds =
+        {
+            typeof(CommentedText), typeof(SubTextPart), typeof(EditableRegion), typeof(TableOfContents),
+            typeof(TrackedChange), typeof(DocumentTarget), typeof(TextField), typeof(Table)
+        };
+
+        private static readonly WM[,] kindNotifications =
+        {
+            { WM.CommentCreated, WM.CommentDeleted, WM.CommentedTextEntered, WM.CommentedTextLeft },
+            { WM.SubTextPartCreated, WM.SubTextPartDeleted, WM.SubTextPartEntered, WM.SubTextPartLeft },
+            { WM.EditableRegionCreated, WM.EditableRegionDeleted, WM.EditableRegionEntered, WM.EditableRegionLeft },
+            { WM.TableOfContentsCreated, WM.TableOfContentsDeleted, WM.TableOfContentsEntered, WM.TableOfContentsLeft },
+            { WM.TrackedChangeCreated, WM.TrackedChangeDeleted, 0, 0 },
+            { WM.DocumentTargetCreated, WM.DocumentTargetDeleted, 0, 0 },
+            { WM.TextFieldCreated, WM.TextFieldDeleted, WM.TextFieldEntered, WM.TextFieldLeft },
+            { WM.TableCreated, WM.TableDeleted, 0, 0 }
+        };
+
+        private List<IDocumentObject> m_notifiedItems = new List<IDocumentObject>();
+        private readonly IDocumentObject[] m_itemsAtInput = new IDocumentObject[notifiedKinds.Length];
+
+        /// <summary>
+        /// After a change: Changed, then the objects created and deleted since the last change.
+        /// </summary>
         private void NotifyChanged(object sender, EventArgs e)
         {
             Notify(WM.Changed, TextPart.MainText, 0);
+
+            List<IDocumentObject> items = new List<IDocumentObject>(m_items);
+            List<IDocumentObject> notified = m_notifiedItems;
+            m_notifiedItems = items;
+            foreach (IDocumentObject item in notified)
+                if (!items.Contains(item))
+                    NotifyItem(item, 1);
+            foreach (IDocumentObject item in items)
+                if (!notified.Contains(item))
+                    NotifyItem(item, 0);
+            NotifyItemsAtInput();
         }
 
+        /// <summary>
+        /// After the selection moves: InputPositionChanged, then the objects left and entered.
+        /// </summary>
         private void NotifySelectionChanged(object sender, EventArgs e)
         {
             Notify(WM.InputPositionChanged, TextPart.MainText, 0);
+            NotifyItemsAtInput();
+        }
+
+        private void NotifyItemsAtInput()
+        {
+            for (int kind = 0; kind < notifiedKinds.Length; kind++)
+            {
+                if (kindNotifications[kind, 2] == 0)
+                    continue;
+                IDocumentObject at = null;
+                foreach (IDocumentObject item in m_items)
+                {
+                    IRangeObject range = item as IRangeObject;
+                    if (range != null && notifiedKinds[kind].IsInstanceOfType(item) && m_selStart >= range.RangeStart &&
+                        m_selStart <= range.RangeStart + range.RangeLength &&
+                        (at == null || range.RangeLength < ((IRangeObject)at).RangeLength))
+                        at = item;
+                }
+                IDocumentObject before = m_itemsAtInput[kind];
+                if (at == before)
+                    continue;
+                m_itemsAtInput[kind] = at;
+                if (before != null && m_items.Contains(before))
+                    Notify(kindNotifications[kind, 3], TextPart.MainText, before.Id);
+                if (at != null)
+                    Notify(kindNotifications[kind, 2], TextPart.MainText, at.Id);
+            }
+        }
+
+        /// <summary>
+        /// Tells the control an object was created (what 0) or deleted (1).
+        /// </summary>
+        private void NotifyItem(IDocumentObject item, int what)
+        {
+            for (int kind = 0; kind < notifiedKinds.Length; kind++)
+                if (notifiedKinds[kind].IsInstanceOfType(item))
+                {
+                    Notify(kindNotifications[kind, what], TextPart.MainText, item.Id);
+                    return;
+                }
         }
 
         /// <summary>
