@@ -182,7 +182,7 @@ namespace NorvoZo
 
         string IObteZo.GetVersionKey()
         {
-            return GetType().Assembly.GetName().Version.ToString(2);
+            return Licensing.LicenseCodes.WinFormsCode;
         }
 
         int IObteZo.GetIsInDesignMode()

@@ -130,7 +130,6 @@ namespace NorvoZo
             foreach (IDocumentObject item in items)
                 if (!notified.Contains(item))
                     NotifyItem(item, 0);
-            NotifyItemsAtInput();
         }
 
         /// <summary>

@@ -43,8 +43,8 @@ namespace NorvoZo.Windows.Forms
 
             // Items must exist before the alignment places them, and derived panels are called
             // here before their own constructors run.
-            DoSuspendLayout();
             InitializeItems();
+            DoSuspendLayout();
             AwareOfDPI_Intialize();
             SetAlignment(m_cpaPanelAlignment);
             DoLayout();

@@ -1,0 +1,50 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using NorvoZo;
+using NorvoZo.Windows.Forms;
+using Xunit;
+
+namespace NorvoZo.Tests.Forms
+{
+    [Collection("LicenseManager")]
+    public class CommentsPanelTests
+    {
+        /// <summary>
+        /// The panel's viewer is an ObteZo; made with the panel it would be refused its licence, so
+        /// the panel is made in design mode and its binder gets a viewer made behind the check.
+        /// </summary>
+        [Fact]
+        public void PanelShowsTheBoundControlsCommentsAndFollowsThem()
+        {
+            ObteZo bound = new ObteZo(new ObteZoCore());
+            ObteZo viewer = new ObteZo(new ObteZoCore());
+            bound.Text = "First words and second words.";
+            bound.Selection = new Selection(0, 5);
+            Assert.Equal(CommentCollection.AddResult.Success, bound.Comments.Add(new CommentedText("first comment")));
+
+            using (Form form = new Form())
+            {
+                CommentsContentPanel panel = new CommentsContentPanel(PanelAlignment.Dialog, bound, true,
+                    Sidebar.SidebarContentLayout.Comments, new PointF(96, 96), null);
+                form.Controls.Add(panel);
+                form.Controls.Add(bound);
+                form.Controls.Add(viewer);
+                form.Show();
+                Label count = (Label)panel.Controls.Find(Sidebar.CommentsItem.TXITEM_CommentsCount.ToString(), true)[0];
+
+                CommentsContentPanel.CommentsBinder binder = new CommentsContentPanel.CommentsBinder(viewer, panel);
+                binder.BoundObteZo = bound;
+                Assert.Contains("first comment", viewer.Text);
+                Assert.Equal("Comments: 1", count.Text);
+
+                bound.CommentCreated += (s, e) => Console.WriteLine("created " + e.CommentedText.Comment + " shown " + panel.IsSidebarShown + " " + viewer.IsHandleCreated);
+                bound.Selection = new Selection(16, 6);
+                Assert.Equal(CommentCollection.AddResult.Success, bound.Comments.Add(new CommentedText("second comment")));
+                Console.WriteLine("[" + viewer.Text.Replace("\n", "/") + "] " + count.Text);
+                Assert.True(viewer.Text.IndexOf("first comment") < viewer.Text.IndexOf("second comment"));
+                Assert.Equal("Comments: 2", count.Text);
+            }
+        }
+    }
+}
