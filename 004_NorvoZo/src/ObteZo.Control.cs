@@ -91,7 +91,7 @@ namespace NorvoZo
             _core = core;
             _inputHandler = new InputHandler(core);
             _viewHandler = new ViewHandler(core);
-            _stateHandler = new StateHandler();
+            _stateHandler = core.StateHandler;
 
             // The engine calls these back for the fonts, spelling and hyphenation of the text.
             core.AdaptFontCallback = AdaptFontEventHandler;

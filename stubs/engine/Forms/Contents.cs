@@ -29,6 +29,7 @@ namespace NorvoZo
                 m_suppressNotifications = suppressed;
             }
             m_notifiedItems.Clear();
+            m_notifiedFrames.Clear();
             Array.Clear(m_itemsAtInput, 0, m_itemsAtInput.Length);
             Notify(WM.ContentsReset, TextPart.MainText, 0);
         }

@@ -37,6 +37,7 @@ namespace NorvoZo
                     {
                         formsWindows[value] = this;
                         m_notifiedItems = new List<IDocumentObject>(m_items);
+                        m_notifiedFrames = FrameKinds();
                         Changed += NotifyChanged;
                         SelectionChanged += NotifySelectionChanged;
                     }
@@ -112,14 +113,30 @@ namespace NorvoZo
         };
 
         private List<IDocumentObject> m_notifiedItems = new List<IDocumentObject>();
+        private Dictionary<int, FrameKind> m_notifiedFrames = new Dictionary<int, FrameKind>();
+        private readonly Dictionary<int, FrameKind> m_deletedFrames = new Dictionary<int, FrameKind>();
+        private bool m_objectsReportPosted;
         private readonly IDocumentObject[] m_itemsAtInput = new IDocumentObject[notifiedKinds.Length];
 
         /// <summary>
-        /// After a change: Changed, then the objects created and deleted since the last change.
+        /// After a change: Changed, and, once the change is complete (posted to the window), the
+        /// objects and frames created and deleted since the last report.
         /// </summary>
         private void NotifyChanged(object sender, EventArgs e)
         {
             Notify(WM.Changed, TextPart.MainText, 0);
+
+            Control control = Control.FromHandle(m_formsWindow);
+            if (control != null && !m_objectsReportPosted)
+            {
+                m_objectsReportPosted = true;
+                control.BeginInvoke(new MethodInvoker(NotifyObjects));
+            }
+        }
+
+        private void NotifyObjects()
+        {
+            m_objectsReportPosted = false;
 
             List<IDocumentObject> items = new List<IDocumentObject>(m_items);
             List<IDocumentObject> notified = m_notifiedItems;
@@ -130,6 +147,30 @@ namespace NorvoZo
             foreach (IDocumentObject item in items)
                 if (!notified.Contains(item))
                     NotifyItem(item, 0);
+
+            // A deleted frame's kind is answered from the last report while its deletion is sent.
+            Dictionary<int, FrameKind> frames = FrameKinds();
+            Dictionary<int, FrameKind> notifiedFrames = m_notifiedFrames;
+            m_notifiedFrames = frames;
+            foreach (KeyValuePair<int, FrameKind> frame in notifiedFrames)
+                if (!frames.ContainsKey(frame.Key))
+                {
+                    m_deletedFrames[frame.Key] = frame.Value;
+                    Notify(WM.FrameDeleted, TextPart.MainText, frame.Key);
+                    m_deletedFrames.Remove(frame.Key);
+                }
+            foreach (int id in frames.Keys)
+                if (!notifiedFrames.ContainsKey(id))
+                    Notify(WM.FrameCreated, TextPart.MainText, id);
+        }
+
+        private Dictionary<int, FrameKind> FrameKinds()
+        {
+            Dictionary<int, FrameKind> kinds = new Dictionary<int, FrameKind>();
+            foreach (EngineObject o in m_objects.Values)
+                if (o.Frame != null)
+                    kinds[o.Id] = o.Frame.m_kind;
+            return kinds;
         }
 
         /// <summary>
@@ -186,10 +227,13 @@ namespace NorvoZo
         internal NativeFrameType FrameType(int id)
         {
             EngineObject o;
-            if (!m_objects.TryGetValue(id, out o) || o.Frame == null)
+            FrameKind kind;
+            if (m_objects.TryGetValue(id, out o) && o.Frame != null)
+                kind = o.Frame.m_kind;
+            else if (!m_deletedFrames.TryGetValue(id, out kind))
                 return NativeFrameType.None;
 
-            switch (o.Frame.m_kind)
+            switch (kind)
             {
                 case FrameKind.Image: return NativeFrameType.Picture;
                 case FrameKind.TextFrame: return NativeFrameType.Text;

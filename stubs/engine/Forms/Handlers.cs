@@ -24,6 +24,19 @@ namespace NorvoZo
         internal ObteZoCore Core { get; private set; }
     }
 
+    public partial class ObteZoCore
+    {
+        private readonly StateHandler m_stateHandler = new StateHandler();
+
+        /// <summary>
+        /// The state flags of the document's window.
+        /// </summary>
+        internal StateHandler StateHandler
+        {
+            get { return m_stateHandler; }
+        }
+    }
+
     internal sealed class StateHandler
     {
         private int state;

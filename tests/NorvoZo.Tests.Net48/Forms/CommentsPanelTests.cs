@@ -38,10 +38,9 @@ namespace NorvoZo.Tests.Forms
                 Assert.Contains("first comment", viewer.Text);
                 Assert.Equal("Comments: 1", count.Text);
 
-                bound.CommentCreated += (s, e) => Console.WriteLine("created " + e.CommentedText.Comment + " shown " + panel.IsSidebarShown + " " + viewer.IsHandleCreated);
                 bound.Selection = new Selection(16, 6);
                 Assert.Equal(CommentCollection.AddResult.Success, bound.Comments.Add(new CommentedText("second comment")));
-                Console.WriteLine("[" + viewer.Text.Replace("\n", "/") + "] " + count.Text);
+                Application.DoEvents();
                 Assert.True(viewer.Text.IndexOf("first comment") < viewer.Text.IndexOf("second comment"));
                 Assert.Equal("Comments: 2", count.Text);
             }

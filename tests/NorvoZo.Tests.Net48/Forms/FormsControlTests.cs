@@ -46,7 +46,7 @@ namespace NorvoZo.Tests.Forms
             List<string> raised = new List<string>();
             Action<string> log = raised.Add;
 
-            obteZo.TextFieldCreated += (s, e) => log("TextFieldCreated " + e.TextField.Text);
+            obteZo.TextFieldCreated += (s, e) => log("TextFieldCreated " + e.TextField.ID);
             obteZo.SubTextPartCreated += (s, e) => log("SubTextPartCreated " + e.SubTextPart.Name);
             obteZo.CommentCreated += (s, e) => log("CommentCreated " + e.CommentedText.Comment);
             obteZo.EditableRegionCreated += (s, e) => log("EditableRegionCreated " + e.EditableRegion.UserName);
@@ -78,11 +78,12 @@ namespace NorvoZo.Tests.Forms
             core.IsTrackChangesOn = true;
             obteZo.Selection.Text = "new";
             core.IsTrackChangesOn = false;
+            Application.DoEvents();
             obteZo.Selection = new Selection(2, 0);
             obteZo.Selection = new Selection(15, 0);
 
             Assert.Equal(new[] { "SubTextPartCreated part", "CommentCreated a note", "EditableRegionCreated ann",
-                "TextFieldCreated link", "DocumentTargetCreated mark", "TextFieldCreated " + formField.Text,
+                "TextFieldCreated " + link.ID, "DocumentTargetCreated mark", "TextFieldCreated " + formField.ID,
                 "TableOfContentsCreated " + contents.ID, "TableCreated 2", "TrackedChangeCreated new",
                 "CommentedTextEntered a note", "EditableRegionEntered ann" }, raised);
             raised.Clear();
@@ -99,6 +100,9 @@ namespace NorvoZo.Tests.Forms
             Assert.True(core.Charts.Add(chart, 0));
             Assert.True(core.Barcodes.Add(barcode, 0));
             Assert.True(core.Drawings.Add(drawing, 0));
+            obteZo.ImageCreated += (s, e) => log("ImageCreated " + e.Image.ID);
+            obteZo.BarcodeDeleted += (s, e) => log("BarcodeDeleted " + e.BarcodeFrame.ID);
+            Application.DoEvents();
             obteZo.FrameClicked += (s, e) => log("FrameClicked " + e.Frame.ID);
             obteZo.ImageClicked += (s, e) => log("ImageClicked " + e.Image.ID);
             obteZo.TextFrameActivated += (s, e) => log("TextFrameActivated " + e.TextFrame.ID);
@@ -112,9 +116,11 @@ namespace NorvoZo.Tests.Forms
             core.Notify(WM.FrameDoubleClicked, TextPart.MainText, barcode.ID);
             core.Notify(WM.DrawingActivated, TextPart.MainText, drawing.ID);
             core.Notify(WM.DrawingDeactivated, TextPart.MainText, drawing.ID);
-            Assert.Equal(new[] { "FrameClicked " + image.ID, "ImageClicked " + image.ID, "TextFrameActivated " + textFrame.ID,
+            Assert.True(core.Barcodes.Remove(barcode));
+            Application.DoEvents();
+            Assert.Equal(new[] { "ImageCreated " + image.ID, "FrameClicked " + image.ID, "ImageClicked " + image.ID, "TextFrameActivated " + textFrame.ID,
                 "ChartSelected " + chart.Chart.GetHashCode(), "BarcodeDoubleClicked " + barcode.ID,
-                "DrawingActivated " + drawing.ID, "DrawingDeactivated " + drawing.ID }, raised);
+                "DrawingActivated " + drawing.ID, "DrawingDeactivated " + drawing.ID, "BarcodeDeleted " + barcode.ID }, raised);
             raised.Clear();
 
             // Fields, links, form fields, parts, tables and tracked changes the engine reports by id.
@@ -134,6 +140,7 @@ namespace NorvoZo.Tests.Forms
             core.Notify(WM.TrackedChangeStateChanged, TextPart.MainText, ((IDocumentObject)obteZo.TrackedChanges[1]).Id);
             core.Notify(WM.CommentTextChanged, TextPart.MainText, obteZo.Comments[1].ID);
             Assert.True(obteZo.DocumentTargets.Remove(target));
+            Application.DoEvents();
             Assert.Equal(new[] { "TextFieldClicked " + link.ID, "HypertextLinkClicked http://localhost/",
                 "FormFieldTextChanged " + formField.ID, "SubTextPartClicked part", "TableOfContentsLeft " + contents.ID,
                 "TrackedChangeStateChanged new", "CommentChanged a note", "DocumentTargetDeleted" }, raised);
@@ -168,6 +175,50 @@ namespace NorvoZo.Tests.Forms
             IntPtr word = Marshal.StringToHGlobalUni("Silbentrennung");
             Assert.Equal(5, core.HyphenateWordCallback(word, 14, 13, IntPtr.Zero, false, 1031));
             Marshal.FreeHGlobal(word);
+        }
+
+        [Fact]
+        public void DispatchFollowsTheEngineStateAndAnswers()
+        {
+            ObteZo obteZo = CreateControl();
+            ObteZoCore core = obteZo.ayk;
+            List<string> raised = new List<string>();
+            obteZo.Text = "Only this can change.";
+            NorvoZo.Image image = new NorvoZo.Image();
+            TextFrame textFrame = new TextFrame(new Size(1440, 720));
+            Assert.True(obteZo.Images.Add(image, 0));
+            Assert.True(core.TextFrames.Add(textFrame, 0));
+            HypertextLink link = new HypertextLink("here", "http://localhost/");
+            Assert.True(obteZo.HypertextLinks.Add(link));
+            obteZo.ImageClicked += (s, e) => raised.Add("ImageClicked");
+            obteZo.TextFrameClicked += (s, e) => raised.Add("TextFrameClicked");
+            obteZo.HypertextLinkClicked += (s, e) => raised.Add("HypertextLinkClicked");
+
+            // In the engine's no-events state only picture events get through.
+            core.StateHandler.SetState(0x100000);
+            core.Notify(WM.FrameClicked, TextPart.MainText, image.ID);
+            core.Notify(WM.FrameClicked, TextPart.MainText, textFrame.ID);
+            core.Notify(WM.HypertextLinkClicked, TextPart.MainText, link.ID);
+            core.StateHandler.SetState(0);
+            core.Notify(WM.FrameClicked, TextPart.MainText, textFrame.ID);
+            core.Notify(WM.HypertextLinkClicked, TextPart.MainText, link.ID);
+            Assert.Equal(new[] { "ImageClicked", "TextFrameClicked", "HypertextLinkClicked" }, raised);
+
+            // A change that cannot be tracked goes on (1) unless a handler cancels it.
+            bool cancel = false;
+            obteZo.CannotTrackChange += (s, e) => { e.Handled = true; e.Cancel = cancel; };
+            Assert.Equal(1, core.Notify(WM.CannotTrackChange, TextPart.MainText, 0));
+            cancel = true;
+            Assert.Equal(0, core.Notify(WM.CannotTrackChange, TextPart.MainText, 0));
+
+            // Read only: the text can be edited only inside an editable region.
+            obteZo.EditMode = EditMode.ReadOnly;
+            Assert.False(obteZo.CanEdit);
+            Assert.Equal(EditableRegionCollection.AddResult.Success, obteZo.EditableRegions.Add(new EditableRegion("me", 1, 6, 4)));
+            obteZo.Selection = new Selection(7, 0);
+            Assert.True(obteZo.CanEdit);
+            obteZo.Selection = new Selection(1, 0);
+            Assert.False(obteZo.CanEdit);
         }
     }
 }
