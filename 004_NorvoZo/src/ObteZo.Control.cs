@@ -22,7 +22,7 @@ namespace NorvoZo
         private EditMode oldEditMode = EditMode.Edit;
         private bool canEdit = true;
         private readonly ResourceManager resources = new ResourceManager(typeof(ObteZo));
-        private readonly DocumentState DocumentState = new DocumentState();
+        private DocumentState DocumentState;
 
         private MiniToolbar m_TextMiniToolbar;
         private MiniToolbar m_ObjectMiniToolbar;
@@ -92,6 +92,7 @@ namespace NorvoZo
             _inputHandler = new InputHandler(core);
             _viewHandler = new ViewHandler(core);
             _stateHandler = core.StateHandler;
+            DocumentState = new DocumentState(core);
 
             // The engine calls these back for the fonts, spelling and hyphenation of the text.
             core.AdaptFontCallback = AdaptFontEventHandler;
@@ -124,7 +125,7 @@ namespace NorvoZo
         {
             switch (m.Msg)
             {
-                case NativeMethods.WM_NOTIFY:
+                case NativeMethods.WM_ENGINENOTIFY:
                     HandleNotification(ref m);
                     break;
                 case NativeMethods.WM_CHILDNOTIFY:
@@ -587,15 +588,21 @@ namespace NorvoZo
     }
 
     /// <summary>
-    /// Whether the loaded document has been edited since it was loaded or reset.
+    /// What the control keeps of its document: a document loaded or reset starts with nothing to
+    /// undo.
     /// </summary>
     internal sealed class DocumentState
     {
-        internal bool IsEdited { get; set; }
+        private readonly ObteZoCore core;
+
+        internal DocumentState(ObteZoCore core)
+        {
+            this.core = core;
+        }
 
         internal void Reset()
         {
-            IsEdited = false;
+            core.ClearUndo();
         }
     }
 }

@@ -35,6 +35,17 @@ namespace NorvoZo
         }
     }
 
+    public partial class ObteZoCore
+    {
+        /// <summary>
+        /// Forgets the steps Undo could go back to.
+        /// </summary>
+        internal void ClearUndo()
+        {
+            m_undo.Clear();
+        }
+    }
+
     public partial class SubTextPartCollection
     {
         /// <summary>

@@ -82,7 +82,7 @@ namespace NorvoZo
             try
             {
                 Marshal.StructureToPtr(data, record, false);
-                Message message = Message.Create(m_formsWindow, NativeMethods.WM_NOTIFY, IntPtr.Zero, record);
+                Message message = Message.Create(m_formsWindow, NativeMethods.WM_ENGINENOTIFY, IntPtr.Zero, record);
                 control.WindowTarget.OnMessage(ref message);
                 return (int)message.Result;
             }
@@ -254,8 +254,16 @@ namespace NorvoZo.Internals
     /// </summary>
     internal static partial class NativeMethods
     {
-        internal const int WM_NOTIFY = 0x004E;
+        /// <summary>
+        /// The message the kernel notifies the window with (lParam: a NotificationData record).
+        /// </summary>
+        internal const int WM_ENGINENOTIFY = 0x0802;
+
+        /// <summary>
+        /// The message a child window passes its input on with (lParam: a TX_NOTIFY_STRUCT).
+        /// </summary>
         internal const int WM_CHILDNOTIFY = 0x0803;
+
         internal const int GetFrameTypeMessage = 1887;
 
         internal static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)

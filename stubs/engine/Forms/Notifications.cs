@@ -1,5 +1,5 @@
 // Engine stand-in: the notifications the kernel sends to the window of a Windows Forms control,
-// and the queries it answers on that window. A notification is a WM_NOTIFY message whose lParam
+// and the queries it answers on that window. A notification is a WM_ENGINENOTIFY message whose lParam
 // points to a NotificationData record; the code is in Header.Msg, the text part in Index and the
 // object id (or a size) in Id. Values are the stand-in's own.
 using System;
