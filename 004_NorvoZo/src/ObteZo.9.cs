@@ -366,7 +366,7 @@ namespace NorvoZo
 
     private void HideActiveCursor(object activeCursor, DataVisualization.DrawingFrame df)
     {
-      System.Windows.Forms.Control ctl = df.Drawing as System.Windows.Forms.Control;
+      System.Windows.Forms.Control ctl = (object)df.Drawing as System.Windows.Forms.Control;
 
       if (ctl != null)
       {
