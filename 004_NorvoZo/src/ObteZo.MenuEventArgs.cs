@@ -19,14 +19,12 @@ namespace NorvoZo
     public class TextContextMenuEventArgs : CancelEventArgs
     {
         private readonly ContextMenuLocation location;
-        private readonly ObteZo obteZo;
         private readonly Point screenLocation;
 
         internal TextContextMenuEventArgs(ContextMenuLocation location, ObteZo obteZo, ObteZoCore core,
             InputHandler inputHandler, ViewHandler viewHandler, StateHandler stateHandler)
         {
             this.location = location;
-            this.obteZo = obteZo;
             // The menu opens where the mouse was when the engine asked for it.
             screenLocation = Control.MousePosition;
         }

@@ -141,9 +141,20 @@ namespace NorvoZo
             List<IDocumentObject> items = new List<IDocumentObject>(m_items);
             List<IDocumentObject> notified = m_notifiedItems;
             m_notifiedItems = items;
+            // A deleted object can still be found by its id while its deletion is sent.
             foreach (IDocumentObject item in notified)
                 if (!items.Contains(item))
-                    NotifyItem(item, 1);
+                {
+                    m_items.Add(item);
+                    try
+                    {
+                        NotifyItem(item, 1);
+                    }
+                    finally
+                    {
+                        m_items.Remove(item);
+                    }
+                }
             foreach (IDocumentObject item in items)
                 if (!notified.Contains(item))
                     NotifyItem(item, 0);

@@ -21,7 +21,8 @@ namespace NorvoZo.Tests.Forms
             ObteZo viewer = new ObteZo(new ObteZoCore());
             bound.Text = "First words and second words.";
             bound.Selection = new Selection(0, 5);
-            Assert.Equal(CommentCollection.AddResult.Success, bound.Comments.Add(new CommentedText("first comment")));
+            CommentedText first = new CommentedText("first comment");
+            Assert.Equal(CommentCollection.AddResult.Success, bound.Comments.Add(first));
 
             using (Form form = new Form())
             {
@@ -43,6 +44,12 @@ namespace NorvoZo.Tests.Forms
                 Application.DoEvents();
                 Assert.True(viewer.Text.IndexOf("first comment") < viewer.Text.IndexOf("second comment"));
                 Assert.Equal("Comments: 2", count.Text);
+
+                Assert.True(bound.Comments.Remove(first));
+                Application.DoEvents();
+                Assert.DoesNotContain("first comment", viewer.Text);
+                Assert.Contains("second comment", viewer.Text);
+                Assert.Equal("Comments: 1", count.Text);
             }
         }
     }
