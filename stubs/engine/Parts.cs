@@ -262,17 +262,9 @@ namespace NorvoZo
         }
 
         /// <summary>
-        /// Whether this is the active comment of its document.
+        /// Whether the comment is shown (the review filters hide comments by clearing it).
         /// </summary>
-        public bool Active
-        {
-            get { return m_tx != null && m_tx.ActiveComment == this; }
-            set
-            {
-                if (m_tx != null)
-                    m_tx.ActiveComment = value ? this : (m_tx.ActiveComment == this ? null : m_tx.ActiveComment);
-            }
-        }
+        public bool Active { get; set; } = true;
 
         public int Start { get { return m_start + 1; } }
 
@@ -391,11 +383,11 @@ namespace NorvoZo
         }
 
         /// <summary>
-        /// The active comment, else the comment at the input position, or null.
+        /// The comment at the input position, or null.
         /// </summary>
         public CommentedText GetItem()
         {
-            return m_tx.ActiveComment ?? m_tx.ItemAt<CommentedText>(m_tx.SelStart);
+            return m_tx.ItemAt<CommentedText>(m_tx.SelStart);
         }
 
         /// <summary>
@@ -1168,7 +1160,6 @@ namespace NorvoZo
             Select(text.Length > 0 ? at + text.Length : start, 0);
         }
 
-        internal CommentedText ActiveComment;
         internal TrackedChange ActiveTrackedChange;
         internal Footnote ActiveFootnote;
         internal HighlightMode FootnoteHighlightMode;

@@ -21,7 +21,6 @@ namespace NorvoZo
                     RemoveObject(id);
                 foreach (IDocumentObject item in m_items.ToArray())
                     RemoveItem(item, false);
-                ActiveComment = null;
                 Text = string.Empty;
             }
             finally
