@@ -6,6 +6,8 @@ namespace Frames
         /// Primary is 0, so an unassigned FieldSourceKind reads as Primary.
         /// </summary>
         Primary,
-        Secondary
+        Secondary,
+        MergeBlock = Primary,
+        MergeField = Secondary
     }
 }

@@ -10,7 +10,7 @@ using System.Threading;
 
 using NorvoZo;
 using NorvoZo.Web.Server.Json;
-using NorvoZo.ImageProvider;
+using static NorvoZo.ImageProvider;
 
 using App.Ribbon;
 using Dialogs;

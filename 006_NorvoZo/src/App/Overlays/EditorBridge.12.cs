@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 using NorvoZo;
 using NorvoZo.ServerVisualisation;
-using NorvoZo.ServerVisualisation.UserInput;
+using static NorvoZo.ServerVisualisation.UserInput;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Properties;

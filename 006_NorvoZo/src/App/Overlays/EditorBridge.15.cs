@@ -388,7 +388,7 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 		/// </summary>
 		/// <param name="parmCmd"></param>
 		/// <param name="parmData"></param>
-		private void ExecuteSpellCommand(SpellCheckType parmCmd, string parmData)
+		private void ExecuteSpellCommand(SpellCheckCommand parmCmd, string parmData)
 		{
 			// Make sure TXSpell library is available.
 			if (SpellChecker.SpellAssembly == null)
@@ -410,49 +410,49 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 
 			switch (parmCmd)
 			{
-				case SpellCheckType.UseWordListAsUserDictionary:
+				case SpellCheckCommand.LoadUserDictionary:
 					UseWordListAsUserDictionary2(parmData);
 					break;
 
-				case SpellCheckType.AddWordToUserDictionary:
+				case SpellCheckCommand.AddWordToUserDict:
 					AddWordToUserDictionary2(parmData);
 					break;
 
-				case SpellCheckType.RemoveWordFromUserDictionary:
+				case SpellCheckCommand.RemoveWordFromUserDict:
 					RemoveWordFromUserDictionary2(parmData);
 					break;
 
-				case SpellCheckType.SaveUserDictionary:
+				case SpellCheckCommand.ClientSaveUserDictionary:
 					SaveUserDictionary2(parmData);
 					break;
 
-				case SpellCheckType.RemoveUserDictionary:
+				case SpellCheckCommand.RemoveUserDictionary:
 					RemoveUserDictionary2(parmData);
 					break;
 
-				case SpellCheckType.GetUserDictionaryInfo:
+				case SpellCheckCommand.ClientGetUserDictInfo:
 					GetUserDictionaryInfo2();
 					break;
 
-				case SpellCheckType.GetDictionaryList:
+				case SpellCheckCommand.GetDictionaryList:
 					GetDictionaryList2();
 					break;
 
-				case SpellCheckType.LoadDictionary:
+				case SpellCheckCommand.LoadDictionary:
 					LoadDictionary2(parmData);
 					break;
 
-				case SpellCheckType.RemoveDictionary:
+				case SpellCheckCommand.RemoveDictionary:
 					RemoveDictionary2(parmData);
 					break;
 			}
 
             switch (parmCmd)
 		    {
-                case SpellCheckType.UseWordListAsUserDictionary:
-                case SpellCheckType.AddWordToUserDictionary:
-                case SpellCheckType.RemoveWordFromUserDictionary:
-                case SpellCheckType.RemoveUserDictionary:
+                case SpellCheckCommand.LoadUserDictionary:
+                case SpellCheckCommand.AddWordToUserDict:
+                case SpellCheckCommand.RemoveWordFromUserDict:
+                case SpellCheckCommand.RemoveUserDictionary:
 		            textViewGenerator.IsSpellCheckingEnabled = false;
                     textViewGenerator.IsSpellCheckingEnabled = true;
 		            break;
@@ -599,7 +599,7 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 
 			    if (words != null)
 			    {
-			        var sendObj = new SpellReply<SpellCheckType, NamedWordList<string, string[]>>(SpellCheckType.SaveUserDictionary, new NamedWordList<string, string[]>(dictName, words));
+			        var sendObj = new SpellReply<SpellCheckCommand, NamedWordList<string, string[]>>(SpellCheckCommand.ClientSaveUserDictionary, new NamedWordList<string, string[]>(dictName, words));
                     SendCommandResponse(ServerCommand.SpellCheck, sendObj, string.Empty);
 			    }
 			}
@@ -621,7 +621,7 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 			{
 				WithSpellEngine(collector.LoadSpellInfo);
 
-				var sendObj = new SpellReply<SpellCheckType, DictionaryInfoList<object[]>>(SpellCheckType.GetUserDictionaryInfo, new DictionaryInfoList<object[]>(collector.info));
+				var sendObj = new SpellReply<SpellCheckCommand, DictionaryInfoList<object[]>>(SpellCheckCommand.ClientGetUserDictInfo, new DictionaryInfoList<object[]>(collector.info));
                 SendCommandResponse(ServerCommand.SpellCheck, sendObj, string.Empty);
 			}
 			catch (Exception ex)
@@ -648,7 +648,7 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
                 string[] dictsAvailable = activeDocument.AvailableDictionaries;
                 string[] dictsLoaded = activeDocument.Dictionaries.Select(dict => dict.Name).ToArray();
 
-				var sendObj = new SpellReply<SpellCheckType, DictionaryStatusList<DictionaryStatus<string, bool>[]>>(SpellCheckType.GetDictionaryList,
+				var sendObj = new SpellReply<SpellCheckCommand, DictionaryStatusList<DictionaryStatus<string, bool>[]>>(SpellCheckCommand.GetDictionaryList,
 					new DictionaryStatusList<DictionaryStatus<string, bool>[]>(
 						dictsAvailable.Select(dict => new DictionaryStatus<string, bool>(dict, dictsLoaded.Contains(dict))).ToArray()));
 
@@ -711,7 +711,7 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 		/// </summary>
 		/// <param name="command">Specifies the command.</param>
 		/// <param name="blob">Specifies the data.</param>
-		private void ExecuteDialogCommand(DialogCommand command, byte[] blob)
+		private void ExecuteDialogCommand(SpellCheckDialogCommand command, byte[] blob)
 		{
 			if (selectionState == null)
 			{
@@ -722,37 +722,37 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 
 			switch (command)
 			{
-				case DialogCommand.Ignore:
+				case SpellCheckDialogCommand.IgnoreOnce:
 					selectionState.IgnoreCurrent();
 					break;
 
-				case DialogCommand.IgnoreAll:
+				case SpellCheckDialogCommand.IgnoreAll:
 					selectionState.IgnoreAll();
 					break;
 
-				case DialogCommand.AddToDictionary:
+				case SpellCheckDialogCommand.AddToDict:
 					selectionState.AddToDictionary();
 					break;
 
-				case DialogCommand.Change:
+				case SpellCheckDialogCommand.Change:
 					selectionState.ChangeWord();
 					break;
 
-				case DialogCommand.ChangeAll:
+				case SpellCheckDialogCommand.ChangeAll:
 					selectionState.ChangeAll();
 					break;
 
-				case DialogCommand.SuggestionSelected:
+				case SpellCheckDialogCommand.SuggestionSelected:
 					string suggestion = Encoding.UTF8.GetString(blob);
 					selectionState.SetCurrentSuggestion(suggestion);
 					break;
 
-				case DialogCommand.DictionarySelected:
+				case SpellCheckDialogCommand.SuggestionDictSelected:
 					string dictionary = Encoding.UTF8.GetString(blob);
 					selectionState.SelectDictionary(dictionary);
 					break;
 
-				case DialogCommand.WordChanged:
+				case SpellCheckDialogCommand.PreviewTextChanged:
 					string word = Encoding.UTF8.GetString(blob);
 					selectionState.SetPendingWord(word);
 					break;
@@ -760,17 +760,17 @@ NorvoZo.HorizontalAlignment.Center, -1, FrameInsertionMode.AboveTheText | FrameI
 
 			switch (command)
 			{
-				case DialogCommand.Ignore:
-				case DialogCommand.IgnoreAll:
-				case DialogCommand.AddToDictionary:
-				case DialogCommand.Change:
-				case DialogCommand.ChangeAll:
-				case DialogCommand.DictionarySelected:
+				case SpellCheckDialogCommand.IgnoreOnce:
+				case SpellCheckDialogCommand.IgnoreAll:
+				case SpellCheckDialogCommand.AddToDict:
+				case SpellCheckDialogCommand.Change:
+				case SpellCheckDialogCommand.ChangeAll:
+				case SpellCheckDialogCommand.SuggestionDictSelected:
 					responseData = selectionState.BuildDialogState(DialogMode.Full);
 					SendHTMLDialogState(HTMLDialogType.SpellCheckDialog, responseData);
 					break;
 
-				case DialogCommand.WordChanged:
+				case SpellCheckDialogCommand.PreviewTextChanged:
 					responseData = selectionState.BuildDialogState(DialogMode.Suggestions | DialogMode.Buttons);
 					SendHTMLDialogState(HTMLDialogType.SpellCheckDialog, responseData);
 					break;

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using Frames;
 using NorvoZo;
-using NorvoZo.ImageProvider;
+using static NorvoZo.ImageProvider;
 using NorvoZo.ServerVisualisation;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;

@@ -13,9 +13,9 @@ namespace App.Overlays
     using System.Xml.Linq;
     using NorvoZo;
     using NorvoZo.DocumentServer.Fields;
-    using NorvoZo.ImageProvider;
+    using static NorvoZo.ImageProvider;
     using NorvoZo.ServerVisualisation;
-    using NorvoZo.ServerVisualisation.UserInput;
+    using static NorvoZo.ServerVisualisation.UserInput;
     using NorvoZo.Web.Server;
     using NorvoZo.Web.Server.Json;
     using NorvoZo.Web.Server.Process;

@@ -9,7 +9,7 @@ using ClientDialogs;
 using Frames;
 using NorvoZo;
 using NorvoZo.DataVisualization;
-using NorvoZo.ImageProvider;
+using static NorvoZo.ImageProvider;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Properties;

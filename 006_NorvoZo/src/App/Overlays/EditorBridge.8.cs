@@ -473,7 +473,7 @@ namespace App.Overlays
                 // the kind of event. Values outside these cases are ignored.
                 var cmd = (MessageTarget)message.Param1;
                 var data = Encoding.UTF8.GetString(message.Data);
-                var arg = (InputSource)message.Param3;
+                var arg = (ObteZoEventCategory)message.Param3;
     
                 // Any exception, including a bad cast or bad UTF-8 data, is swallowed by the empty
                 // catch. A failing message is dropped without notice.
@@ -493,15 +493,15 @@ namespace App.Overlays
             }
         }
     
-        private void RouteInputEvent(InputSource source, string msg)
+        private void RouteInputEvent(ObteZoEventCategory source, string msg)
         {
             switch (source)
             {
-                case InputSource.Event:
+                case ObteZoEventCategory.Event:
                     SubscribeToEvent(msg);
                     break;
     
-                case InputSource.FormatEvent:
+                case ObteZoEventCategory.Format:
                     // Parsing ignores case, so "Bold" and "bold" both match. A name that is not an
                     // InputFormatEvent member is skipped without a message.
                     if (Enum.TryParse(msg, true, out InputFormatEvent result))
@@ -510,15 +510,15 @@ namespace App.Overlays
             }
         }
     
-        private void RouteInputAction(InputSource source, string msg)
+        private void RouteInputAction(ObteZoEventCategory source, string msg)
         {
             switch (source)
             {
-                case InputSource.Event:
+                case ObteZoEventCategory.Event:
                     DetachEvent(msg);
                     break;
     
-                case InputSource.FormatEvent:
+                case ObteZoEventCategory.Format:
                     // Uses the same case-insensitive parse as subscribing, so any name accepted
                     // there is also accepted here.
                     if (Enum.TryParse(msg, true, out InputFormatEvent result))

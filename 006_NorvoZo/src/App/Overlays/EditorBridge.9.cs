@@ -312,7 +312,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.SpellCheckDialogCommand:
-                    this.ExecuteDialogCommand((DialogCommand)clientCommand.Param1, clientCommand.Data);
+                    this.ExecuteDialogCommand((SpellCheckDialogCommand)clientCommand.Param1, clientCommand.Data);
                     break;
 
                 case ServerCommand.ThesaurusDialogCommand:
@@ -427,7 +427,7 @@ namespace App.Overlays
 
                 case ServerCommand.SpellCheck:
                     string text = System.Text.Encoding.UTF8.GetString(clientCommand.Data);
-                    this.ExecuteSpellCommand((SpellCheckType)clientCommand.Param1, text);
+                    this.ExecuteSpellCommand((SpellCheckCommand)clientCommand.Param1, text);
                     break;
                     
                 case ServerCommand.SetTxProperty:

@@ -33,19 +33,19 @@ namespace App.Overlays
 			{
 				switch (dataType)
 				{
-					case ClipboardDataType.RichText:
+					case ClipboardDataType.RTF:
 						this.PasteRichTextFromBytes(container.Data);
 						break;
 
-					case ClipboardDataType.Html:
+					case ClipboardDataType.HTML:
 						this.PasteUtf8Text(container.Data, LoadTarget.Normal);
 						break;
 
-					case ClipboardDataType.PlainText:
+					case ClipboardDataType.Plain:
 						this.ReplaceSelectionText(container.Data);
 						break;
 
-					case ClipboardDataType.DataUri:
+					case ClipboardDataType.File:
 						string dataUri = Encoding.UTF8.GetString(container.Data);
 						this.HandleDataUri(dataUri);
 						break;
@@ -488,8 +488,8 @@ namespace App.Overlays
 
 			// The header says whether the selection is empty, so the client can expect an empty
 			// body before any segment arrives.
-			var selectionContentHeader = new DataTuple<string, TransferStage, bool>(
-				msgId, TransferStage.Header, ((ServerObteZo)textViewGenerator).Selection.Length == 0);
+			var selectionContentHeader = new DataTuple<string, SelectionContentMessageType, bool>(
+				msgId, SelectionContentMessageType.Start, ((ServerObteZo)textViewGenerator).Selection.Length == 0);
 
 			this.SendCommand(
 				ServerCommand.SelectionHTMLContent,
@@ -597,7 +597,7 @@ namespace App.Overlays
 			// segment; 2048 chars gives 3 segments, the last of length 0.
 			int segments = htmlDocument.Length / 1024 + 1;
 
-			DataTuple<string, TransferStage> selectionContentFooter;
+			DataTuple<string, SelectionContentMessageType> selectionContentFooter;
 
 			for (int i = 0; i < segments; i++)
 			{
@@ -615,9 +615,9 @@ namespace App.Overlays
 				// starts at 2048 and takes 452 chars.
 				int length = Math.Min(1024, htmlDocument.Length - startIndex);
 
-				var selectionContentSegment = new DataTuple<string, string, int, int, TransferStage>(messageId,
+				var selectionContentSegment = new DataTuple<string, string, int, int, SelectionContentMessageType>(messageId,
 					htmlDocument.Substring(startIndex, length),
-					segments, i, TransferStage.Segment);
+					segments, i, SelectionContentMessageType.Data);
 
 				this.SendCommand(
 					ServerCommand.SelectionHTMLContent,
@@ -631,7 +631,7 @@ namespace App.Overlays
 			}
 
 			// send finalizing header
-			selectionContentFooter = new DataTuple<string, TransferStage>(messageId, TransferStage.Completed);
+			selectionContentFooter = new DataTuple<string, SelectionContentMessageType>(messageId, SelectionContentMessageType.End);
 			this.SendCommand(
 				ServerCommand.SelectionHTMLContent,
 				selectionContentFooter

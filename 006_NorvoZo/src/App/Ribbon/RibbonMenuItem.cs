@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Web.Script.Serialization;
-using NorvoZo.ImageProvider;
+using static NorvoZo.ImageProvider;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Ribbon;

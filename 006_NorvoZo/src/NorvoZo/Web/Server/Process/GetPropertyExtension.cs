@@ -21,48 +21,48 @@ namespace NorvoZo.Web.Server.Process
 			{
 				// The integer is cast without range checking; an unknown ID reaches the default
 				// branch and throws.
-				var id = (Document_Selection.Get)pathIterator.Current;
+				var id = (SelectionProperty)pathIterator.Current;
 				switch (id)
 				{
-					case Document_Selection.Get.FontBaseline:
+					case SelectionProperty.Baseline:
 						return selection.Baseline;
-					case Document_Selection.Get.FontBold:
+					case SelectionProperty.Bold:
 						return selection.Bold;
-					case Document_Selection.Get.Culture:
+					case SelectionProperty.Culture:
 						// Culture is sent as its name string, for example "en-US", rather than as
 						// a CultureInfo object.
 						return selection.Culture.Name;
-					case Document_Selection.Get.FontName:
+					case SelectionProperty.FontName:
 						return selection.FontName;
-					case Document_Selection.Get.FontSize:
+					case SelectionProperty.FontSize:
 						// Font size goes through GetDouble so the client receives a number.
 						return selection.FontSize.GetDouble();
-					case Document_Selection.Get.ForeColor:
+					case SelectionProperty.ForeColor:
 						// Colors are returned as HTML strings via ColorTranslator.ToHtml.
 						return selection.ForeColor.GetProperty();
-					case Document_Selection.Get.FontItalic:
+					case SelectionProperty.Italic:
 						return selection.Italic;
-					case Document_Selection.Get.Length:
+					case SelectionProperty.Length:
 						return selection.Length;
-					case Document_Selection.Get.ParagraphFormat:
+					case SelectionProperty.ParagraphFormat:
 						return selection.ParagraphFormat.GetProperty(pathIterator);
-					case Document_Selection.Get.SectionFormat:
+					case SelectionProperty.SectionFormat:
 						return selection.SectionFormat.GetProperty(pathIterator);
-					case Document_Selection.Get.Start:
+					case SelectionProperty.Start:
 						return selection.Start;
-					case Document_Selection.Get.FontStrikeout:
+					case SelectionProperty.Strikeout:
 						return selection.Strikeout;
-					case Document_Selection.Get.Text:
+					case SelectionProperty.Text:
 						return selection.Text;
-					case Document_Selection.Get.TextBackColor:
+					case SelectionProperty.TextBackColor:
 						return selection.TextBackColor.GetProperty();
-					case Document_Selection.Get.FontStyle:
+					case SelectionProperty.FormattingStyle:
 						return selection.FormattingStyle;
-					case Document_Selection.Get.FontUnderline:
+					case SelectionProperty.Underline:
 						// Enum values are sent to the client as their integer values, so
 						// reordering the enum changes what the client sees.
 						return (int)selection.Underline;
-				    case Document_Selection.Get.ListFormat:
+				    case SelectionProperty.ListFormat:
 						return selection.ListFormat.GetProperty(pathIterator);
 					default:
 						throw new NotImplementedException(String.Format("GetProperty not implemented for {0}.", id));
@@ -88,28 +88,28 @@ namespace NorvoZo.Web.Server.Process
 		{
 			if (path.Count > 0)
 			{
-				var id = (Style_FormattingStyle.Get)path.Pop();
+				var id = (FormattingStyleProperty)path.Pop();
 				switch (id)
 				{
-					case Style_FormattingStyle.Get.AutoUpdate:
+					case FormattingStyleProperty.Name:
 						return style.Name;
-					case Style_FormattingStyle.Get.Bold:
+					case FormattingStyleProperty.Bold:
 						return style.Bold;
-					case Style_FormattingStyle.Get.FontBaseline:
+					case FormattingStyleProperty.Baseline:
 						return style.Baseline;
-					case Style_FormattingStyle.Get.FontName:
+					case FormattingStyleProperty.FontName:
 						return style.FontName;
-					case Style_FormattingStyle.Get.FontSize:
+					case FormattingStyleProperty.FontSize:
 						return style.FontSize.GetDouble();
-					case Style_FormattingStyle.Get.ForeColor:
+					case FormattingStyleProperty.ForeColor:
 						return style.ForeColor.GetProperty();
-					case Style_FormattingStyle.Get.Italic:
+					case FormattingStyleProperty.Italic:
 						return style.Italic;
-					case Style_FormattingStyle.Get.Strikeout:
+					case FormattingStyleProperty.Strikeout:
 						return style.Strikeout;
-					case Style_FormattingStyle.Get.TextBackColor:
+					case FormattingStyleProperty.TextBackColor:
 						return style.TextBackColor.GetProperty();
-					case Style_FormattingStyle.Get.UnderlineStyle:
+					case FormattingStyleProperty.Underline:
 						return (int)style.Underline;
 					default:
 						throw new NotImplementedException(String.Format("GetProperty not implemented for {0}.", id));
@@ -121,30 +121,30 @@ namespace NorvoZo.Web.Server.Process
 		/// <summary>
 		/// Same mapping as the stack overload, but takes a single ID with no path.
 		/// </summary>
-		internal static object GetProperty(this FormattingStyle style, Style_FormattingStyle.Get propID)
+		internal static object GetProperty(this FormattingStyle style, FormattingStyleProperty propID)
 		{
 			switch (propID)
 			{
 				// AutoUpdate returns the style name here, as it does in the stack overload.
-				case Style_FormattingStyle.Get.AutoUpdate:
+				case FormattingStyleProperty.Name:
 					return style.Name;
-				case Style_FormattingStyle.Get.Bold:
+				case FormattingStyleProperty.Bold:
 					return style.Bold;
-				case Style_FormattingStyle.Get.FontBaseline:
+				case FormattingStyleProperty.Baseline:
 					return style.Baseline;
-				case Style_FormattingStyle.Get.FontName:
+				case FormattingStyleProperty.FontName:
 					return style.FontName;
-				case Style_FormattingStyle.Get.FontSize:
+				case FormattingStyleProperty.FontSize:
 					return style.FontSize.GetDouble();
-				case Style_FormattingStyle.Get.ForeColor:
+				case FormattingStyleProperty.ForeColor:
 					return style.ForeColor.GetProperty();
-				case Style_FormattingStyle.Get.Italic:
+				case FormattingStyleProperty.Italic:
 					return style.Italic;
-				case Style_FormattingStyle.Get.Strikeout:
+				case FormattingStyleProperty.Strikeout:
 					return style.Strikeout;
-				case Style_FormattingStyle.Get.TextBackColor:
+				case FormattingStyleProperty.TextBackColor:
 					return style.TextBackColor.GetProperty();
-				case Style_FormattingStyle.Get.UnderlineStyle:
+				case FormattingStyleProperty.Underline:
 					return (int)style.Underline;
 				default:
 					throw new NotImplementedException(String.Format("FormattingStyle.GetProperty not implemented for {0}.", propID));
@@ -159,34 +159,34 @@ namespace NorvoZo.Web.Server.Process
 			if (path.MoveNext())
 			{
 
-				var ID = (Document_Selection_ListFormat.Get)path.Current;
+				var ID = (ListFormatProperty)path.Current;
 				switch (ID)
 				{
-					case Document_Selection_ListFormat.Get.BulletCharacter:
+					case ListFormatProperty.BulletCharacter:
 						return source.BulletCharacter;
-					case Document_Selection_ListFormat.Get.BulletSize:
+					case ListFormatProperty.BulletSize:
 						return source.BulletSize;
-					case Document_Selection_ListFormat.Get.FirstNumber:
+					case ListFormatProperty.FirstNumber:
 						return source.FirstNumber;
-					case Document_Selection_ListFormat.Get.FontName:
+					case ListFormatProperty.FontName:
 						return source.FontName;
-					case Document_Selection_ListFormat.Get.HangingIndent:
+					case ListFormatProperty.HangingIndent:
 						return source.HangingIndent;
-					case Document_Selection_ListFormat.Get.LeftIndent:
+					case ListFormatProperty.LeftIndent:
 						return source.LeftIndent;
-					case Document_Selection_ListFormat.Get.Level:
+					case ListFormatProperty.Level:
 						return source.Level;
-					case Document_Selection_ListFormat.Get.RestartNumbering:
+					case ListFormatProperty.RestartNumbering:
 						return source.RestartNumbering;
-					case Document_Selection_ListFormat.Get.TextAfterNumber:
+					case ListFormatProperty.TextAfterNumber:
 						return source.TextAfterNumber;
-					case Document_Selection_ListFormat.Get.TextBeforeNumber:
+					case ListFormatProperty.TextBeforeNumber:
 						return source.TextBeforeNumber;
-                    case Document_Selection_ListFormat.Get.NumberFormat:
+                    case ListFormatProperty.NumberFormat:
 						return (int)source.NumberFormat;
-					case Document_Selection_ListFormat.Get.Type:
+					case ListFormatProperty.Type:
 						return (int)source.Type;
-					case Document_Selection_ListFormat.Get.FormatCharacter:
+					case ListFormatProperty.FormatCharacter:
 						return (int)source.FormatCharacter;
 					default:
 						throw new NotImplementedException(String.Format("GetProperty not implemented for {0}.", ID));
@@ -197,60 +197,60 @@ namespace NorvoZo.Web.Server.Process
 
 		/// <summary>
 		/// Also serves the selection's paragraph format, so the IDs read here must follow
-		/// Style_ParagraphFormat numbering.
+		/// ParagraphFormatProperty numbering.
 		/// </summary>
 		internal static object GetProperty(this ParagraphFormat source, IEnumerator<int> path)
 		{
 			if (path.MoveNext())
 			{
-				var id = (Style_ParagraphFormat.Get)path.Current;
+				var id = (ParagraphFormatProperty)path.Current;
 				switch (id)
 				{
-					case Style_ParagraphFormat.Get.AbsoluteLineSpacing:
+					case ParagraphFormatProperty.AbsoluteLineSpacing:
                         return source.AbsoluteLineSpacing;
-					case Style_ParagraphFormat.Get.Alignment:
+					case ParagraphFormatProperty.Alignment:
 						return (int)source.Alignment;
-					case Style_ParagraphFormat.Get.BackColor:
+					case ParagraphFormatProperty.BackColor:
 						return source.BackColor.GetProperty();
-					case Style_ParagraphFormat.Get.BottomDistance:
+					case ParagraphFormatProperty.BottomDistance:
 						return source.BottomDistance;
-					case Style_ParagraphFormat.Get.Direction:
+					case ParagraphFormatProperty.Direction:
 						return (int)source.Direction;
-					case Style_ParagraphFormat.Get.Frame:
+					case ParagraphFormatProperty.Frame:
 						return (int)source.Frame;
-					case Style_ParagraphFormat.Get.FrameDistance:
+					case ParagraphFormatProperty.FrameDistance:
 						return source.FrameDistance;
-					case Style_ParagraphFormat.Get.FrameLineColor:
+					case ParagraphFormatProperty.FrameLineColor:
 						return source.FrameLineColor.GetProperty();
-					case Style_ParagraphFormat.Get.FrameLineWidth:
+					case ParagraphFormatProperty.FrameLineWidth:
 						return source.FrameLineWidth;
-					case Style_ParagraphFormat.Get.FrameStyle:
+					case ParagraphFormatProperty.FrameStyle:
 						return (int)source.FrameStyle;
-					case Style_ParagraphFormat.Get.HangingIndent:
+					case ParagraphFormatProperty.HangingIndent:
 						return source.HangingIndent;
-					case Style_ParagraphFormat.Get.Justification:
+					case ParagraphFormatProperty.Justification:
 						return (int)source.Justification;
-					case Style_ParagraphFormat.Get.KeepLinesTogether:
+					case ParagraphFormatProperty.KeepLinesTogether:
 						return source.KeepLinesTogether;
-					case Style_ParagraphFormat.Get.KeepWithNext:
+					case ParagraphFormatProperty.KeepWithNext:
 						return source.KeepWithNext;
-					case Style_ParagraphFormat.Get.LeftIndent:
+					case ParagraphFormatProperty.LeftIndent:
 						return source.LeftIndent;
-					case Style_ParagraphFormat.Get.LineSpacing:
+					case ParagraphFormatProperty.LineSpacing:
 						return source.LineSpacing;
-					case Style_ParagraphFormat.Get.PageBreakBefore:
+					case ParagraphFormatProperty.PageBreakBefore:
 						return source.PageBreakBefore;
-					case Style_ParagraphFormat.Get.RightIndent:
+					case ParagraphFormatProperty.RightIndent:
 						return source.RightIndent;
-					case Style_ParagraphFormat.Get.TabPositions:
+					case ParagraphFormatProperty.TabPositions:
 						return source.TabPositions;
-					case Style_ParagraphFormat.Get.TabTypes:
+					case ParagraphFormatProperty.TabTypes:
 						// Tab types are projected to an int array so each entry serializes as its
 						// numeric enum value.
 						return source.TabTypes.Select(t => (int)t).ToArray();
-					case Style_ParagraphFormat.Get.TopDistance:
+					case ParagraphFormatProperty.TopDistance:
 						return source.TopDistance;
-					case Style_ParagraphFormat.Get.WidowOrphanLines:
+					case ParagraphFormatProperty.WidowOrphanLines:
 						return source.WidowOrphanLines;
 					default:
 						throw new NotImplementedException(String.Format("ParagraphFormat.GetProperty not implemented for {0}.", id));
@@ -267,30 +267,30 @@ namespace NorvoZo.Web.Server.Process
 		{
 			if (path.MoveNext())
 			{
-				var id = (Document_Selection_Section.Get)path.Current;
+				var id = (SectionFormatProperty)path.Current;
 				switch (id)
 				{
-					case Document_Selection_Section.Get.BreakKind:
+					case SectionFormatProperty.BreakKind:
 						return (int)source.BreakKind;
-					case Document_Selection_Section.Get.ColumnDistances:
+					case SectionFormatProperty.ColumnDistances:
 						return source.ColumnDistances;
-					case Document_Selection_Section.Get.ColumnLineColor:
+					case SectionFormatProperty.ColumnLineColor:
 						return source.ColumnLineColor.GetProperty();
-					case Document_Selection_Section.Get.Columns:
+					case SectionFormatProperty.Columns:
 						return source.Columns;
-					case Document_Selection_Section.Get.ColumnWidths:
+					case SectionFormatProperty.ColumnWidths:
 						return source.ColumnWidths;
-					case Document_Selection_Section.Get.EqualColumnWidth:
+					case SectionFormatProperty.EqualColumnWidth:
 						return source.EqualColumnWidth;
-					case Document_Selection_Section.Get.Landscape:
+					case SectionFormatProperty.Landscape:
 						return source.Landscape;
-					case Document_Selection_Section.Get.PageBorder:
+					case SectionFormatProperty.PageBorder:
 						return source.PageBorder.GetProperty(path);
-					case Document_Selection_Section.Get.PageMargins:
+					case SectionFormatProperty.PageMargins:
 						return source.PageMargins.GetProperty(path);
-					case Document_Selection_Section.Get.PageSize:
+					case SectionFormatProperty.PageSize:
 						return source.PageSize.GetProperty(path);
-					case Document_Selection_Section.Get.RestartPageNumbering:
+					case SectionFormatProperty.RestartPageNumbering:
 						return source.RestartPageNumbering;
 					default:
 						// The message puts the ID second and the type first through positional
@@ -305,16 +305,16 @@ namespace NorvoZo.Web.Server.Process
 		{
 			if (path.MoveNext())
 			{
-				var id = (Document_Selection_Section_PageMargins.Get)path.Current;
+				var id = (PageMarginsProperty)path.Current;
 				switch (id)
 				{
-					case Document_Selection_Section_PageMargins.Get.Bottom:
+					case PageMarginsProperty.Bottom:
 						return source.Bottom;
-					case Document_Selection_Section_PageMargins.Get.Left:
+					case PageMarginsProperty.Left:
 						return source.Left;
-					case Document_Selection_Section_PageMargins.Get.Right:
+					case PageMarginsProperty.Right:
 						return source.Right;
-					case Document_Selection_Section_PageMargins.Get.Top:
+					case PageMarginsProperty.Top:
 						return source.Top;
 					default:
 						throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -327,12 +327,12 @@ namespace NorvoZo.Web.Server.Process
 		{
 			if (path.MoveNext())
 			{
-				var id = (Document_Selection_Section_PageSize.Get)path.Current;
+				var id = (PageSizeProperty)path.Current;
 				switch (id)
 				{
-					case Document_Selection_Section_PageSize.Get.Height:
+					case PageSizeProperty.Height:
 						return source.Height;
-					case Document_Selection_Section_PageSize.Get.Width:
+					case PageSizeProperty.Width:
 						return source.Width;
 					default:
 						throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -345,42 +345,42 @@ namespace NorvoZo.Web.Server.Process
 		{
 			if (path.MoveNext())
 			{
-				var id = (Document_Selection_Section_PageBorder.Get)path.Current;
+				var id = (PageBorderProperty)path.Current;
 				switch (id)
 				{
-					case Document_Selection_Section_PageBorder.Get.BottomDistance:
+					case PageBorderProperty.BottomDistance:
 						return source.BottomDistance;
-					case Document_Selection_Section_PageBorder.Get.BottomLineColor:
+					case PageBorderProperty.BottomLineColor:
 						return source.BottomLineColor.GetProperty();
-					case Document_Selection_Section_PageBorder.Get.BottomLineWidth:
+					case PageBorderProperty.BottomLineWidth:
 						return source.BottomLineWidth;
-					case Document_Selection_Section_PageBorder.Get.FirstPageOnly:
+					case PageBorderProperty.FirstPageOnly:
 						return source.FirstPageOnly;
-					case Document_Selection_Section_PageBorder.Get.LeftDistance:
+					case PageBorderProperty.LeftDistance:
 						return source.LeftDistance;
-					case Document_Selection_Section_PageBorder.Get.LeftLineColor:
+					case PageBorderProperty.LeftLineColor:
 						return source.LeftLineColor.GetProperty();
-					case Document_Selection_Section_PageBorder.Get.LeftLineWidth:
+					case PageBorderProperty.LeftLineWidth:
 						return source.LeftLineWidth;
-					case Document_Selection_Section_PageBorder.Get.MeasureFromText:
+					case PageBorderProperty.MeasureFromText:
 						return source.MeasureFromText;
-					case Document_Selection_Section_PageBorder.Get.OmitFirstPage:
+					case PageBorderProperty.OmitFirstPage:
 						return source.OmitFirstPage;
-					case Document_Selection_Section_PageBorder.Get.RightDistance:
+					case PageBorderProperty.RightDistance:
 						return source.RightDistance;
-					case Document_Selection_Section_PageBorder.Get.RightLineColor:
+					case PageBorderProperty.RightLineColor:
 						return source.RightLineColor.GetProperty();
-					case Document_Selection_Section_PageBorder.Get.RightLineWidth:
+					case PageBorderProperty.RightLineWidth:
 						return source.RightLineWidth;
-					case Document_Selection_Section_PageBorder.Get.SurroundFooter:
+					case PageBorderProperty.SurroundFooter:
 						return source.SurroundFooter;
-					case Document_Selection_Section_PageBorder.Get.SurroundHeader:
+					case PageBorderProperty.SurroundHeader:
 						return source.SurroundHeader;
-					case Document_Selection_Section_PageBorder.Get.TopDistance:
+					case PageBorderProperty.TopDistance:
 						return source.TopDistance;
-					case Document_Selection_Section_PageBorder.Get.TopLineColor:
+					case PageBorderProperty.TopLineColor:
 						return source.TopLineColor.GetProperty();
-					case Document_Selection_Section_PageBorder.Get.TopLineWidth:
+					case PageBorderProperty.TopLineWidth:
 						return source.TopLineWidth;
 					default:
 						throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -395,10 +395,10 @@ namespace NorvoZo.Web.Server.Process
 		/// </summary>
 		internal static object GetProperty(this IFormattedText source, int propertyID)
 		{
-			var id = (GetProperty_IFormattedText.ID)propertyID;
+			var id = (IFormattedTextProperty)propertyID;
 			switch(id)
 			{
-				case GetProperty_IFormattedText.ID.Tables:
+				case IFormattedTextProperty.Tables:
 					return source.Tables;
 
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -407,12 +407,12 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableCollection source, int propertyID)
 		{
-			var id = (GetProperty_TableCollection.ID)propertyID;
+			var id = (TableCollectionProperty)propertyID;
 			switch (id)
 			{
-				case GetProperty_TableCollection.ID.CanAdd:
+				case TableCollectionProperty.CanAdd:
 					return source.CanAdd;
-				case GetProperty_TableCollection.ID.GridLines:
+				case TableCollectionProperty.GridLines:
 					return source.GridLines;
 
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -421,30 +421,30 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this Table source, int propertyID)
 		{
-			var id = (GetProperty_Table.ID)propertyID;
+			var id = (TableProperty)propertyID;
 			switch (id)
 			{
-				case GetProperty_Table.ID.CanMergeCells:
+				case TableProperty.CanMergeCells:
 					return source.CanMergeCells;
-				case GetProperty_Table.ID.CanSplit:
+				case TableProperty.CanSplit:
 					return source.CanSplit;
-				case GetProperty_Table.ID.CanSplitCells:
+				case TableProperty.CanSplitCells:
 					return source.CanSplitCells;
-				case GetProperty_Table.ID.Cells:
+				case TableProperty.Cells:
 					return source.Cells;
-				case GetProperty_Table.ID.Columns:
+				case TableProperty.Columns:
 					return source.Columns;
-				case GetProperty_Table.ID.ID:
+				case TableProperty.ID:
 					return source.ID;
-				case GetProperty_Table.ID.NestedLevel:
+				case TableProperty.NestedLevel:
 					return source.NestedLevel;
-				case GetProperty_Table.ID.NestedTables:
+				case TableProperty.NestedTables:
 					return source.NestedTables;
-				case GetProperty_Table.ID.OuterMostTable:
+				case TableProperty.OuterMostTable:
 					return source.OuterMostTable;
-				case GetProperty_Table.ID.OuterTable:
+				case TableProperty.OuterTable:
 					return source.OuterTable;
-				case GetProperty_Table.ID.Rows:
+				case TableProperty.Rows:
 					return source.Rows;
 
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -453,10 +453,10 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableCellCollection source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Cells.Get)propertyID;
+			var id = (TableCellCollectionProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Cells.Get.CanRemove:
+				case TableCellCollectionProperty.CanRemove:
 					return source.CanRemove;
 				
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -465,28 +465,28 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableCell source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Cell.Get)propertyID;
+			var id = (TableCellProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Cell.Get.CellFormat:
+				case TableCellProperty.CellFormat:
 					return source.CellFormat;
-				case Document_Selection_Tables_Cell.Get.Column:
+				case TableCellProperty.Column:
 					return source.Column;
-				case Document_Selection_Tables_Cell.Get.Formula:
+				case TableCellProperty.Formula:
 					return source.Formula;
-				case Document_Selection_Tables_Cell.Get.Length:
+				case TableCellProperty.Length:
 					return source.Length;
-				case Document_Selection_Tables_Cell.Get.Name:
+				case TableCellProperty.Name:
 					return source.Name;
-				case Document_Selection_Tables_Cell.Get.Position:
+				case TableCellProperty.Position:
 					return source.Position;
-				case Document_Selection_Tables_Cell.Get.Row:
+				case TableCellProperty.Row:
 					return source.Row;
-				case Document_Selection_Tables_Cell.Get.Start:
+				case TableCellProperty.Start:
 					return source.Start;
-				case Document_Selection_Tables_Cell.Get.Text:
+				case TableCellProperty.Text:
 					return source.Text;
-				case Document_Selection_Tables_Cell.Get.Width:
+				case TableCellProperty.Width:
 					return source.Width;
 
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -495,10 +495,10 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableColumnCollection source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Columns.Get)propertyID;
+			var id = (TableColumnCollectionProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Columns.Get.CanRemove:
+				case TableColumnCollectionProperty.CanRemove:
 					return source.CanRemove;
 				
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -507,16 +507,16 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableColumn source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Columns_Column.Get)propertyID;
+			var id = (TableColumnProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Columns_Column.Get.CellFormat:
+				case TableColumnProperty.CellFormat:
 					return source.CellFormat;
-				case Document_Selection_Tables_Columns_Column.Get.Column:
+				case TableColumnProperty.Column:
 					return source.Column;
-				case Document_Selection_Tables_Columns_Column.Get.Position:
+				case TableColumnProperty.Position:
 					return source.Position;
-				case Document_Selection_Tables_Columns_Column.Get.Width:
+				case TableColumnProperty.Width:
 					return source.Width;
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
 			}
@@ -524,10 +524,10 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableRowCollection source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Rows.Get)propertyID;
+			var id = (TableRowCollectionProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Rows.Get.CanRemove:
+				case TableRowCollectionProperty.CanRemove:
 					return source.CanRemove;
 
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -536,18 +536,18 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableRow source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Rows_Row.Get)propertyID;
+			var id = (TableRowProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Rows_Row.Get.AllowPageBreak:
+				case TableRowProperty.AllowPageBreak:
 					return source.AllowPageBreak;
-				case Document_Selection_Tables_Rows_Row.Get.CellFormat:
+				case TableRowProperty.CellFormat:
 					return source.CellFormat;
-				case Document_Selection_Tables_Rows_Row.Get.IsHeader:
+				case TableRowProperty.IsHeader:
 					return source.IsHeader;
-				case Document_Selection_Tables_Rows_Row.Get.MinimumHeight:
+				case TableRowProperty.MinimumHeight:
 					return source.MinimumHeight;
-				case Document_Selection_Tables_Rows_Row.Get.Row:
+				case TableRowProperty.Row:
 					return source.Row;
 
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
@@ -556,42 +556,42 @@ namespace NorvoZo.Web.Server.Process
 
 		internal static object GetProperty(this TableCellFormat source, int propertyID)
 		{
-			var id = (Document_Selection_Tables_Cells_Cell_CellFormat.Get)propertyID;
+			var id = (TableCellFormatProperty)propertyID;
 			switch (id)
 			{
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.BackColor:
+				case TableCellFormatProperty.BackColor:
 					// Cell format colors are converted inline instead of through the Color
 					// extension; the result is the same HTML form.
 					return ColorTranslator.ToHtml(source.BackColor);
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.BottomBorderColor:
+				case TableCellFormatProperty.BottomBorderColor:
 					return ColorTranslator.ToHtml(source.BottomBorderColor);
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.BottomBorderWidth:
+				case TableCellFormatProperty.BottomBorderWidth:
 					return source.BottomBorderWidth;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.BottomTextDistance:
+				case TableCellFormatProperty.BottomTextDistance:
 					return source.BottomTextDistance;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.LeftBorderColor:
+				case TableCellFormatProperty.LeftBorderColor:
 					return ColorTranslator.ToHtml(source.LeftBorderColor);
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.LeftBorderWidth:
+				case TableCellFormatProperty.LeftBorderWidth:
 					return source.LeftBorderWidth;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.LeftTextDistance:
+				case TableCellFormatProperty.LeftTextDistance:
 					return source.LeftTextDistance;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.NumberFormat:
+				case TableCellFormatProperty.NumberFormat:
 					return source.NumberFormat;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.RightBorderColor:
+				case TableCellFormatProperty.RightBorderColor:
 					return ColorTranslator.ToHtml(source.RightBorderColor);
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.RightBorderWidth:
+				case TableCellFormatProperty.RightBorderWidth:
 					return source.RightBorderWidth;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.RightTextDistance:
+				case TableCellFormatProperty.RightTextDistance:
 					return source.RightTextDistance;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.TextType:
+				case TableCellFormatProperty.TextType:
 					return source.TextType;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.TopBorderColor:
+				case TableCellFormatProperty.TopBorderColor:
 					return ColorTranslator.ToHtml(source.TopBorderColor);
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.TopBorderWidth:
+				case TableCellFormatProperty.TopBorderWidth:
 					return source.TopBorderWidth;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.TopTextDistance:
+				case TableCellFormatProperty.TopTextDistance:
 					return source.TopTextDistance;
-				case Document_Selection_Tables_Cells_Cell_CellFormat.Get.VerticalAlignment:
+				case TableCellFormatProperty.VerticalAlignment:
 					return source.VerticalAlignment;
 				default: throw new NotImplementedException(String.Format("Get property of {1} not implemented for ID {0}.", id, source.GetType()));
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using NorvoZo.Web.Server.Process.Extensions;
+using static NorvoZo.Web.Server.Process.Extensions;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {

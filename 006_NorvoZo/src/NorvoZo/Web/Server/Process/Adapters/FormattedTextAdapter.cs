@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using App.Overlays;
-using NorvoZo.Web.Server.Process.Extensions;
+using static NorvoZo.Web.Server.Process.Extensions;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {

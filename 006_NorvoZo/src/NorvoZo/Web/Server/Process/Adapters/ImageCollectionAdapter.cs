@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using NorvoZo.Web.Server.Process.Extensions;
+using static NorvoZo.Web.Server.Process.Extensions;
 using NorvoZo.Web.Server.Process.Helper;
 
 namespace NorvoZo.Web.Server.Process.Adapters

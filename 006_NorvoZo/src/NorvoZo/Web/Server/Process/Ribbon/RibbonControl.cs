@@ -28,7 +28,9 @@ namespace NorvoZo.Web.Server.Process.Ribbon
 		internal enum SerializationDepth
 		{
 			Shallow = 0,
-			Deep = 1
+			Deep = 1,
+			// Removed items are sent with their own properties only, as Shallow does.
+			FullProperties = Shallow
 		}
 
 		static RibbonControl()

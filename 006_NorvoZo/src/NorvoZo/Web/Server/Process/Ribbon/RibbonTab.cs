@@ -8,7 +8,7 @@ using App.Overlays;
 using App.Ribbon;
 using NorvoZo;
 using NorvoZo.ServerVisualisation;
-using NorvoZo.Web.Server.Process.Extensions;
+using static NorvoZo.Web.Server.Process.Extensions;
 
 namespace NorvoZo.Web.Server.Process.Ribbon
 {
@@ -304,7 +304,7 @@ namespace NorvoZo.Web.Server.Process.Ribbon
 
         #region client message processing
 
-        internal void ProcessRibbonMenuEvent(RibbonControl.RibbonMenuEventType eventType, RibbonMenu.RibbonMenuEventInfo inf)
+        internal void ProcessRibbonMenuEvent(RibbonMenuEventType eventType, RibbonMenu.RibbonMenuEventInfo inf)
         {
             // When several menus share a name, the first match across groups wins. An unknown name
             // is ignored.
@@ -334,7 +334,7 @@ namespace NorvoZo.Web.Server.Process.Ribbon
             {
                 return;
             }
-            if (eventType == RibbonControl.RibbonButtonEventType.Click)
+            if (eventType == RibbonButtonEventType.Click)
             {
                 // Buttons without a menu hand the view back to edit mode before their click
                 // handler runs. Buttons that open a menu leave the activation unchanged.
@@ -410,16 +410,16 @@ namespace NorvoZo.Web.Server.Process.Ribbon
             // Event types not listed here are ignored.
             switch (eventType)
             {
-                case RibbonControl.RibbonTextBoxEventType.Changed:
+                case RibbonTextBoxEventType.Changed:
                     tb.SetValue(inf.text, inf.number);
                     break;
-                case RibbonControl.RibbonTextBoxEventType.Entered:
+                case RibbonTextBoxEventType.Entered:
                     tb.NotifyEntered();
                     break;
-                case RibbonControl.RibbonTextBoxEventType.Left:
+                case RibbonTextBoxEventType.Left:
                     tb.NotifyLeft();
                     break;
-                case RibbonControl.RibbonTextBoxEventType.KeyPress:
+                case RibbonTextBoxEventType.KeyPress:
                     tb.NotifyKeyPressed(inf.key);
                     break;
             }
@@ -436,7 +436,7 @@ namespace NorvoZo.Web.Server.Process.Ribbon
             public string itemUid { get; set; }
         }
 
-        internal void ProcessListBoxEvent(RibbonControl.ListBoxEventType eventType, ListBoxEventInfo inf)
+        internal void ProcessListBoxEvent(ListBoxEventType eventType, ListBoxEventInfo inf)
         {
             RibbonStringListBox2 lb = m_groups.SelectMany(g => g.ToggleButtons.Values).ToDictionary(b => b.Name, b => b as object).GetValue<RibbonStringListBox2>(inf.listBoxName);
             if (lb == null)
@@ -446,17 +446,17 @@ namespace NorvoZo.Web.Server.Process.Ribbon
 
             switch (eventType)
             {
-                case RibbonControl.ListBoxEventType.ItemCheckChanged:
+                case ListBoxEventType.ItemCheckChanged:
                     // itemIndex addresses an item by position. Text changes use itemUid instead.
                     lb.SetItemChecked(inf.itemIndex, inf.isChecked);
                     break;
-                case RibbonControl.ListBoxEventType.ItemClicked:
+                case ListBoxEventType.ItemClicked:
                     lb.ClickItem(inf.itemIndex);
                     break;
-                case RibbonControl.ListBoxEventType.ItemTextChanged:
+                case ListBoxEventType.ItemTextChanged:
                     lb.ChangeItemText(inf.itemUid, inf.text);
                     break;
-                case RibbonControl.ListBoxEventType.Focused:
+                case ListBoxEventType.Focused:
                     lb.Focus();
                     break;
             }
