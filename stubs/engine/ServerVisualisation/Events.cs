@@ -101,15 +101,6 @@ namespace NorvoZo.ServerVisualisation
 
     public delegate void ShowErrorMessageEventHandler(object sender, ShowErrorMessageEventArgs e);
 
-    /// <summary>Where the context menu opens.</summary>
-    [Flags]
-    public enum ContextMenuLocation
-    {
-        TextContextMenu = 1,
-        ObjectContextMenu = 2,
-        MergeFields = 4
-    }
-
     public class TextContextMenuEventArgs : EventArgs
     {
         internal TextContextMenuEventArgs(ContextMenuLocation location, MenuItem[] items)

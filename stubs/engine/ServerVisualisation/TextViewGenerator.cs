@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 
 namespace NorvoZo.ServerVisualisation
 {
@@ -340,13 +341,14 @@ namespace NorvoZo.ServerVisualisation
             }
         }
 
-        /// <summary>The editing of the document by keyboard and mouse.</summary>
+        /// <summary>
+        /// The editing of the document by keyboard and mouse, as the document core does it; in
+        /// a read-only mode only the caret moves.
+        /// </summary>
         private sealed class DocumentInput : InputHandler
         {
-            private const int VK_BACK = 8, VK_TAB = 9, VK_RETURN = 13, VK_PRIOR = 33, VK_NEXT = 34, VK_END = 35, VK_HOME = 36,
-                VK_LEFT = 37, VK_UP = 38, VK_RIGHT = 39, VK_DOWN = 40, VK_DELETE = 46;
+            private const int VK_BACK = 8, VK_RETURN = 13, VK_DELETE = 46;
             private readonly TextViewGenerator m_owner;
-            private int m_anchor;
             private bool m_dragging;
 
             internal DocumentInput(TextViewGenerator owner)
@@ -356,121 +358,33 @@ namespace NorvoZo.ServerVisualisation
 
             private ObteZoCore Core => m_owner.Core;
 
-            /// <summary>The end of the selection that moves, the other end is the anchor.</summary>
-            private int Caret
-            {
-                get
-                {
-                    if (Core.SelLength == 0)
-                        m_anchor = Core.SelStart;
-                    return m_anchor == Core.SelStart ? Core.SelStart + Core.SelLength : Core.SelStart;
-                }
-            }
-
-            private void MoveCaret(int position, bool extend)
-            {
-                position = Math.Max(0, Math.Min(position, Core.Text.Length));
-                if (!extend)
-                {
-                    m_anchor = position;
-                    Core.Select(position, 0);
-                }
-                else
-                    Core.Select(Math.Min(m_anchor, position), Math.Abs(position - m_anchor));
-            }
-
-            private void Replace(string text)
-            {
-                if (!m_owner.CanEdit)
-                    return;
-                Core.ReplaceSelection(text);
-                m_anchor = Core.SelStart;
-            }
-
             internal override void KeyDown(int keyCode, UserInput.ModifierKeys modifierKeys)
             {
                 bool shift = (modifierKeys & UserInput.ModifierKeys.Shift) != 0;
                 bool control = (modifierKeys & UserInput.ModifierKeys.Control) != 0;
-                int caret = Caret;
-                var lines = Core.LayoutLines();
-                var line = lines[Core.LineIndexOf(lines, caret)];
-                int lineEnd = line.Start + line.Length - (Core.TextOf(line.Start + line.Length - 1, 1) == "\n" ? 1 : 0);
-                switch (keyCode)
+                if (control && keyCode == 'A')
+                    m_owner.SelectAll();
+                else if (control && keyCode == 'Z')
+                    m_owner.Undo();
+                else if (control && keyCode == 'Y')
+                    m_owner.Redo();
+                else if (keyCode == VK_DELETE)
                 {
-                    case VK_LEFT:
-                        MoveCaret(!shift && Core.SelLength > 0 ? Core.SelStart : caret - 1, shift);
-                        break;
-                    case VK_RIGHT:
-                        MoveCaret(!shift && Core.SelLength > 0 ? Core.SelStart + Core.SelLength : caret + 1, shift);
-                        break;
-                    case VK_UP:
-                    case VK_DOWN:
-                    case VK_PRIOR:
-                    case VK_NEXT:
-                        var bounds = Core.CharBounds(caret);
-                        int step = keyCode == VK_UP ? -1 : keyCode == VK_DOWN ? 1 : keyCode == VK_PRIOR ? -Core.LinesPerPageOfLayout : Core.LinesPerPageOfLayout;
-                        int index = Core.LineIndexOf(lines, caret) + step;
-                        if (index < 0)
-                            MoveCaret(0, shift);
-                        else if (index >= lines.Count)
-                            MoveCaret(Core.Text.Length, shift);
-                        else
-                            MoveCaret(Core.PositionAt(new Point(bounds.X + 1, Core.CharBounds(lines[index].Start).Y + 1)), shift);
-                        break;
-                    case VK_HOME:
-                        MoveCaret(control ? 0 : line.Start, shift);
-                        break;
-                    case VK_END:
-                        MoveCaret(control ? Core.Text.Length : lineEnd, shift);
-                        break;
-                    case VK_DELETE:
-                        if (Core.SelLength == 0 && Core.SelStart < Core.Text.Length)
-                            Core.Select(Core.SelStart, 1);
-                        Replace(string.Empty);
-                        break;
-                    case 'A':
-                        if (control)
-                        {
-                            m_anchor = 0;
-                            m_owner.SelectAll();
-                        }
-                        break;
-                    case 'Z':
-                        if (control)
-                            m_owner.Undo();
-                        break;
-                    case 'Y':
-                        if (control)
-                            m_owner.Redo();
-                        break;
+                    if (m_owner.CanEdit)
+                        Core.KeyDown(Keys.Delete, shift);
                 }
+                else if (keyCode != VK_BACK && keyCode != VK_RETURN)
+                    Core.KeyDown((Keys)keyCode, shift);
             }
 
             internal override void KeyPress(int keyChar, UserInput.ModifierKeys modifierKeys)
             {
-                switch (keyChar)
-                {
-                    case VK_BACK:
-                        if (Core.SelLength == 0 && Core.SelStart > 0)
-                            Core.Select(Core.SelStart - 1, 1);
-                        Replace(string.Empty);
-                        break;
-                    case VK_RETURN:
-                        Replace("\n");
-                        break;
-                    case VK_TAB:
-                        Replace("\t");
-                        break;
-                    default:
-                        if (keyChar >= 32 && (modifierKeys & (UserInput.ModifierKeys.Control | UserInput.ModifierKeys.Alt)) != UserInput.ModifierKeys.Control)
-                            Replace(char.ConvertFromUtf32(keyChar));
-                        break;
-                }
-            }
-
-            private int PositionAt(Point location)
-            {
-                return Core.PositionAt(m_owner.m_view.ToContent(location));
+                if (!m_owner.CanEdit || (modifierKeys & (UserInput.ModifierKeys.Control | UserInput.ModifierKeys.Alt)) == UserInput.ModifierKeys.Control)
+                    return;
+                if (keyChar == VK_BACK)
+                    Core.KeyDown(Keys.Back, false);
+                else if (keyChar <= char.MaxValue)
+                    Core.TypeChar((char)keyChar);
             }
 
             internal override void MouseDown(Point location, UserInput.MouseButtons buttons, UserInput.ModifierKeys modifierKeys)
@@ -478,16 +392,14 @@ namespace NorvoZo.ServerVisualisation
                 if ((buttons & UserInput.MouseButtons.Left) == 0)
                     return;
                 m_owner.ActivationState = ActivationState.Activated;
-                if (Core.SelLength == 0)
-                    m_anchor = Core.SelStart;
-                MoveCaret(PositionAt(location), (modifierKeys & UserInput.ModifierKeys.Shift) != 0);
+                Core.Click(m_owner.m_view.ToContent(location), (modifierKeys & UserInput.ModifierKeys.Shift) != 0);
                 m_dragging = true;
             }
 
             internal override void MouseMove(Point location, UserInput.MouseButtons buttons, UserInput.ModifierKeys modifierKeys)
             {
                 if (m_dragging && (buttons & UserInput.MouseButtons.Left) != 0)
-                    MoveCaret(PositionAt(location), true);
+                    Core.Click(m_owner.m_view.ToContent(location), true);
             }
 
             internal override void MouseUp(Point location, UserInput.MouseButtons buttons, UserInput.ModifierKeys modifierKeys)
@@ -497,15 +409,14 @@ namespace NorvoZo.ServerVisualisation
 
             internal override void MouseDoubleClick(Point location, UserInput.MouseButtons buttons, UserInput.ModifierKeys modifierKeys)
             {
-                Core.Select(PositionAt(location), 0);
+                Core.Click(m_owner.m_view.ToContent(location), false);
                 m_owner.SelectWord();
-                m_anchor = Core.SelStart;
             }
 
             internal override void MouseWheel(Point location, int delta, UserInput.ModifierKeys modifierKeys)
             {
                 var view = m_owner.m_view;
-                int y = view.Location.Y - delta * 3 * (int)(Core.CharBounds(0).Height) / 120;
+                int y = view.Location.Y - delta * 3 * Core.CharBounds(0).Height / 120;
                 view.Location = new Point(view.Location.X, Math.Max(0, Math.Min(y, m_owner.DocumentSize.Height - (int)(view.Size.Height / view.Scale))));
             }
         }

@@ -87,7 +87,7 @@ namespace App.Overlays
             {
                 return;
             }
-            fac();
+            CloseInputControls();
             fieldNavigatorPanel?.UpdateFieldSelectionState();
             textViewGenerator.ResetContents();
         }

@@ -151,7 +151,7 @@ namespace App.Overlays
         /// </summary>
         void ResetDocumentState()
         {
-            BeginDocumentReset();
+            CloseInputControls();
             // Shrinking and restoring the page width by one unit leaves the size unchanged but
             // makes the view lay the reset document out again.
             textViewGenerator.PageSize.Width--;
@@ -552,7 +552,7 @@ namespace App.Overlays
             if (isBinaryData && data == null)
                 throw new ArgumentNullException("data", "Parameter \"data\" must not be null if the stream type is a binary stream type.");
 
-            EditorInit();
+            CloseInputControls();
 
             // A fresh load forgets the earlier PDF password and certificate. A reload from the
             // password dialog keeps them, so the new password is used.

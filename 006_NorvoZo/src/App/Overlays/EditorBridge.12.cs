@@ -411,7 +411,7 @@ namespace App.Overlays
             {
                 while (commandBar == null) Thread.Sleep(200);
 
-                RefreshSpellCheckState();
+                UpdateProofingButtons();
             });
         }
 

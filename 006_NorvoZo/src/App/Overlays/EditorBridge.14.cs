@@ -445,7 +445,7 @@ namespace App.Overlays
 
 					case FieldSourceKind.MergeField:
 						// create merge fields
-						InsertMergeFields(mergeField, mergeFields, relationItem);
+						InsertParagraphMergeBlock(mergeField, mergeFields, relationItem);
 						break;
 				}
 			}

@@ -231,7 +231,7 @@ namespace App.Overlays
 		    object a,
 		    NorvoZo.ServerVisualisation.ShowErrorMessageEventArgs b)
 		{
-			this.SendErrorMessage(b.Caption, b.ErrorMessage);
+			this.ShowMessageBox(b.Caption, b.ErrorMessage);
 		}
 
 		private void OnTrackedChangesChanged(
@@ -253,7 +253,7 @@ namespace App.Overlays
 			this.textViewGenerator.CaretStateChanged += new global::NorvoZo.ServerVisualisation.CaretStateEventHandler(
 		        this.OnCaretStateChanged);
 			this.textViewGenerator.TextContextMenuOpening += new global::NorvoZo.ServerVisualisation.TextContextMenuEventHandler(
-		        this.OnTextContextMenuOpening);
+		        this.OnContextMenuOpening);
 			this.textViewGenerator.DrawShape += new global::NorvoZo.ServerVisualisation.DrawShapeEventHandler(this.OnDrawShape);
 			// The scroll events feed the layout and page handlers, and Zoomed goes to
 			// OnZoomChanged.
@@ -298,7 +298,7 @@ namespace App.Overlays
 			this.textViewGenerator.RemoveCombobox += new global::System.EventHandler(this.OnRemoveCombobox);
 			this.textViewGenerator.DrawDateControl += new global::NorvoZo.ServerVisualisation.DrawDateControlEventHandler(
 		        this.OnDrawDateControl);
-			this.textViewGenerator.RemoveDateControl += new global::System.EventHandler(OnRemoveDateControl);
+			this.textViewGenerator.RemoveDateControl += new global::System.EventHandler(this.OnDatePickerClosed);
 			this.textViewGenerator.TextFrameActivated += new global::NorvoZo.TextFrameEventHandler(
 		        this.OnTextFrameActivated2);
 			this.textViewGenerator.TextFrameDeactivated += new global::NorvoZo.TextFrameEventHandler(

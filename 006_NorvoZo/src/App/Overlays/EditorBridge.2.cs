@@ -26,7 +26,7 @@ namespace App.Overlays
     using Dialogs;
     using DialogViewers;
     using Frames;
-    using SidebarModel;
+    using ᜅ;
     using Image = NorvoZo.Image;
     using JsonConvert = NorvoZo.Web.Server.Json.JsonConvert;
     using Keys = System.Windows.Forms.Keys;

@@ -448,7 +448,7 @@ namespace App.Overlays
 
         void OnRibbonTabPropertyRequested(object sender, SideBarCancelEventArgs e)
         {
-            HandleSideBarClosing(e.SideBar, e.AllowClose);
+            SetSideBarState(e.SideBar, e.AllowClose);
         }
 
         void OnLanguageDetectionChanged(object sender, GenericEventArgs<bool> e)
@@ -476,7 +476,7 @@ namespace App.Overlays
 
         void OnOverlayControlMessage(object sender, NamedValueEventArgs e)
         {
-            ProcessNamedValue(e.Key, e.Value);
+            ShowMessageBox(e.Key, e.Value);
         }
 
         void OnDocumentPermissionsChanged(object sender, DocumentPermissionInfo e)
@@ -1014,7 +1014,7 @@ namespace App.Overlays
 
             // update the date field navigator
             if (dateField != null)
-                UpdateDateFieldNavigator();
+                RefreshFieldNavigator();
         }
 
         /// <summary>
@@ -1028,7 +1028,7 @@ namespace App.Overlays
             {
                 case OverlayControlType.ComboBox:
 
-                    ProcessInputControlEvent((InputControlEventType)eventType, control as ComboBoxOverlay, eventData);
+                    ProcessComboBoxEvent((InputControlEventType)eventType, control as ComboBoxOverlay, eventData);
                     break;
 
                 case OverlayControlType.DatePicker:

@@ -356,20 +356,20 @@ namespace App.Overlays
         {
             // Param1 holds the sub-command; unknown values fall through both switches and get no
             // response.
-            CommandType state = (CommandType) command.Param1;
+            SelectionCommand state = (SelectionCommand) command.Param1;
 
             switch (state)
             {
-                case CommandType.GetSelection:
+                case SelectionCommand.GetStartAndLength:
                     ProcessGetSelection(command);
                     break;
-                case CommandType.SetSelection:
+                case SelectionCommand.SetStartAndLength:
                     ProcessSetSelection(command);
                     break;
-                case CommandType.Load:
+                case SelectionCommand.Load:
                     ProcessLoad(command);
                     break;
-                case CommandType.Save:
+                case SelectionCommand.Save:
                     ProcessSave(command);
                     break;
             }
@@ -377,9 +377,9 @@ namespace App.Overlays
             // view is reactivated; GetSelection leaves the activation state alone.
             switch (state)
             {
-                case CommandType.SetSelection:
-                case CommandType.Load:
-                case CommandType.Save:
+                case SelectionCommand.SetStartAndLength:
+                case SelectionCommand.Load:
+                case SelectionCommand.Save:
                     NotifyComponentActivated();
                     ViewActivation = ActivationState.Active;
                     break;
@@ -401,7 +401,7 @@ namespace App.Overlays
             Dictionary<string, object> requestObject =
                     (Dictionary<string, object>) m_jsSerializer.DeserializeObject(responseData);
 
-            RangeResponse<CommandType, int, int> result;
+            RangeResponse<SelectionCommand, int, int> result;
 
             try
             {
@@ -438,7 +438,7 @@ namespace App.Overlays
 
             // A response is always sent, even on error, so the client waiting on Param3 gets a
             // reply.
-            result = new RangeResponse<CommandType, int, int>(CommandType.GetSelection, startSelection, lengthSelection);
+            result = new RangeResponse<SelectionCommand, int, int>(SelectionCommand.GetStartAndLength, startSelection, lengthSelection);
 
             SendCommandResponse(command.Command, result, err, command.Param3);
         }
@@ -459,7 +459,7 @@ namespace App.Overlays
 
             Dictionary<string, object> requestObject =
                     (Dictionary<string, object>) m_jsSerializer.DeserializeObject(responseData);
-            CommandResponse<CommandType> result;
+            CommandResponse<SelectionCommand> result;
 
             try
             {
@@ -492,7 +492,7 @@ namespace App.Overlays
                 err = ex.Message;
             }
 
-            result = new CommandResponse<CommandType>(CommandType.SetSelection);
+            result = new CommandResponse<SelectionCommand>(SelectionCommand.SetStartAndLength);
 
             SendCommandResponse(command.Command, result, err, command.Param3);
         }
@@ -520,7 +520,7 @@ namespace App.Overlays
         private void LoadTextPartDocument(byte[] data, StreamType streamType, int responseID, ServerCommand serverCommand)
         {
             string err = "";
-            CommandResponse<CommandType> result;
+            CommandResponse<SelectionCommand> result;
 
             // Unknown stream types are rejected before any JSON is parsed, and the error is still
             // sent back as a response.
@@ -553,7 +553,7 @@ namespace App.Overlays
                 }
             }
 
-            result = new CommandResponse<CommandType>(CommandType.Load);
+            result = new CommandResponse<SelectionCommand>(SelectionCommand.Load);
 
             SendCommandResponse(serverCommand, result, err, responseID);
         }
@@ -571,8 +571,8 @@ namespace App.Overlays
             string err;
             string responseData = GetSerializedDocument(command.Data, streamType, out err);
 
-            StreamResponse<CommandType, string, StreamType> result;
-            result = new StreamResponse<CommandType, string, StreamType>(CommandType.Save, responseData, streamType);
+            StreamResponse<SelectionCommand, string, StreamType> result;
+            result = new StreamResponse<SelectionCommand, string, StreamType>(SelectionCommand.Save, responseData, streamType);
 
             SendCommandResponse(command.Command, result, err, command.Param3);
         }

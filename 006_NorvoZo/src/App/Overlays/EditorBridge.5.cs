@@ -33,7 +33,7 @@ namespace App.Overlays
             SubTextPart foundSubTextPart = null;
             bool success = false;
             string errorMessage;
-            IFormattedText formattedText = GetTextPartByTypeAndIndex(textPartType, textPartIndex);
+            IFormattedText formattedText = GetTextPart(textPartType, textPartIndex);
 
             // When the text part cannot be resolved, the method throws instead of answering, so
             // the client gets no RemoveItem response for this request.
@@ -149,7 +149,7 @@ namespace App.Overlays
                 // RemoveSubTextPart.
                 simpleSubTextPart = new SimpleSubTextPart((Dictionary<string, object>) dict["subTextPart"]);
 
-                IFormattedText part = GetTextPartByTypeAndIndex(simpleSubTextPart.TextPartType, simpleSubTextPart.TextPartIndex);
+                IFormattedText part = GetTextPart(simpleSubTextPart.TextPartType, simpleSubTextPart.TextPartIndex);
 
                 // A missing text part is only reported to the client console with the message text
                 // of IndexOutOfRangeException; nothing is thrown.
@@ -219,7 +219,7 @@ namespace App.Overlays
 		void HandleKeepFlagChanged(object sender, GenericEventArgs<bool> e)
 		{
 			SetSpellChecking(e.Value);
-			UpdateSpellCheckingState();
+			UpdateProofingButtons();
 		}
 
 		void HandleViewFlagChanged(object sender, GenericEventArgs<bool> e)

@@ -9,6 +9,7 @@ using NorvoZo.ServerVisualisation;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Adapters;
+using NorvoZo.Web.Server.Process.Commands;
 
 namespace App.Overlays
 {
@@ -641,7 +642,7 @@ namespace App.Overlays
             // If parsing fails, tp stays Body and subIndex stays -1, and these values are passed
             // on to the lookup.
             bool success = TryParseTextPartInfo(message.Data, out tp, out subIndex);
-            var txTextPart = GetTextPartByType(tp, subIndex);
+            var txTextPart = GetTextPart(tp, subIndex);
 
             if (txTextPart == null)
                 throw new IndexOutOfRangeException();
@@ -723,7 +724,7 @@ namespace App.Overlays
             TextPartKind tp;
             int subIndex;
             bool success = TryParseTextPartInfo(message.Data, out tp, out subIndex);
-            var txTextPart = GetTextPartByType(tp, subIndex);
+            var txTextPart = GetTextPart(tp, subIndex);
             if (txTextPart == null)
                 throw new IndexOutOfRangeException();
 
@@ -982,7 +983,7 @@ namespace App.Overlays
             textPart = null;
             // A null result means the text part type or index does not exist in the current
             // document.
-            textPart = GetTextPartByType(field.TextPartType, field.TextPartIndex);
+            textPart = GetTextPart(field.TextPartType, field.TextPartIndex);
             
             if (textPart == null)
             {

@@ -172,7 +172,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.GetDocumentTargets:
-                    GetDocumentTargets();
+                    ProcessGetDocumentTargetsCommand();
                     break;
 
                 case ServerCommand.InsertItem:
@@ -231,11 +231,11 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.ShowDialog:
-                    ShowDialog((DialogCategory)clientCommand.Param1, clientCommand.Param2, clientCommand.Param3);
+                    ShowDialogByCategory((DialogCategory)clientCommand.Param1, clientCommand.Param2, clientCommand.Param3);
                     break;
 
                 case ServerCommand.CloseDialog:
-                    CloseDialog(clientCommand.Param1);
+                    CloseActiveDialogToDepth(clientCommand.Param1);
                     break;
 
                 case ServerCommand.EditDataRelations:
@@ -252,7 +252,7 @@ namespace App.Overlays
 
                 case ServerCommand.ContextMenuItemClicked:
                     string itemID = System.Text.Encoding.UTF8.GetString(clientCommand.Data);
-                    HandleContextMenuItemClicked(itemID);
+                    ExecuteContextMenuItem(itemID);
                     break;
 
                 case ServerCommand.SaveDocumentFile:
@@ -274,7 +274,7 @@ namespace App.Overlays
 
                 case ServerCommand.Selection:
                 case ServerCommand.ClientSelection:
-                    TextSelection(clientCommand);
+                    ProcessTextCommand(clientCommand);
                     break;
 
                 case ServerCommand.BackColor:
@@ -320,7 +320,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.PermissionsAddUserDialogCommand:
-                    this.HandlePermissionsAddUserDialogCommand((PermissionsAddUserDialogCommand)clientCommand.Param1, clientCommand.Data);
+                    this.ProcessPermissionsAddUserDialogCommand((PermissionsAddUserDialogCommand)clientCommand.Param1, clientCommand.Data);
                     break;
 
                 case ServerCommand.ContextMenusEnabled:
@@ -371,7 +371,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.ResetContents:
-                    this.ResetContents();
+                    this.ResetDocument();
                     break;
 
                 case ServerCommand.EnableLoadWaitDialog:
@@ -422,7 +422,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.ClientSubTextPart:
-                    this.GetSubTextPartFromClient(clientCommand);
+                    this.ProcessSubTextPartCommand(clientCommand);
                     break;
 
                 case ServerCommand.SpellCheck:
@@ -520,7 +520,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.ShowSideBar:
-                    this.ShowSideBar((SideBarType)clientCommand.Param1, clientCommand.Param2 != 0);
+                    this.SetSideBarState((SideBarType)clientCommand.Param1, clientCommand.Param2 != 0);
                     break;
 
                 case ServerCommand.OverlayControlCommand:
@@ -552,7 +552,7 @@ namespace App.Overlays
 
                 case ServerCommand.ClientInformation:
                     string clientInfoJson = System.Text.Encoding.UTF8.GetString(clientCommand.Data);
-                    this.SetClientInformation(clientInfoJson);
+                    this.ProcessClientInformationCommand(clientInfoJson);
                     break;
 
                 case ServerCommand.Save:
@@ -571,7 +571,7 @@ namespace App.Overlays
                     break;
                     
                 case ServerCommand.SidebarClosed:
-                    this.HandleSidebarClosed((SideBarType)clientCommand.Param1);
+                    this.ShowSideBar((SideBarType)clientCommand.Param1);
                     break;
 
                 case ServerCommand.FieldNavigatorEvent:
@@ -591,7 +591,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.Pong:
-                    this.ResetPingPongContext(clientCommand.Param1);
+                    this.ForwardViewerPong(clientCommand.Param1);
                     break;
 
                 case ServerCommand.FinalizeRibbon:

@@ -633,7 +633,7 @@ namespace App.Overlays {
             // comment editor.
             this.ViewActivation = NorvoZo.ServerVisualisation.ActivationState.Client;
 
-            RefreshCommands();
+            RefreshStatus();
             comment.EditComment();
         }
         private void HandleCommentClicked(CommentEventArgs args) {
@@ -652,7 +652,7 @@ namespace App.Overlays {
 
             this.ViewActivation = NorvoZo.ServerVisualisation.ActivationState.Client;
 
-            RefreshCommands();
+            RefreshStatus();
             comment.ScrollTo();
         }
 

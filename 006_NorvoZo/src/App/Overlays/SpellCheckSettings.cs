@@ -310,6 +310,8 @@ namespace App.Overlays
         /// The checker is stored even when null, which unbinds it; pending changes are pushed to a
         /// non-null checker and any exception is swallowed.
         /// </summary>
+        internal void ᜁ(SpellChecker sc) => BindChecker(sc);
+
         internal void BindChecker(SpellChecker sc)
         {
             checker = sc;

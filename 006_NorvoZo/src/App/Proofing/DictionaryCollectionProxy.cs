@@ -58,6 +58,8 @@ namespace App.Proofing
         /// </summary>
         public void RemoveDictionary(DictionaryProxy p_dictionary) => s_miRemove.Invoke(Instance, new object[] { p_dictionary.Instance });
 
+        public void Remove(DictionaryProxy p_dictionary) => RemoveDictionary(p_dictionary);
+        public int Add(DictionaryProxy p_dictionary) => AddDictionary(p_dictionary);
         public int AddDictionary(DictionaryProxy p_dictionary) => (int)s_miAdd.Invoke(Instance, new object[] { p_dictionary.Instance });
 
         /// <summary>

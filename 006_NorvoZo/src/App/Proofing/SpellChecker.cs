@@ -41,8 +41,7 @@ namespace App.Proofing
         }
 
         /// <summary>
-        /// Bit flags passed unchanged to the reflected IgnoreCase property; the value 0x10 is not
-        /// used here.
+        /// Bit flags passed unchanged to the reflected IgnoreCase property.
         /// </summary>
         public enum IgnoreCaseFlags
         {
@@ -50,6 +49,7 @@ namespace App.Proofing
             Lower = 2,
             Capitalized = 4,
             Mixed = 8,
+            Title = 0x10,
             Digit = 0x20,
             Symbol = 0x40
         }

@@ -41,6 +41,7 @@ namespace App.Proofing
         /// <summary>
         /// Returns whatever the wrapped Add returns, cast to int. The argument must be non-null.
         /// </summary>
+        public int Add(SynonymListProxy p_synonymList) => AddSynonymList(p_synonymList);
         public int AddSynonymList(SynonymListProxy p_synonymList) => (int)s_miAdd.Invoke(Instance, new object[] { p_synonymList.Instance });
 
         protected override System.Collections.Generic.IEnumerator<SynonymListProxy> GetEnumerator() => new SynonymListCollectionProxy.SynonymListEnumerator((this.Instance as IEnumerable).GetEnumerator());

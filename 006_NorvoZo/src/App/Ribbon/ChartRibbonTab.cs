@@ -242,7 +242,7 @@ namespace App.Ribbon
 
         #endregion
 
-        public ChartRibbonTab(Dictionary<string, object> args, RibbonHost control, int? actionID)
+        public ChartRibbonTab(Dictionary<string, object> args, App.Overlays.EditorBridge control, int? actionID)
             :base(args, control, actionID)
         {
             // Without a obtezo no chart can ever be selected, so no handlers are wired and

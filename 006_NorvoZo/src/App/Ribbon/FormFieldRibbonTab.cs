@@ -406,6 +406,9 @@ namespace App.Ribbon
             this.UpdateValidationControls(m_txWrapper.TextViewGenerator.IsFormFieldValidationEnabled);
 		}
 
+		/// <summary>Shows the props of the form field at the input position again.</summary>
+		internal void Refresh() => OnTextPartActivated(this, EventArgs.Empty);
+
 		private void OnTextPartActivated(object a, EventArgs b)
 		{
 			ClearFormField(); //Clear field references

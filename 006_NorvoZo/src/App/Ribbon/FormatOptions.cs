@@ -19,7 +19,7 @@ namespace App.Ribbon
         internal int[] Offsets;
         internal int Level;
         internal Point Location;
-        internal Frames.FrameKind Source;
+        internal NorvoZo.FrameKind Source;
         /// <summary>
         /// This holds a floating-point position alongside the integer Location. Nothing here keeps
         /// the two in step.

@@ -193,13 +193,15 @@ namespace App.Ribbon
         /// <summary>
         /// The constructor.
         /// </summary>
-        public FrameRibbonTab(Dictionary<string, object> tabs, RibbonHost commandSender, int? documentId)
+        public FrameRibbonTab(Dictionary<string, object> tabs, App.Overlays.EditorBridge commandSender, int? documentId)
             : base(tabs, commandSender, documentId)
         {
         }
 
 
         internal static readonly Color accentColor = Color.FromArgb(255, 91, 155, 213);
+        /// <summary>The fill color a shape without fill reports.</summary>
+        internal static readonly Color Transparent2 = Color.White;
 
         private readonly List<TXDrawingControl> subscribedDrawingControls = new List<TXDrawingControl>();
 

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using App.Overlays;
-using Dialogs2;
+using ClientDialogs;
 
 namespace App.Ribbon
 {
@@ -129,7 +129,7 @@ namespace App.Ribbon
             };
             this.menuInsertImage_Source_Server.Selected += (a, b) =>
             {
-                this.m_txWrapper.OpenLoadImageFileDialog(FileType.Image);
+                this.m_txWrapper.ShowOpenFileDialog(FileType.Image);
             };
             this.menuItemNewDrawingCanvas.Selected += (a, b) =>
             {

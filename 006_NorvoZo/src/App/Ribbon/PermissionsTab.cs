@@ -69,7 +69,7 @@ namespace App.Ribbon
 		private bool allUsers = true;
 		private string[] userscol = new string[0];
 		public PermissionsTab(
-			Dictionary<string, object> configuration, RibbonHost resources, int? context)
+			Dictionary<string, object> configuration, App.Overlays.EditorBridge resources, int? context)
 			: base(configuration, resources, context) { }
 
 		public string[] SortedUserNames {

@@ -105,6 +105,12 @@ namespace App.Ribbon
 		}
 
 		/// <summary>
+		/// Sets if a toggle button is toggled (checked).
+		/// </summary>
+		public bool IsChecked { set { IsToggled = value; } }
+		public bool Checked { set { IsToggled = value; } }
+
+		/// <summary>
 		/// Returns or sets the overlay color.
 		/// </summary>
 		public Color? OverlayColor

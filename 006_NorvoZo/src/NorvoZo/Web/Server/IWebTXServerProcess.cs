@@ -20,6 +20,10 @@ namespace NorvoZo.Web.Server {
     [System.Reflection.Obfuscation(Exclude = true)]
     internal enum ClipboardFormatButton {
         /// <summary>
+        /// The plain paste button: pastes in the default format.
+        /// </summary>
+        Paste = 0,
+        /// <summary>
         /// Copy content to or paste from the clipboard formatted.
         /// </summary>
         FormattedText = 1,
@@ -73,7 +77,8 @@ namespace NorvoZo.Web.Server {
         /// <summary>
         /// TrackChangesView
         /// </summary>
-        TrackChangesView = 5
+        TrackChangesView = 5,
+        ObteZo = TextView
     }
 
     /// <summary>
@@ -680,7 +685,11 @@ namespace NorvoZo.Web.Server {
         /// This is the highest value. The enumeration has far fewer members than 999, so the
         /// largest value cannot serve as a member count or an array length.
         /// </summary>
-        SelectionHTMLContent = 999
+        SelectionHTMLContent = 999,
+        // The names the worker's queueing and sending use for the text, HTML and tile commands.
+        GetText = Selection,
+        GetHTML = SelectionHTMLContent,
+        ImageTile = Scroll
     }
 
     /// <summary>

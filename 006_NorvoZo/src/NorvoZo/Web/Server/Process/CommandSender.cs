@@ -12,7 +12,6 @@ using MemberInfoConverters;
 using NorvoZo.Web.Server.Process.Commands;
 using NorvoZo.Web.Server.Json;
 using System.Text;
-using NorvoZo.Windows.Threading;
 
 namespace NorvoZo.Web.Server.Process
 {

@@ -10,6 +10,9 @@ namespace NorvoZo.Web.Server.Process
 		Svg,
 		Icon,
 		Bmp,
-		Gif
+		Gif,
+		Emf,
+		Tiff,
+		Wmf
 	}
 }

@@ -195,7 +195,7 @@ namespace NorvoZo.Web.Server.Process
 		{
 			Dictionary<string, object> create = PrepareForSerialization();
 
-			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlCommandType.Create, create);
+			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlMessage.Create, create);
 
 			// Set only after the Create command is sent, so property changes made while preparing
 			// the payload are not sent as separate state commands before the control exists.
@@ -241,12 +241,12 @@ namespace NorvoZo.Web.Server.Process
 		/// </summary>
 		public void Remove()
 		{
-			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlCommandType.Remove, new { Name });
+			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlMessage.Remove, new { Name });
 		}
 
 		public void Focus()
 		{
-			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlCommandType.Focus, new { Name });
+			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlMessage.Focus, new { Name });
 
 		}
 
@@ -265,7 +265,7 @@ namespace NorvoZo.Web.Server.Process
 				value
 			};
 
-			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlCommandType.State, controlArgs);
+			m_commandSender.SendCommand(ServerCommand.OverlayControlCommand, (int)OverlayControlMessage.State, controlArgs);
 		}
 
 		public event EventHandler<TextHolder> Change;

@@ -562,7 +562,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public void ResetContents()
 		{
-			m_txWrapper.ResetContents();
+			m_txWrapper.ResetDocument();
 		}
 
 		public void Redo()
