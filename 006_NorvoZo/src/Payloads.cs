@@ -483,6 +483,18 @@ internal sealed class ControlEvent<TEventName, TSource, TArgs>
     public TArgs args { get; }
 }
 
+internal sealed class DialogRequest<TDetails, TValues>
+{
+    public DialogRequest(TDetails details, TValues values)
+    {
+        this.details = details;
+        this.values = values;
+    }
+
+    public TDetails details { get; }
+    public TValues values { get; }
+}
+
 internal sealed class DialogRequest2<TImage, TCaption, TTileSize>
 {
     public DialogRequest2(TImage image, TCaption caption, TTileSize tileSize)

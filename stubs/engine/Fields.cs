@@ -335,15 +335,15 @@ namespace NorvoZo
         }
 
         /// <summary>
-        /// The field shows the date in DateFormat.
+        /// The field shows the date in DateFormat; null: no date, an empty field.
         /// </summary>
-        public DateTime Date
+        public DateTime? Date
         {
-            get { return m_values.Get<DateTime>(); }
+            get { return m_values.Get<DateTime?>(); }
             set
             {
                 m_values.Set(value);
-                Text = value.ToString(DateFormat);
+                Text = value.HasValue ? value.Value.ToString(DateFormat) : string.Empty;
             }
         }
 

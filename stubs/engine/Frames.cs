@@ -63,9 +63,18 @@ namespace NorvoZo
             get { return (ᜀ.ᝃ)(0x0100 | (int)m_kind); }
         }
 
+        /// <summary>
+        /// The id the core gave the frame. The core keys its objects by it, so another id is
+        /// refused.
+        /// </summary>
         public int ID
         {
             get { return wa; }
+            set
+            {
+                if (value != wa)
+                    throw new InvalidOperationException("The frame's id is given by the document and can't be changed.");
+            }
         }
 
         public string Name

@@ -368,6 +368,8 @@ namespace NorvoZo
             if (commentedText.m_tx != null)
                 return AddResult.UnknownError;
             CommentedText replied = commentedText.RepliedComment;
+            if (commentedText.m_hasRange)
+                return m_tx.AddItemRange(commentedText, commentedText.m_rangeStart, commentedText.m_rangeLength) ? AddResult.Success : AddResult.UnknownError;
             if (replied != null)
                 return m_tx.AddItemRange(commentedText, replied.Start - 1, replied.Length) ? AddResult.Success : AddResult.UnknownError;
             if (m_tx.SelLength == 0)

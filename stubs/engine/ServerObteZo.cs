@@ -5,11 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 
 namespace NorvoZo
 {
-    public partial class ServerObteZo : IDisposable
+    public partial class ServerObteZo : IDisposable, IFormattedText
     {
         private readonly ObteZoCore m_core = new ObteZoCore();
         private readonly UndoList m_undo;
@@ -269,12 +270,22 @@ namespace NorvoZo
         /// <summary>Adds a document at the end of the contents.</summary>
         public void Append(byte[] data, BinaryStreamType streamType, AppendSettings settings)
         {
-            AppendText(ObteZoCore.ReadBytes(data, (StreamType)streamType, null));
+            Append(data, streamType, null, settings);
         }
 
         public void Append(string text, StringStreamType streamType, AppendSettings settings)
         {
-            AppendText(ObteZoCore.ReadString(text, (StreamType)streamType, null));
+            Append(text, streamType, null, settings);
+        }
+
+        public void Append(byte[] data, BinaryStreamType streamType, LoadSettings loadSettings, AppendSettings settings)
+        {
+            AppendText(ObteZoCore.ReadBytes(data, (StreamType)streamType, loadSettings));
+        }
+
+        public void Append(string text, StringStreamType streamType, LoadSettings loadSettings, AppendSettings settings)
+        {
+            AppendText(ObteZoCore.ReadString(text, (StreamType)streamType, loadSettings));
         }
 
         private void AppendText(string text)
@@ -419,5 +430,255 @@ namespace NorvoZo
                 m_current = Snapshot(null);
             }
         }
+    }
+
+    /// <summary>
+    /// The document's objects, formats and settings, as the document core holds them, and the
+    /// events of the control. The stand-in raises the change events of the text; the events of
+    /// objects it does not track are never raised.
+    /// </summary>
+    public partial class ServerObteZo
+    {
+        private DocumentPermissions m_documentPermissions;
+        private DocumentSettings m_documentSettings;
+        private FontSettings m_fontSettings;
+        private TextPartCollection m_textParts;
+
+        public event DataVisualization.BarcodeEventHandler BarcodeCreated;
+        public event DataVisualization.BarcodeEventHandler BarcodeDeleted;
+        public event DataVisualization.BarcodeEventHandler BarcodeDeselected;
+        public event DataVisualization.BarcodeEventHandler BarcodeSelected;
+        public event CannotTrackChangeEventHandler CannotTrackChange;
+        public event EventHandler CharFormatChanged;
+        public event DataVisualization.ChartEventHandler ChartCreated;
+        public event DataVisualization.ChartEventHandler ChartDeleted;
+        public event DataVisualization.ChartEventHandler ChartDeselected;
+        public event DataVisualization.ChartEventHandler ChartSelected;
+        public event CommentEventHandler CommentChanged;
+        public event CommentEventHandler CommentCreated;
+        public event CommentEventHandler CommentDeleted;
+        public event CommentEventHandler CommentStateChanged;
+        public event CommentEventHandler CommentedTextEntered;
+        public event CommentEventHandler CommentedTextLeft;
+        public event DocumentLinkEventHandler DocumentLinkClicked;
+        public event DataVisualization.DrawingEventHandler DrawingActivated;
+        public event DataVisualization.DrawingEventHandler DrawingCreated;
+        public event DataVisualization.DrawingEventHandler DrawingDeactivated;
+        public event DataVisualization.DrawingEventHandler DrawingDeleted;
+        public event DataVisualization.DrawingEventHandler DrawingDeselected;
+        public event DataVisualization.DrawingEventHandler DrawingSelected;
+        public event EditableRegionEventHandler EditableRegionCreated;
+        public event EditableRegionEventHandler EditableRegionDeleted;
+        public event EditableRegionEventHandler EditableRegionEntered;
+        public event EditableRegionEventHandler EditableRegionLeft;
+        public event FootnoteEventHandler FootnoteCreated;
+        public event FootnoteEventHandler FootnoteDeleted;
+        public event FootnoteEventHandler FootnoteReferenceMarkEntered;
+        public event FootnoteEventHandler FootnoteReferenceMarkLeft;
+        public event EventHandler FootnoteSectionActivated;
+        public event EventHandler FootnoteSectionDeactivated;
+        public event CheckFormFieldEventHandler FormFieldCheckChanged;
+        public event DateFormFieldEventHandler FormFieldDateChanged;
+        public event SelectionFormFieldEventHandler FormFieldSelectionChanged;
+        public event FormFieldEventHandler FormFieldSettingsChanged;
+        public event TextFormFieldEventHandler FormFieldTextChanged;
+        public event EventHandler FormattingStyleChanged;
+        public event EventHandler FormattingStyleListChanged;
+        public event FrameEventHandler FrameDeselected;
+        public event FrameEventHandler FrameMoved;
+        public event FrameEventHandler FrameSelected;
+        public event FrameEventHandler FrameSized;
+        public event HeaderFooterEventHandler HeaderFooterActivated;
+        public event HeaderFooterEventHandler HeaderFooterDeactivated;
+        public event HypertextLinkEventHandler HypertextLinkClicked;
+        public event HyphenateWordEventHandler HyphenateWord;
+        public event ImageEventHandler ImageCreated;
+        public event ImageEventHandler ImageDeleted;
+        public event ImageEventHandler ImageDeselected;
+        public event ImageEventHandler ImageSelected;
+        public event EventHandler InputParagraphChanged;
+        public event EventHandler MainTextActivated;
+        public event EventHandler ParagraphFormatChanged;
+        public event SignatureFieldEventHandler SignatureFieldCreated;
+        public event SignatureFieldEventHandler SignatureFieldDeleted;
+        public event SignatureFieldEventHandler SignatureFieldDeselected;
+        public event SignatureFieldEventHandler SignatureFieldSelected;
+        public event SpellCheckTextEventHandler SpellCheckText;
+        public event SubTextPartEventHandler SubTextPartClicked;
+        public event SubTextPartEventHandler SubTextPartCreated;
+        public event SubTextPartEventHandler SubTextPartDeleted;
+        public event SubTextPartEventHandler SubTextPartDoubleClicked;
+        public event SubTextPartEventHandler SubTextPartEntered;
+        public event SubTextPartEventHandler SubTextPartLeft;
+        public event TableEventHandler TableCreated;
+        public event TableEventHandler TableDeleted;
+        public event TableOfContentsEventHandler TableOfContentsCreated;
+        public event TableOfContentsEventHandler TableOfContentsDeleted;
+        public event TableOfContentsEventHandler TableOfContentsEntered;
+        public event TableOfContentsEventHandler TableOfContentsLeft;
+        public event TextFieldEventHandler TextFieldClicked;
+        public event TextFieldEventHandler TextFieldCreated;
+        public event TextFieldEventHandler TextFieldDeleted;
+        public event TextFieldEventHandler TextFieldEntered;
+        public event TextFieldEventHandler TextFieldLeft;
+        public event TextFrameEventHandler TextFrameActivated;
+        public event TextFrameEventHandler TextFrameCreated;
+        public event TextFrameEventHandler TextFrameDeactivated;
+        public event TextFrameEventHandler TextFrameDeleted;
+        public event TextFrameEventHandler TextFrameDeselected;
+        public event TextFrameEventHandler TextFrameSelected;
+        public event TrackedChangeEventHandler TrackedChangeChanged;
+        public event TrackedChangeEventHandler TrackedChangeCreated;
+        public event TrackedChangeEventHandler TrackedChangeDeleted;
+        public event TrackedChangeEventHandler TrackedChangeStateChanged;
+
+        public Selection Selection
+        {
+            get { return m_core.Selection; }
+            set { m_core.Selection = value; }
+        }
+
+        public InputPosition InputPosition
+        {
+            get { return m_core.InputPosition; }
+            set { m_core.InputPosition = value; }
+        }
+
+        public InputFormat InputFormat => m_core.InputFormat;
+        public ParagraphFormat ParagraphFormat => Selection.ParagraphFormat;
+        public ListFormat ListFormat => Selection.ListFormat;
+
+        public ParagraphCollection Paragraphs => m_core.ParagraphCollection;
+        public LineCollection Lines => m_core.Lines;
+        public TextCharCollection TextChars => m_core.TextChars;
+        public TableCollection Tables => m_core.Tables;
+        public ImageCollection Images => m_core.Images;
+        public FrameCollection Frames => m_core.Frames;
+        public DataVisualization.BarcodeCollection Barcodes => m_core.Barcodes;
+        public DataVisualization.ChartCollection Charts => m_core.Charts;
+        public DataVisualization.DrawingCollection Drawings => m_core.Drawings;
+        public TextFrameCollection TextFrames => m_core.TextFrames;
+        public TextFieldCollection TextFields => m_core.TextFields;
+        public ApplicationFieldCollection ApplicationFields => m_core.ApplicationFields;
+        public FormFieldCollection FormFields => m_core.FormFields;
+        public HypertextLinkCollection HypertextLinks => m_core.HypertextLinks;
+        public DocumentLinkCollection DocumentLinks => m_core.DocumentLinks;
+        public DocumentTargetCollection DocumentTargets => m_core.DocumentTargets;
+        public SubTextPartCollection SubTextParts => m_core.SubTextParts;
+        public CommentCollection Comments => m_core.Comments;
+        public TrackedChangeCollection TrackedChanges => m_core.TrackedChanges;
+        public EditableRegionCollection EditableRegions => m_core.EditableRegions;
+        public TableOfContentsCollection TablesOfContents => m_core.TablesOfContents;
+        public MisspelledWordCollection MisspelledWords => m_core.MisspelledWords;
+        public FootnoteCollection Footnotes => m_core.Footnotes;
+        public SectionCollection Sections => m_core.SectionCollection;
+        public ParagraphStyleCollection ParagraphStyles => m_core.ParagraphStyles;
+        public InlineStyleCollection InlineStyles => m_core.InlineStyles;
+        public SignatureFieldCollection SignatureFields => new SignatureFieldCollection(m_core);
+
+        /// <summary>The headers and footers of the section with the input position.</summary>
+        public HeaderFooterCollection HeadersAndFooters => m_core.SectionAt(m_core.SelStart).HeadersAndFooters;
+
+        /// <summary>The main text, the headers and footers and the text frames of the document.</summary>
+        public TextPartCollection TextParts => m_textParts ?? (m_textParts = new TextPartCollection(this));
+
+        public TextField[] GetTextFields(TextFieldType textFieldType) => m_core.GetTextFields(textFieldType);
+
+        public int Find(string text, int start, FindOptions options) => m_core.Find(text, start, options);
+
+        public PageCollection GetPages() => m_core.Pages;
+
+        /// <summary>The number of pages.</summary>
+        public int Pages => m_core.Pages.Count;
+
+        /// <summary>Page margins in hundredths of an inch.</summary>
+        public PageMargins PageMargins
+        {
+            get { return m_core.PageMargins; }
+            set { m_core.PageMargins = value; m_core.OnChanged(); }
+        }
+
+        /// <summary>The page size in hundredths of an inch.</summary>
+        public PageSize PageSize => new PageSize(m_core.PageSize.Width, m_core.PageSize.Height);
+
+        public bool Landscape
+        {
+            get { return m_core.PageSize.Width > m_core.PageSize.Height; }
+            set
+            {
+                if (value != Landscape)
+                {
+                    m_core.PageSize = new Size(m_core.PageSize.Height, m_core.PageSize.Width);
+                    m_core.OnChanged();
+                }
+            }
+        }
+
+        public DocumentPermissions DocumentPermissions => m_documentPermissions ?? (m_documentPermissions = new DocumentPermissions());
+        public DocumentSettings DocumentSettings => m_documentSettings ?? (m_documentSettings = new DocumentSettings());
+        public FontSettings FontSettings => m_fontSettings ?? (m_fontSettings = new FontSettings());
+
+        /// <summary>The font families the document can use.</summary>
+        public string[] GetSupportedFonts()
+        {
+            return FontFamily.Families.Select(f => f.Name).ToArray();
+        }
+
+        /// <summary>The paper sizes of the formatting printer: the usual ones.</summary>
+        public PaperSize[] GetSupportedPaperSizes()
+        {
+            return new[]
+            {
+                new PaperSize("Letter", 850, 1100), new PaperSize("Legal", 850, 1400),
+                new PaperSize("A4", 827, 1169), new PaperSize("A5", 583, 827)
+            };
+        }
+
+        /// <summary>The formats the clipboard holds: plain text after a copy.</summary>
+        public ClipboardFormat[] GetClipboardFormats()
+        {
+            return string.IsNullOrEmpty(s_clipboard) ? new ClipboardFormat[0] : new[] { ClipboardFormat.Text, ClipboardFormat.TextFormat };
+        }
+
+        public void Paste(ClipboardFormat format)
+        {
+            Paste();
+        }
+
+        public VersionInfo GetVersionInfo() => new VersionInfo();
+
+        public string FormattingPrinter { get; set; }
+        public object SpellChecker { get; set; }
+        public bool IsSpellCheckingEnabled { get; set; }
+        public bool IsHyphenationEnabled { get; set; }
+        public bool IsLanguageDetectionEnabled { get; set; }
+        public bool IsFormulaCalculationEnabled { get; set; }
+        public FormulaReferenceStyle FormulaReferenceStyle { get; set; }
+        public bool IsFormFieldValidationEnabled { get; set; }
+        public bool IsTrackChangesEnabled { get; set; }
+        public HighlightMode CommentHighlightMode { get; set; }
+        public HighlightMode EditableRegionHighlightMode { get; set; }
+        public PermanentControlChar PermanentControlChars { get; set; }
+        public MeasuringUnit PageUnit { get; set; }
+        public string[] UserNames { get; set; }
+
+        public Color BackColor
+        {
+            get { return m_core.BackColor; }
+            set { m_core.BackColor = value; m_core.OnChanged(); }
+        }
+
+        public Color ForeColor { get { return Selection.ForeColor; } set { Selection.ForeColor = value; } }
+        public Color TextBackColor { get { return Selection.TextBackColor; } set { Selection.TextBackColor = value; } }
+        public int Baseline { get { return Selection.Baseline; } set { Selection.Baseline = value; } }
+        public FontUnderlineStyle FontUnderlineStyle { get { return Selection.Underline; } set { Selection.Underline = value; } }
+
+        /// <summary>Formatting and printing follow the edit mode and the document permissions.</summary>
+        public bool CanCharacterFormat => CanEdit && DocumentPermissions.AllowFormatting;
+        public bool CanParagraphFormat => CanEdit && DocumentPermissions.AllowFormatting;
+        public bool CanTableFormat => CanEdit && DocumentPermissions.AllowFormatting;
+        public bool CanDocumentFormat => CanEdit && DocumentPermissions.AllowFormatting;
+        public bool CanStyleFormat => CanEdit && DocumentPermissions.AllowFormattingStyles;
+        public bool CanPrint => DocumentPermissions.AllowPrinting;
     }
 }

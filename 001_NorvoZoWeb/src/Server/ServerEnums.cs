@@ -40,15 +40,6 @@ namespace NorvoZo.Web.Server
 		SectionContinuous = 4
 	}
 
-	internal enum ClipboardDataType
-	{
-		None = 0,
-		RTF = 1,
-		HTML = 2,
-		Plain = 3,
-		File = 4
-	}
-
 	[Obfuscation(Exclude = true)]
 	internal enum ClipboardFormatButton
 	{
@@ -135,21 +126,6 @@ namespace NorvoZo.Web.Server
 		NextIfField = 5
 	}
 
-	internal enum FormattingStyleProperty
-	{
-		Baseline = 0,
-		BaseStyle = 1,
-		Bold = 2,
-		FontName = 3,
-		FontSize = 4,
-		ForeColor = 5,
-		Italic = 6,
-		Name = 7,
-		Strikeout = 8,
-		TextBackColor = 9,
-		Underline = 10
-	}
-
 	[Obfuscation(Exclude = true)]
 	internal enum FrameEventType
 	{
@@ -218,11 +194,6 @@ namespace NorvoZo.Web.Server
 		InsertBookmarkDialog = 38,
 		DeleteBookmarksDialog = 39,
 		MergeBlockFilterAndSortDialog = 40
-	}
-
-	internal enum IFormattedTextProperty
-	{
-		Tables = 1
 	}
 
 	[Obfuscation(Exclude = true)]

@@ -403,17 +403,6 @@ namespace NorvoZo
         NoMessageBox = 8
     }
 
-    [Flags]
-    public enum DocumentPermissions
-    {
-        ReadOnly = 0,
-        AllowCopy = 0x01,
-        AllowPrinting = 0x02,
-        AllowFormatting = 0x04,
-        AllowFormattingStyles = 0x08,
-        AllowEditingFormFields = 0x10
-    }
-
     /// <summary>
     /// Stream formats; the values are those of NorvoZo.Web.StreamType.
     /// </summary>

@@ -150,7 +150,7 @@ namespace ClientDialogs
 
 			var dialogState = new
 			{
-				dataSource = m_dataSourceManager.GetValues(),
+				dataSource = NorvoZo.Web.Server.Process.Client.Dialogs.Extensions.GetValues(m_dataSourceManager),
 				manifold = new { chartName, chartAreaName, seriesName }
 			};
 

@@ -148,6 +148,12 @@ namespace NorvoZo.ServerVisualisation
             m_view.ZoomFactor = (int)Math.Floor(factor * 100);
         }
 
+        /// <summary>Sets the zoom in percent.</summary>
+        public void Zoom(int percent)
+        {
+            m_view.ZoomFactor = percent;
+        }
+
         public enum DialogBoxKind
         {
             Find,

@@ -18,6 +18,8 @@ using Dialogs;
 using ClientDialogs;
 
 using StreamType = NorvoZo.Web.StreamType;
+using BinaryStreamType = NorvoZo.BinaryStreamType;
+using StringStreamType = NorvoZo.StringStreamType;
 using FieldType = NorvoZo.Web.Server.FieldType;
 using ActivationState = NorvoZo.ServerVisualisation.ActivationState;
 

@@ -14,6 +14,7 @@ using NorvoZo.Web.Server.Process.Properties;
 using NorvoZo.Web.Server.Process.Viewers;
 
 using Frames;
+using HasUI = DialogViewers.HasUI;
 
 namespace App.Overlays
 {

@@ -546,12 +546,12 @@ namespace App.Overlays
 				if (!dataSet.AddDataRelation(op.RelationName, op.ParentTableName, op.ParentColumnName, op.ChildTableName, op.ChildColumnName))
 				{
 					// Relations that could not be added are collected and handed to
-					// AddIgnoredWords.
+					// AddDataRelations.
 					relations.Add(op);
 				}
 			}
 
-			AddIgnoredWords(relations);
+			AddDataRelations(relations);
 
 			// The data set is reloaded into the manager, which drops any master table saved for
 			// merge block selection.

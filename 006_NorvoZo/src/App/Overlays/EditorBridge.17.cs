@@ -574,7 +574,7 @@ namespace App.Overlays
 			var item = (a as global::NorvoZo.ApplicationField).GetDetails();
 			SendCommand(global::NorvoZo.Web.Server.ServerCommand.GetItem, 
                 6, b ? 1 : 0, item);
-			item = this.GetTextFieldValues(a);
+			item = GetTextFieldValues(a);
 			SendCommand(global::NorvoZo.Web.Server.ServerCommand.GetItem, 
                 14, b ? 1 : 0, item);
 		}

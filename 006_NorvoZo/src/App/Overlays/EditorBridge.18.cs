@@ -7,9 +7,9 @@ using System.Reflection;
 using System.Security;
 using NorvoZo;
 using NorvoZo.DocumentServer.Fields;
-using NorvoZo.DocumentServer.MailMerge;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Sidebars;
+using ᜅ;
 
 
 namespace App.Overlays

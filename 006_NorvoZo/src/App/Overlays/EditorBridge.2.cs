@@ -632,7 +632,7 @@ namespace App.Overlays
             }
 
             /// remove the view padding
-            int maximumScrollAmount = this.viewSize.Width - this.PixelsToTwips((int)Math.Round(this.TextView.View.Size.Width / defaultZoom), this.TextView.View.ZoomFactor);
+            int maximumScrollAmount = this.viewSize.Width - PixelsToTwips((int)Math.Round(this.TextView.View.Size.Width / defaultZoom), this.TextView.View.ZoomFactor);
             // The client position is shifted by the scroll padding before taking its share of the
             // view width, and the padding is subtracted again afterwards so a position of zero
             // maps back to the padded left edge.
@@ -657,7 +657,7 @@ namespace App.Overlays
 
             // The scrollable range is the document height minus the visible height; for example, a
             // view 10000 twips tall with 4000 twips visible leaves 6000 twips to scroll.
-            int maximumScrollAmount = this.viewSize.Height - this.PixelsToTwips((int)Math.Round(this.TextView.View.Size.Height / defaultZoom), this.TextView.View.ZoomFactor);
+            int maximumScrollAmount = this.viewSize.Height - PixelsToTwips((int)Math.Round(this.TextView.View.Size.Height / defaultZoom), this.TextView.View.ZoomFactor);
             // Unlike the horizontal case, no scroll padding is added, so the ratio is the plain
             // share of the view height.
             double ratio = ((double)position) / this.viewSize.Height;

@@ -15,6 +15,7 @@ using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Properties;
 using NorvoZo.Web.Server.Process.Ribbon;
 using NorvoZo.Web.Server.Process.Sidebars;
+using Extensions = NorvoZo.Web.Server.Process.Extensions;
 
 namespace App.Overlays
 {
@@ -288,7 +289,7 @@ namespace App.Overlays
 			{
 				// While the formula tab is active, both rulers are forced into insert mode, and
 				// rulerFormulaMode holds the mode that is restored when the tab is left.
-				verticalRuler.FormulaMode = horizontalRuler.FormulaMode = RulerBarFormulaMode.RulerBarFormulaInsertMode;
+				verticalRuler.FormulaMode = horizontalRuler.FormulaMode = NorvoZo.ServerVisualisation.RulerBarFormulaMode.RulerBarFormulaInsertMode;
 			}
 			else
 			{

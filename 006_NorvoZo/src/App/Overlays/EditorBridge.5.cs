@@ -668,7 +668,7 @@ namespace App.Overlays
         {
             // Frame line flags are sent as plain bool, unlike most of the other flags here, which
             // are nullable.
-            SendObteZoEventCommand(InputFormatEvent.RightFrameLineChanged, new ValueArgs<bool>(InputFormatting.RightFrameLine));
+            SendObteZoEventCommand(InputFormatEvent.RightFrameLineChanged, new ValueArgs<bool>(InputFormatting.RightFrameLine == true));
         }
 
         void OnRightAlignedChanged(object sender, EventArgs e)

@@ -64,7 +64,7 @@ namespace App.Overlays
             // InnerVerticalFrameLines is a non-nullable bool and is always sent as true or false.
             SendObteZoEventCommand(
                 NorvoZo.Web.Server.InputFormatEvent.InnerVerticalFrameLinesChanged,
-                new ValueArgs<bool>(this.InputFormatting.InnerVerticalFrameLines));
+                new ValueArgs<bool>(this.InputFormatting.InnerVerticalFrameLines == true));
         }
 
         private void OnInnerHorizontalFrameLinesChanged(object sender, EventArgs e)
@@ -73,7 +73,7 @@ namespace App.Overlays
             // false.
             SendObteZoEventCommand(
                 NorvoZo.Web.Server.InputFormatEvent.InnerHorizontalFrameLinesChanged,
-                new ValueArgs<bool>(this.InputFormatting.InnerHorizontalFrameLines));
+                new ValueArgs<bool>(this.InputFormatting.InnerHorizontalFrameLines == true));
         }
 
         private void OnHangingIndentChanged(object sender, EventArgs e)

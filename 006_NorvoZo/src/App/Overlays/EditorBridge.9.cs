@@ -669,7 +669,7 @@ namespace App.Overlays
 
         private void SetCultures(string cultureInfoJson)
         {
-            ApplyCultureInfo(cultureInfoJson);
+            ProcessSetCurrentThreadCulturesCommand(cultureInfoJson);
         }
 
         // Creates a server obtezo
@@ -679,7 +679,7 @@ namespace App.Overlays
             // existing instance.
             if (textViewGenerator != null)
             {
-                this.SendConsoleLog("TextViewGenerator instance already created.", ConsoleMessageLevel.Error, this);
+                SendConsoleLog("TextViewGenerator instance already created.", ConsoleMessageLevel.Error, this);
                 return;
             }
 
@@ -701,7 +701,7 @@ namespace App.Overlays
             }
             catch (Exception exc)
             {
-                this.SendConsoleLog(string.Format("{0} while applying text editor settings: {1}", exc.GetType().Name, exc.Message),
+                SendConsoleLog(string.Format("{0} while applying text editor settings: {1}", exc.GetType().Name, exc.Message),
                          ConsoleMessageLevel.Error, this);
             }
 

@@ -22,6 +22,7 @@ using Dialogs;
 using DialogViewers;
 using Frames;
 using FormFieldType = NorvoZo.Web.Server.Process.Client.Dialogs.FormFieldType;
+using MenuItem = NorvoZo.Web.Server.Process.MenuItem;
 
 namespace App.Overlays {
     internal partial class EditorBridge : NorvoZo.Web.Server.Process.CommandSender, System.IDisposable, System.ComponentModel.INotifyPropertyChanged {
@@ -290,7 +291,7 @@ namespace App.Overlays {
                     this.textViewGenerator.FormFields.ConditionalInstructions.Add(conditionalInstruction);
                 }
             } catch (Exception ex) {
-                this.ShowErrorMessage("ID_CONDITIONALINSTRUCTIONS_CAPTION".ToLocalizedTXString(),
+                this.ShowMessageBox("ID_CONDITIONALINSTRUCTIONS_CAPTION".ToLocalizedTXString(),
                        "COND_INSTR_APPLY_CHANGES_ERR".ToLocalizedString(ResourceOrigin.Local) + "\r\n\r\n" + ex.Message);
             }
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-namespace App.Overlays
+namespace NorvoZo.Web.Server.Process
 {
     /// <summary>
     /// An entry of a context menu as the client shows it: its text, state, image (a data URL) and

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Frames;
+using BorderSides = NorvoZo.BorderSides;
 
 namespace App.Overlays
 {

@@ -698,13 +698,13 @@ namespace App.Ribbon
 			InputFormat format = m_txWrapper.InputFormatting;
 			this.mnuItemBordersLeft.IsChecked = format.LeftFrameLine;
 			this.mnuItemBordersTop.IsChecked = format.TopFrameLine;
-			this.mnuItemBordersRight.IsChecked = format.RightFrameLine;
+			this.mnuItemBordersRight.IsChecked = format.RightFrameLine == true;
 			this.mnuItemBordersBottom.IsChecked = format.BottomFrameLine;
 
 			this.mnuItemBordersOutside.IsChecked = format.BoxFrame;
 			this.mnuItemBordersAll.IsChecked = format.AllFrameLines;
-			this.mnuItemBordersInsideHor.IsChecked = format.InnerHorizontalFrameLines;
-			this.mnuItemBordersInsideVert.IsChecked = format.InnerVerticalFrameLines;
+			this.mnuItemBordersInsideHor.IsChecked = format.InnerHorizontalFrameLines == true;
+			this.mnuItemBordersInsideVert.IsChecked = format.InnerVerticalFrameLines == true;
 		}
 
 		private void InitializeLineWidthImages()

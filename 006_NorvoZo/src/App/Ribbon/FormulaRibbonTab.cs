@@ -1,17 +1,11 @@
 using System;
 using System.Linq;
-using NorvoZo.Web.Server.ScriptFiles;
 using NorvoZo.Web;
 using NorvoZo.Web.Server;
-using NorvoZo.Web.Server.Controls;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Properties;
 using NorvoZo.Web.Server.Process.Ribbon;
 using NorvoZo;
-using NorvoZo.Resources.FontThumbnailImageProvider;
-using NorvoZo.Resources.ImageProvider;
-using NorvoZo.Server;
-using ImageProvider = NorvoZo.Resources.ImageProvider;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using App.Overlays;

@@ -17,6 +17,7 @@ using Image = NorvoZo.Image;
 using Shape = NorvoZo.Drawing.Shape;
 using TXDialogType = NorvoZo.Web.Server.TXDialogType;
 using Resources = NorvoZo.Web.Server.Process.Properties.Resources;
+using ApplicationMode = NorvoZo.Web.Server.ApplicationMode;
 
 namespace App.Ribbon
 {

@@ -522,7 +522,7 @@ namespace App.Ribbon
             DocumentTarget target = new DocumentTarget(dialog.TargetName) { Deleteable = dialog.Deleteable };
             if (!((ServerObteZo)m_tx).DocumentTargets.Add(target))
             {
-                this.m_txWrapper.showMessageBox(NorvoZo.Web.Server.Process.Properties.Resources.MSG_BOX_CAPTION_ERR_MSG, NorvoZo.Web.Server.Process.Properties.Resources.EXC_BOOKMARK_COULD_NOT_CREATE);
+                this.m_txWrapper.ShowMessageBox(NorvoZo.Web.Server.Process.Properties.Resources.MSG_BOX_CAPTION_ERR_MSG, NorvoZo.Web.Server.Process.Properties.Resources.EXC_BOOKMARK_COULD_NOT_CREATE);
                 return;
             }
 

@@ -8,6 +8,7 @@ using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server;
 
 using NorvoZo;
+using Extensions = NorvoZo.Web.Server.Process.Ribbon.Extensions;
 
 namespace App.Ribbon
 {

@@ -342,12 +342,12 @@ namespace App.Ribbon
 			// and not a stale one.
 			leftBorderItem.IsChecked = format.LeftFrameLine;
 			topBorderItem.IsChecked = format.TopFrameLine;
-			rightBorderItem.IsChecked = format.RightFrameLine;
+			rightBorderItem.IsChecked = format.RightFrameLine == true;
 			bottomBorderItem.IsChecked = format.BottomFrameLine;
 			outsideBorderItem.IsChecked = format.BoxFrame;
 			allBordersItem.IsChecked = format.AllFrameLines;
-			insideHorizontalBorderItem.IsChecked = format.InnerHorizontalFrameLines;
-			insideVerticalBorderItem.IsChecked = format.InnerVerticalFrameLines;
+			insideHorizontalBorderItem.IsChecked = format.InnerHorizontalFrameLines == true;
+			insideVerticalBorderItem.IsChecked = format.InnerVerticalFrameLines == true;
 		}
 
 		private void OnLineWidthSelected(object sender, SourceEventArgs e)

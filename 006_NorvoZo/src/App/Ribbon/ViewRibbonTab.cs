@@ -8,6 +8,7 @@ using NorvoZo.Web.Server.Process.Ribbon;
 
 using App.Overlays;
 using DialogViewers;
+using ZoomOption = NorvoZo.ServerVisualisation.ZoomOption;
 
 namespace App.Ribbon
 {

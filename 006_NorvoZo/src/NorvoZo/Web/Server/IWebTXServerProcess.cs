@@ -12,6 +12,10 @@ namespace NorvoZo.Web.Server {
         /// MailMerge Preview Mode
         /// </summary>
         MailMergePreview = 1,
+        /// <summary>
+        /// Editing: the normal mode.
+        /// </summary>
+        Edit = Normal,
     }
 
     /// <summary>

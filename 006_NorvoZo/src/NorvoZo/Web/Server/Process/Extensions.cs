@@ -15,14 +15,14 @@ using NorvoZo.Barcode;
 using NorvoZo.DocumentServer;
 using NorvoZo.DocumentServer.DataSources;
 using NorvoZo.DocumentServer.Fields;
-using NorvoZo.DocumentServer.Images;
-using NorvoZo.DocumentServer.Text;
 using NorvoZo.ServerVisualisation;
 using NorvoZo.Web.Server.Process.Client.Dialogs;
 using NorvoZo.Web.Server.Process.Viewers;
 
 namespace NorvoZo.Web.Server.Process
 {
+    using FormFieldType = NorvoZo.Web.Server.Process.Client.Dialogs.FormFieldType;
+    using ImageFormat = System.Drawing.Imaging.ImageFormat;
     internal static class Extensions
     {
         public static string ToInternalName(this Condition.ComparisonOperators op,
@@ -1056,10 +1056,10 @@ namespace NorvoZo.Web.Server.Process
 
         public static bool IsBinary(this StreamType streamType)
         {
-            IEnumerable<NorvoZo.BinaryStreamType> enumValues = Enum.GetValues(typeof(BinaryStreamType)).OfType<BinaryStreamType>();
+            IEnumerable<NorvoZo.BinaryStreamType> enumValues = Enum.GetValues(typeof(NorvoZo.BinaryStreamType)).OfType<NorvoZo.BinaryStreamType>();
             // The StreamType value is cast by number, so this is true only if the same number is
             // defined in BinaryStreamType.
-            Boolean result = enumValues.Contains((BinaryStreamType)streamType);
+            Boolean result = enumValues.Contains((NorvoZo.BinaryStreamType)streamType);
             return result;
         }
 

@@ -10,9 +10,6 @@ namespace NorvoZo.Web.Server.Process
 		Svg,
 		Icon,
 		Bmp,
-		Gif,
-		Emf,
-		Tiff,
-		Wmf
+		Gif
 	}
 }

@@ -124,7 +124,7 @@ namespace NorvoZo.Web.Server.Process
         {
             return new
             {
-                region = new EditableRegion(e.EditableRegion, -1).Serialize()
+                region = new EditableRegionAdapter(e.EditableRegion, -1).Serialize()
             };
         }
 

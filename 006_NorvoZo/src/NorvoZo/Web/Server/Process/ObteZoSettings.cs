@@ -241,7 +241,7 @@ namespace NorvoZo.Web.Server.Process
 			if (this.StatusBarColor != null)
 			    serverContainer.ApplyStatusBarColorTheme(this.StatusBarColor.ApplyTo(true));
 			
-			serverContainer.EditMode = this.EditMode;
+			serverContainer.EditMode = (NorvoZo.EditMode)this.EditMode;
 			serverContainer.ShowMarkers = this.ContextMenusEnabled;
 			serverContainer.Tables.GridLines = this.TableGridLines;
             serverContainer.TextFrameMarkerLines = this.TextFrameMarkerLines;

@@ -1,4 +1,5 @@
 namespace NorvoZo.Web.Server.Process.Adapters {
+    using ImageFormat = NorvoZo.Web.Server.ImageFormat;
 
     [System.Reflection.Obfuscation(Exclude = true)]
     internal class BarcodeControlAdapter : ObteZoClassAdapter<NorvoZo.Barcode.TXBarcodeControl> {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Reflection;
-using NorvoZo.Web.Server.Process.ControlAdapters;
 using static NorvoZo.Web.Server.Process.Extensions;
 
 namespace NorvoZo.Web.Server.Process.Adapters

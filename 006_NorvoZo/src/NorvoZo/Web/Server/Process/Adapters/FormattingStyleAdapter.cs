@@ -40,7 +40,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// </summary>
         public FormattingStyleAdapter<FormattingStyle> BaseStyle
         {
-            get { return new FormattingStyleAdapter<FormattingStyle>(m_wrapped.BaseStyle); }
+            get { return new FormattingStyleAdapter<FormattingStyle>(m_wrapped.GetBaseStyle()); }
         }
     
         public bool Bold

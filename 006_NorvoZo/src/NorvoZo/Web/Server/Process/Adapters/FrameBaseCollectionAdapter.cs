@@ -8,7 +8,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
     [Obfuscation(Exclude = true)]
     internal abstract class FrameBaseCollectionAdapter<TCollection, TItem> :
         CollectionAdapter<TCollection, TItem>
-        where TCollection : FrameBaseCollection
+        where TCollection : class, FrameBaseCollection
         where TItem : FrameBase
     {
         public FrameBaseCollectionAdapter(TCollection frames) :

@@ -83,12 +83,12 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// Both Save overloads throw NotSupportedException, so a header or footer cannot be saved
         /// alone through this adapter.
         /// </summary>
-        protected override void Save(out byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+        protected override void Save(out byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
         {
             throw new NotSupportedException();
         }
 
-        protected override void Save(out string strDoc, StringStreamType streamType, SaveSettings ss)
+        protected override void Save(out string strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
         {
             throw new NotSupportedException();
         }

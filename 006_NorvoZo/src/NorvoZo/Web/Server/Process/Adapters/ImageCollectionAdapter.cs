@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using static NorvoZo.Web.Server.Process.Extensions;
-using NorvoZo.Web.Server.Process.Helper;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {

@@ -5,7 +5,6 @@ using System.Web.Script.Serialization;
 using App.Overlays;
 using NorvoZo;
 using NorvoZo.DocumentServer;
-using NorvoZo.Server;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {

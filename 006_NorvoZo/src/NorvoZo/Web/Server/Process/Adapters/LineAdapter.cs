@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Web.Script.Serialization;
 using NorvoZo;
 using NorvoZo.DocumentServer;
-using NorvoZo.Server;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {
@@ -91,12 +90,12 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// The save overloads pass straight to the wrapped line, for binary and string formats
         /// alike.
         /// </summary>
-        protected override void Save(out Byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+        protected override void Save(out Byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
         {
             m_wrapped.Save(out doc, streamType, ss);
         }
 
-        protected override void Save(out String strDoc, StringStreamType streamType, SaveSettings ss)
+        protected override void Save(out String strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
         {
             m_wrapped.Save(out strDoc, streamType, ss);
         }

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Web.Script.Serialization;
 using NorvoZo;
 using NorvoZo.DocumentServer;
-using NorvoZo.Server;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Web.Script.Serialization;
 using NorvoZo;
 using NorvoZo.DocumentServer;
-using NorvoZo.Server;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {
@@ -78,7 +77,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
             set
             {
                 // Integer from the client is cast to the enum without a range check.
-                m_wrapped.FormatCharacter = (ListFormatCharacter)value;
+                m_wrapped.FormatCharacter = value;
             }
         }
 

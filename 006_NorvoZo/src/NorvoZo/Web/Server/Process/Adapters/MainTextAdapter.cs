@@ -41,7 +41,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// <param name="streamType">Type of the stream.</param>
         /// <param name="ss">The save settings.</param>
         /// <exception cref="System.NotSupportedException"></exception>
-        protected override void Save(out byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+        protected override void Save(out byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
         {
             // The main text is saved through the document, not through this adapter, so both
             // overloads refuse.
@@ -55,7 +55,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// <param name="streamType">Type of the stream.</param>
         /// <param name="ss">The save settings.</param>
         /// <exception cref="System.NotSupportedException"></exception>
-        protected override void Save(out string strDoc, StringStreamType streamType, SaveSettings ss)
+        protected override void Save(out string strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
         {
             throw new System.NotSupportedException();
         }

@@ -89,7 +89,7 @@ namespace NorvoZo.Web.Server.Process.Adapters {
             System.Drawing.Bitmap imgReturn = m_wrapped.GetImage(zoomFactor, (NorvoZo.Page.PageContent)pageContents);
             // The integer is cast straight to the enum, so a value outside ImageFormat fails later
             // in ToSystemDrawingImaging.
-            NorvoZo.ImageFormat enuFormat = (NorvoZo.ImageFormat)nImageFormat;
+            NorvoZo.Web.Server.ImageFormat enuFormat = (NorvoZo.Web.Server.ImageFormat)nImageFormat;
             // return image as Base64 encoded string.
             byte[] nBinaryImage;
             // The image is encoded into memory so it can be returned as text to the browser

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Web.Script.Serialization;
 using NorvoZo;
 using NorvoZo.DocumentServer;
-using NorvoZo.Server;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {
@@ -131,12 +130,12 @@ namespace NorvoZo.Web.Server.Process.Adapters
             return m_wrapped.Number;
         }
 
-        protected override void Save(out Byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+        protected override void Save(out Byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
         {
             m_wrapped.Save(out doc, streamType, ss);
         }
 
-        protected override void Save(out String strDoc, StringStreamType streamType, SaveSettings ss)
+        protected override void Save(out String strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
         {
             m_wrapped.Save(out strDoc, streamType, ss);
         }

@@ -90,7 +90,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         public int Justification
         {
             get { return (int)m_wrapped.Justification; }
-            set { m_wrapped.Justification = (Justification)value; }
+            set { m_wrapped.Justification = value; }
         }
 
         public bool KeepLinesTogether

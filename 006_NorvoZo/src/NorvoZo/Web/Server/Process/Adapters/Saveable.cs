@@ -69,7 +69,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
             // are.
             if (Process.Extensions.IsBinary(streamType)) //Save to byte[] -> convert to base64 done in javascript library
             {
-                Save(out byte[] doc, streamType, ss);
+                Save(out byte[] doc, (NorvoZo.BinaryStreamType)streamType, ss);
                 return new
                 {
                     text = Convert.ToBase64String(doc),
@@ -79,7 +79,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
             }
 
             // Any type not classed as binary takes the string overload.
-            Save(out string strDoc, streamType, ss);
+            Save(out string strDoc, (NorvoZo.StringStreamType)streamType, ss);
             return new { text = strDoc, streamType, ss.BytesWritten };
         }
     }

@@ -399,7 +399,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
                 case "FormatCharacter":
                     // Enum-typed values are unboxed straight to the enum type, so the boxed value
                     // must already be of that enum type.
-                    lfNew.FormatCharacter = (ListFormatCharacter)value;
+                    lfNew.FormatCharacter = (int)value;
                     break;
                 case "FontName":
                     lfNew.FontName = (string)value;

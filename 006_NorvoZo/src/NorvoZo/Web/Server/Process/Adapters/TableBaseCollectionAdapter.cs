@@ -11,7 +11,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
     [Obfuscation(Exclude = true)]
     class TableBaseCollectionAdapter<TCollection>
         : CollectionAdapter<TCollection, Table>
-        where TCollection : TableBaseCollection
+        where TCollection : class, TableBaseCollection
     {
         public TableBaseCollectionAdapter(TCollection tables)
             : base(tables) { }

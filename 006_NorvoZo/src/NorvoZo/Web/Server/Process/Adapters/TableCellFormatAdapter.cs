@@ -43,7 +43,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// <summary>
         /// Enums cross as ints, and the casts accept values the enum does not define.
         /// </summary>
-        public int TextType { get => (int)m_wrapped.TextType; set => m_wrapped.TextType = (TextType)value; }
+        public int TextType { get => (int)m_wrapped.TextType; set => m_wrapped.TextType = value; }
         public string TopBorderColor
         {
             get => HtmlColorTranslator.ToHtml(m_wrapped.TopBorderColor);

@@ -38,7 +38,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
     /// </summary>
     [Obfuscation(Exclude = true)]
     abstract class FieldCollectionAdapter<TCollection, TField> : CollectionAdapter<TCollection, TField>
-        where TCollection: TextFieldCollectionBase
+        where TCollection: class, TextFieldCollectionBase
         where TField: TextField
     {
         public FieldCollectionAdapter(TCollection fields)

@@ -168,7 +168,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 			}
 			set
 			{
-				m_wrapped.InsertionMode = (TextFrameInsertionMode)value;
+				m_wrapped.InsertionMode = (FrameInsertionMode)value;
 			}
 		}
 
@@ -388,7 +388,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// <param name="streamType">Type of the stream.</param>
         /// <param name="ss">The save settings.</param>
         /// <exception cref="System.NotSupportedException"></exception>
-        protected override void Save(out byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+        protected override void Save(out byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
         {
             // A single frame cannot be saved as a document on its own, so both Save overloads
             // refuse.
@@ -402,7 +402,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
         /// <param name="streamType">Type of the stream.</param>
         /// <param name="ss">The save settings.</param>
         /// <exception cref="System.NotSupportedException"></exception>
-        protected override void Save(out string strDoc, StringStreamType streamType, SaveSettings ss)
+        protected override void Save(out string strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
         {
             throw new NotSupportedException();
         }

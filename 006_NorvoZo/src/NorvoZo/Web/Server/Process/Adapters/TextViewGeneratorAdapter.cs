@@ -6,7 +6,7 @@ using App.Overlays;
 using NorvoZo.ServerVisualisation;
 using NorvoZo.Web.Server.Process.Viewers;
 using ActivationState = NorvoZo.ServerVisualisation.ActivationState;
-using TextFieldPosition = NorvoZo.ServerVisualisation.TextFieldPosition;
+using TextFieldPosition = NorvoZo.TextFieldPosition;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {
@@ -214,7 +214,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		public int EditMode
 		{
 			get { return (int)((TextViewGenerator)m_wrapped).EditMode; }
-			set { ((TextViewGenerator)m_wrapped).EditMode = (EditMode)value; }
+			set { ((TextViewGenerator)m_wrapped).EditMode = (NorvoZo.EditMode)value; }
 		}
 
 		public FootnoteCollectionAdapter Footnotes
@@ -708,13 +708,13 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		}
 
 		// Wrapper class methods
-		protected override void Save(out byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+		protected override void Save(out byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
 		{
 			((ServerObteZo)m_wrapped).Save(out doc, streamType, ss);
 		}
 
 		// Wrapper class methods
-		protected override void Save(out string strDoc, StringStreamType streamType, SaveSettings ss)
+		protected override void Save(out string strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
 		{
 			((ServerObteZo)m_wrapped).Save(out strDoc, streamType, ss);
 		}

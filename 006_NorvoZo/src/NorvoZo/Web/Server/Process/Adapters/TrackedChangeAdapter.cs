@@ -94,12 +94,12 @@ namespace NorvoZo.Web.Server.Process.Adapters
 			return TrackedChangeCollectionAdapter.TrackedChangesIDManager.GetRegisteredUID(m_wrapped).Value;
 		}
 
-		protected override void Save(out byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+		protected override void Save(out byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
 		{
 			m_wrapped.Save(out doc, streamType, ss);
 		}
 
-		protected override void Save(out string strDoc, StringStreamType streamType, SaveSettings ss)
+		protected override void Save(out string strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
 		{
 			m_wrapped.Save(out strDoc, streamType, ss);
 		}

@@ -1,4 +1,3 @@
-using NorvoZo.Web.Server.Process.Enums;
 using System;
 using System.Collections;
 using System.Drawing;

@@ -9,7 +9,6 @@ using System.Xml.XPath;
 using System.Text;
 using App.Ribbon;
 using NorvoZo.Web.Server.Process;
-using NorvoZo.Web.Server.Process.Compatibility;
 
 namespace NorvoZo.Web.Server.Process.Ribbon
 {

@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 
 namespace NorvoZo.Web.Server.Process.Viewers
 {
+    using ImageFormat = System.Drawing.Imaging.ImageFormat;
     /// <summary>
     /// Helpers that turn a GDI+ bitmap into encoded bytes for tiles, plus small numeric helpers.
     /// </summary>

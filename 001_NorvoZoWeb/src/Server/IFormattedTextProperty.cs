@@ -1,0 +1,7 @@
+namespace NorvoZo.Web.Server
+{
+	internal enum IFormattedTextProperty
+	{
+		Tables = 1
+	}
+}
