@@ -13,7 +13,7 @@ namespace NorvoZo.WPF
 	[TemplatePart(Name = "TXPART_ScrollViewer", Type = typeof(System.Windows.Controls.ScrollViewer))]
 	[TemplatePart(Name = "TXPART_Document", Type = typeof(ObteZoDocument))]
 	[LicenseProvider(typeof(ObteZoLicenseProvider))]
-	public class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged, IViewport
+	public partial class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged, IViewport
 	{
 		#region " Events "
 
