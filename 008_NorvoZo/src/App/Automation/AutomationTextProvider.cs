@@ -21,6 +21,7 @@ namespace App.Automation
 	partial class AutomationTextProvider : ITextProvider, IValueProvider
 	{
 		TextPart textPart;
+		ObteZo ajf;
 		UIElementAutomationPeer peer;	// peer that originated this provider.
 
 		internal AutomationTextProvider(UIElementAutomationPeer e, ObteZo s, TextPart x)

@@ -7,6 +7,10 @@ namespace App.Automation
 {
 	internal partial class TextPartAutomationPeer : UIElementAutomationPeer
 	{
+		private NorvoZo.WPF.ObteZo obteZo;
+		private NorvoZo.TextPart textPart;
+		private AutomationTextProvider textPatternProvider;
+
 		#region "public methods"
 
 		/// <summary>

@@ -6,6 +6,7 @@ namespace App.Automation
 {
     internal partial class TextPartElement : UIElement
     {
+        private NorvoZo.WPF.ObteZo parent_;
         internal NorvoZo.TextPart Part;
         internal UIElementAutomationPeer TextPartPeer;
 

@@ -14,6 +14,11 @@ namespace App.Automation
     // UIAutomation
     internal partial class TextRangeProvider : ITextRangeProvider
     {
+        private NorvoZo.WPF.ObteZo obteZo;
+        private int startOffset, endOffset;
+        private TextPart textPart;
+        private UIElementAutomationPeer automationPeer;
+
         #region internal TextRangeProvider
 
         /// <summary>

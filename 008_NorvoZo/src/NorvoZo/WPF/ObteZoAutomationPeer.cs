@@ -10,6 +10,12 @@ namespace NorvoZo.WPF
 {
 	public partial class ObteZoAutomationPeer : FrameworkElementAutomationPeer
 	{
+		private ObteZo obteZo;
+		private ObteZoDocument textDocument;
+		private List<TextPartElement> peerEntries;
+		private UIElementAutomationPeer activePeer;
+		private AutomationTextProvider textPatternProvider;
+
 	#region "public methods"
 
 		/// <summary>
