@@ -18,6 +18,7 @@ namespace App.Automation
     {
         #region "Fields"
         private System.Windows.Controls.Grid borderGrid;
+        private ObteZo ᜂ;
         private System.Windows.Controls.Grid documentFrame;
         private System.Windows.Controls.Grid designPlaceholder;
         /// <summary>

@@ -16,6 +16,7 @@ namespace App.Automation
         internal System.Windows.Controls.Label CountLabel;
         // RefreshButton
         private NorvoZo.WPF.ContentPanel.RefreshButton refreshButton;
+        private NorvoZo.WPF.ObteZo commentViewer;
         // DialogButtonGroup
         private System.Windows.Controls.Grid dialogButtonGroup;
         // TXITEM_DeleteComment
@@ -690,6 +691,8 @@ namespace App.Automation
         {
             #region FIELDS AND PROPERTIES
             private CommentsContentPanel.CommentEntryCollection entries;
+            private NorvoZo.WPF.ObteZo viewer;
+            private NorvoZo.WPF.ObteZo boundObteZo;
             private CommentsContentPanel panel;
             private bool activeIsReply;
             private bool commentEventHandled;
@@ -1381,6 +1384,7 @@ namespace App.Automation
         {
             private string userName;
             private int key;
+            private NorvoZo.WPF.ObteZo viewer;
             private string commentText;
             private int start = -1;
             private int length;
@@ -1683,6 +1687,8 @@ namespace App.Automation
         internal partial class CommentEntryCollection : System.Collections.CollectionBase
         {
             private int activeCount = 0;
+            private NorvoZo.WPF.ObteZo viewer;
+            private NorvoZo.WPF.ObteZo boundControl;
             // Constructor
             internal CommentEntryCollection(NorvoZo.WPF.ObteZo obteZo)
             {

@@ -34,6 +34,11 @@ namespace App.Automation {
         private ObteZo viewer;
         private Grid bottomGrid;
         private Grid buttonGrid;
+        private Grid borderGrid;
+        private Grid viewerGrid;
+        private Grid designerGrid;
+        private Label countLabel;
+        private RefreshButton refreshButton;
         private Button acceptButton;
         private Button acceptAllButton;
         private Button rejectButton;

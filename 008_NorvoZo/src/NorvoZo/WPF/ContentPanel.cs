@@ -21,6 +21,7 @@ namespace NorvoZo.WPF
 	{
 		#region private static members
 		private static ResourceManager m_rm = new ResourceManager(typeof(ObteZoCore));
+		private ObteZo m_norvoZo;
 		#endregion
 
 		#region ContentPanelAlignment

@@ -11,6 +11,7 @@ namespace NorvoZo.WPF
         /// private bool m_isTextMiniToolbar
         /// </summary>
         private readonly bool m_isTextMiniToolbar;
+        private readonly ObteZo obteZo;
 
         /// <summary>
         /// internal MiniToolbarInitializedEventArgs(ObteZo obteZo, bool isTextMiniToolbar)

@@ -12,6 +12,7 @@ namespace NorvoZo.WPF
     public partial class MiniToolbarOpeningEventArgs : CancelEventArgs
     {
 		private ObteZoCore pTXObj;
+        private ObteZo obteZo;
         private ContextMenuLocation m_ecl;
 
         private ᜀ.ContextMenuData user_param;

@@ -812,6 +812,42 @@ namespace NorvoZo.WPF
             return via;
         }
 
+        // The callers name the icon functions above under these names as well.
+        static internal System.Windows.Media.Imaging.BitmapSource m_bmpFindNext { get { return _FindNextSmallIconSource16; } }
+        static internal System.Windows.Media.Imaging.BitmapSource m_bmpFindPrevious { get { return _FindPreviousSmallIconSource16; } }
+        static internal System.Windows.Media.Imaging.BitmapSource m_bmpZoomIn { get { return _PlusSmallIconSource16; } }
+        static internal System.Windows.Media.Imaging.BitmapSource m_bmpZoomOut { get { return _MinusSmallIconSource16; } }
+        static internal System.Windows.Media.Imaging.BitmapSource smallBitmap { get { return _InsertMergeFieldSmallIconSource16; } }
+        static internal System.Windows.Media.Imaging.BitmapSource bigBitmap { get { return _InsertMergeBlockSmallIconSource16; } }
+        static internal System.Windows.Media.Imaging.BitmapSource ProvideImage(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
+        static internal System.Windows.Media.Imaging.BitmapSource ProvideImage(string id, ImageProvider.ImageKind m, double dpi, ImageProvider.ImageSetting settings) { return RenderIconBitmap(id, m, dpi, settings); }
+        static internal System.Windows.Media.Imaging.BitmapSource CreateImage(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
+        static internal System.Windows.Media.Imaging.BitmapSource GetOrCreateCachedImage(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
+        static internal System.Windows.Media.Imaging.BitmapSource GetImage(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
+        static internal System.Windows.Media.Imaging.BitmapSource GetImageKind(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
+        static internal System.Windows.Media.Imaging.BitmapSource ᜀ(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
+        static internal void ᜀ(RibbonMenuButton control, ImageProvider.ImageKind m, double dpi, System.Drawing.Color? foreColor) { ApplyMenuButtonIcon(control, m, dpi, foreColor); }
+        static internal void UpdateColorMenuButtonImage(RibbonMenuButton control, ImageProvider.ImageKind m, double dpi, System.Drawing.Color? foreColor) { ApplyMenuButtonIcon(control, m, dpi, foreColor); }
+        static internal void ᜀ(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void ᜀ(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void SetDPI(double dpi) { LoadIcons(dpi); }
+        static internal void UpdateImageResources(double dpi) { LoadIcons(dpi); }
+        static internal void UpdateImageResources(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void UpdateImageResources(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void ProvideImages(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void ProvideImages(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void DP_Convert(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void DP_Convert(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void UpdateImages(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void UpdateImages(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void ResizeRibbonTabImages(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void ResizeRibbonTabImages(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void SetFrameworkElementImageSource(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
+        static internal void SetItemSmallImageSource(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void SmallImgResizing(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void SetButtonImages(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+        static internal void ResizeImages(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
+
         /// <summary>
         /// Specifies the shapes that can be used
         /// </summary>

@@ -25,6 +25,8 @@ namespace NorvoZo.WPF {
 
 		#region Fields
 
+		private ObteZo m_norvoZo;
+
 		/// <summary>
 		/// Resources come from the assembly of ObteZoCore.
 		/// </summary>

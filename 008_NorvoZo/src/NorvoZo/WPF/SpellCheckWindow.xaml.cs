@@ -952,6 +952,9 @@ namespace NorvoZo.WPF
         private MisspelledWord mwMisspelledWord;
         private System.Resources.ResourceManager rmResourceManager;
         private MisspelledWordCollection mwcMisspelledWords;
+        private ObteZo txControl;
+        private ObteZo txParentControl;
+        private ProxyTXSpell CallingAssembly;
 
         #endregion
 

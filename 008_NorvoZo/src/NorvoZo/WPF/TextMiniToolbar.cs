@@ -23,6 +23,7 @@ namespace NorvoZo.WPF
     /// <seealso cref="TextMiniToolbar"/>
     public class TextMiniToolbar : MiniToolbar
     {
+        private ObteZo m_norvoZo;
         ResourceManager rm = new ResourceManager(typeof(ObteZoCore));
 
         [Obfuscation(Exclude = true)]

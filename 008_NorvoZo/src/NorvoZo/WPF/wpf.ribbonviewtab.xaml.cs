@@ -14,6 +14,8 @@ namespace NorvoZo.WPF
 	/// </summary>
 	public partial class RibbonViewTab : RibbonTab
 	{
+		private ObteZo obteZo;
+
 		#region RibbonItem enum
 		#region RibbonItem
 		[Obfuscation(Exclude = true)]
