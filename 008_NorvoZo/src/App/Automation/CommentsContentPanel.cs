@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using NorvoZo;
 using Color = System.Drawing.Color;
+using NativePoint = global::ᜀ.__nb6eea3cacf391cd8c663cef7.NativePoint;
 
 namespace App.Automation
 {

@@ -1,5 +1,7 @@
 namespace App.Automation
 {
+	internal class SortItem { internal int PrimaryKey, SecondaryKey; }
+
 	/// <summary>
 	/// Sorts ascending by PrimaryKey; Compare is reachable only through an
 	/// IComparer&lt;SortItem&gt; reference.

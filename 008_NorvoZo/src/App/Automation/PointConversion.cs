@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
+using NativePoint = global::ᜀ.__nb6eea3cacf391cd8c663cef7.NativePoint;
 
 namespace App.Automation
 {

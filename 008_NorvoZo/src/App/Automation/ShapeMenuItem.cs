@@ -7,7 +7,7 @@ namespace App.Automation
 
 	using NorvoZo.WPF;
 
-	using NorvoZo.ImageProvider;
+	using static NorvoZo.ImageProvider;
 
 	/// <summary>
 	/// One entry of the shape drop-down; ToString returns the resource key, so a plain item

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using NorvoZo;
 using NorvoZo.WPF;
 
 namespace App.Automation

@@ -414,6 +414,8 @@ namespace NorvoZo.WPF
             get { return m_border; }
             set { m_border = value; }
         }
+        internal ListGalleryItemBorder ImageBorder { get { return m_border; } }
+        internal bool IsFormat { get { return m_isImageItem; } }
         internal bool IsImageItem
         {
             get { return m_isImageItem; }

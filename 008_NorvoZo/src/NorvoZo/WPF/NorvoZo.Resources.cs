@@ -521,7 +521,7 @@ namespace NorvoZo.WPF
                 ImageProvider.ImageKind.Icon16, dpi);
 
             _InsertTableSmallIconSource16 =
-                RenderIconForKind(RibbonInsertTab.RibbonItem.TXITEM_InsertTable.ToString(),
+                RenderIconForKind("TXITEM_InsertTable",
                 ImageProvider.ImageKind.Icon16, dpi);
 
             _MinusSmallIconSource16 =

@@ -16,7 +16,6 @@ namespace NorvoZo.WPF
 	[System.Windows.TemplatePart(Name = "TXPART_Border", Type = typeof(System.Windows.Controls.Border))]
 	[System.Windows.TemplatePart(Name = "TXPART_ScrollViewer", Type = typeof(System.Windows.Controls.ScrollViewer))]
 	[System.Windows.TemplatePart(Name = "TXPART_Document", Type = typeof(NorvoZo.WPF.ObteZoDocument))]
-	[LicenseProvider(typeof(ObteZoLicenseProvider))]
 	public partial class ObteZo : System.Windows.Controls.Control, NorvoZo.IFormattedText, NorvoZo.WPF.IObteZo, System.ComponentModel.INotifyPropertyChanged, NorvoZo.IViewport
 	{
 

@@ -64,7 +64,7 @@ namespace NorvoZo.WPF {
 		/// Resizes the ObjectMiniToolbar with a given factor
 		/// and resizes all included UI elements.
 		/// </summary>
-		internal override void UpdateImageSizes(double resizeFactor) {
+		internal override void OnDpiXChanged(double resizeFactor) {
 
 			//images for menu and button item in toolbars (32px)
 

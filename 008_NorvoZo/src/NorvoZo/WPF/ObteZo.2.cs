@@ -6,7 +6,6 @@ using ᜀ;
 
 namespace NorvoZo.WPF
 {
-	[LicenseProvider(typeof(ObteZoLicenseProvider))]
 	[TemplatePart(Name = "TXPART_Border", Type = typeof(Border))]
 	[TemplatePart(Name = "TXPART_ScrollViewer", Type = typeof(ScrollViewer))]
 	[TemplatePart(Name = "TXPART_Document", Type = typeof(ObteZoDocument))]

@@ -8,11 +8,9 @@ using ᜀ;
 using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using NorvoZo.DataVisualization;
-using NorvoZo.Linq;
 
 namespace NorvoZo.WPF
 {
-	[LicenseProvider(typeof(ObteZoLicenseProvider))]
 	[TemplatePart(Name = "TXPART_Border", Type = typeof(Border))]
 	[TemplatePart(Name = "TXPART_ScrollViewer", Type = typeof(ScrollViewer))]
 	[TemplatePart(Name = "TXPART_Document", Type = typeof(ObteZoDocument))]

@@ -14,7 +14,6 @@ using ᜀ;
 namespace NorvoZo.WPF
 {
     // instances of ObteZo must be bound to a license
-    [LicenseProvider(typeof(ObteZoLicenseProvider))]
     // parts
     [TemplatePart(Name = "TXPART_Border", Type = typeof(Border))]
     [TemplatePart(Name = "TXPART_ScrollViewer", Type = typeof(ScrollViewer))]

@@ -17,6 +17,8 @@ namespace NorvoZo.WPF
 	/// </summary>
 	public partial class RibbonFormulaTab : RibbonTab
 	{
+		private enum NoSmallImageItems { }
+
         #region Public Type Definitions
 
         /// <summary>

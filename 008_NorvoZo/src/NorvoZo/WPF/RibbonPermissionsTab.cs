@@ -15,6 +15,8 @@ namespace NorvoZo.WPF
     /// </summary>
     public partial class RibbonPermissionsTab : RibbonTab
     {
+		private enum NoSmallImageItems { }
+
         [System.Reflection.Obfuscation(Exclude = true)]
         internal enum InternalRibbonItem
         {

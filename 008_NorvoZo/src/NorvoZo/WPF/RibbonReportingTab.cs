@@ -28,6 +28,8 @@ namespace NorvoZo.WPF
 	[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
     public partial class RibbonReportingTab : RibbonTab, System.Windows.Markup.IComponentConnector
     {
+		private enum NoSmallImageItems { }
+
 		#region Utilities
 
 		private Point ResourceBitmapDpi = new Point(96, 96);
@@ -759,10 +761,10 @@ namespace NorvoZo.WPF
 
                 bool? result = this.InsertCustomMergeBlockDialog.ShowDialog();
 
-                if (result == true && !string.IsNullOrEmpty(this.InsertCustomMergeBlockDialog.mergeBlockName))
+                if (result == true && !string.IsNullOrEmpty(this.InsertCustomMergeBlockDialog.EnteredText))
                 {
                     this.CreateMergeBlock(
-                        this.InsertCustomMergeBlockDialog.mergeBlockName,
+                        this.InsertCustomMergeBlockDialog.EnteredText,
                         System.Drawing.Color.FromArgb(60, 255, 0, 0));
                 }
             }

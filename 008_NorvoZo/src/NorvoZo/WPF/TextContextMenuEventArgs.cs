@@ -16,6 +16,7 @@ namespace NorvoZo.WPF
 	using System.Windows.Media;
 
 	using App.Automation;
+	using ᜀ;
 
 	#endregion
 

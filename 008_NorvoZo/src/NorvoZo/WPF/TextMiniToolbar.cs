@@ -110,7 +110,7 @@ namespace NorvoZo.WPF
             Init(obteZo);
         }
 
-        internal override void UpdateImageSizes(double dpi)
+        internal override void OnDpiXChanged(double dpi)
         {
             // Only the item names in NoSmallImageItems are passed here; the large images for the
             // style and table buttons are set one by one below.
@@ -562,7 +562,7 @@ namespace NorvoZo.WPF
             {
                 ResourceProvider.UpdateColorMenuButtonImage(
                     rmbButton, ImageProvider.ImageKind.X16,
-                    base.Dpi.X,
+                    base.ScreenDpi.X,
                     m_norvoZo.InputFormat.TextBackColor);
             }
         }
@@ -575,7 +575,7 @@ namespace NorvoZo.WPF
             {
                 ResourceProvider.UpdateColorMenuButtonImage(
                     rmbButton, ImageProvider.ImageKind.X16,
-                    base.Dpi.X,
+                    base.ScreenDpi.X,
                     m_norvoZo.InputFormat.TextColor);
             }
         }

@@ -8,7 +8,6 @@ namespace NorvoZo.WPF
     using System.Windows.Controls;
     using NorvoZo;
 
-    [LicenseProvider(typeof(ObteZoLicenseProvider))]
     [TemplatePart(Name="TXPART_Border", Type=typeof(Border))]
     [TemplatePart(Name="TXPART_ScrollViewer", Type=typeof(ScrollViewer))]
     [TemplatePart(Name="TXPART_Document", Type=typeof(ObteZoDocument))]
