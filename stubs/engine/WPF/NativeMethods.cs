@@ -182,3 +182,13 @@ namespace NorvoZo.WPF
         }
     }
 }
+
+namespace NorvoZo.WPF
+{
+    /// <summary>
+    /// The kernel library's functions as the WPF control's own files name them.
+    /// </summary>
+    internal class NativeMethods : Native.NativeMethods
+    {
+    }
+}

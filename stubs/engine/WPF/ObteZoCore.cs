@@ -230,7 +230,7 @@ namespace NorvoZo
     /// names: selections, pushed selections, and queries on text length, words, positions and
     /// rectangles.
     /// </summary>
-    internal static class KernelCalls
+    internal static partial class KernelCalls
     {
         internal static void ᜀ(this ObteZoCore tx, TextPart textPart, int start, int length)
         {

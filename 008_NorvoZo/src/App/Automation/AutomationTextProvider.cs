@@ -32,14 +32,14 @@ namespace App.Automation
 		}
 
 		/// <summary>
-		/// Returns null while ajf.ajw.ᜀ() reports false, so clients must handle a missing document
+		/// Returns null while ajf.ajw.ᜀ() gives no text, so clients must handle a missing document
 		/// range.
 		/// </summary>
 		ITextRangeProvider ITextProvider.DocumentRange
 		{
 			get
 			{
-				if (ajf.ajw.ᜀ() == false) return null;
+				if (ajf.ajw.ᜀ() == null) return null;
 
 				int length = ajf.ajw.ᜀ(textPart, 1136, 0, 0);
 
@@ -57,7 +57,7 @@ namespace App.Automation
 
 		ITextRangeProvider[] ITextProvider.GetSelection()
 		{
-			if (ajf.ajw.ᜀ() == false) return null;
+			if (ajf.ajw.ᜀ() == null) return null;
 
 			int start;
 			int length;
@@ -74,7 +74,7 @@ namespace App.Automation
 		{
 			ITextRangeProvider[] ranges = null;
 
-			if (ajf.ajw.ᜀ())
+			if (ajf.ajw.ᜀ() != null)
 			{
 				var controlArea = new global::ᜀ.__nb6eea3cacf391cd8c663cef7.NativeRect();
 
@@ -99,7 +99,7 @@ namespace App.Automation
 
 		ITextRangeProvider ITextProvider.RangeFromPoint(Point e)
 		{
-			if ((object)ajf.ajv == null || ajf.ajw.ᜀ() == false)
+			if ((object)ajf.ajv == null || ajf.ajw.ᜀ() == null)
 				throw new InvalidOperationException();
 
 			// Convert from WPF to ObteZo coordinates. 

@@ -6,6 +6,9 @@ using System.Windows.Media;
 using System.ComponentModel;
 using NorvoZo;
 using NorvoZo.WPF;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
+using Image = System.Windows.Controls.Image;
 
 namespace App.Automation
 {

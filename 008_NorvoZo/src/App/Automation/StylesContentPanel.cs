@@ -630,7 +630,7 @@ namespace App.Automation
                 if (ps != null)
                 {
                     hasPreview = true;
-                    baseStyle = fs.BaseStyle != null ? fs.BaseStyle.Name : null;
+                    baseStyle = fs.BaseStyle;
                     // Indents are zeroed on the copy only, so the preview starts at the left edge;
                     // the document's own style is left unchanged.
                     ParagraphStyle iittemm = new ParagraphStyle(fs as ParagraphStyle);
@@ -645,7 +645,7 @@ namespace App.Automation
                     fs = isy;
                     if (isy != null)
                     {
-                        baseStyle = fs.BaseStyle != null ? fs.BaseStyle.Name : null;
+                        baseStyle = fs.BaseStyle;
                         var a = 
                             new InlineStyle(fs as InlineStyle);
                         InlineStyles_temp.Add(a);

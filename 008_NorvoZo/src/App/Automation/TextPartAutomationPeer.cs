@@ -62,7 +62,7 @@ namespace App.Automation
 		{
 			// A part counts as focused only while the document has keyboard focus and the
 			// control's focus is on this part.
-			return obteZo.TextDocument.IsKeyboardFocused && this.textPart == obteZo.Focus;
+			return obteZo.TextDocument.IsKeyboardFocused && this.textPart == obteZo.TextPart;
 		}
 
 		public override Object GetPattern( PatternInterface patternInterface )

@@ -47,7 +47,7 @@ namespace App.Automation
         {
             // Fails when the control cannot be used, because UIA providers report an unusable
             // element with InvalidOperationException.
-            if (!obteZo.ajw.ᜀ())
+            if (obteZo.ajw.ᜀ() == null)
             {
                 throw new InvalidOperationException();
             }
@@ -79,7 +79,7 @@ namespace App.Automation
 
         void ITextRangeProvider.Select()
         {
-            if (!obteZo.ajw.ᜀ())
+            if (obteZo.ajw.ᜀ() == null)
             {
                 throw new InvalidOperationException();
             }
@@ -149,8 +149,8 @@ namespace App.Automation
                         // convert to points
                         obteZo.ajw.ᜀ(textPart, (global::ᜀ.SelectionAction)1990, global::ᜀ.__nb6eea3cacf391cd8c663cef7.ᜀ(2, 6), ref startRect);
 
-                        rm.Width = rm.Right - startRect.ᜀ;
-                        rm.X = startRect.ᜀ;
+                        rm.Width = rm.Right - startRect.ᜀ().X;
+                        rm.X = startRect.ᜀ().X;
                     }
 
                     if (i == iCount - 1)
@@ -812,7 +812,7 @@ namespace App.Automation
         /// </summary>
         object ITextRangeProvider.GetAttributeValue(int attribute)
         {
-            if (!obteZo.ajw.ᜀ())
+            if (obteZo.ajw.ᜀ() == null)
             {
                 throw new InvalidOperationException();
             }
@@ -934,7 +934,7 @@ namespace App.Automation
                                                                     {
                                                                         global::ᜀ.__nb6eea3cacf391cd8c663cef7.NativeRect oRect = new global::ᜀ.__nb6eea3cacf391cd8c663cef7.NativeRect();
                                                                         obteZo.ajw.ᜀ(textPart, (global::ᜀ.SelectionAction)1201, 65535, ref oRect);
-                                                                        iMargin = TextPatternIdentifiers.MarginBottomAttribute.Id == attribute ? oRect.ᜃ : TextPatternIdentifiers.MarginLeadingAttribute.Id == attribute ? oRect.ᜀ : TextPatternIdentifiers.MarginTopAttribute.Id == attribute ? oRect.ᜁ : oRect.ᜂ;
+                                                                        iMargin = TextPatternIdentifiers.MarginBottomAttribute.Id == attribute ? oRect.ᜃ : TextPatternIdentifiers.MarginLeadingAttribute.Id == attribute ? oRect.ᜀ().X : TextPatternIdentifiers.MarginTopAttribute.Id == attribute ? oRect.ᜁ : oRect.ᜂ;
                                                                     }
 
                                                                     // A margin of -1 is reported as mixed.
@@ -1066,7 +1066,7 @@ namespace App.Automation
         {
             TextRangeProvider other = range as TextRangeProvider;
 
-            if (other == null || !other.obteZo.ajw.ᜀ() || ((IntPtr)other.obteZo.ajw.ᜀ() != obteZo.ajw.ᜀ()))
+            if (other == null || other.obteZo.ajw.ᜀ() == null || other.obteZo.ajw.ᜀ() != obteZo.ajw.ᜀ())
             {
                 throw new ArgumentException();
             }

@@ -16,6 +16,9 @@ using System.Reflection;
 
 namespace NorvoZo.WPF
 {
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
+	using Image = System.Windows.Controls.Image;
 	#region ContentPanel
 	internal abstract partial class ContentPanel : Grid
 	{

@@ -22,7 +22,7 @@ namespace NorvoZo.DocumentServer.WPF
 			Button ok = new Button { Content = ContentPanel.GetAcceleratorResourceString("ID_FIELDNAVIGATOR_OK"), IsDefault = true, MinWidth = 75, Margin = new Thickness(4) };
 			Button cancel = new Button { Content = ContentPanel.GetAcceleratorResourceString("ID_FIELDNAVIGATOR_CANCEL"), IsCancel = true, MinWidth = 75, Margin = new Thickness(4) };
 			ok.Click += delegate { if (Accept()) DialogResult = true; };
-			StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+			StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
 			buttons.Children.Add(ok);
 			buttons.Children.Add(cancel);
 			StackPanel panel = new StackPanel { Margin = new Thickness(8) };

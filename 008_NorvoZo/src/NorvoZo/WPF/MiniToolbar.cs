@@ -176,7 +176,7 @@ namespace NorvoZo.WPF
             int? column,
             ObteZo obteZo,
             ResourceManager resourceManager, 
-            bool hasAutomaticImage)
+            bool hasAutomaticImage = false)
         {
             RibbonMenuButton ribbonMenuButton = new RibbonMenuButton();            
             ribbonMenuButton.Name = name;

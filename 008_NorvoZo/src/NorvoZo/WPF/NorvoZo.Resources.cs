@@ -13,6 +13,9 @@ using System.Windows.Media.TextFormatting;
 
 namespace NorvoZo.WPF
 {
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
+	using Image = System.Windows.Controls.Image;
     public class ResourceProvider
     {
         /// <summary>

@@ -15,6 +15,7 @@ using NorvoZo.DataVisualization;
 using NorvoZo.Drawing;
 using NorvoZo.WPF;
 using NorvoZo.WPF.Drawing;
+using TXDrawingControl = NorvoZo.WPF.Drawing.TXDrawingControl;
 
 
 namespace NorvoZo.WPF {
@@ -34,14 +35,6 @@ namespace NorvoZo.WPF {
 
 		FrameBase m_oldFrame;
 
-		/// <summary>
-		/// These descriptors watch the drawing control's colors and width while the toolbar is
-		/// open.
-		/// </summary>
-		DependencyPropertyDescriptor
-			dpdBackColor,
-			dpdBorderColor,
-			dpdBorderWidth;
 		#endregion
 
 
@@ -49,10 +42,6 @@ namespace NorvoZo.WPF {
 
 		internal ObjectMiniToolbar(ObteZo obteZo) {
 			m_resMgr = new ResourceManager(typeof(ObteZoCore));
-
-			dpdBackColor = DependencyPropertyDescriptor.FromProperty(TXDrawingControl.BackColorProperty, typeof(TXDrawingControl));
-			dpdBorderColor = DependencyPropertyDescriptor.FromProperty(TXDrawingControl.BorderColorProperty, typeof(TXDrawingControl));
-			dpdBorderWidth = DependencyPropertyDescriptor.FromProperty(TXDrawingControl.BorderWidthProperty, typeof(TXDrawingControl));
 
 			Init(obteZo);
 		}
@@ -232,9 +221,7 @@ namespace NorvoZo.WPF {
 							// The drawing listeners are attached only while the toolbar is open
 							// and are removed in OnClosed. The removal depends on m_oldFrame still
 							// pointing to the same drawing.
-							dpdBackColor.AddValueChanged(txDrawingControl, dpdBackColor_ValueChanged);
-							dpdBorderColor.AddValueChanged(txDrawingControl, dpdBorderColor_ValueChanged);
-							dpdBorderWidth.AddValueChanged(txDrawingControl, dpdBorderWidth_ValueChanged);
+							txDrawingControl.PropertyChanged += txDrawingControl_PropertyChanged;
 
 							txDrawingControl.ShapeFormatChanged += new ShapeEventHandler(txfDrawingControl_ShapeFormatChanged);
 						}
@@ -264,6 +251,17 @@ namespace NorvoZo.WPF {
 			get { return _IsGallerySelectedItemChangedEnabled; }
 			set { _IsGallerySelectedItemChangedEnabled = value; }
 		}
+		/// <summary>
+		/// The drawing control's colors and width are watched while the toolbar is open.
+		/// </summary>
+		void txDrawingControl_PropertyChanged(object sender, PropertyChangedEventArgs e) {
+			switch(e.PropertyName) {
+				case "BackColor": dpdBackColor_ValueChanged(sender, e); break;
+				case "BorderColor": dpdBorderColor_ValueChanged(sender, e); break;
+				case "BorderWidth": dpdBorderWidth_ValueChanged(sender, e); break;
+			}
+		}
+
 		void dpdBackColor_ValueChanged(object sender, EventArgs e) {
 			TXDrawingControl txDrawingControl = sender as TXDrawingControl;
 			UpdateSelectedDrawingBackColor(txDrawingControl, null);
@@ -287,9 +285,7 @@ namespace NorvoZo.WPF {
 
 							if((m_oldFrame as DrawingFrame).Drawing is TXDrawingControl txDrawingControl) {
 
-								dpdBackColor.RemoveValueChanged(txDrawingControl, dpdBackColor_ValueChanged);
-								dpdBorderColor.RemoveValueChanged(txDrawingControl, dpdBorderColor_ValueChanged);
-								dpdBorderWidth.RemoveValueChanged(txDrawingControl, dpdBorderWidth_ValueChanged);
+								txDrawingControl.PropertyChanged -= txDrawingControl_PropertyChanged;
 
 								txDrawingControl.ShapeFormatChanged -= new ShapeEventHandler(txfDrawingControl_ShapeFormatChanged);
 							}
@@ -522,7 +518,7 @@ namespace NorvoZo.WPF {
 			};
 
 			itmMenuItem.BorderThickness = new Thickness(0, 0, 0, 1);
-			itmMenuItem.BorderBrush = new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString("#B9C9DA"));
+			itmMenuItem.BorderBrush = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#B9C9DA"));
 
 			itmMenuItem.Click += new RoutedEventHandler(m_LineWidthItem_Click);
 

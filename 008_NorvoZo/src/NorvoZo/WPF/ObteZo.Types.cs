@@ -230,7 +230,7 @@ namespace NorvoZo.WPF
 		/// </summary>
 		internal ContextMenu GetContextMenu(ObteZoCore tx, int param)
 		{
-			MisspelledWord word = m_control.MisspelledWords.GetItem(param);
+			MisspelledWord word = m_control.MisspelledWords.GetItem(param, MisspelledWordKind.Misspelled);
 			if (word == null || m_control.m_txSpellChecker == null)
 				return null;
 			ContextMenu menu = new ContextMenu();

@@ -234,7 +234,7 @@ namespace NorvoZo.WPF
 				if (MessageBox.Show(Localization.GetString("MSG_CANNOTTRACKCHANGE_TEXT"), Localization.GetString("MSG_CANNOTTRACKCHANGE_CAPTION"),
 					MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 				{
-					((CancelEventArgs)e).Cancel = false;
+					e.Cancel = false;
 				}
 			}
 		}

@@ -79,7 +79,7 @@ namespace NorvoZo.WPF
 		{
 			// The body counts as focused only while the input focus is in the body, not in a
 			// header, footer or frame.
-			return textDocument.IsKeyboardFocused && obteZo.Focus == TextPart.Body;
+			return textDocument.IsKeyboardFocused && obteZo.TextPart == TextPart.Body;
 		}
 
 		public override Object GetPattern( PatternInterface patternInterface )
@@ -169,7 +169,7 @@ namespace NorvoZo.WPF
 		{
 			// Focus is set before the peer lookup, so the new peer's HasKeyboardFocusCore already
 			// reports true when the event is raised.
-			obteZo.Focus = part;
+			obteZo.TextPart = part;
 
 			activePeer = findPeer( part );
 

@@ -168,7 +168,7 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Selects the gallery item of the color; a null color selects none.
 		/// </summary>
-		internal static void UpdateSelectedColor(MiniToolbar toolbar, RibbonGallery gallery, System.Drawing.Color? color)
+		internal static void UpdateSelectedColor(MiniToolbar toolbar, RibbonGallery gallery, Color? color)
 		{
 			if (gallery == null)
 				return;

@@ -17,6 +17,9 @@ using System.Resources;
 
 namespace NorvoZo.WPF
 {
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
+	using Image = System.Windows.Controls.Image;
     /// <summary>
     /// Provides a mini toolbar with formatting and table commands which can be connected to a <see cref="ObteZo"/>.
     /// </summary>
