@@ -11,7 +11,7 @@ namespace NorvoZo
     {
         private const int FindNextObject = 1239;
         private const int RemoveObjectMessage = 1237;
-        private const int LineHeightTwips = 276;
+        internal const int LineHeightTwips = 276;
 
         private string m_text = string.Empty;
         private int m_selStart;
@@ -88,6 +88,7 @@ namespace NorvoZo
         /// </summary>
         internal void Select(int start, int length)
         {
+            m_currentTable = null;
             start = Math.Max(0, Math.Min(start, m_text.Length));
             length = Math.Max(0, Math.Min(length, m_text.Length - start));
             if (start == m_selStart && length == m_selLength)
@@ -102,6 +103,11 @@ namespace NorvoZo
         /// </summary>
         internal void ReplaceSelection(string text)
         {
+            if (IsTrackChangesOn)
+            {
+                ReplaceSelectionTracked(text);
+                return;
+            }
             int start = m_selStart;
             ReplaceRange(start, m_selLength, text);
             m_selStart = Math.Min(start + (text ?? string.Empty).Replace("\r\n", "\n").Length, m_text.Length);
@@ -111,8 +117,31 @@ namespace NorvoZo
 
         internal void OnChanged()
         {
-            if (Changed != null)
+            if (m_changesSuspended > 0)
+                m_changedWhileSuspended = true;
+            else if (Changed != null)
                 Changed(this, EventArgs.Empty);
+        }
+
+        private int m_changesSuspended;
+        private bool m_changedWhileSuspended;
+
+        /// <summary>
+        /// Starts (true) or ends (false) a change made by the program: it is one undo step and
+        /// raises Changed once, at its end.
+        /// </summary>
+        internal void ᜁ(bool begin)
+        {
+            if (begin)
+            {
+                if (m_changesSuspended++ == 0)
+                    AddUndoUnit();
+            }
+            else if (m_changesSuspended > 0 && --m_changesSuspended == 0 && m_changedWhileSuspended)
+            {
+                m_changedWhileSuspended = false;
+                OnChanged();
+            }
         }
 
         internal void OnSelectionChanged()
@@ -214,6 +243,8 @@ namespace NorvoZo
             internal int InsertionMode;
             internal int TextPosition;
             internal Point Location;
+            internal int ZOrder;
+            internal FrameBase Frame;
         }
 
         internal readonly SortedDictionary<int, EngineObject> m_objects = new SortedDictionary<int, EngineObject>();
@@ -273,7 +304,9 @@ namespace NorvoZo
             o.InsertionMode = insertionMode;
             o.TextPosition = textPosition < 0 ? m_selStart : Math.Min(textPosition, m_text.Length);
             o.Location = location;
+            o.ZOrder = o.Id;
             m_objects.Add(o.Id, o);
+            m_activeFrameId = o.Id;
             OnChanged();
             return o.Id;
         }
@@ -291,6 +324,88 @@ namespace NorvoZo
             if (data != null && data.Owner != null)
                 data.Owner.aan(id);
             OnChanged();
+            return true;
+        }
+
+        private int m_activeFrameId;
+
+        /// <summary>
+        /// The id of the frame last inserted or activated, 0 when there is none.
+        /// </summary>
+        internal int ActiveFrameId
+        {
+            get { return m_objects.ContainsKey(m_activeFrameId) ? m_activeFrameId : 0; }
+        }
+
+        internal bool ActivateFrame(int id)
+        {
+            if (!m_objects.ContainsKey(id))
+                return false;
+            m_activeFrameId = id;
+            OnSelectionChanged();
+            return true;
+        }
+
+        /// <summary>
+        /// The frames in z-order, the lowest first.
+        /// </summary>
+        internal List<EngineObject> FramesInZOrder()
+        {
+            List<EngineObject> frames = new List<EngineObject>(m_objects.Values);
+            frames.Sort((a, b) => a.ZOrder.CompareTo(b.ZOrder));
+            return frames;
+        }
+
+        internal bool ChangeZOrder(int id, ZOrder zOrder)
+        {
+            List<EngineObject> frames = FramesInZOrder();
+            int index = frames.FindIndex(o => o.Id == id);
+            if (index < 0)
+                return false;
+            EngineObject frame = frames[index];
+            frames.RemoveAt(index);
+            switch (zOrder)
+            {
+                case ZOrder.BringToFront: frames.Add(frame); break;
+                case ZOrder.SendToBack: frames.Insert(0, frame); break;
+                case ZOrder.BringForward: frames.Insert(Math.Min(index + 1, frames.Count), frame); break;
+                case ZOrder.SendBackward: frames.Insert(Math.Max(index - 1, 0), frame); break;
+            }
+            for (int i = 0; i < frames.Count; i++)
+                frames[i].ZOrder = i + 1;
+            OnChanged();
+            return true;
+        }
+
+        #endregion
+
+        #region Undo
+
+        private readonly Stack<KeyValuePair<string, Point>> m_undo = new Stack<KeyValuePair<string, Point>>();
+
+        /// <summary>
+        /// Records the text and the selection as one step Undo goes back to.
+        /// </summary>
+        internal void AddUndoUnit()
+        {
+            m_undo.Push(new KeyValuePair<string, Point>(m_text, new Point(m_selStart, m_selLength)));
+        }
+
+        internal bool CanUndo
+        {
+            get { return m_undo.Count > 0; }
+        }
+
+        internal bool Undo()
+        {
+            if (m_undo.Count == 0)
+                return false;
+            KeyValuePair<string, Point> step = m_undo.Pop();
+            m_text = step.Key;
+            m_selStart = step.Value.X;
+            m_selLength = step.Value.Y;
+            OnChanged();
+            OnSelectionChanged();
             return true;
         }
 
