@@ -831,6 +831,8 @@ namespace NorvoZo.WPF
         static internal System.Windows.Media.Imaging.BitmapSource ᜀ(string id, ImageProvider.ImageKind m, double dpi) { return RenderIconForKind(id, m, dpi); }
         static internal void ᜀ(RibbonMenuButton control, ImageProvider.ImageKind m, double dpi, System.Drawing.Color? foreColor) { ApplyMenuButtonIcon(control, m, dpi, foreColor); }
         static internal void UpdateColorMenuButtonImage(RibbonMenuButton control, ImageProvider.ImageKind m, double dpi, System.Drawing.Color? foreColor) { ApplyMenuButtonIcon(control, m, dpi, foreColor); }
+        static internal void ProvideImage(RibbonMenuButton control, ImageProvider.ImageKind m, double dpi, System.Drawing.Color? foreColor) { ApplyMenuButtonIcon(control, m, dpi, foreColor); }
+        static internal void ProvideImage(RibbonGalleryItem item, ImageProvider.ImageKind m, double dpi) { ApplyGalleryItemIcon(item, m, dpi); }
         static internal void ᜀ(System.Collections.IList collection, Array items, double dpi) { ApplyRibbonIcons(collection, items, dpi); }
         static internal void ᜀ(System.Windows.FrameworkElement[] items, double dpi) { ApplyLargeRibbonIcons(items, dpi); }
         static internal void SetDPI(double dpi) { LoadIcons(dpi); }

@@ -371,11 +371,88 @@ namespace NorvoZo.WPF
 		}
 
 		/// <summary>
-		/// Opens the find sidebar dialog of the control.
+		/// Opens the find dialog of the control: the find panel in a window of its own.
 		/// </summary>
 		public void Find()
 		{
-			new GotoDialog(this).Show();
+			ShowPanelDialog(Sidebar.SidebarContentLayout.Find);
+		}
+
+		/// <summary>
+		/// Opens the replace dialog of the control.
+		/// </summary>
+		public void Replace()
+		{
+			ShowPanelDialog(Sidebar.SidebarContentLayout.Replace);
+		}
+
+		private void ShowPanelDialog(Sidebar.SidebarContentLayout layout)
+		{
+			new Window
+			{
+				Content = new FindAndReplacePanel(ContentPanel.ContentPanelAlignment.Dialog, this, layout, null),
+				Title = ContentPanel.GetAcceleratorResourceString("ID_SIDEBAR_" + layout.ToString().ToUpperInvariant()),
+				Owner = Window.GetWindow(this), ShowInTaskbar = false, SizeToContent = SizeToContent.WidthAndHeight,
+				WindowStartupLocation = WindowStartupLocation.CenterOwner
+			}.Show();
+		}
+
+		/// <summary>
+		/// Whether a click selects the objects (frames) instead of placing the input position.
+		/// </summary>
+		public bool SelectObjects
+		{
+			get { return _selectObjects; }
+			set { _selectObjects = value; OnPropertyChanged("SelectObjects"); }
+		}
+		private bool _selectObjects;
+
+		#endregion
+
+		#region Clipboard
+
+		/// <summary>
+		/// Copies the selected text to the clipboard (the parameter asks for the engine's own
+		/// format as well; the stand-in engine copies text).
+		/// </summary>
+		public void Copy(bool plainText)
+		{
+			if (CanCopy && window.SelLength > 0)
+				Clipboard.SetText(window.SelText);
+		}
+
+		public void Cut(bool plainText)
+		{
+			if (CanCopy && CanEdit && window.SelLength > 0)
+			{
+				Copy(plainText);
+				window.ReplaceSelection(string.Empty);
+			}
+		}
+
+		public void Paste(bool plainText)
+		{
+			Paste(plainText ? ClipboardFormat.PlainText : ClipboardFormat.ObteZoFormat);
+		}
+
+		/// <summary>
+		/// Pastes the clipboard in the given format; the stand-in engine inserts the text formats
+		/// as text and ignores the object formats.
+		/// </summary>
+		public void Paste(ClipboardFormat format)
+		{
+			if (!CanEdit)
+				return;
+			string text = null;
+			switch (format)
+			{
+				case ClipboardFormat.PlainText:
+				case ClipboardFormat.ObteZoFormat: text = Clipboard.GetText(); break;
+				case ClipboardFormat.RichTextFormat: text = Clipboard.GetText(TextDataFormat.Rtf); break;
+				case ClipboardFormat.HtmlFormat: text = Clipboard.GetText(TextDataFormat.Html); break;
+			}
+			if (!string.IsNullOrEmpty(text))
+				window.ReplaceSelection(text);
 		}
 
 		/// <summary>
@@ -564,6 +641,9 @@ namespace NorvoZo.WPF
 		/// </summary>
 		public DialogResult FormattingStylesDialog() { return DialogResult.Cancel; }
 		public DialogResult ListFormatDialog() { return DialogResult.Cancel; }
+		public DialogResult FontDialog() { return DialogResult.Cancel; }
+		public DialogResult ParagraphFormatDialog() { return DialogResult.Cancel; }
+		public DialogResult TabDialog() { return DialogResult.Cancel; }
 		public DialogResult LanguageDialog() { return DialogResult.Cancel; }
 		public DialogResult TableFormatDialog() { return DialogResult.Cancel; }
 		public DialogResult TableFormatDialog(int page) { return DialogResult.Cancel; }

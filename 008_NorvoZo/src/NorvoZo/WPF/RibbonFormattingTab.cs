@@ -28,11 +28,11 @@ namespace NorvoZo.WPF
 			// Find
 
 			// dialog
-			m_dictionaryFind.Add(findDialogButton.Name, findDialogButton);
+			m_dictionaryFind.Add(TXITEM_Find.Name, TXITEM_Find);
 			// The dialog button is stored twice: once under its XAML name, which identifies the
 			// item currently in the ribbon, and once under the FindItems key, so
 			// UpdateFindSidebars can swap it back in when no sidebar is connected.
-			m_dictionaryFind.Add(FindItems.TXITEM_Find_Dialog.ToString(), findDialogButton);
+			m_dictionaryFind.Add(FindItems.TXITEM_Find_Dialog.ToString(), TXITEM_Find);
 
 			// sidebar
 			RibbonSplitButton sp = new RibbonSplitButton();
@@ -78,10 +78,10 @@ namespace NorvoZo.WPF
 			// Goto
 
 			// dialog
-			m_dictionaryGoto.Add(gotoDialogButton.Name, gotoDialogButton);
+			m_dictionaryGoto.Add(TXITEM_Goto.Name, TXITEM_Goto);
 			// The Goto items are set up in the same way as Find: the dialog button under two keys,
 			// then a split button with a Vertical and a Horizontal pin choice.
-			m_dictionaryGoto.Add(GotoItems.TXITEM_Goto_Dialog.ToString(), gotoDialogButton);
+			m_dictionaryGoto.Add(GotoItems.TXITEM_Goto_Dialog.ToString(), TXITEM_Goto);
 
 			// sidebar
 			sp = new RibbonSplitButton();
@@ -115,9 +115,9 @@ namespace NorvoZo.WPF
 			// Replace
 
 			// dialog
-			m_dictionaryReplace.Add(replaceDialogButton.Name, replaceDialogButton);
+			m_dictionaryReplace.Add(TXITEM_Replace.Name, TXITEM_Replace);
 			// The Replace items follow the same pattern as Find and Goto.
-			m_dictionaryReplace.Add(ReplaceItems.TXITEM_Replace_Dialog.ToString(), replaceDialogButton);
+			m_dictionaryReplace.Add(ReplaceItems.TXITEM_Replace_Dialog.ToString(), TXITEM_Replace);
 
 			// sidebar
 			sp = new RibbonSplitButton();
@@ -156,7 +156,7 @@ namespace NorvoZo.WPF
             // This sets the group and item texts only after the dynamic split buttons exist, so
             // they are not overwritten.
             RibbonTabHelper.SetRibbonGroupsItemsText(this);
-            RibbonTabHelper.SetLineWidthDropDown_ItemsDesign(lineWidthMenuButton);
+            RibbonTabHelper.SetLineWidthDropDown_ItemsDesign(TXITEM_FrameLineWidth);
 
 			// Sidebar lookup, DPI-dependent images and _activated all wait for Loaded, because the
 			// tab has no presentation source or visual neighbours before then.
@@ -170,6 +170,7 @@ namespace NorvoZo.WPF
 		//      CONSTANTS & ATTRIBUTES
 		// ***********************************
 
+		ObteZo								_currentObteZo;
 		Point								m_imageProviderDpi = new Point(96, 96); // 96 DPI
 
 		/// <summary>
@@ -711,7 +712,7 @@ namespace NorvoZo.WPF
 			// keystroke. The value is pushed only when FontNameComboBox_LostKeyboardFocus calls
 			// UpdateSource.
 			b.UpdateSourceTrigger = UpdateSourceTrigger.Explicit;
-			fontFamilyComboBox.SetBinding(ComboBox.TextProperty, b);
+			TXITEM_FontFamily.SetBinding(ComboBox.TextProperty, b);
 
 			// FontSize
 			b = new Binding("InputFormat.FontSize");
@@ -722,7 +723,7 @@ namespace NorvoZo.WPF
 			b.Converter = new MeasureConverter() { Unit = MeasuringUnit.Point, Decimals = 1,
 				ShowAllDecimals = false };
 			b.UpdateSourceTrigger = UpdateSourceTrigger.Explicit;
-			fontSizeComboBox.SetBinding(ComboBox.TextProperty, b);
+			TXITEM_FontSize.SetBinding(ComboBox.TextProperty, b);
 			
 			// Styles gallery
 			b = new Binding("InputFormat.StyleNames");
@@ -732,14 +733,14 @@ namespace NorvoZo.WPF
 			// Paste dropdown
 			b = new Binding("CanPaste");
 			b.Source = _currentObteZo;
-			pasteSplitButton.SetBinding(FrameworkElement.IsEnabledProperty, b);
+			TXITEM_Paste.SetBinding(FrameworkElement.IsEnabledProperty, b);
 
 			// Cut/Copy
-			cutButton.IsEnabled = _currentObteZo.CanCopy && _currentObteZo.CanEdit;
+			TXITEM_Cut.IsEnabled = _currentObteZo.CanCopy && _currentObteZo.CanEdit;
 
 			b = new Binding("CanCopy");
 			b.Source = _currentObteZo;
-			copyButton.SetBinding(FrameworkElement.IsEnabledProperty, b);
+			TXITEM_Copy.SetBinding(FrameworkElement.IsEnabledProperty, b);
 
 			// Each ToggleButtons value must match a XAML element named with the TXITEM_ prefix. A
 			// value without such an element is skipped.
@@ -869,7 +870,7 @@ namespace NorvoZo.WPF
 			_currentObteZo.InputFormat.TextBackColorChanged += 
 				new EventHandler(InputFormat_TextBackColorChanged);
 			InputFormat_TextBackColorChanged(null, EventArgs.Empty);
-			textBackColorItem.SetBinding(MenuItem.IsCheckedProperty, b);
+			TXITEM_TextBackColor_Transparent.SetBinding(MenuItem.IsCheckedProperty, b);
 
 			b = new Binding("InputFormat.TextColor");
 			b.Source = _currentObteZo;
@@ -880,7 +881,7 @@ namespace NorvoZo.WPF
 			b.ConverterParameter = System.Drawing.SystemColors.WindowText.Name;
 			_currentObteZo.InputFormat.TextColorChanged += new EventHandler(InputFormat_TextColorChanged);
 			InputFormat_TextColorChanged(null, EventArgs.Empty);
-			textColorItem.SetBinding(MenuItem.IsCheckedProperty, b);
+			TXITEM_TextColor_Automatic.SetBinding(MenuItem.IsCheckedProperty, b);
 
 			// Each Galleries value must have a XAML gallery named TXITEM_ + name + "Gallery". The
 			// color galleries need ColorConverter, while the style gallery binds the name string
@@ -925,7 +926,7 @@ namespace NorvoZo.WPF
 
 				// These items are appended on each registration. Unregistering clears their
 				// bindings but keeps the items.
-				lineSpacingMenuButton.Items.Add(menuItem);
+				TXITEM_LineSpacing.Items.Add(menuItem);
 			}
 
 			b = new Binding("InputFormat.FrameFillColor");
@@ -936,7 +937,7 @@ namespace NorvoZo.WPF
 			_currentObteZo.InputFormat.FrameFillColorChanged += 
 				new EventHandler(InputFormat_FrameFillColorChanged);
 			InputFormat_FrameFillColorChanged(null, EventArgs.Empty);
-			frameFillColorItem.SetBinding(MenuItem.IsCheckedProperty, b);
+			TXITEM_BackColor_Transparent.SetBinding(MenuItem.IsCheckedProperty, b);
 			// The palette gallery binds its selected item to the same fill color the menu item
 			// tests.
 			PopulateColorPaletteGallery(frameFillColorGallery, "InputFormat.FrameFillColor");
@@ -949,7 +950,7 @@ namespace NorvoZo.WPF
 			_currentObteZo.InputFormat.FrameLineColorChanged += 
 				new EventHandler(InputFormat_FrameLineColorChanged);
 			InputFormat_FrameLineColorChanged(null, EventArgs.Empty);
-			frameLineColorItem.SetBinding(MenuItem.IsCheckedProperty, b);
+			TXITEM_FrameLineColor_Automatic.SetBinding(MenuItem.IsCheckedProperty, b);
 			PopulateColorPaletteGallery(frameLineColorGallery, "InputFormat.FrameLineColor");
 
 			// Frame line width is not bound. The line width items are refreshed from this event
@@ -1041,14 +1042,14 @@ namespace NorvoZo.WPF
 		/// </summary>
 		void UnregisterObteZo()
 		{
-			BindingOperations.ClearBinding(fontFamilyComboBox, ComboBox.TextProperty);
-			BindingOperations.ClearBinding(fontSizeComboBox, ComboBox.TextProperty);
+			BindingOperations.ClearBinding(TXITEM_FontFamily, ComboBox.TextProperty);
+			BindingOperations.ClearBinding(TXITEM_FontSize, ComboBox.TextProperty);
 			BindingOperations.ClearBinding(stylesCategory, ItemsControl.ItemsSourceProperty);
-			BindingOperations.ClearBinding(pasteSplitButton, FrameworkElement.IsEnabledProperty);
+			BindingOperations.ClearBinding(TXITEM_Paste, FrameworkElement.IsEnabledProperty);
 			// A freshly created delegate still unsubscribes, because delegate equality compares
 			// target and method.
 			_currentObteZo.PropertyChanged -= new PropertyChangedEventHandler(ObteZo_PropertyChanged);
-			BindingOperations.ClearBinding(copyButton, FrameworkElement.IsEnabledProperty);
+			BindingOperations.ClearBinding(TXITEM_Copy, FrameworkElement.IsEnabledProperty);
 
 			foreach (ToggleButtons to in Enum.GetValues(typeof(ToggleButtons)))
 			{
@@ -1111,10 +1112,10 @@ namespace NorvoZo.WPF
 				}
 			}
 
-			BindingOperations.ClearBinding(textBackColorItem, MenuItem.IsCheckedProperty);
+			BindingOperations.ClearBinding(TXITEM_TextBackColor_Transparent, MenuItem.IsCheckedProperty);
 			_currentObteZo.InputFormat.TextBackColorChanged -= 
 				new EventHandler(InputFormat_TextBackColorChanged);
-			BindingOperations.ClearBinding(textColorItem, MenuItem.IsCheckedProperty);
+			BindingOperations.ClearBinding(TXITEM_TextColor_Automatic, MenuItem.IsCheckedProperty);
 			_currentObteZo.InputFormat.TextColorChanged -= new EventHandler(InputFormat_TextColorChanged);
 
 			foreach (Galleries gi in Enum.GetValues(typeof(Galleries)))
@@ -1130,7 +1131,7 @@ namespace NorvoZo.WPF
 			}
 
 			// The line spacing items also stay in the menu, only their bindings are cleared.
-			foreach (object o in lineSpacingMenuButton.Items)
+			foreach (object o in TXITEM_LineSpacing.Items)
 			{
 				RibbonMenuItem menuItem = o as RibbonMenuItem;
 
@@ -1140,11 +1141,11 @@ namespace NorvoZo.WPF
 				}
 			}
 
-			BindingOperations.ClearBinding(frameFillColorItem, MenuItem.IsCheckedProperty);
+			BindingOperations.ClearBinding(TXITEM_BackColor_Transparent, MenuItem.IsCheckedProperty);
 			BindingOperations.ClearBinding(frameFillColorGallery, RibbonGallery.SelectedItemProperty);
 			_currentObteZo.InputFormat.FrameFillColorChanged -= 
 				new EventHandler(InputFormat_FrameFillColorChanged);
-			BindingOperations.ClearBinding(frameLineColorItem, MenuItem.IsCheckedProperty);
+			BindingOperations.ClearBinding(TXITEM_FrameLineColor_Automatic, MenuItem.IsCheckedProperty);
 			BindingOperations.ClearBinding(frameLineColorGallery, RibbonGallery.SelectedItemProperty);
 			_currentObteZo.InputFormat.FrameLineColorChanged -= 
 				new EventHandler(InputFormat_FrameLineColorChanged);
@@ -1205,7 +1206,7 @@ namespace NorvoZo.WPF
 		{
 			if (_currentObteZo != null)
 			{ // check the line width item that matches the current frame line width
-				foreach (object o in lineWidthMenuButton.Items)
+				foreach (object o in TXITEM_FrameLineWidth.Items)
 				{
 					RibbonMenuItem mi = o as RibbonMenuItem;
 
@@ -1901,30 +1902,30 @@ namespace NorvoZo.WPF
 					CheckCulture = true
 				};
 
-			boldToggleButton.SmallImageSource = ResourceProvider.ProvideImage(boldToggleButton.Name, 
+			TXITEM_Bold.SmallImageSource = ResourceProvider.ProvideImage(TXITEM_Bold.Name, 
 				ImageProvider.ImageKind.Bitmap16, dpi, forceCultureSetting);
-			italicToggleButton.SmallImageSource = ResourceProvider.ProvideImage(italicToggleButton.Name,
+			TXITEM_Italic.SmallImageSource = ResourceProvider.ProvideImage(TXITEM_Italic.Name,
 				ImageProvider.ImageKind.Bitmap16, dpi, forceCultureSetting);
-			underlineSplitButton.SmallImageSource = ResourceProvider.ProvideImage(underlineSplitButton.Name,
+			TXITEM_Underline.SmallImageSource = ResourceProvider.ProvideImage(TXITEM_Underline.Name,
 				ImageProvider.ImageKind.Bitmap16, dpi, forceCultureSetting);
 
 			// other small images
 			ResourceProvider.ProvideImages(this.Items, Enum.GetValues(typeof(NoSmallImageItems)), dpi);
 
 			// drop-down buttons
-			ResourceProvider.ProvideImages(new FrameworkElement[] { pasteSplitButton, stylesMenuButton }, dpi);
+			ResourceProvider.ProvideImages(new FrameworkElement[] { TXITEM_Paste, TXITEM_StyleName }, dpi);
 
 			// list gallery images
-			ResourceProvider.ProvideImage(numberedGalleryItem1, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(numberedGalleryItem2, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(numberedGalleryItem3, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(numberedGalleryItem4, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(numberedGalleryItem5, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(structuredGalleryItem1, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(structuredGalleryItem2, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(structuredGalleryItem3, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(structuredGalleryItem4, ImageProvider.ImageKind.ListGallery, dpi);
-			ResourceProvider.ProvideImage(structuredGalleryItem5, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_NumberedList_Gallery_ArabicNumbers, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_NumberedList_Gallery_CapitalLetters, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_NumberedList_Gallery_Letters, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_NumberedList_Gallery_RomanNumbers, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_NumberedList_Gallery_SmallRomanNumbers, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_StructuredList_Gallery_ArabicNumbers, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_StructuredList_Gallery_CapitalLetters, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_StructuredList_Gallery_Letters, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_StructuredList_Gallery_RomanNumbers, ImageProvider.ImageKind.ListGallery, dpi);
+			ResourceProvider.ProvideImage(TXITEM_StructuredList_Gallery_SmallRomanNumbers, ImageProvider.ImageKind.ListGallery, dpi);
 		}
 
 		void RibbonTab_Home_Loaded(object sender, RoutedEventArgs e)
@@ -2052,7 +2053,7 @@ namespace NorvoZo.WPF
 		{
 			if (e.PropertyName == "CanCopy")
 			{ // update Cut item
-				cutButton.IsEnabled = _currentObteZo.CanCopy && _currentObteZo.CanEdit;
+				TXITEM_Cut.IsEnabled = _currentObteZo.CanCopy && _currentObteZo.CanEdit;
 			}
 		}
 
@@ -2075,13 +2076,13 @@ namespace NorvoZo.WPF
 		{
 			if (_currentObteZo != null)
 			{
-				fontFamilyComboBox.ItemsSource = _currentObteZo.InputFormat.GetFontFamilies();
+				TXITEM_FontFamily.ItemsSource = _currentObteZo.InputFormat.GetFontFamilies();
 
 				string font_name = _currentObteZo.InputFormat.FontFamily;
-				fontFamilyComboBox.SelectedItem = font_name;
+				TXITEM_FontFamily.SelectedItem = font_name;
 
 				if (font_name == null)
-					fontFamilyComboBox.Text = string.Empty;
+					TXITEM_FontFamily.Text = string.Empty;
 			}
 		}
 
@@ -2089,18 +2090,18 @@ namespace NorvoZo.WPF
 		{
 			if (_currentObteZo != null)
 			{
-				fontSizeComboBox.ItemsSource = _currentObteZo.InputFormat.GetFontSizes();
+				TXITEM_FontSize.ItemsSource = _currentObteZo.InputFormat.GetFontSizes();
 
 				// The size goes through the binding's own converter, so the selected item has
 				// exactly the format of the list entries. UnsetValue, for an unconvertible size,
 				// clears both selection and text.
-				object converted_value = BindingOperations.GetBinding(fontSizeComboBox, ComboBox.TextProperty).Converter.Convert(_currentObteZo.InputFormat.FontSize, 
+				object converted_value = BindingOperations.GetBinding(TXITEM_FontSize, ComboBox.TextProperty).Converter.Convert(_currentObteZo.InputFormat.FontSize, 
 					typeof(string), null, null);
 
-				fontSizeComboBox.SelectedItem = (converted_value == DependencyProperty.UnsetValue) ? null : converted_value;
+				TXITEM_FontSize.SelectedItem = (converted_value == DependencyProperty.UnsetValue) ? null : converted_value;
 
 				if (converted_value == DependencyProperty.UnsetValue)
-					fontSizeComboBox.Text = string.Empty;
+					TXITEM_FontSize.Text = string.Empty;
 			}
 		}
 
@@ -2111,8 +2112,8 @@ namespace NorvoZo.WPF
 		private void TXITEM_FontFamily_DropDownClosed(object sender, EventArgs e)
 		{
 			// move the focus
-			TextBox font_size_textbox = fontFamilyComboBox.Template.FindName("PART_EditableTextBox",
-				fontFamilyComboBox) as TextBox;
+			TextBox font_size_textbox = TXITEM_FontFamily.Template.FindName("PART_EditableTextBox",
+				TXITEM_FontFamily) as TextBox;
 
 			font_size_textbox.SelectionLength = 0;
 
@@ -2635,21 +2636,21 @@ namespace NorvoZo.WPF
 					: ClipboardFormat.None;
 
 				// Clearing first keeps the list from growing with each opening.
-				pasteSplitButton.Items.Clear();
+				TXITEM_Paste.Items.Clear();
 
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PasteText.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PasteText.ToString(),
 					MenuItemId.PasteText, textFormat, formats);
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PastePlainText.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PastePlainText.ToString(),
 					MenuItemId.PastePlainText, ClipboardFormat.PlainText, formats);
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PasteImage.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PasteImage.ToString(),
 					MenuItemId.PasteImage, imageFormat, formats);
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PasteTextFrame.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PasteTextFrame.ToString(),
 					MenuItemId.PasteTextFrame, ClipboardFormat.TextFrame, formats);
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PasteChart.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PasteChart.ToString(),
 					MenuItemId.PasteChart, ClipboardFormat.Chart, formats);
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PasteBarcode.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PasteBarcode.ToString(),
 					MenuItemId.PasteBarcode, ClipboardFormat.Barcode, formats);
-				PopulateClipboardControl(pasteSplitButton, PasteDropDownItems.TXITEM_PasteDrawing.ToString(),
+				PopulateClipboardControl(TXITEM_Paste, PasteDropDownItems.TXITEM_PasteDrawing.ToString(),
 					MenuItemId.PasteDrawing, ClipboardFormat.Drawing, formats);
 			}
 		}
@@ -3516,7 +3517,7 @@ namespace NorvoZo.WPF
 			if (_currentObteZo != null)
 			{
 				// The check box state is read after the toggle, so Value holds the new state.
-				_currentObteZo.SelectObjects = selectObjectsCheckBox.IsChecked.Value;
+				_currentObteZo.SelectObjects = TXITEM_SelectObjects.IsChecked.Value;
 			}
 		}
 
@@ -3613,7 +3614,7 @@ namespace NorvoZo.WPF
 			System.Drawing.Color c = isTransparent ? System.Drawing.Color.White :
 				System.Drawing.Color.FromArgb(255, color.Value);
 
-			ResourceProvider.ProvideImage(textBackColorMenuButton,
+			ResourceProvider.ProvideImage(TXITEM_TextBackColor,
 				ImageProvider.ImageKind.Bitmap16, m_imageProviderDpi.X, c);
 		}
 
@@ -3622,7 +3623,7 @@ namespace NorvoZo.WPF
 		/// </summary>
 		void InputFormat_TextColorChanged(object sender, EventArgs e)
 		{
-			ResourceProvider.ProvideImage(textColorMenuButton,
+			ResourceProvider.ProvideImage(TXITEM_TextColor,
 				ImageProvider.ImageKind.Bitmap16, m_imageProviderDpi.X,
 					_currentObteZo.InputFormat.TextColor);
 		}
@@ -3632,7 +3633,7 @@ namespace NorvoZo.WPF
 		/// </summary>
 		void InputFormat_FrameFillColorChanged(object sender, EventArgs e)
 		{
-			ResourceProvider.ProvideImage(frameFillColorMenuButton, 
+			ResourceProvider.ProvideImage(TXITEM_BackColor, 
 				ImageProvider.ImageKind.Bitmap16, m_imageProviderDpi.X, 
 					_currentObteZo.InputFormat.FrameFillColor);
 		}
@@ -3642,7 +3643,7 @@ namespace NorvoZo.WPF
 		/// </summary>
 		void InputFormat_FrameLineColorChanged(object sender, EventArgs e)
 		{
-			ResourceProvider.ProvideImage(frameLineColorMenuButton,
+			ResourceProvider.ProvideImage(TXITEM_FrameLineColor,
 				ImageProvider.ImageKind.Bitmap16, m_imageProviderDpi.X, 
 					_currentObteZo.InputFormat.FrameLineColor);
 		}
