@@ -181,7 +181,7 @@ namespace ᜀ
         internal static bool ᜁ(ᝡ text, ref NativePoint point)
         {
             Rectangle r = text.Core.CharBounds(text.Core.SelStart);
-            point = new NativePoint(r.Left / NorvoZo.ObteZoCore.TwipsPerPixel, r.Bottom / NorvoZo.ObteZoCore.TwipsPerPixel);
+            point = new NativePoint(r.Left / NorvoZo.ObteZoCore.TwipsPerPixel, (r.Bottom - text.Core.CharBounds(text.Core.ScrollPosition).Top) / NorvoZo.ObteZoCore.TwipsPerPixel);
             return true;
         }
 

@@ -15,6 +15,7 @@ namespace Native
         internal const int WM_LBUTTONUP = 2066;
         internal const int WM_LBUTTONDOWN = 2067;
         internal const int WM_LBUTTONDBLCLK = 2125;
+        internal const int WM_RBUTTONUP = 2069;
         internal const int TX_GETFRAMEKIND = 1887;
         internal const int TX_GETXMLERROR = 1824;
 
@@ -128,7 +129,8 @@ namespace NorvoZo
 
         /// <summary>
         /// The window procedure of the core: keys (virtual key codes, modifier flag 4: Shift),
-        /// typed characters, a click placing the caret (lParam: client pixels), and the kind of a
+        /// typed characters, a click placing the caret (lParam: client pixels), a right click opening
+        /// the text context menu and the mini toolbar, and the kind of a
         /// frame (wParam: its id).
         /// </summary>
         internal int WndProc(int msg, int wParam, int lParam)
@@ -142,6 +144,14 @@ namespace NorvoZo
                 case Native.NativeMethods.WM_LBUTTONDOWN:
                 case Native.NativeMethods.WM_LBUTTONDBLCLK:
                     Click(new Point((short)(lParam & 0xFFFF) * TwipsPerPixel, (lParam >> 16) * TwipsPerPixel + CharBounds(ScrollPosition).Top), false);
+                    return 1;
+                case Native.NativeMethods.WM_RBUTTONUP:
+                    // A right click outside a selection places the caret; then the text context
+                    // menu opens, and the mini toolbar with it, for the place clicked.
+                    if (SelLength == 0)
+                        Click(new Point((short)(lParam & 0xFFFF) * TwipsPerPixel, (lParam >> 16) * TwipsPerPixel + CharBounds(ScrollPosition).Top), false);
+                    Notify(EventCode.TX_TEXTCONTEXTMENUOPENING, 0, (int)TextPart.MainText);
+                    Notify(EventCode.TX_MINITOOLBAROPENING, (int)this.ContextLocation(), (int)TextPart.MainText);
                     return 1;
                 case Native.NativeMethods.TX_GETFRAMEKIND:
                     return (int)FrameKindOf(wParam);

@@ -361,15 +361,20 @@ namespace NorvoZo
         /// toolbar at the input position: where it is (text, a selection, a misspelled word), the
         /// point, the kind of click (1: mouse) and the word's position.
         /// </summary>
+        internal static ContextMenuLocation ContextLocation(this ObteZoCore tx)
+        {
+            ContextMenuLocation location = tx.SelLength > 0 ? ContextMenuLocation.TextSelection : ContextMenuLocation.Text;
+            if (new MisspelledWordCollection(tx).GetItem(tx.SelStart, MisspelledWordKind.Misspelled) != null)
+                location |= ContextMenuLocation.SpellCheck;
+            return location;
+        }
+
         internal static int ᜀ(this ObteZoCore tx, TextPart textPart, ᜀ.SelectionAction action, int lParam, ref ᜀ.ContextMenuData data)
         {
             Rectangle r = tx.CharBounds(tx.SelStart);
             int top = tx.CharBounds(tx.ScrollPosition).Top;
             data.point = new ᜀ.__nb6eea3cacf391cd8c663cef7.NativePoint(r.Left / ObteZoCore.TwipsPerPixel, (r.Bottom - top) / ObteZoCore.TwipsPerPixel);
-            ContextMenuLocation location = tx.SelLength > 0 ? ContextMenuLocation.TextSelection : ContextMenuLocation.Text;
-            if (new MisspelledWordCollection(tx).GetItem(tx.SelStart, MisspelledWordKind.Misspelled) != null)
-                location |= ContextMenuLocation.SpellCheck;
-            data.context = (int)location;
+            data.context = (int)tx.ContextLocation();
             data.type = 1;
             data.param = tx.SelStart;
             return 1;

@@ -267,6 +267,44 @@ namespace NorvoZo.WPF
 
 		#endregion
 
+		#region Ribbon
+
+		/// <summary>
+		/// The ribbon whose tabs act on this control: each tab of the control's own kinds gets the
+		/// control, the tabs of a former ribbon lose it.
+		/// </summary>
+		public static readonly DependencyProperty RibbonBarProperty = DependencyProperty.Register("RibbonBar", typeof(System.Windows.Controls.Ribbon.Ribbon), typeof(ObteZo),
+			new FrameworkPropertyMetadata(null, (d, e) =>
+			{
+				ConnectRibbon(e.OldValue as System.Windows.Controls.Ribbon.Ribbon, null);
+				ConnectRibbon(e.NewValue as System.Windows.Controls.Ribbon.Ribbon, (ObteZo)d);
+			}));
+
+		public System.Windows.Controls.Ribbon.Ribbon RibbonBar
+		{
+			get { return (System.Windows.Controls.Ribbon.Ribbon)GetValue(RibbonBarProperty); }
+			set { SetValue(RibbonBarProperty, value); }
+		}
+
+		private static void ConnectRibbon(System.Windows.Controls.Ribbon.Ribbon ribbon, ObteZo obteZo)
+		{
+			if (ribbon == null)
+				return;
+			foreach (object tab in ribbon.Items)
+			{
+				if (tab is RibbonFormattingTab) ((RibbonFormattingTab)tab).BoundObteZo = obteZo;
+				else if (tab is RibbonProofingTab) ((RibbonProofingTab)tab).ActiveObteZo = obteZo;
+				else if (tab is RibbonReferencesTab) ((RibbonReferencesTab)tab).ObteZo = obteZo;
+				else if (tab is RibbonPermissionsTab) ((RibbonPermissionsTab)tab).DocumentControl = obteZo;
+				else if (tab is RibbonReportingTab) ((RibbonReportingTab)tab).ActiveObteZo = obteZo;
+				else if (tab is RibbonFormulaTab) ((RibbonFormulaTab)tab).Document = obteZo;
+				else if (tab is RibbonViewTab) ((RibbonViewTab)tab).AttachedObteZo = obteZo;
+				else if (tab is RibbonTableLayoutTab) ((RibbonTableLayoutTab)tab).ConnectedObteZo = obteZo;
+			}
+		}
+
+		#endregion
+
 		#region Viewport (IViewport)
 
 		Rect IViewport.GetViewportRect()
@@ -503,10 +541,43 @@ namespace NorvoZo.WPF
 
 		#region Permissions and modes
 
+		/// <summary>
+		/// The edit mode. With UsePassword, the protection the mode sets asks the user for a
+		/// password; a protected control returns to Edit only after the same password is given.
+		/// A cancelled or wrong password leaves the mode as it was.
+		/// </summary>
 		public EditMode EditMode
 		{
 			get { return _editMode; }
-			set { _editMode = value; OnPropertyChanged("EditMode"); OnPropertyChanged("CanEdit"); }
+			set
+			{
+				EditMode mode = value & ~EditMode.UsePassword;
+				if ((value & EditMode.UsePassword) != 0 && mode != EditMode.Edit)
+				{
+					string password = PromptPassword();
+					if (password == null) { OnPropertyChanged("EditMode"); return; }
+					m_protectionPassword = password;
+				}
+				else if (m_protectionPassword != null && mode == EditMode.Edit)
+				{
+					if (PromptPassword() != m_protectionPassword) { OnPropertyChanged("EditMode"); return; }
+					m_protectionPassword = null;
+				}
+				_editMode = mode;
+				OnPropertyChanged("EditMode");
+				OnPropertyChanged("CanEdit");
+			}
+		}
+		private string m_protectionPassword;
+
+		/// <summary>
+		/// Asks for the protection password in the user prompt dialog; null when cancelled.
+		/// </summary>
+		private string PromptPassword()
+		{
+			UserPromptDialog dialog = new UserPromptDialog(ContentPanel.GetAcceleratorResourceString("ID_PROTECTION_CAPTION"),
+				ContentPanel.GetAcceleratorResourceString("ID_PROTECTION_PASSWORD"), null) { IsPassword = true, Owner = Window.GetWindow(this) };
+			return dialog.ShowDialog() == true ? dialog.Value : null;
 		}
 
 		public bool CanEdit { get { return _editMode == EditMode.Edit && !m_documentPermissions.ReadOnly; } }

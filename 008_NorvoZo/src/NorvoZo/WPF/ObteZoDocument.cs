@@ -82,7 +82,7 @@ namespace NorvoZo.WPF
 			int zoom = m_obteZo.ZoomFactor;
 			for (int i = 0; i < m_core.Pages.Count; i++)
 			{
-				using (System.Drawing.Bitmap bitmap = m_core.RenderPage(i + 1, zoom, true, true, !m_obteZo.HideSelection || IsKeyboardFocused))
+				using (System.Drawing.Bitmap bitmap = m_core.RenderPage(i, zoom, true, true, !m_obteZo.HideSelection || IsKeyboardFocused))
 				{
 					IntPtr handle = bitmap.GetHbitmap();
 					BitmapSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(handle, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
