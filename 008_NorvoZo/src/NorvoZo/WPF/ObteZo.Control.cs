@@ -95,15 +95,6 @@ namespace NorvoZo.WPF
 			Initialize();
 		}
 
-		/// <summary>
-		/// Creates the control with a licence the LicenseManager has validated.
-		/// </summary>
-		internal ObteZo(License license)
-		{
-			m_license = license;
-			Initialize();
-		}
-
 		private void Initialize()
 		{
 			window = new ObteZoCore();
