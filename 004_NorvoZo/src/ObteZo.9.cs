@@ -15,7 +15,6 @@ namespace NorvoZo
   /// Defines the interaction behaviour with the TX ObteZo
   /// </summary>
   [Designer("NorvoZo.ObteZoDesigner, NorvoZo.Windows.Forms.Design, Version=23.0.107.500, Culture=neutral, PublicKeyToken=6b83fe9a75cfb638")]
-  [LicenseProvider(typeof(LibManaged.LicenseProvider))]
   public partial class ObteZo : System.Windows.Forms.Control,
     NorvoZo.IFormattedText, LibManaged.ILibManaged, INotifyPropertyChanged 
   {
@@ -367,7 +366,7 @@ namespace NorvoZo
 
     private void HideActiveCursor(object activeCursor, DataVisualization.DrawingFrame df)
     {
-      System.Windows.Forms.Control ctl = df.Drawing as System.Windows.Forms.Control;
+      System.Windows.Forms.Control ctl = (object)df.Drawing as System.Windows.Forms.Control;
 
       if (ctl != null)
       {
@@ -424,7 +423,7 @@ namespace NorvoZo
       };
 
       // The return value comes from proc, not from the event arguments.
-      return proc.AdaptFontEvent;
+      return _core.AdaptFontEvent;
     }
 
 
@@ -688,19 +687,19 @@ namespace NorvoZo
         // A transparent back color is accepted only in NormalOrdered view mode. Any other mode
         // throws.
         if (viewmode != ViewMode.NormalOrdered) throw new Exception(
-          dr.GetString("ERR_TRANSPARENT"));
+          resources.GetString("ERR_TRANSPARENT"));
 
         SetStyle(ControlStyles.UserPaint, true);
         SetStyle(ControlStyles.SupportsTransparentBackColor, true);
 
-        proc.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 0x8000, 0);
+        _core.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 0x8000, 0);
       }
       else
       {
         SetStyle(ControlStyles.UserPaint, false);
         SetStyle(ControlStyles.SupportsTransparentBackColor, false);
 
-        proc.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 1, 0);
+        _core.SetPropertyValue((int)VGPROP.VGP_DRAGTEXTCOLOR, 1, 0);
       }
     }
 
