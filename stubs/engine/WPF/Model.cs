@@ -1,6 +1,6 @@
 // Engine stand-in: members of the document model that only the WPF control asks for: a footnote
-// next to or before the input position, a sub text part by name, the text part of a header or
-// footer and of a text frame, a signature field's image, the unique id of a core, and saving and
+// next to or before the input position, the text part of a header or footer and of a text
+// frame, a signature field's image, the unique id of a core, and saving and
 // loading a text part under the kernel's names.
 using System;
 using System.Collections.Generic;
@@ -19,17 +19,6 @@ namespace NorvoZo
             List<Footnote> footnotes = m_tx.Items<Footnote>();
             int position = m_tx.SelStart + 1;
             return next ? footnotes.FirstOrDefault(f => ((IRangeObject)f).RangeStart + 1 > position) : footnotes.LastOrDefault(f => ((IRangeObject)f).RangeStart + 1 < position);
-        }
-    }
-
-    public partial class SubTextPartCollection
-    {
-        /// <summary>
-        /// The part with the name; null when there is none.
-        /// </summary>
-        public SubTextPart GetItem(string name)
-        {
-            return m_tx.Items<SubTextPart>().FirstOrDefault(p => p.Name == name);
         }
     }
 

@@ -31,12 +31,15 @@ namespace Native
         /// <summary>
         /// TX_GETXMLERROR: fills the details of the last XML error; 0 when there is none.
         /// </summary>
-        internal static int SendMessage(IntPtr hWnd, int msg, int wParam, ref XmlErrorInfo info)
+        internal static int SendMessage(IntPtr hWnd, int msg, int wParam, ref NorvoZo.Internals.XmlErrorInfo info)
         {
             ObteZoCore core = ObteZoCore.FromHandle(hWnd);
-            if (core == null || msg != TX_GETXMLERROR || core.LastXmlError == null)
+            if (core == null || msg != TX_GETXMLERROR || core.LastXmlError == null || info.Text == IntPtr.Zero)
                 return 0;
-            info.Message = core.LastXmlError;
+            string text = core.LastXmlError.Length < NorvoZo.Internals.XmlErrorInfo.TextCapacity ? core.LastXmlError
+                : core.LastXmlError.Substring(0, NorvoZo.Internals.XmlErrorInfo.TextCapacity - 1);
+            System.Runtime.InteropServices.Marshal.Copy((text + "\0").ToCharArray(), 0, info.Text, text.Length + 1);
+            info.Line = 0;
             return 1;
         }
 
@@ -90,26 +93,27 @@ namespace Native
     }
 }
 
-namespace NorvoZo
+namespace NorvoZo.Internals
 {
     /// <summary>
-    /// Details of an XML error (TX_XMLNOTWELLFORMED, TX_XMLINVALID).
+    /// The XML error record under the names the WPF control uses for its buffer.
     /// </summary>
-    internal struct XmlErrorInfo
+    internal partial struct XmlErrorInfo
     {
-        internal string Message;
-
         internal void Allocate()
         {
-            Message = null;
+            Initialize();
         }
 
         internal void Free()
         {
-            Message = null;
+            Release();
         }
     }
+}
 
+namespace NorvoZo
+{
     public partial class ObteZoCore
     {
         internal string LastXmlError;

@@ -1,33 +1,16 @@
-// Engine stand-in: the proxies through which a control shows the barcodes and drawings of its
-// frames (by frame id), and the document's text parts.
+// Engine stand-in: the proxies through which the WPF control shows the barcodes and drawings of
+// its frames (by frame id; ControlProxy is the shared one), and the document's text parts.
 using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
-
-namespace NorvoZo.DataVisualization
-{
-    /// <summary>
-    /// What a control shows for a frame: the component (a barcode, a drawing, or the element
-    /// that hosts it).
-    /// </summary>
-    public class ControlProxy
-    {
-        internal ControlProxy(object component)
-        {
-            Component = component;
-        }
-
-        public object Component { get; protected set; }
-    }
-}
 
 namespace NorvoZo.WPF.Drawing
 {
     /// <summary>
     /// A barcode's proxy that tells when its colors change.
     /// </summary>
-    public class BarcodeColorProxy : DataVisualization.ControlProxy, INotifyPropertyChanged
+    internal class BarcodeColorProxy : DataVisualization.ControlProxy, INotifyPropertyChanged
     {
         internal BarcodeColorProxy(object component) : base(component)
         {
@@ -45,7 +28,7 @@ namespace NorvoZo.WPF.Drawing
     /// <summary>
     /// The colors of a barcode; the proxy is kept under the frame's id in the core's objects.
     /// </summary>
-    public class BarcodeProxy : BarcodeColorProxy
+    internal class BarcodeProxy : BarcodeColorProxy
     {
         private readonly NorvoZo.Barcode.TXBarcodeControl m_barcode;
 
@@ -84,7 +67,7 @@ namespace DrawingSupport
     /// <summary>
     /// The proxy of a drawing whose size follows its frame's.
     /// </summary>
-    public class ResizableProxy : NorvoZo.DataVisualization.ControlProxy
+    internal class ResizableProxy : NorvoZo.DataVisualization.ControlProxy
     {
         public ResizableProxy(NorvoZo.Drawing.TXDrawingControl drawing) : base(drawing)
         {

@@ -1,4 +1,4 @@
-// Engine stand-in: the spell checker the controls use. It knows the words of its dictionaries (a
+// Engine stand-in: the spell checker (TXSpellChecker) the WPF control uses. It knows the words of its dictionaries (a
 // built-in word list and a user dictionary the user adds to), marks the words of a text that no
 // checked dictionary holds, and suggests the dictionary words nearest to a word (fewest letters
 // added, removed or changed).
@@ -10,7 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-namespace NorvoZo
+namespace NorvoZo.Proofing
 {
     /// <summary>
     /// A word list the checker reads.
@@ -72,7 +72,7 @@ namespace NorvoZo
         }
     }
 
-    public partial class SpellChecker
+    public partial class TXSpellChecker
     {
         private const string BuiltInWords =
             "a about after again all also an and another any are as at back be because been before being " +
@@ -92,7 +92,7 @@ namespace NorvoZo
         private readonly List<string> m_suggestions = new List<string>();
         private string m_wordToCheck = string.Empty;
 
-        public SpellChecker()
+        public TXSpellChecker()
         {
             m_dictionaries.Add(new Dictionary("English", BuiltInWords.Split(' ')));
             m_dictionaries.Add(new UserDictionary("User"));
@@ -250,16 +250,19 @@ namespace NorvoZo
         {
         }
     }
+}
 
+namespace NorvoZo
+{
     public partial class ObteZoCore
     {
-        private SpellChecker m_spellChecker;
+        private Proofing.TXSpellChecker m_spellChecker;
 
         /// <summary>
         /// The spell checker that marks the text's misspelled words after each change; null for
         /// none (the marks are removed).
         /// </summary>
-        internal SpellChecker SpellChecker
+        internal Proofing.TXSpellChecker SpellChecker
         {
             get { return m_spellChecker; }
             set

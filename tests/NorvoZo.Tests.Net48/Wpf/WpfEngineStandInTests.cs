@@ -37,7 +37,7 @@ namespace NorvoZo.Tests.Wpf
         {
             ObteZoCore core = new ObteZoCore();
             core.Text = "the wrold";
-            SpellChecker checker = new SpellChecker();
+            NorvoZo.Proofing.TXSpellChecker checker = new NorvoZo.Proofing.TXSpellChecker();
             core.SpellChecker = checker;
 
             MisspelledWord word = new MisspelledWordCollection(core).GetItem(5, MisspelledWordKind.Misspelled);

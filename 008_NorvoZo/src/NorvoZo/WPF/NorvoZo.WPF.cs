@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using Native;
+using NorvoZo.Internals;
 
 
 namespace NorvoZo.WPF

@@ -37,7 +37,7 @@ namespace NorvoZo.WPF
 		private bool miniToolbarMouseCaptured;
 		private MiniToolbar textMiniToolbar;
 		private MiniToolbar objectMiniToolbar;
-		internal SpellChecker m_txSpellChecker;
+		internal Proofing.TXSpellChecker m_txSpellChecker;
 		private string m_spellChecker;
 		private DocumentPermissionsInfo m_documentPermissions = new DocumentPermissionsInfo();
 		private readonly HostableHelper m_hostableHelper = new HostableHelper();
@@ -672,7 +672,7 @@ namespace NorvoZo.WPF
 		{
 			if (m_txSpellChecker == null)
 			{
-				m_txSpellChecker = new SpellChecker();
+				m_txSpellChecker = new Proofing.TXSpellChecker();
 				m_spellChecker = "SpellChecker";
 			}
 		}

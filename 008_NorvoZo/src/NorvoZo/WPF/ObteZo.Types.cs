@@ -255,22 +255,22 @@ namespace NorvoZo.WPF
 	/// </summary>
 	internal class ProxyTXSpell
 	{
-		private readonly SpellChecker m_spellChecker;
+		private readonly Proofing.TXSpellChecker m_spellChecker;
 
 		internal ProxyTXSpell(object spellChecker)
 		{
-			m_spellChecker = (SpellChecker)spellChecker;
+			m_spellChecker = (Proofing.TXSpellChecker)spellChecker;
 		}
 
 		internal System.Collections.CollectionBase getDictionaries() { return m_spellChecker.Dictionaries; }
 		internal int getDictionaryCount(System.Collections.CollectionBase dictionaries) { return dictionaries.Count; }
-		internal bool isInternal(object dictionary) { return ((Dictionary)dictionary).IsInternal; }
-		internal bool isVisible(object dictionary) { return ((Dictionary)dictionary).IsVisible; }
-		internal bool isEditable(object dictionary) { return ((Dictionary)dictionary).IsEditable; }
-		internal void setDictionaryChecked(object dictionary, bool value) { ((Dictionary)dictionary).IsChecked = value; }
+		internal bool isInternal(object dictionary) { return ((Proofing.Dictionary)dictionary).IsInternal; }
+		internal bool isVisible(object dictionary) { return ((Proofing.Dictionary)dictionary).IsVisible; }
+		internal bool isEditable(object dictionary) { return ((Proofing.Dictionary)dictionary).IsEditable; }
+		internal void setDictionaryChecked(object dictionary, bool value) { ((Proofing.Dictionary)dictionary).IsChecked = value; }
 		internal void setWordToCheck(string text) { m_spellChecker.SetWordToCheck(text); }
 		internal System.Collections.ICollection checkWords() { return m_spellChecker.CheckWords(); }
-		internal void AddDictionaryWord(object dictionary, string word) { ((UserDictionary)dictionary).AddWord(word); }
+		internal void AddDictionaryWord(object dictionary, string word) { ((Proofing.UserDictionary)dictionary).AddWord(word); }
 
 		/// <summary>
 		/// Looks for up to count suggestions for the word; GetSuggestionList answers them.
