@@ -580,7 +580,7 @@ namespace NorvoZo
         public HeaderFooterCollection HeadersAndFooters => m_core.SectionAt(m_core.SelStart).HeadersAndFooters;
 
         /// <summary>The main text, the headers and footers and the text frames of the document.</summary>
-        public TextPartCollection TextParts => m_textParts ?? (m_textParts = new TextPartCollection(this));
+        public TextPartCollection TextParts => m_textParts ?? (m_textParts = new TextPartCollection(m_core));
 
         public TextField[] GetTextFields(TextFieldType textFieldType) => m_core.GetTextFields(textFieldType);
 

@@ -24,16 +24,22 @@ namespace NorvoZo.DocumentServer.DataSources
         public string ColumnName { get; }
         public string Caption { get; }
         public Type DataType { get; }
+
+        public override string ToString() => ColumnName;
     }
 
     public class DataColumnInfoCollection : IEnumerable<DataColumnInfo>
     {
         private readonly List<DataColumnInfo> m_columns;
 
+        internal DataColumnInfoCollection() : this(new DataColumnInfo[0]) { }
+
         internal DataColumnInfoCollection(IEnumerable<DataColumnInfo> columns)
         {
             m_columns = columns.ToList();
         }
+
+        internal void Add(DataColumnInfo column) => m_columns.Add(column);
 
         public int Count => m_columns.Count;
         public IEnumerator<DataColumnInfo> GetEnumerator() => m_columns.GetEnumerator();
@@ -73,6 +79,8 @@ namespace NorvoZo.DocumentServer.DataSources
         public IEnumerable<DataRelationInfo> ChildRelations => m_table.ChildRelations.Cast<DataRelation>().Select(r => new DataRelationInfo(r));
         public DataTableInfoCollection ChildTables => new DataTableInfoCollection(m_table.ChildRelations.Cast<DataRelation>().Select(r => new DataTableInfo(r.ChildTable)));
 
+        public override string ToString() => TableName;
+
         public override bool Equals(object obj) => obj is DataTableInfo && ((DataTableInfo)obj).m_table == m_table;
         public override int GetHashCode() => m_table.GetHashCode();
     }
@@ -81,12 +89,20 @@ namespace NorvoZo.DocumentServer.DataSources
     {
         private readonly List<DataTableInfo> m_tables;
 
+        internal DataTableInfoCollection() : this(new DataTableInfo[0]) { }
+
         internal DataTableInfoCollection(IEnumerable<DataTableInfo> tables)
         {
             m_tables = tables.ToList();
         }
 
+        internal void Add(DataTableInfo table) => m_tables.Add(table);
+        internal void Clear() => m_tables.Clear();
+
         public int Count => m_tables.Count;
+        public DataTableInfo this[int index] => m_tables[index];
+        public DataTableInfo this[string name] => m_tables.FirstOrDefault(t => t.TableName == name);
+        public bool Contains(string name) => this[name] != null;
         public IEnumerator<DataTableInfo> GetEnumerator() => m_tables.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -145,6 +161,18 @@ namespace NorvoZo.DocumentServer.DataSources
         }
     }
 
+    /// <summary>
+    /// IsMergeBlock read through a data source manager (the WPF reporting tab asks its manager;
+    /// the worker asks the type).
+    /// </summary>
+    public static class DataSourceManagerExtensions
+    {
+        public static bool IsMergeBlock(this DataSourceManager manager, SubTextPart part)
+        {
+            return DataSourceManager.IsMergeBlock(part);
+        }
+    }
+
     public class DataSourceManager
     {
         private DataSet m_dataSet = new DataSet();
@@ -176,9 +204,11 @@ namespace NorvoZo.DocumentServer.DataSources
             }
         }
 
-        public DataTableInfoCollection PossibleMergeBlockTables => m_master?.ChildTables;
+        /// <summary>The tables merge blocks can repeat: the master table's child tables, else all tables.</summary>
+        public DataTableInfoCollection PossibleMergeBlockTables => m_master != null ? m_master.ChildTables : DataTables;
 
-        public DataColumnInfoCollection PossibleMergeFieldColumns => m_master?.Columns;
+        /// <summary>The columns merge fields can show: the master table's.</summary>
+        public DataColumnInfoCollection PossibleMergeFieldColumns => m_master != null ? m_master.Columns : new DataColumnInfoCollection();
 
         public bool IsMergingPossible => m_master != null && m_master.Table.Rows.Count > 0;
 
@@ -194,6 +224,31 @@ namespace NorvoZo.DocumentServer.DataSources
             DataTablesChanged?.Invoke(this, EventArgs.Empty);
             var master = m_dataSet.Tables.Cast<DataTable>().FirstOrDefault(t => t.ParentRelations.Count == 0);
             MasterDataTableInfo = master != null ? new DataTableInfo(master) : null;
+        }
+
+        /// <summary>Uses the tables of an XML file.</summary>
+        public void LoadXmlFile(string fileName)
+        {
+            var dataSet = new DataSet();
+            dataSet.ReadXml(fileName);
+            LoadDataSet(dataSet);
+        }
+
+        /// <summary>
+        /// Uses the public classes of an assembly as tables (without rows), their public
+        /// properties as columns.
+        /// </summary>
+        public void LoadAssembly(string fileName)
+        {
+            var dataSet = new DataSet();
+            foreach (Type type in System.Reflection.Assembly.LoadFrom(fileName).GetExportedTypes())
+                if (type.IsClass && !dataSet.Tables.Contains(type.Name))
+                {
+                    DataTable table = dataSet.Tables.Add(type.Name);
+                    foreach (System.Reflection.PropertyInfo property in type.GetProperties())
+                        table.Columns.Add(property.Name);
+                }
+            LoadDataSet(dataSet);
         }
 
         /// <summary>

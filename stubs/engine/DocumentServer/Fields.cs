@@ -96,7 +96,13 @@ namespace NorvoZo.DocumentServer.Fields
         }
     }
 
-    public class MergeField : FieldAdapter
+    /// <summary>A field of the mail merge (all fields here are).</summary>
+    public abstract class MailMergeFieldAdapter : FieldAdapter
+    {
+        protected MailMergeFieldAdapter(ApplicationField applicationField, string typeName) : base(applicationField, typeName) { }
+    }
+
+    public class MergeField : MailMergeFieldAdapter
     {
         public MergeField() : this(null) { }
 
@@ -117,7 +123,7 @@ namespace NorvoZo.DocumentServer.Fields
         public bool PreserveFormatting { get { return GetSwitch("\\m") != null; } set { SetSwitch("\\m", value ? string.Empty : null); } }
     }
 
-    public class IfField : FieldAdapter
+    public class IfField : MailMergeFieldAdapter
     {
         public enum RelationalOperator
         {
@@ -182,7 +188,7 @@ namespace NorvoZo.DocumentServer.Fields
     }
 
     /// <summary>Goes on to the next record.</summary>
-    public class NextField : FieldAdapter
+    public class NextField : MailMergeFieldAdapter
     {
         public NextField() : this(null) { }
 
@@ -190,18 +196,24 @@ namespace NorvoZo.DocumentServer.Fields
     }
 
     /// <summary>Shows the current date.</summary>
-    public class DateField : FieldAdapter
+    public class DateField : MailMergeFieldAdapter
     {
         public DateField() : this(null) { }
 
         public DateField(ApplicationField applicationField) : base(applicationField, "DATE") { }
 
-        public string Format { get { return GetSwitch("\\@"); } set { SetSwitch("\\@", value); } }
+        /// <summary>The date's format; the field shows today's date in it.</summary>
+        public string Format
+        {
+            get { return GetSwitch("\\@"); }
+            set { SetSwitch("\\@", value); Text = DateTime.Now.ToString(value); }
+        }
+
         public bool PreserveFormatting { get { return GetSwitch("\\m") != null; } set { SetSwitch("\\m", value ? string.Empty : null); } }
     }
 
     /// <summary>Includes the text of another document, or of a bookmark of it.</summary>
-    public class IncludeText : FieldAdapter
+    public class IncludeText : MailMergeFieldAdapter
     {
         public IncludeText() : this(null) { }
 

@@ -1,5 +1,5 @@
-// Engine stand-in: the document's permissions, settings and font settings, the paper sizes,
-// measuring units, clipboard formats and version of the engine, and the errors it throws.
+// Engine stand-in: the document's permissions, settings and font settings, the paper sizes and
+// version of the engine, and the errors of its text engine and filters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,43 +111,6 @@ namespace NorvoZo
         public int Height { get; }
     }
 
-    public enum MeasuringUnit
-    {
-        Twips = 0,
-        Cm = 1,
-        Inch = 2,
-        Points = 3,
-        Pixels = 4
-    }
-
-    /// <summary>
-    /// The formats a clipboard may hold.
-    /// </summary>
-    public enum ClipboardFormat
-    {
-        Unknown = 0,
-        Text = 1,
-        TextFormat = Text,
-        Html = 2,
-        HTMLFormat = Html,
-        Rtf = 3,
-        NativeRTF = Rtf,
-        Xml = 4,
-        XTFormat = 5,
-        Png = 6,
-        PNG = Png,
-        Bitmap = 7,
-        Image = Bitmap,
-        TextFrame = 8,
-        NorvoZo_TextFrame = TextFrame,
-        Chart = 9,
-        NorvoZo_Chart = Chart,
-        Barcode = 10,
-        NorvoZo_Barcode = Barcode,
-        Drawing = 11,
-        NorvoZo_Drawing = Drawing
-    }
-
     /// <summary>
     /// The engine's version. Without a licence key the product runs as the trial version.
     /// </summary>
@@ -209,19 +172,4 @@ namespace NorvoZo
         public FilterError Reason { get; }
     }
 
-    /// <summary>
-    /// A table cell formula that can't be parsed.
-    /// </summary>
-    public class FormulaException : TextEditorException
-    {
-        public FormulaException(string message) : base(message) { }
-    }
-
-    /// <summary>
-    /// A number format that can't be parsed.
-    /// </summary>
-    public class NumberFormatException : TextEditorException
-    {
-        public NumberFormatException(string message) : base(message) { }
-    }
 }

@@ -41,15 +41,6 @@ namespace NorvoZo
         }
     }
 
-    public partial class FootnoteCollection
-    {
-        /// <summary>The next (or, with next unset, the previous) footnote from the input position.</summary>
-        public Footnote GetItem(bool next)
-        {
-            return m_tx.NextItem<Footnote>(next);
-        }
-    }
-
     public partial class SectionCollection
     {
         /// <summary>Starts a new section at a 0-based text position.</summary>

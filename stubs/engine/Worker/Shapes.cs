@@ -8,28 +8,6 @@ using System.Linq;
 
 namespace NorvoZo.Drawing
 {
-    public enum ShapeType
-    {
-        Line = 0,
-        Arrow = 1,
-        Rectangle = 2,
-        RoundedRectangle = 3,
-        Ellipse = 4,
-        Triangle = 5,
-        RightTriangle = 6,
-        Diamond = 7,
-        Pentagon = 8,
-        Hexagon = 9,
-        RightArrow = 10,
-        LeftArrow = 11,
-        UpArrow = 12,
-        DownArrow = 13,
-        Star5 = 14,
-        FlowChartProcess = 15,
-        FlowChartDecision = 16,
-        Callout = 17
-    }
-
     [Flags]
     public enum Flip
     {
@@ -164,8 +142,6 @@ namespace NorvoZo.Drawing
         public Shape Shape { get; }
     }
 
-    public delegate void ShapeEventHandler(object sender, ShapeEventArgs e);
-
     public partial class TXDrawingControl
     {
         private ShapeCollection m_shapes;
@@ -176,9 +152,9 @@ namespace NorvoZo.Drawing
 
         public DrawingSelection Selection { get { return m_selection ?? (m_selection = new DrawingSelection(this)); } }
 
-        public event ShapeEventHandler ShapeSelected;
-        public event ShapeEventHandler ShapeDeselected;
-        public event ShapeEventHandler ShapeSized;
-        public event ShapeEventHandler ShapeFormatChanged;
+        public event EventHandler<ShapeEventArgs> ShapeSelected;
+        public event EventHandler<ShapeEventArgs> ShapeDeselected;
+        public event EventHandler<ShapeEventArgs> ShapeSized;
+        public event EventHandler<ShapeEventArgs> ShapeFormatChanged;
     }
 }

@@ -1,8 +1,7 @@
-// Engine stand-in: the text parts of a document: its main text, the headers and footers of its
-// sections and its text frames; one of them takes the input.
+// Engine stand-in: the text parts of a document: its main text (stubs/engine/WPF/Proxies.cs), the
+// headers and footers of its sections and its text frames; one of them takes the input.
 using System.Collections;
 using System.Collections.Generic;
-using NorvoZo.DataVisualization;
 
 namespace NorvoZo
 {
@@ -20,80 +19,45 @@ namespace NorvoZo
         }
     }
 
-    /// <summary>
-    /// The main text of a document: the document itself.
-    /// </summary>
-    public class MainText : TextPartBase, IFormattedText
+    public partial class MainText : TextPartBase
     {
-        private readonly ServerObteZo m_tx;
+        internal override IFormattedText Text { get { return this; } }
 
-        internal MainText(ServerObteZo tx)
-        {
-            m_tx = tx;
-        }
-
-        internal override IFormattedText Text { get { return m_tx; } }
-
-        public TextFrameCollection TextFrames { get { return m_tx.TextFrames; } }
-        public ParagraphCollection Paragraphs { get { return m_tx.Paragraphs; } }
-        public LineCollection Lines { get { return m_tx.Lines; } }
-        public TextCharCollection TextChars { get { return m_tx.TextChars; } }
-        public TableCollection Tables { get { return m_tx.Tables; } }
-        public ImageCollection Images { get { return m_tx.Images; } }
-        public FrameCollection Frames { get { return m_tx.Frames; } }
-        public BarcodeCollection Barcodes { get { return m_tx.Barcodes; } }
-        public TextFieldCollection TextFields { get { return m_tx.TextFields; } }
-        public ApplicationFieldCollection ApplicationFields { get { return m_tx.ApplicationFields; } }
-        public FormFieldCollection FormFields { get { return m_tx.FormFields; } }
-        public HypertextLinkCollection HypertextLinks { get { return m_tx.HypertextLinks; } }
-        public DocumentLinkCollection DocumentLinks { get { return m_tx.DocumentLinks; } }
-        public DocumentTargetCollection DocumentTargets { get { return m_tx.DocumentTargets; } }
-        public SubTextPartCollection SubTextParts { get { return m_tx.SubTextParts; } }
-        public CommentCollection Comments { get { return m_tx.Comments; } }
-        public TrackedChangeCollection TrackedChanges { get { return m_tx.TrackedChanges; } }
-        public EditableRegionCollection EditableRegions { get { return m_tx.EditableRegions; } }
-        public TableOfContentsCollection TablesOfContents { get { return m_tx.TablesOfContents; } }
-        public MisspelledWordCollection MisspelledWords { get { return m_tx.MisspelledWords; } }
-
-        public TextField[] GetTextFields(TextFieldType textFieldType) { return m_tx.GetTextFields(textFieldType); }
-
-        public int Find(string text, int start, FindOptions options) { return m_tx.Find(text, start, options); }
+        public TextFrameCollection TextFrames { get { return m_content.TextFrames; } }
     }
 
     /// <summary>
     /// The footnotes of a document as a text part. The stand-in keeps footnotes in the main
     /// text, so this part never takes the input.
     /// </summary>
-    public class FootnoteSection : TextPartBase
+    public partial class FootnoteSection : TextPartBase
     {
-        private readonly ServerObteZo m_tx;
+        private readonly ObteZoCore m_tx;
 
-        internal FootnoteSection(ServerObteZo tx)
+        internal FootnoteSection(ObteZoCore tx)
         {
             m_tx = tx;
         }
 
-        internal override IFormattedText Text { get { return m_tx; } }
+        internal override IFormattedText Text { get { return m_tx.MainText; } }
     }
 
     /// <summary>
     /// The main text, the headers and footers and the text frames of a document.
     /// </summary>
-    public class TextPartCollection : ICollection
+    public partial class TextPartCollection : ICollection
     {
-        private readonly ServerObteZo m_tx;
-        private readonly MainText m_mainText;
+        private readonly ObteZoCore m_tx;
 
-        internal TextPartCollection(ServerObteZo tx)
+        internal TextPartCollection(ObteZoCore tx)
         {
             m_tx = tx;
-            m_mainText = new MainText(tx);
         }
 
         private List<IFormattedText> Parts()
         {
-            List<IFormattedText> parts = new List<IFormattedText> { m_mainText };
-            foreach (Section section in m_tx.Sections)
+            List<IFormattedText> parts = new List<IFormattedText> { m_tx.MainText };
+            foreach (Section section in m_tx.Sections())
                 foreach (HeaderFooter headerFooter in section.HeadersAndFooters)
                     parts.Add(headerFooter);
             foreach (TextFrame textFrame in m_tx.TextFrames)
@@ -108,28 +72,28 @@ namespace NorvoZo
         /// </summary>
         public IFormattedText GetItem()
         {
-            return (IFormattedText)m_tx.Core.ActiveHeaderFooter ?? m_mainText;
+            return (IFormattedText)m_tx.ActiveHeaderFooter ?? m_tx.MainText;
         }
 
-        public MainText GetMainText()
+        public IFormattedText GetMainText()
         {
-            return m_mainText;
+            return m_tx.MainText;
         }
 
         /// <summary>
-        /// Makes a header or footer or the main text take the input.
+        /// Makes a header or footer or the main text (the document itself) take the input; the
+        /// stand-in's text frames take no input of their own.
         /// </summary>
         public bool Activate(IFormattedText textPart)
         {
             HeaderFooter headerFooter = textPart as HeaderFooter;
             if (headerFooter != null)
                 return headerFooter.Activate();
-            if (textPart == m_mainText || textPart == m_tx)
-            {
-                m_tx.Core.ActiveHeaderFooter = null;
-                return true;
-            }
-            return false;
+            if (textPart == null || textPart is TextFrame)
+                return false;
+            m_tx.ActiveHeaderFooter = null;
+            m_tx.Notify(EventCode.TX_MAINTEXTACTIVATED, 0, (int)TextPart.MainText);
+            return true;
         }
 
         public IEnumerator GetEnumerator() { return Parts().GetEnumerator(); }

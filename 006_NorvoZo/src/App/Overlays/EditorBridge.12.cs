@@ -15,6 +15,7 @@ using NorvoZo.Web.Server.Process.Viewers;
 
 using Frames;
 using HasUI = DialogViewers.HasUI;
+using ZoomOption = NorvoZo.ServerVisualisation.ZoomOption;
 
 namespace App.Overlays
 {

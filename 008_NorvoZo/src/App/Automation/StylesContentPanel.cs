@@ -13,6 +13,7 @@ using System.Threading;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Image = System.Windows.Controls.Image;
+using Condition = System.Windows.Condition;
 
 namespace App.Automation
 {
@@ -630,7 +631,7 @@ namespace App.Automation
                 if (ps != null)
                 {
                     hasPreview = true;
-                    baseStyle = fs.BaseStyle != null ? fs.BaseStyle.Name : null;
+                    baseStyle = fs.BaseStyle;
                     // Indents are zeroed on the copy only, so the preview starts at the left edge;
                     // the document's own style is left unchanged.
                     ParagraphStyle iittemm = new ParagraphStyle(fs as ParagraphStyle);
@@ -645,7 +646,7 @@ namespace App.Automation
                     fs = isy;
                     if (isy != null)
                     {
-                        baseStyle = fs.BaseStyle != null ? fs.BaseStyle.Name : null;
+                        baseStyle = fs.BaseStyle;
                         var a = 
                             new InlineStyle(fs as InlineStyle);
                         InlineStyles_temp.Add(a);

@@ -16,11 +16,15 @@ using System.Reflection;
 
 namespace NorvoZo.WPF
 {
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
+	using Image = System.Windows.Controls.Image;
 	#region ContentPanel
 	internal abstract partial class ContentPanel : Grid
 	{
 		#region private static members
 		private static ResourceManager m_rm = new ResourceManager(typeof(ObteZoCore));
+		private ObteZo m_norvoZo;
 		#endregion
 
 		#region ContentPanelAlignment
@@ -365,9 +369,8 @@ namespace NorvoZo.WPF
 		internal static string GetAcceleratorResourceString(string strRes)
 		{
 			// Replacing '&' with '\0' removes the access-key marker from the resource text but
-			// keeps a NUL character in the string. A missing resource key makes GetString return
-			// null, so this throws.
-			return m_rm.GetString(strRes).Replace('&', '\0');
+			// keeps a NUL character in the string. A missing resource key shows the key itself.
+			return (m_rm.GetString(strRes) ?? strRes).Replace('&', '\0');
 		}
 
 		internal void RegisterName(FrameworkElement registerDestination, FrameworkElement elementToRegister)

@@ -176,7 +176,7 @@ namespace NorvoZo.WPF
             int? column,
             ObteZo obteZo,
             ResourceManager resourceManager, 
-            bool hasAutomaticImage)
+            bool hasAutomaticImage = false)
         {
             RibbonMenuButton ribbonMenuButton = new RibbonMenuButton();            
             ribbonMenuButton.Name = name;
@@ -414,6 +414,8 @@ namespace NorvoZo.WPF
             get { return m_border; }
             set { m_border = value; }
         }
+        internal ListGalleryItemBorder ImageBorder { get { return m_border; } }
+        internal bool IsFormat { get { return m_isImageItem; } }
         internal bool IsImageItem
         {
             get { return m_isImageItem; }

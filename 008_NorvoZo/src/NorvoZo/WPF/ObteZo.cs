@@ -13,7 +13,7 @@ namespace NorvoZo.WPF
 	[TemplatePart(Name = "TXPART_ScrollViewer", Type = typeof(System.Windows.Controls.ScrollViewer))]
 	[TemplatePart(Name = "TXPART_Document", Type = typeof(ObteZoDocument))]
 	[LicenseProvider(typeof(ObteZoLicenseProvider))]
-	public class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged, IViewport
+	public partial class ObteZo : Control, IFormattedText, IObteZo, INotifyPropertyChanged, IViewport
 	{
 		#region " Events "
 
@@ -234,7 +234,7 @@ namespace NorvoZo.WPF
 				if (MessageBox.Show(Localization.GetString("MSG_CANNOTTRACKCHANGE_TEXT"), Localization.GetString("MSG_CANNOTTRACKCHANGE_CAPTION"),
 					MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 				{
-					((CancelEventArgs)e).Cancel = false;
+					e.Cancel = false;
 				}
 			}
 		}

@@ -10,6 +10,7 @@ using TextFieldPosition = NorvoZo.TextFieldPosition;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {
+	using ZoomOption = NorvoZo.ServerVisualisation.ZoomOption;
 	[System.Reflection.Obfuscation(Exclude = true)]
 	internal class TextViewGeneratorAdapter : FormattedTextAdapter<TextViewGenerator>
 	{
