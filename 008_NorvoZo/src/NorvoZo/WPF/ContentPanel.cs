@@ -369,8 +369,9 @@ namespace NorvoZo.WPF
 		internal static string GetAcceleratorResourceString(string strRes)
 		{
 			// Replacing '&' with '\0' removes the access-key marker from the resource text but
-			// keeps a NUL character in the string. A missing resource key shows the key itself.
-			return (m_rm.GetString(strRes) ?? strRes).Replace('&', '\0');
+			// keeps a NUL character in the string. A missing resource key makes GetString return
+			// null, so this throws.
+			return m_rm.GetString(strRes).Replace('&', '\0');
 		}
 
 		internal void RegisterName(FrameworkElement registerDestination, FrameworkElement elementToRegister)
