@@ -197,7 +197,7 @@ namespace NorvoZo.WPF {
                 TableOfContents toc = TX_SERVER_TABLESOFCONTENTS_SUPPORTED ? _ObteZo.TablesOfContents.GetItem() : null;
                 if (toc != null) {
                     if (toc.Update() == TableOfContentsCollection.AddResult.ContentsNotFound) {
-                        MessageBox.Show(ResourceManager.GetString("MSG_TOC_NO_CONTENTS_CAPTION"), ResourceManager.GetString("MSG_TOC_NO_CONTENTS"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBox.Show(ResourceManager.GetString("MSG_TOC_NO_CONTENTS"), ResourceManager.GetString("MSG_TOC_NO_CONTENTS_CAPTION"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                 }
             }
