@@ -18,6 +18,8 @@ using Dialogs;
 using ClientDialogs;
 
 using StreamType = NorvoZo.Web.StreamType;
+using BinaryStreamType = NorvoZo.BinaryStreamType;
+using StringStreamType = NorvoZo.StringStreamType;
 using FieldType = NorvoZo.Web.Server.FieldType;
 using ActivationState = NorvoZo.ServerVisualisation.ActivationState;
 
@@ -151,7 +153,7 @@ namespace App.Overlays
         /// </summary>
         void ResetDocumentState()
         {
-            BeginDocumentReset();
+            CloseInputControls();
             // Shrinking and restoring the page width by one unit leaves the size unchanged but
             // makes the view lay the reset document out again.
             textViewGenerator.PageSize.Width--;
@@ -552,7 +554,7 @@ namespace App.Overlays
             if (isBinaryData && data == null)
                 throw new ArgumentNullException("data", "Parameter \"data\" must not be null if the stream type is a binary stream type.");
 
-            EditorInit();
+            CloseInputControls();
 
             // A fresh load forgets the earlier PDF password and certificate. A reload from the
             // password dialog keeps them, so the new password is used.

@@ -7,13 +7,15 @@ using System.Threading.Tasks;
 
 using NorvoZo;
 using NorvoZo.ServerVisualisation;
-using NorvoZo.ServerVisualisation.UserInput;
+using static NorvoZo.ServerVisualisation.UserInput;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Properties;
 using NorvoZo.Web.Server.Process.Viewers;
 
 using Frames;
+using HasUI = DialogViewers.HasUI;
+using ZoomOption = NorvoZo.ServerVisualisation.ZoomOption;
 
 namespace App.Overlays
 {
@@ -411,7 +413,7 @@ namespace App.Overlays
             {
                 while (commandBar == null) Thread.Sleep(200);
 
-                RefreshSpellCheckState();
+                UpdateProofingButtons();
             });
         }
 

@@ -231,7 +231,7 @@ namespace App.Overlays
 		    object a,
 		    NorvoZo.ServerVisualisation.ShowErrorMessageEventArgs b)
 		{
-			this.SendErrorMessage(b.Caption, b.ErrorMessage);
+			this.ShowMessageBox(b.Caption, b.ErrorMessage);
 		}
 
 		private void OnTrackedChangesChanged(
@@ -253,7 +253,7 @@ namespace App.Overlays
 			this.textViewGenerator.CaretStateChanged += new global::NorvoZo.ServerVisualisation.CaretStateEventHandler(
 		        this.OnCaretStateChanged);
 			this.textViewGenerator.TextContextMenuOpening += new global::NorvoZo.ServerVisualisation.TextContextMenuEventHandler(
-		        this.OnTextContextMenuOpening);
+		        this.OnContextMenuOpening);
 			this.textViewGenerator.DrawShape += new global::NorvoZo.ServerVisualisation.DrawShapeEventHandler(this.OnDrawShape);
 			// The scroll events feed the layout and page handlers, and Zoomed goes to
 			// OnZoomChanged.
@@ -298,7 +298,7 @@ namespace App.Overlays
 			this.textViewGenerator.RemoveCombobox += new global::System.EventHandler(this.OnRemoveCombobox);
 			this.textViewGenerator.DrawDateControl += new global::NorvoZo.ServerVisualisation.DrawDateControlEventHandler(
 		        this.OnDrawDateControl);
-			this.textViewGenerator.RemoveDateControl += new global::System.EventHandler(OnRemoveDateControl);
+			this.textViewGenerator.RemoveDateControl += new global::System.EventHandler(this.OnDatePickerClosed);
 			this.textViewGenerator.TextFrameActivated += new global::NorvoZo.TextFrameEventHandler(
 		        this.OnTextFrameActivated2);
 			this.textViewGenerator.TextFrameDeactivated += new global::NorvoZo.TextFrameEventHandler(
@@ -574,7 +574,7 @@ namespace App.Overlays
 			var item = (a as global::NorvoZo.ApplicationField).GetDetails();
 			SendCommand(global::NorvoZo.Web.Server.ServerCommand.GetItem, 
                 6, b ? 1 : 0, item);
-			item = this.GetTextFieldValues(a);
+			item = GetTextFieldValues(a);
 			SendCommand(global::NorvoZo.Web.Server.ServerCommand.GetItem, 
                 14, b ? 1 : 0, item);
 		}
@@ -648,7 +648,7 @@ namespace App.Overlays
 			this.editMode = global::NorvoZo.EditMode.ReadAndSelect;
 			this.imageBuffers = new global::System.Collections.Generic.List<byte[]>();
 			this.documentState = new global::App.Overlays.DocumentExportSettings();
-			this.rulerFormulaMode = global::NorvoZo.RulerBarFormulaMode.Word;
+			this.rulerFormulaMode = global::NorvoZo.ServerVisualisation.RulerBarFormulaMode.Word;
 			this.eventQueue = new global::System.Collections.Generic.List<global::Frames.DataContainer>();
 		}
 

@@ -9,12 +9,13 @@ using ClientDialogs;
 using Frames;
 using NorvoZo;
 using NorvoZo.DataVisualization;
-using NorvoZo.ImageProvider;
+using static NorvoZo.ImageProvider;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Properties;
 using NorvoZo.Web.Server.Process.Ribbon;
 using NorvoZo.Web.Server.Process.Sidebars;
+using Extensions = NorvoZo.Web.Server.Process.Extensions;
 
 namespace App.Overlays
 {
@@ -288,7 +289,7 @@ namespace App.Overlays
 			{
 				// While the formula tab is active, both rulers are forced into insert mode, and
 				// rulerFormulaMode holds the mode that is restored when the tab is left.
-				verticalRuler.FormulaMode = horizontalRuler.FormulaMode = RulerBarFormulaMode.RulerBarFormulaInsertMode;
+				verticalRuler.FormulaMode = horizontalRuler.FormulaMode = NorvoZo.ServerVisualisation.RulerBarFormulaMode.RulerBarFormulaInsertMode;
 			}
 			else
 			{
@@ -448,7 +449,7 @@ namespace App.Overlays
 
         void OnRibbonTabPropertyRequested(object sender, SideBarCancelEventArgs e)
         {
-            HandleSideBarClosing(e.SideBar, e.AllowClose);
+            SetSideBarState(e.SideBar, e.AllowClose);
         }
 
         void OnLanguageDetectionChanged(object sender, GenericEventArgs<bool> e)
@@ -476,7 +477,7 @@ namespace App.Overlays
 
         void OnOverlayControlMessage(object sender, NamedValueEventArgs e)
         {
-            ProcessNamedValue(e.Key, e.Value);
+            ShowMessageBox(e.Key, e.Value);
         }
 
         void OnDocumentPermissionsChanged(object sender, DocumentPermissionInfo e)
@@ -1014,7 +1015,7 @@ namespace App.Overlays
 
             // update the date field navigator
             if (dateField != null)
-                UpdateDateFieldNavigator();
+                RefreshFieldNavigator();
         }
 
         /// <summary>
@@ -1028,7 +1029,7 @@ namespace App.Overlays
             {
                 case OverlayControlType.ComboBox:
 
-                    ProcessInputControlEvent((InputControlEventType)eventType, control as ComboBoxOverlay, eventData);
+                    ProcessComboBoxEvent((InputControlEventType)eventType, control as ComboBoxOverlay, eventData);
                     break;
 
                 case OverlayControlType.DatePicker:

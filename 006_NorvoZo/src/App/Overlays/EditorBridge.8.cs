@@ -9,6 +9,7 @@ using NorvoZo.ServerVisualisation;
 using NorvoZo.Web.Server;
 using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server.Process.Adapters;
+using NorvoZo.Web.Server.Process.Commands;
 
 namespace App.Overlays
 {
@@ -473,7 +474,7 @@ namespace App.Overlays
                 // the kind of event. Values outside these cases are ignored.
                 var cmd = (MessageTarget)message.Param1;
                 var data = Encoding.UTF8.GetString(message.Data);
-                var arg = (InputSource)message.Param3;
+                var arg = (ObteZoEventCategory)message.Param3;
     
                 // Any exception, including a bad cast or bad UTF-8 data, is swallowed by the empty
                 // catch. A failing message is dropped without notice.
@@ -493,15 +494,15 @@ namespace App.Overlays
             }
         }
     
-        private void RouteInputEvent(InputSource source, string msg)
+        private void RouteInputEvent(ObteZoEventCategory source, string msg)
         {
             switch (source)
             {
-                case InputSource.Event:
+                case ObteZoEventCategory.Event:
                     SubscribeToEvent(msg);
                     break;
     
-                case InputSource.FormatEvent:
+                case ObteZoEventCategory.Format:
                     // Parsing ignores case, so "Bold" and "bold" both match. A name that is not an
                     // InputFormatEvent member is skipped without a message.
                     if (Enum.TryParse(msg, true, out InputFormatEvent result))
@@ -510,15 +511,15 @@ namespace App.Overlays
             }
         }
     
-        private void RouteInputAction(InputSource source, string msg)
+        private void RouteInputAction(ObteZoEventCategory source, string msg)
         {
             switch (source)
             {
-                case InputSource.Event:
+                case ObteZoEventCategory.Event:
                     DetachEvent(msg);
                     break;
     
-                case InputSource.FormatEvent:
+                case ObteZoEventCategory.Format:
                     // Uses the same case-insensitive parse as subscribing, so any name accepted
                     // there is also accepted here.
                     if (Enum.TryParse(msg, true, out InputFormatEvent result))
@@ -641,7 +642,7 @@ namespace App.Overlays
             // If parsing fails, tp stays Body and subIndex stays -1, and these values are passed
             // on to the lookup.
             bool success = TryParseTextPartInfo(message.Data, out tp, out subIndex);
-            var txTextPart = GetTextPartByType(tp, subIndex);
+            var txTextPart = GetTextPart(tp, subIndex);
 
             if (txTextPart == null)
                 throw new IndexOutOfRangeException();
@@ -723,7 +724,7 @@ namespace App.Overlays
             TextPartKind tp;
             int subIndex;
             bool success = TryParseTextPartInfo(message.Data, out tp, out subIndex);
-            var txTextPart = GetTextPartByType(tp, subIndex);
+            var txTextPart = GetTextPart(tp, subIndex);
             if (txTextPart == null)
                 throw new IndexOutOfRangeException();
 
@@ -982,7 +983,7 @@ namespace App.Overlays
             textPart = null;
             // A null result means the text part type or index does not exist in the current
             // document.
-            textPart = GetTextPartByType(field.TextPartType, field.TextPartIndex);
+            textPart = GetTextPart(field.TextPartType, field.TextPartIndex);
             
             if (textPart == null)
             {

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using App.Overlays;
-using Dialogs2;
+using ClientDialogs;
 
 namespace App.Ribbon
 {
@@ -129,7 +129,7 @@ namespace App.Ribbon
             };
             this.menuInsertImage_Source_Server.Selected += (a, b) =>
             {
-                this.m_txWrapper.OpenLoadImageFileDialog(FileType.Image);
+                this.m_txWrapper.ShowOpenFileDialog(FileType.Image);
             };
             this.menuItemNewDrawingCanvas.Selected += (a, b) =>
             {
@@ -522,7 +522,7 @@ namespace App.Ribbon
             DocumentTarget target = new DocumentTarget(dialog.TargetName) { Deleteable = dialog.Deleteable };
             if (!((ServerObteZo)m_tx).DocumentTargets.Add(target))
             {
-                this.m_txWrapper.showMessageBox(NorvoZo.Web.Server.Process.Properties.Resources.MSG_BOX_CAPTION_ERR_MSG, NorvoZo.Web.Server.Process.Properties.Resources.EXC_BOOKMARK_COULD_NOT_CREATE);
+                this.m_txWrapper.ShowMessageBox(NorvoZo.Web.Server.Process.Properties.Resources.MSG_BOX_CAPTION_ERR_MSG, NorvoZo.Web.Server.Process.Properties.Resources.EXC_BOOKMARK_COULD_NOT_CREATE);
                 return;
             }
 

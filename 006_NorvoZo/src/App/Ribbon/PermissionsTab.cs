@@ -8,6 +8,7 @@ using NorvoZo.Web.Server.Process;
 using NorvoZo.Web.Server;
 
 using NorvoZo;
+using Extensions = NorvoZo.Web.Server.Process.Ribbon.Extensions;
 
 namespace App.Ribbon
 {
@@ -69,7 +70,7 @@ namespace App.Ribbon
 		private bool allUsers = true;
 		private string[] userscol = new string[0];
 		public PermissionsTab(
-			Dictionary<string, object> configuration, RibbonHost resources, int? context)
+			Dictionary<string, object> configuration, App.Overlays.EditorBridge resources, int? context)
 			: base(configuration, resources, context) { }
 
 		public string[] SortedUserNames {

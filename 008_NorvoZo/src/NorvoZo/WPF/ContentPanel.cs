@@ -16,11 +16,15 @@ using System.Reflection;
 
 namespace NorvoZo.WPF
 {
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
+	using Image = System.Windows.Controls.Image;
 	#region ContentPanel
 	internal abstract partial class ContentPanel : Grid
 	{
 		#region private static members
 		private static ResourceManager m_rm = new ResourceManager(typeof(ObteZoCore));
+		private ObteZo m_norvoZo;
 		#endregion
 
 		#region ContentPanelAlignment

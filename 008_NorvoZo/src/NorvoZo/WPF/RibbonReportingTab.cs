@@ -28,6 +28,8 @@ namespace NorvoZo.WPF
 	[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
     public partial class RibbonReportingTab : RibbonTab, System.Windows.Markup.IComponentConnector
     {
+		private enum NoSmallImageItems { }
+
 		#region Utilities
 
 		private Point ResourceBitmapDpi = new Point(96, 96);
@@ -759,10 +761,10 @@ namespace NorvoZo.WPF
 
                 bool? result = this.InsertCustomMergeBlockDialog.ShowDialog();
 
-                if (result == true && !string.IsNullOrEmpty(this.InsertCustomMergeBlockDialog.mergeBlockName))
+                if (result == true && !string.IsNullOrEmpty(this.InsertCustomMergeBlockDialog.EnteredText))
                 {
                     this.CreateMergeBlock(
-                        this.InsertCustomMergeBlockDialog.mergeBlockName,
+                        this.InsertCustomMergeBlockDialog.EnteredText,
                         System.Drawing.Color.FromArgb(60, 255, 0, 0));
                 }
             }
@@ -1189,221 +1191,6 @@ namespace NorvoZo.WPF
         }
 
         #endregion
-        #endregion
-
-        #region initialize component
-
-        internal System.Windows.Controls.Ribbon.RibbonGroup dataSourceGroup;
-        internal System.Windows.Controls.Ribbon.RibbonSplitButton dataSourceSplitButton;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem loadXmlFileItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem loadAssemblyItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem loadJsonItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuButton selectMasterTableButton;
-        internal System.Windows.Controls.Ribbon.RibbonGallery masterTableGallery;
-        internal System.Windows.Controls.Ribbon.RibbonGalleryCategory masterTableCategory;
-        internal System.Windows.Controls.Ribbon.RibbonButton editDataRelationsButton;
-        internal System.Windows.Controls.Ribbon.RibbonGroup mergeFieldsGroup;
-        internal System.Windows.Controls.Ribbon.RibbonMenuButton insertFieldButton;
-        internal System.Windows.Controls.Ribbon.RibbonGallery mergeFieldGallery;
-        internal System.Windows.Controls.Ribbon.RibbonGalleryCategory mergeFieldCategory;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertCustomMergeFieldItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem dataRelationsItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuButton insertSpecialFieldButton;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertIfFieldItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertIncludeTextFieldItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertDateFieldItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertNextFieldItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertNextIfFieldItem;
-        internal System.Windows.Controls.Ribbon.RibbonButton fieldPropertiesButton;
-        internal System.Windows.Controls.Ribbon.RibbonButton deleteFieldButton;
-        internal System.Windows.Controls.Ribbon.RibbonGroup mergeBlocksGroup;
-        internal System.Windows.Controls.Ribbon.RibbonMenuButton insertMergeBlockButton;
-        internal System.Windows.Controls.Ribbon.RibbonGallery mergeBlockGallery;
-        internal System.Windows.Controls.Ribbon.RibbonGalleryCategory mergeBlockCategory;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem insertCustomMergeBlockItem;
-        internal System.Windows.Controls.Ribbon.RibbonMenuItem highlightMergeBlocksItem;
-        internal System.Windows.Controls.Ribbon.RibbonButton editMergeBlocksButton;
-        internal System.Windows.Controls.Ribbon.RibbonGroup viewGroup;
-        internal System.Windows.Controls.Ribbon.RibbonToggleButton fieldNavigationButton;
-
-        private bool _contentLoaded;
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/NorvoZo.WPF;component/ribbon/wpf.ribbonreportingtab.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-            case 1:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.DataSourceManager_LoadXML_Executed);
-            return;
-            case 2:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.DataSourceManager_LoadXML_Executed);
-            return;
-            case 3:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.DataSourceManager_LoadAssembly_Executed);
-            return;
-            case 4:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.DataSourceManager_LoadJson_Executed);
-            return;
-            case 5:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.RibbonMenuItem_EditDataRelations_Executed);
-            return;
-            case 6:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.MergeFields_MergeFieldProperties_Executed);
-            return;
-            case 7:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.RibbonMenuItem_HighlightMergeFields_Executed);
-            return;
-            case 8:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.ToggleFieldNavigation);
-            return;
-            case 9:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.InsertSpecialFieldIFEventHandler);
-            return;
-            case 10:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.InsertSpecialFieldINCLUDETEXTEventHandler);
-            return;
-            case 11:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.InsertSpecialFieldDATEEventHandler);
-            return;
-            case 12:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.InsertSpecialFieldNEXTEventHandler);
-            return;
-            case 13:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.InsertSpecialFieldNEXTIFEventHandler);
-            return;
-            case 14:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.UpdateField);
-            return;
-            case 15:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.DeleteField);
-            return;
-            case 16:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.AddCustomMergeBlock);
-            return;
-            case 17:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.HighlightMergeBlocks);
-            return;
-            case 18:
-            ((System.Windows.Input.CommandBinding)(target)).Executed += new System.Windows.Input.ExecutedRoutedEventHandler(this.EditMergeBlock);
-            return;
-            case 19:
-            this.dataSourceGroup = ((System.Windows.Controls.Ribbon.RibbonGroup)(target));
-            return;
-            case 20:
-            this.dataSourceSplitButton = ((System.Windows.Controls.Ribbon.RibbonSplitButton)(target));
-            return;
-            case 21:
-            this.loadXmlFileItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 22:
-            this.loadAssemblyItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 23:
-            this.loadJsonItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 24:
-            this.selectMasterTableButton = ((System.Windows.Controls.Ribbon.RibbonMenuButton)(target));
-            return;
-            case 25:
-            this.masterTableGallery = ((System.Windows.Controls.Ribbon.RibbonGallery)(target));
-            return;
-            case 26:
-            this.masterTableCategory = ((System.Windows.Controls.Ribbon.RibbonGalleryCategory)(target));
-            return;
-            case 27:
-            this.editDataRelationsButton = ((System.Windows.Controls.Ribbon.RibbonButton)(target));
-            return;
-            case 28:
-            this.mergeFieldsGroup = ((System.Windows.Controls.Ribbon.RibbonGroup)(target));
-            return;
-            case 29:
-            this.insertFieldButton = ((System.Windows.Controls.Ribbon.RibbonMenuButton)(target));
-            return;
-            case 30:
-            this.mergeFieldGallery = ((System.Windows.Controls.Ribbon.RibbonGallery)(target));
-            return;
-            case 31:
-            this.mergeFieldCategory = ((System.Windows.Controls.Ribbon.RibbonGalleryCategory)(target));
-            return;
-            case 32:
-            this.insertCustomMergeFieldItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 33:
-            this.dataRelationsItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 34:
-            this.insertSpecialFieldButton = ((System.Windows.Controls.Ribbon.RibbonMenuButton)(target));
-            return;
-            case 35:
-            this.insertIfFieldItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 36:
-            this.insertIncludeTextFieldItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 37:
-            this.insertDateFieldItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 38:
-            this.insertNextFieldItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 39:
-            this.insertNextIfFieldItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 40:
-            this.fieldPropertiesButton = ((System.Windows.Controls.Ribbon.RibbonButton)(target));
-            return;
-            case 41:
-            this.deleteFieldButton = ((System.Windows.Controls.Ribbon.RibbonButton)(target));
-            return;
-            case 42:
-            this.mergeBlocksGroup = ((System.Windows.Controls.Ribbon.RibbonGroup)(target));
-            return;
-            case 43:
-            this.insertMergeBlockButton = ((System.Windows.Controls.Ribbon.RibbonMenuButton)(target));
-            return;
-            case 44:
-            this.mergeBlockGallery = ((System.Windows.Controls.Ribbon.RibbonGallery)(target));
-            return;
-            case 45:
-            this.mergeBlockCategory = ((System.Windows.Controls.Ribbon.RibbonGalleryCategory)(target));
-            return;
-            case 46:
-            this.insertCustomMergeBlockItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 47:
-            this.highlightMergeBlocksItem = ((System.Windows.Controls.Ribbon.RibbonMenuItem)(target));
-            return;
-            case 48:
-            this.editMergeBlocksButton = ((System.Windows.Controls.Ribbon.RibbonButton)(target));
-            return;
-            case 49:
-            this.viewGroup = ((System.Windows.Controls.Ribbon.RibbonGroup)(target));
-            return;
-            case 50:
-            this.fieldNavigationButton = ((System.Windows.Controls.Ribbon.RibbonToggleButton)(target));
-            return;
-            }
-            this._contentLoaded = true;
-        }
         #endregion
 
         #region fields and helpers

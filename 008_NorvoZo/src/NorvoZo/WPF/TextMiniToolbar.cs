@@ -17,12 +17,16 @@ using System.Resources;
 
 namespace NorvoZo.WPF
 {
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
+	using Image = System.Windows.Controls.Image;
     /// <summary>
     /// Provides a mini toolbar with formatting and table commands which can be connected to a <see cref="ObteZo"/>.
     /// </summary>
     /// <seealso cref="TextMiniToolbar"/>
     public class TextMiniToolbar : MiniToolbar
     {
+        private ObteZo m_norvoZo;
         ResourceManager rm = new ResourceManager(typeof(ObteZoCore));
 
         [Obfuscation(Exclude = true)]
@@ -109,7 +113,7 @@ namespace NorvoZo.WPF
             Init(obteZo);
         }
 
-        internal override void UpdateImageSizes(double dpi)
+        internal override void OnDpiXChanged(double dpi)
         {
             // Only the item names in NoSmallImageItems are passed here; the large images for the
             // style and table buttons are set one by one below.
@@ -561,7 +565,7 @@ namespace NorvoZo.WPF
             {
                 ResourceProvider.UpdateColorMenuButtonImage(
                     rmbButton, ImageProvider.ImageKind.X16,
-                    base.Dpi.X,
+                    base.ScreenDpi.X,
                     m_norvoZo.InputFormat.TextBackColor);
             }
         }
@@ -574,7 +578,7 @@ namespace NorvoZo.WPF
             {
                 ResourceProvider.UpdateColorMenuButtonImage(
                     rmbButton, ImageProvider.ImageKind.X16,
-                    base.Dpi.X,
+                    base.ScreenDpi.X,
                     m_norvoZo.InputFormat.TextColor);
             }
         }

@@ -6,10 +6,11 @@ using App.Overlays;
 using NorvoZo.ServerVisualisation;
 using NorvoZo.Web.Server.Process.Viewers;
 using ActivationState = NorvoZo.ServerVisualisation.ActivationState;
-using TextFieldPosition = NorvoZo.ServerVisualisation.TextFieldPosition;
+using TextFieldPosition = NorvoZo.TextFieldPosition;
 
 namespace NorvoZo.Web.Server.Process.Adapters
 {
+	using ZoomOption = NorvoZo.ServerVisualisation.ZoomOption;
 	[System.Reflection.Obfuscation(Exclude = true)]
 	internal class TextViewGeneratorAdapter : FormattedTextAdapter<TextViewGenerator>
 	{
@@ -214,7 +215,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		public int EditMode
 		{
 			get { return (int)((TextViewGenerator)m_wrapped).EditMode; }
-			set { ((TextViewGenerator)m_wrapped).EditMode = (EditMode)value; }
+			set { ((TextViewGenerator)m_wrapped).EditMode = (NorvoZo.EditMode)value; }
 		}
 
 		public FootnoteCollectionAdapter Footnotes
@@ -562,7 +563,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public void ResetContents()
 		{
-			m_txWrapper.ResetContents();
+			m_txWrapper.ResetDocument();
 		}
 
 		public void Redo()
@@ -708,13 +709,13 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		}
 
 		// Wrapper class methods
-		protected override void Save(out byte[] doc, BinaryStreamType streamType, SaveSettings ss)
+		protected override void Save(out byte[] doc, NorvoZo.BinaryStreamType streamType, SaveSettings ss)
 		{
 			((ServerObteZo)m_wrapped).Save(out doc, streamType, ss);
 		}
 
 		// Wrapper class methods
-		protected override void Save(out string strDoc, StringStreamType streamType, SaveSettings ss)
+		protected override void Save(out string strDoc, NorvoZo.StringStreamType streamType, SaveSettings ss)
 		{
 			((ServerObteZo)m_wrapped).Save(out strDoc, streamType, ss);
 		}

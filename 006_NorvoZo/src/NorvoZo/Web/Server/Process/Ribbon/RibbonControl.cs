@@ -9,7 +9,6 @@ using System.Xml.XPath;
 using System.Text;
 using App.Ribbon;
 using NorvoZo.Web.Server.Process;
-using NorvoZo.Web.Server.Process.Compatibility;
 
 namespace NorvoZo.Web.Server.Process.Ribbon
 {
@@ -28,7 +27,9 @@ namespace NorvoZo.Web.Server.Process.Ribbon
 		internal enum SerializationDepth
 		{
 			Shallow = 0,
-			Deep = 1
+			Deep = 1,
+			// Removed items are sent with their own properties only, as Shallow does.
+			FullProperties = Shallow
 		}
 
 		static RibbonControl()
