@@ -39,7 +39,7 @@ tl = s.last_text_tile(pk); open(out + '/html.png', 'wb').write(tl[2]); print('ti
 
 print('== job 3: edit')
 def text(): 
-    r, _ = s.save(c, 16); return base64.b64decode(r['result']).decode()
+    r, _ = s.save(c, 16); return base64.b64decode(r['data']).decode()
 s.type_text(c, 'ABC'); pk = c.drain(2)
 print('typed ABC ->', len(s.tiles(pk)), 'tiles;', repr(text()))
 s.key(c, 8); c.drain(1); print('Backspace ->', repr(text()))
@@ -52,7 +52,7 @@ c.send('Redo'); pk = c.drain(1); print('Redo ->', repr(text()), len(s.tiles(pk))
 print('== job 4: save')
 for st, name in ((16, 'PlainText'), (4, 'HTMLFormat'), (512, 'AdobePDF'), (2, 'InternalFormat')):
     r, _ = s.save(c, st)
-    data = base64.b64decode(r['result']) if r and r['result'] else b''
-    print('SaveDocumentFile', name, '->', len(data), 'bytes, message', repr(r['message']), '|', data[:60])
+    data = base64.b64decode(r['data']) if r and r['data'] else b''
+    print('SaveDocumentFile', name, '->', len(data), 'bytes, message', repr(r['excMsg']), '|', data[:60])
     if st == 512 and data: open(out + '/saved.pdf', 'wb').write(data)
 c.send('Close'); print('Close ->', names(c.drain(2)))

@@ -72,7 +72,7 @@ namespace NorvoZo.Tests.Worker
                 session.Start();
                 session.Send(ServerCommand.LoadText, PlainText, 0, 0, "Hello NorvoZo.\nSecond paragraph.");
                 var packets = session.ReceiveUntil(p => p.Command == ServerCommand.LoadText);
-                Assert.Equal("", (string)packets.Last().Json["message"]);
+                Assert.Equal("", (string)packets.Last().Json["excMsg"]);
                 packets.AddRange(session.ReceiveFor(1500));
                 int ping = packets.FindIndex(p => p.Command == ServerCommand.Ping);
                 Assert.True(ping >= 0);
@@ -85,7 +85,7 @@ namespace NorvoZo.Tests.Worker
 
                 session.Send(ServerCommand.LoadText, HTMLFormat, 0, 0, "<html><body><p>First <b>HTML</b> paragraph.</p><p>Second one.</p></body></html>");
                 packets = session.ReceiveUntil(p => p.Command == ServerCommand.LoadText);
-                Assert.Equal("", (string)packets.Last().Json["message"]);
+                Assert.Equal("", (string)packets.Last().Json["excMsg"]);
                 Assert.Equal("First HTML paragraph.\r\nSecond one.", session.SavePlainText());
             }
         }

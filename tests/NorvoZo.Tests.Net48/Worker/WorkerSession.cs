@@ -185,10 +185,10 @@ namespace NorvoZo.Tests.Worker
             Packet answer = ReceiveUntil(p => p.Command == ServerCommand.SaveDocumentFile).LastOrDefault(p => p.Command == ServerCommand.SaveDocumentFile);
             if (answer == null)
                 throw new TimeoutException("No answer to SaveDocumentFile.");
-            string message = (string)answer.Json["message"];
+            string message = (string)answer.Json["excMsg"];
             if (!string.IsNullOrEmpty(message))
                 throw new InvalidOperationException(message);
-            return Convert.FromBase64String((string)answer.Json["result"]);
+            return Convert.FromBase64String((string)answer.Json["data"]);
         }
 
         public string SavePlainText()

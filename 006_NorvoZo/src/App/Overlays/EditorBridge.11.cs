@@ -455,8 +455,8 @@ namespace App.Overlays
 
             // On failure the client gets an empty result together with the exception message,
             // instead of an exception.
-            var resultObject = new { result = ExportDocument(stMode, out error),
-                message = error };
+            var resultObject = new { data = ExportDocument(stMode, out error),
+                excMsg = error };
                 
             string jsonObj = m_jsSerializer.Serialize(resultObject);
 
@@ -511,7 +511,7 @@ namespace App.Overlays
                 error = exc.Message;
             }
 
-            var process = new { message = error };
+            var process = new { excMsg = error };
             string jsonObj = m_jsSerializer.Serialize(process);
             data.Data = Encoding.UTF8.GetBytes(jsonObj);
 
