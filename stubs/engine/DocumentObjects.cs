@@ -121,7 +121,8 @@ namespace NorvoZo
 
         /// <summary>
         /// Replaces a range of the text. The selection and the ranges of the text objects move
-        /// with the edit; a range that contains the edit grows or shrinks with it.
+        /// with the edit; a range that contains the edit grows or shrinks with it (text inserted
+        /// at the end of a field with a doubled input position goes after it).
         /// </summary>
         internal void ReplaceRange(int start, int length, string text)
         {
@@ -138,7 +139,7 @@ namespace NorvoZo
                 int end = range.RangeStart + range.RangeLength;
                 if (range.RangeStart >= start + length)
                     range.RangeStart += delta;
-                else if (end >= start + length)
+                else if (end >= start + length && !(length == 0 && end == start && item is TextField && ((TextField)item).DoubledInputPosition))
                     range.RangeLength = Math.Max(0, range.RangeLength + delta);
                 else if (end > start)
                     range.RangeLength = start - range.RangeStart;

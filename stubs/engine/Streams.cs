@@ -1,6 +1,6 @@
 // Engine stand-in: loading and saving. Plain text is read and written as it is, HTML as
 // paragraphs (<p> per paragraph; tags are dropped on reading), the internal formats as the text
-// in UTF-16, and PDF is written as the text lines on pages. Other formats are not supported.
+// in UTF-16 (with the objects of Worker/InternalFormat.cs), and PDF is written as the text lines on pages. Other formats are not supported.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -156,12 +156,17 @@ namespace NorvoZo
         /// </summary>
         internal void Load(string data, StreamType streamType, LoadSettings settings)
         {
-            Text = ReadString(data, streamType, settings);
+            string text = ReadString(data, streamType, settings);
+            ClearItems();
+            Text = text;
         }
 
         internal void Load(byte[] data, StreamType streamType, LoadSettings settings)
         {
-            Text = ReadBytes(data, streamType, settings);
+            string text = ReadBytes(data, streamType, settings);
+            ClearItems();
+            Text = text;
+            ReadItems(data, streamType);
         }
 
         internal void Save(out string data, StreamType streamType, SaveSettings settings)
@@ -171,7 +176,7 @@ namespace NorvoZo
 
         internal void Save(out byte[] data, StreamType streamType, SaveSettings settings)
         {
-            data = WriteBytes(m_text, streamType, settings, this);
+            data = WriteItems(WriteBytes(m_text, streamType, settings, this), streamType);
         }
 
         internal static NotSupportedException UnsupportedFormat(StreamType streamType)
@@ -214,7 +219,7 @@ namespace NorvoZo
             {
                 case StreamType.InternalFormat:
                 case StreamType.InternalUnicodeFormat:
-                    string text = ReadString(Encoding.Unicode.GetString(data ?? new byte[0]), StreamType.PlainText, settings);
+                    string text = ReadString(Encoding.Unicode.GetString(data ?? new byte[0]).Split('\0')[0], StreamType.PlainText, settings);
                     if (settings != null)
                         settings.LoadedStreamType = streamType;
                     return text;
@@ -344,6 +349,7 @@ namespace NorvoZo
                     "] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (5 + 2 * p) + " 0 R >>");
                 objects.Add("<< /Length " + Encoding.GetEncoding(1252).GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
             }
+            AddPdfScripts(objects, settings);
             if (settings != null && settings.DocumentTitle != null)
                 objects.Add("<< /Title (" + settings.DocumentTitle.Replace("(", "\\(").Replace(")", "\\)") + ") >>");
             Encoding ansi = Encoding.GetEncoding(1252);

@@ -1,6 +1,7 @@
 // Engine stand-in: the data a mail merge merges, kept in a DataSet. The master table gives one
 // merged document per row; its child tables are the tables merge blocks can repeat. A merge
-// fills the merge fields of a template with the values of the row's columns.
+// fills the merge fields of a template with the values of the row's columns and repeats each
+// merge block for the rows of its table; the result is plain text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -315,16 +316,93 @@ namespace NorvoZo.DocumentServer.DataSources
             foreach (DataRow row in m_master.Table.Rows.Cast<DataRow>().Take(recordCount))
             {
                 tx.Load(template, BinaryStreamType.InternalUnicodeFormat);
-                foreach (var field in tx.Core.Items<ApplicationField>().Where(f => f.TypeName == "MERGEFIELD").ToList())
-                {
-                    var mergeField = new Fields.MergeField(field);
-                    if (row.Table.Columns.Contains(mergeField.Name))
-                        mergeField.Text = Convert.ToString(row[mergeField.Name], CultureInfo.CurrentCulture);
-                }
+                string merged = MergeRange(tx.Core, 0, tx.Core.Text.Length, null, new List<DataRow> { row });
+                tx.Load(merged, StringStreamType.PlainText);
                 byte[] result;
                 tx.Save(out result, BinaryStreamType.InternalUnicodeFormat);
                 yield return result;
             }
+        }
+
+        /// <summary>
+        /// The text of a range with its merge fields filled from the rows (the innermost first) and
+        /// each merge block in it repeated for the rows of its table: the child rows of the
+        /// current row, else all rows, filtered and sorted as the block says.
+        /// </summary>
+        private string MergeRange(ObteZoCore core, int start, int end, SubTextPart outer, List<DataRow> rows)
+        {
+            Func<IRangeObject, bool> inside = o => o != outer && o.RangeStart >= start && o.RangeStart + o.RangeLength <= end;
+            var blocks = core.Items<SubTextPart>().Where(p => IsMergeBlock(p) && inside(p)).Cast<IRangeObject>().ToList();
+            blocks.RemoveAll(b => blocks.Any(o => o != b && o.RangeStart <= b.RangeStart && o.RangeStart + o.RangeLength >= b.RangeStart + b.RangeLength && o.RangeLength > b.RangeLength));
+            var fields = core.Items<ApplicationField>().Where(f => f.TypeName == "MERGEFIELD" && inside(f)).Cast<IRangeObject>()
+                .Where(f => !blocks.Any(b => f.RangeStart >= b.RangeStart && f.RangeStart < b.RangeStart + b.RangeLength));
+            var text = new StringBuilder();
+            int pos = start;
+            foreach (IRangeObject item in blocks.Concat(fields).OrderBy(o => o.RangeStart))
+            {
+                text.Append(core.TextOf(pos, item.RangeStart - pos));
+                pos = item.RangeStart + item.RangeLength;
+                var block = item as SubTextPart;
+                if (block == null)
+                {
+                    var field = new Fields.MergeField((ApplicationField)item);
+                    DataRow row = rows.FirstOrDefault(r => r.Table.Columns.Contains(field.Name));
+                    text.Append(row != null ? Convert.ToString(row[field.Name], CultureInfo.CurrentCulture) : field.Text);
+                    continue;
+                }
+                foreach (DataRow child in BlockRows(block, rows[0]))
+                    text.Append(MergeRange(core, item.RangeStart, pos, block, new[] { child }.Concat(rows).ToList()));
+            }
+            return text.Append(core.TextOf(pos, end - pos)).ToString();
+        }
+
+        private IEnumerable<DataRow> BlockRows(SubTextPart block, DataRow row)
+        {
+            string name = block.Name.Substring(MailMerge.MergeBlockNamePrefix.Length);
+            DataRelation relation = row.Table.ChildRelations.Cast<DataRelation>().FirstOrDefault(r => r.ChildTable.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
+            DataTable table = m_dataSet.Tables.Cast<DataTable>().FirstOrDefault(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
+            IEnumerable<DataRow> rows = relation != null ? row.GetChildRows(relation) : table != null ? table.Rows.Cast<DataRow>() : new DataRow[0];
+            var info = new MergeBlockInfo(block);
+            if (info.Filters.Count > 0)
+                rows = rows.Where(r => info.Filters.Aggregate((bool?)null, (all, f) =>
+                    all == null ? Matches(r, f) : f.LogicalOperator == LogicalOperator.OR ? all.Value || Matches(r, f) : all.Value && Matches(r, f)) != false);
+            foreach (var sort in Enumerable.Reverse(info.SortingInstructions))
+                rows = sort.SortOrder == SortOrder.Descending ? rows.OrderByDescending(r => Value(r, sort.OrderBy), Comparer<object>.Create(Compare)).ToList()
+                    : rows.OrderBy(r => Value(r, sort.OrderBy), Comparer<object>.Create(Compare)).ToList();
+            return rows;
+        }
+
+        private static object Value(DataRow row, string column)
+        {
+            return row.Table.Columns.Contains(column) && row[column] != DBNull.Value ? row[column] : null;
+        }
+
+        /// <summary>Compares as numbers when both values are numbers, else as text.</summary>
+        private static int Compare(object a, object b)
+        {
+            double x, y;
+            if (a == null || b == null)
+                return a == null ? (b == null ? 0 : -1) : 1;
+            return double.TryParse(Convert.ToString(a, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out x) &&
+                double.TryParse(Convert.ToString(b, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+                ? x.CompareTo(y) : string.Compare(Convert.ToString(a, CultureInfo.CurrentCulture), Convert.ToString(b, CultureInfo.CurrentCulture), StringComparison.CurrentCulture);
+        }
+
+        private static bool Matches(DataRow row, FilterInstruction filter)
+        {
+            object value = Value(row, filter.ColumnName);
+            int c = Compare(value, filter.CompareTo);
+            switch (filter.ComparisonOperator)
+            {
+                case RelationalOperator.IS_NULL: return value == null;
+                case RelationalOperator.IS_NOT_NULL: return value != null;
+                case RelationalOperator.NOT_EQUALS: return c != 0;
+                case RelationalOperator.LESS_THAN: return c < 0;
+                case RelationalOperator.GREATER_THAN: return c > 0;
+                case RelationalOperator.LESS_THAN_OR_EQUAL: return c <= 0;
+                case RelationalOperator.GREATER_THAN_OR_EQUAL: return c >= 0;
+            }
+            return c == 0;
         }
 
         /// <summary>A small reader of JSON values: objects, arrays, strings, numbers, true, false, null.</summary>

@@ -75,8 +75,7 @@ namespace App.Overlays
         private void RemoveMergeBlocksFromDocument()
         {
             foreach (var block in this.CollectMergeBlocks())
-                if (block.HashCode.HasValue)
-                    this.RemoveSubTextPart(block.HashCode.Value);
+                this.textViewGenerator.SubTextParts.Remove(block.SubText, false, false);
         }
     }
 }
