@@ -141,7 +141,7 @@ namespace NorvoZo
         /// <summary>Whether the text can be changed: only in the Edit mode.</summary>
         public bool CanEdit
         {
-            get { return m_editMode == EditMode.Edit; }
+            get { return (m_editMode & ~EditMode.UsePassword) == EditMode.Edit; }
         }
 
         #endregion

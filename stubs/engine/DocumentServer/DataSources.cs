@@ -325,9 +325,10 @@ namespace NorvoZo.DocumentServer.DataSources
         }
 
         /// <summary>
-        /// The text of a range with its merge fields filled from the rows (the innermost first) and
-        /// each merge block in it repeated for the rows of its table: the child rows of the
-        /// current row, else all rows, filtered and sorted as the block says.
+        /// The text of a range with its merge fields filled from the rows (the innermost first; a
+        /// value gets the field's text before and after it) and each merge block in it repeated
+        /// for the rows of its table: the child rows of the current row, else all rows, filtered
+        /// and sorted as the block says.
         /// </summary>
         private string MergeRange(ObteZoCore core, int start, int end, SubTextPart outer, List<DataRow> rows)
         {
@@ -347,7 +348,8 @@ namespace NorvoZo.DocumentServer.DataSources
                 {
                     var field = new Fields.MergeField((ApplicationField)item);
                     DataRow row = rows.FirstOrDefault(r => r.Table.Columns.Contains(field.Name));
-                    text.Append(row != null ? Convert.ToString(row[field.Name], CultureInfo.CurrentCulture) : field.Text);
+                    string value = row != null ? Convert.ToString(row[field.Name], CultureInfo.CurrentCulture) : field.Text;
+                    text.Append(value.Length > 0 ? field.TextBefore + value + field.TextAfter : value);
                     continue;
                 }
                 foreach (DataRow child in BlockRows(block, rows[0]))

@@ -102,6 +102,24 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void MailMerge_FieldEditedThroughUpdateField_MergesWithItsNewNameAndTextBefore()
+        {
+            using (var session = Start("Dear "))
+            {
+                session.Key(0, 35);
+                Run(session, ServerCommand.InsertItem, FieldAdapter, 0, 0, "{\"Name\":\"Name\"}");
+                var updated = Run(session, ServerCommand.UpdateField, 0, 0, 0,
+                    "{\"textField\":{\"fieldName\":\"\",\"fieldText\":\"«Name»\",\"fieldType\":\"APPLICATIONFIELD\",\"typeName\":\"MERGEFIELD\",\"start\":6,\"length\":6,\"id\":0," +
+                    "\"parameters\":[\"Name\"],\"deleteable\":true,\"doubledInputPosition\":true,\"editable\":true,\"showActivated\":false,\"isSpellCheckingEnabled\":false," +
+                    "\"textPart\":{\"type\":1,\"index\":-1}},\"updatedValues\":{\"Name\":\"City\",\"TextBefore\":\"in \"}}");
+                Assert.DoesNotContain(updated, p => p.Command == ServerCommand.ConsoleLog);
+                Run(session, ServerCommand.OpenFile, DataBase, JSON, 1, "[{\"City\":\"Oslo\"},{\"City\":\"\"}]");
+                Run(session, ServerCommand.FinishAndMerge);
+                Assert.Equal("Dear «City»\r\nDear in Oslo\r\nDear ", session.SavePlainText());
+            }
+        }
+
+        [Fact]
         public void Exports_PrintToPdfWithAndWithoutPrintScript_PdfAndUnsupportedFormats()
         {
             using (var session = Start("Printed (text)."))

@@ -1702,7 +1702,7 @@ namespace NorvoZo.Web.Server.Process
         /// <summary>Returns all text fields, covering all types of text fields.</summary>
         public static TextField[] GetTextFieldArray(this IFormattedText textPart)
         {
-            var textFields = textPart.GetTextFields(TextFieldType.AnyFormField);
+            var textFields = textPart.GetTextFields(TextFieldType.All);
             return textFields.OfType<TextField>().ToArray();
         }
 
