@@ -138,7 +138,7 @@ namespace NorvoZo
             }
         }
 
-        /// <summary>Whether the text can be changed: only in the Edit mode.</summary>
+        /// <summary>Whether the text can be changed: only in the Edit mode (UsePassword may be added).</summary>
         public bool CanEdit
         {
             get { return (m_editMode & ~EditMode.UsePassword) == EditMode.Edit; }

@@ -1,6 +1,7 @@
 // Engine stand-in: loading and saving. Plain text is read and written as it is, HTML as
 // paragraphs (<p> per paragraph; tags are dropped on reading), the internal formats as the text
-// in UTF-16 (with the objects of Worker/InternalFormat.cs), and PDF is written as the text lines on pages. Other formats are not supported.
+// in UTF-16 (with the objects of Worker/InternalFormat.cs), and PDF is written as the text lines
+// on pages. Other formats are not supported.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
