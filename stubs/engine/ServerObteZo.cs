@@ -138,10 +138,10 @@ namespace NorvoZo
             }
         }
 
-        /// <summary>Whether the text can be changed: only in the Edit mode.</summary>
+        /// <summary>Whether the text can be changed: only in the Edit mode (UsePassword may be added).</summary>
         public bool CanEdit
         {
-            get { return m_editMode == EditMode.Edit; }
+            get { return (m_editMode & ~EditMode.UsePassword) == EditMode.Edit; }
         }
 
         #endregion
