@@ -9,5 +9,5 @@ dotnet test tests/NorvoZo.Tests -c Debug --no-build
 if grep -q 'NorvoZo.Tests.Net48' NorvoZo.sln; then
   packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
   xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-    tests/NorvoZo.Tests.Net48/bin/Debug/net48/NorvoZo.Tests.Net48.dll -noshadow
+    tests/NorvoZo.Tests.Net48/bin/Debug/net48/NorvoZo.Tests.Net48.dll -noshadow -parallel none
 fi
