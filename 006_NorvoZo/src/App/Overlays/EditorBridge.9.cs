@@ -689,6 +689,7 @@ namespace App.Overlays
 
             System.Console.WriteLine("ObteZo Created.");
             CurrentObteZo = serverObteZo;
+            ProcessQueuedEvents();
         }
 
         private void ApplyTextSettings(string settingsJson)

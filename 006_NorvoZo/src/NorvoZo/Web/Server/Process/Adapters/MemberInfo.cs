@@ -101,7 +101,7 @@ namespace MemberInfoConverters
                 // decodes into ParameterValue.
                 serializer.RegisterConverters(new[] { new ParameterValueConverter() });
 
-                Parameters = serializer.ConvertToType<List<ParameterValue>>(dictionary["parameters"]);
+                Parameters = ((object[])dictionary["parameters"]).Select(p => serializer.ConvertToType<ParameterValue>(p)).ToList();
             }
         }
 
