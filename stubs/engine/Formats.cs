@@ -155,9 +155,14 @@ namespace NorvoZo
             Height = height;
         }
 
-        public double Width { get; set; }
+        private double m_width, m_height;
 
-        public double Height { get; set; }
+        /// <summary>Takes each change of the size, when the size is the page size of a control.</summary>
+        internal Action<PageSize> Changed;
+
+        public double Width { get { return m_width; } set { m_width = value; Changed?.Invoke(this); } }
+
+        public double Height { get { return m_height; } set { m_height = value; Changed?.Invoke(this); } }
     }
 
     /// <summary>
@@ -246,6 +251,8 @@ namespace NorvoZo
 
         public SectionFormat()
         {
+            PageSize = new PageSize(850, 1100);
+            PageMargins = new PageMargins(100, 100, 100, 100);
         }
 
         public PageBorder PageBorder { get { return m_pageBorder; } }

@@ -599,7 +599,7 @@ namespace NorvoZo
         }
 
         /// <summary>The page size in hundredths of an inch.</summary>
-        public PageSize PageSize => new PageSize(m_core.PageSize.Width, m_core.PageSize.Height);
+        public PageSize PageSize => new PageSize(m_core.PageSize.Width, m_core.PageSize.Height) { Changed = SetPageSize };
 
         public bool Landscape
         {

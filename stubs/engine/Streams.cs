@@ -202,6 +202,9 @@ namespace NorvoZo
             {
                 settings.LoadedStreamType = streamType;
                 settings.BytesRead = (data ?? string.Empty).Length * 2;
+                // text and HTML give no page format: the document has the default page
+                settings.PageSize = new PageSize(850, 1100);
+                settings.PageMargins = new PageMargins(100, 100, 100, 100);
                 if (settings.AddParagraph && !text.EndsWith("\n"))
                     text += "\n";
             }
