@@ -85,6 +85,10 @@ namespace NorvoZo.Tests.Worker
                 Value(session, Set, Prop("Sections"), Call("GetItem", 1), Prop("Format"), Prop("PageSize"), Prop("Width", 1200));
                 Assert.Equal(1200, (double)Value(session, Get, Prop("Sections"), Call("GetItem", 1), Prop("Format"), Prop("PageSize"), Prop("Width")));
 
+                // the bridge applies what the adapter only reports
+                Value(session, Set, Prop("IsSpellCheckingEnabled", true));
+                Assert.True((bool)Value(session, Get, Prop("IsSpellCheckingEnabled")));
+
                 // a load answers with what it found, the page format too
                 JToken loaded = Value(session, Get, Call("Load", Convert.ToBase64String(Encoding.UTF8.GetBytes("New text.")), 16, null));
                 Assert.Equal(850, (double)loaded["pageSize"]["width"]);

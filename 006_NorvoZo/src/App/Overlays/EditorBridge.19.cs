@@ -37,6 +37,7 @@ namespace App.Overlays
                 this.textViewGenerator = value;
                 this.InitializeViews();
                 this.textViewAdapter = new NorvoZo.Web.Server.Process.Adapters.TextViewGeneratorAdapter(this);
+                this.textViewAdapter.IsSpellCheckingEnabledChanged += this.HandleKeepFlagChanged;
             }
         }
 

@@ -840,6 +840,9 @@ namespace App.Overlays
 			commandBar.RequestEnableSpellChecking += OnSpellCheckChanged;
 			commandBar.RequestEnableHyphenation += OnHyphenationChanged;
 			commandBar.RequestEnableLanguageDetection += OnLanguageDetectionChanged;
+			textViewAdapter.IsFormulaCalculationEnabledChanged += HandleViewFlagChanged;
+			textViewAdapter.IsLanguageDetectionEnabledChanged += HandleFormatFlagChanged;
+			textViewAdapter.IsHyphenationEnabledChanged += HandleNestedFlagChanged;
 			commandBar.RequestShowSidebar += OnRibbonTabPropertyRequested;
 			commandBar.RequestShowClientMessageBox += OnOverlayControlMessage;
 
