@@ -251,13 +251,22 @@ namespace NorvoZo
 
         public SectionFormat()
         {
-            PageSize = new PageSize(850, 1100);
-            PageMargins = new PageMargins(100, 100, 100, 100);
         }
 
         public PageBorder PageBorder { get { return m_pageBorder; } }
 
-        public PageSize PageSize { get { return m_values.GetOr(new PageSize(850, 1100)); } set { m_values.Set(value); } }
+        /// <summary>
+        /// A copy that takes each change made through it, so no two sections share one size.
+        /// </summary>
+        public PageSize PageSize
+        {
+            get
+            {
+                PageSize size = m_values.GetOr(new PageSize(850, 1100));
+                return new PageSize(size.Width, size.Height) { Changed = s => PageSize = new PageSize(s.Width, s.Height) };
+            }
+            set { m_values.Set(value); }
+        }
 
         public PageMargins PageMargins { get { return m_values.GetOr(new PageMargins(100, 100, 100, 100)); } set { m_values.Set(value); } }
 
