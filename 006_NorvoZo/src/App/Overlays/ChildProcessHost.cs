@@ -63,6 +63,8 @@ namespace App.Overlays
 					//        the hustle of running a command handler function asynchronously.
 					var theCommandHandlerThread = new Thread(() => this.RunCommandHandlerThread()) { Name = "Command Handler" };
 					theCommandHandlerThread.Start();
+					// The receiver wakes the handler thread by its id: commands it takes before the id is set would never run.
+					SpinWait.SpinUntil(() => m_threadId != 0);
 					// we don't need a thread object, because we will never terminate it
 					new Thread(() => this.RunCommandReceiverThread()) { Name = "Command Receiver" }.Start();
 					// wait until we are told to close
