@@ -15,6 +15,7 @@ namespace NorvoZo.Tests.Worker
     /// the document objects through the adapters, and engine events reach the client as
     /// ObteZoEvent.
     /// </summary>
+    [Collection(WorkerSession.Collection)]
     public class JsApiTests
     {
         private const int Get = 1, Set = 2, Attach = 0, Detach = 1, EventCategory = 0, FormatCategory = 1;

@@ -12,8 +12,9 @@ namespace NorvoZo.Tests.Worker
 {
     /// <summary>
     /// The worker process (006) as the service drives it: start, load, edit, save. One session per
-    /// test, through the pipe framing.
+    /// test, through the pipe framing. Worker sessions run one at a time (WorkerSession.Collection).
     /// </summary>
+    [Collection(WorkerSession.Collection)]
     public class WorkerJobTests
     {
         private const int PlainText = 16, HTMLFormat = 4;

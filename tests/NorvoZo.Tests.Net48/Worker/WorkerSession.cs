@@ -35,6 +35,12 @@ namespace NorvoZo.Tests.Worker
     /// </summary>
     internal sealed class WorkerSession : IDisposable
     {
+        /// <summary>
+        /// The test collection of every class with worker sessions: they run one at a time, as each
+        /// worker is a process of its own, and libgdiplus crashes when two threads draw text at once.
+        /// </summary>
+        public const string Collection = "Worker sessions";
+
         private readonly AnonymousPipeServerStream m_toWorker = new AnonymousPipeServerStream(PipeDirection.Out, HandleInheritability.None);
         private readonly AnonymousPipeServerStream m_fromWorker = new AnonymousPipeServerStream(PipeDirection.In, HandleInheritability.None);
         private readonly BlockingCollection<Packet> m_received = new BlockingCollection<Packet>();
@@ -90,6 +96,10 @@ namespace NorvoZo.Tests.Worker
             }
             catch (IOException)
             {
+            }
+            catch (ObjectDisposedException)
+            {
+                // the session was disposed while a packet was awaited
             }
             finally
             {
