@@ -170,7 +170,7 @@ TRIES = [
     ("Lines.ElementAt(0).Text", [prop("Lines"), call("ElementAt", 0), prop("Text")], GET),
     ("TextChars.ElementAt(0).Char", [prop("TextChars"), call("ElementAt", 0), prop("Char")], GET),
     ("GetPages.GetItem().Bounds", [prop("GetPages"), call("GetItem"), prop("Bounds")], GET),
-    ("GetPages.GetItem().GetImage", [prop("GetPages"), call("GetItem"), call("GetImage", 0, 50, 0)], GET),
+    ("GetPages.GetItem().GetImage", [prop("GetPages"), call("GetItem"), call("GetImage", 5, 50, 7)], GET),
     ("RulerBar.ScaleUnit set", [prop("RulerBar"), prop("ScaleUnit", 1)], SET),
     ("RulerBar.ScaleUnit", [prop("RulerBar"), prop("ScaleUnit")], GET),
     ("StatusBar.PageText", [prop("StatusBar"), prop("PageText")], GET),
