@@ -155,9 +155,14 @@ namespace NorvoZo
             Height = height;
         }
 
-        public double Width { get; set; }
+        private double m_width, m_height;
 
-        public double Height { get; set; }
+        /// <summary>Takes each change of the size, when the size is the page size of a control.</summary>
+        internal Action<PageSize> Changed;
+
+        public double Width { get { return m_width; } set { m_width = value; Changed?.Invoke(this); } }
+
+        public double Height { get { return m_height; } set { m_height = value; Changed?.Invoke(this); } }
     }
 
     /// <summary>
@@ -250,7 +255,18 @@ namespace NorvoZo
 
         public PageBorder PageBorder { get { return m_pageBorder; } }
 
-        public PageSize PageSize { get { return m_values.GetOr(new PageSize(850, 1100)); } set { m_values.Set(value); } }
+        /// <summary>
+        /// A copy that takes each change made through it, so no two sections share one size.
+        /// </summary>
+        public PageSize PageSize
+        {
+            get
+            {
+                PageSize size = m_values.GetOr(new PageSize(850, 1100));
+                return new PageSize(size.Width, size.Height) { Changed = s => PageSize = new PageSize(s.Width, s.Height) };
+            }
+            set { m_values.Set(value); }
+        }
 
         public PageMargins PageMargins { get { return m_values.GetOr(new PageMargins(100, 100, 100, 100)); } set { m_values.Set(value); } }
 
