@@ -14,14 +14,14 @@ def call(name, *args):
     return {"type": 2, "name": name, "parameters": [{"value": a} for a in args]}
 
 def access(c, chain, direction=GET, timeout=10):
-    """Sends a call sequence (TextViewGenerator first) and returns (value, excMsg)."""
+    """Sends a call sequence (TextViewGenerator first) and returns (value, ExcMsg)."""
     uid = str(uuid.uuid4())
     c.send('AccessObteZoMember', direction, 0, 0, {"messageUID": uid, "callSequence": chain})
     p, got = c.wait(lambda p: p and p[0] == t.CMD['AccessObteZoMember'], timeout)
     if not p: return None, 'no answer'
     d = json.loads(p[4].decode('utf-8'))
-    assert d['content']['uid'] == uid
-    return d['content']['value'], d['excMsg']
+    assert d['Content']['uid'] == uid
+    return d['Content']['value'], d['ExcMsg']
 
 def access_text_part(c, index, kind, chain, direction=GET, timeout=10):
     """The same call on a text part (TextPart command AccessObteZoMember); returns the answer."""

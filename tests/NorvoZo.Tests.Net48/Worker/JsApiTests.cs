@@ -37,7 +37,7 @@ namespace NorvoZo.Tests.Worker
                 JsonConvert.SerializeObject(new { messageUID = uid, callSequence = chain }));
         }
 
-        /// <summary>Sends a call sequence; the answer's excMsg and value.</summary>
+        /// <summary>Sends a call sequence; the answer's ExcMsg and value.</summary>
         private static Tuple<string, JToken> Access(WorkerSession session, int direction, params JObject[] chain)
         {
             string uid = Guid.NewGuid().ToString();
@@ -45,8 +45,8 @@ namespace NorvoZo.Tests.Worker
             Packet answer = session.ReceiveUntil(p => p.Command == ServerCommand.AccessObteZoMember).Last();
             Assert.Equal(ServerCommand.AccessObteZoMember, answer.Command);
             JObject json = answer.Json;
-            Assert.Equal(uid, (string)json["content"]["uid"]);
-            return Tuple.Create((string)json["excMsg"], json["content"]["value"]);
+            Assert.Equal(uid, (string)json["Content"]["uid"]);
+            return Tuple.Create((string)json["ExcMsg"], json["Content"]["value"]);
         }
 
         private static JToken Value(WorkerSession session, int direction, params JObject[] chain)
@@ -104,8 +104,8 @@ namespace NorvoZo.Tests.Worker
                     callSequence = new[] { Prop("Selection"), Prop("Text") }
                 }));
                 JObject textPart = session.ReceiveUntil(p => p.Command == ServerCommand.TextPart).Last().Json;
-                Assert.Equal(uid, (string)textPart["content"]["CreationUser"]);
-                Assert.Equal("text", (string)textPart["content"]["Parameter"]);
+                Assert.Equal(uid, (string)textPart["Content"]["CreationUser"]);
+                Assert.Equal("text", (string)textPart["Content"]["Parameter"]);
             }
         }
 

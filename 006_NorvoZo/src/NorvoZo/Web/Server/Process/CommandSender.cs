@@ -299,8 +299,8 @@ namespace NorvoZo.Web.Server.Process
         {
             var resp = new
             {
-                excMsg = strExcMsg,
-                content
+                ExcMsg = strExcMsg,
+                Content = content
             };
 
             // Param1 holds the wait handle ID the client uses to match this response to its
