@@ -460,15 +460,22 @@ namespace NorvoZo
 
         public Color HighlightColor { get; set; }
 
+        /// <summary>
+        /// Whether the change is shown (the review filters hide changes by clearing it).
+        /// </summary>
         public bool Active
         {
-            get { return m_tx != null && m_tx.ActiveTrackedChange == this; }
+            get { return m_active; }
             set
             {
-                if (m_tx != null)
-                    m_tx.ActiveTrackedChange = value ? this : (m_tx.ActiveTrackedChange == this ? null : m_tx.ActiveTrackedChange);
+                if (m_active == value)
+                    return;
+                m_active = value;
+                m_tx?.OnChanged();
             }
         }
+
+        private bool m_active = true;
 
         public int Start { get { return m_start + 1; } }
 
@@ -1162,7 +1169,6 @@ namespace NorvoZo
             Select(text.Length > 0 ? at + text.Length : start, 0);
         }
 
-        internal TrackedChange ActiveTrackedChange;
         internal Footnote ActiveFootnote;
         internal HighlightMode FootnoteHighlightMode;
         internal int FootnoteStartNumber = 1;

@@ -327,7 +327,7 @@ namespace NorvoZo
 
         /// <summary>
         /// The document's selection. Setting a selection made by the caller selects its range,
-        /// puts in its text when it has one, and takes over the values set on it.
+        /// puts in its text when it has one (the caret after it), and takes over the values set on it.
         /// </summary>
         internal Selection Selection
         {
@@ -338,11 +338,7 @@ namespace NorvoZo
                     return;
                 Select(value.Start, value.Length);
                 if (value.TextToInsert != null)
-                {
-                    int start = m_selStart;
                     ReplaceSelection(value.TextToInsert);
-                    Select(start, value.TextToInsert.Length);
-                }
                 value.m_values.CopyTo(m_selectionValues);
                 value.m_paragraphFormat.CopyTo(m_selectionParagraphFormat);
                 value.m_listFormat.CopyTo(m_selectionListFormat);

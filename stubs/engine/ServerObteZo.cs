@@ -25,6 +25,7 @@ namespace NorvoZo
             m_undo = new UndoList(m_core);
             m_core.Changed += OnCoreChanged;
             m_core.SelectionChanged += OnCoreSelectionChanged;
+            AttachReviewEvents();
         }
 
         internal ObteZoCore Core
@@ -655,7 +656,7 @@ namespace NorvoZo
         public bool IsFormulaCalculationEnabled { get; set; }
         public FormulaReferenceStyle FormulaReferenceStyle { get; set; }
         public bool IsFormFieldValidationEnabled { get; set; }
-        public bool IsTrackChangesEnabled { get; set; }
+        public bool IsTrackChangesEnabled { get { return m_core.IsTrackChangesOn; } set { m_core.IsTrackChangesOn = value; } }
         public HighlightMode CommentHighlightMode { get; set; }
         public HighlightMode EditableRegionHighlightMode { get; set; }
         public PermanentControlChar PermanentControlChars { get; set; }

@@ -162,7 +162,7 @@ namespace NorvoZo
 
         public bool Delete()
         {
-            return m_tx != null && m_tx.RemoveItem(this, false);
+            return m_tx != null && m_tx.AllowUntrackedChange() && m_tx.RemoveItem(this, false);
         }
 
         internal void Changed()
