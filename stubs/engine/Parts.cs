@@ -319,15 +319,18 @@ namespace NorvoZo
             m_tx = tx;
         }
 
+        /// <summary>
+        /// The numbers are the ones the review ribbon tab tells apart.
+        /// </summary>
         public enum AddResult
         {
-            Success = 0,
+            UnknownError = 0,
+            Success = 1,
             Successful = Success,
             Added = Success,
-            InvalidSelection,
-            InvalidSelectionPosition,
-            SelectionTooComplex,
-            UnknownError
+            InvalidSelection = 2,
+            SelectionTooComplex = 3,
+            InvalidSelectionPosition = 4
         }
 
         public int Count { get { return m_tx.Items<CommentedText>().Count; } }

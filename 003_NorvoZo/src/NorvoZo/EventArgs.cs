@@ -482,6 +482,17 @@ namespace NorvoZo
             Deleted = deleted;
         }
 
+        /// <summary>
+        /// A deleted object, which can be read while its deletion is reported.
+        /// </summary>
+        internal CommentEventArgs(ObteZoCore tx, TextPart textPart, int id, CommentedText deletedObject)
+            : this(tx, textPart, id, true)
+        {
+            m_deletedObject = deletedObject;
+        }
+
+        private readonly CommentedText m_deletedObject;
+
         internal bool Deleted { get; private set; }
 
         public TextPart TextPart
@@ -491,7 +502,7 @@ namespace NorvoZo
 
         public CommentedText CommentedText
         {
-            get { return m_tx != null ? m_tx.FindItem<CommentedText>(m_id) : null; }
+            get { return m_deletedObject ?? (m_tx != null ? m_tx.FindItem<CommentedText>(m_id) : null); }
         }
     }
 
@@ -523,6 +534,17 @@ namespace NorvoZo
             Deleted = deleted;
         }
 
+        /// <summary>
+        /// A deleted object, which can be read while its deletion is reported.
+        /// </summary>
+        internal TrackedChangeEventArgs(ObteZoCore tx, TextPart textPart, int id, TrackedChange deletedObject)
+            : this(tx, textPart, id, true)
+        {
+            m_deletedObject = deletedObject;
+        }
+
+        private readonly TrackedChange m_deletedObject;
+
         internal bool Deleted { get; private set; }
 
         public TextPart TextPart
@@ -532,7 +554,7 @@ namespace NorvoZo
 
         public TrackedChange TrackedChange
         {
-            get { return m_tx != null ? m_tx.FindItem<TrackedChange>(m_id) : null; }
+            get { return m_deletedObject ?? (m_tx != null ? m_tx.FindItem<TrackedChange>(m_id) : null); }
         }
     }
 

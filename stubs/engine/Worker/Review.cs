@@ -45,7 +45,7 @@ namespace NorvoZo
             List<CommentedText> reported = m_reportedComments;
             m_reportedComments = comments;
             foreach (CommentedText comment in reported.Except(comments))
-                WhileFound(comment, () => CommentDeleted?.Invoke(this, new CommentEventArgs(m_core, TextPart.MainText, comment.ID, true)));
+                CommentDeleted?.Invoke(this, new CommentEventArgs(m_core, TextPart.MainText, comment.ID, comment));
             foreach (CommentedText comment in comments.Except(reported))
                 CommentCreated?.Invoke(this, new CommentEventArgs(m_core, TextPart.MainText, comment.ID));
 
@@ -53,7 +53,7 @@ namespace NorvoZo
             Dictionary<TrackedChange, Tuple<string, bool>> reportedChanges = m_reportedChanges;
             m_reportedChanges = changes;
             foreach (TrackedChange change in reportedChanges.Keys.Where(c => !changes.ContainsKey(c)))
-                WhileFound(change, () => TrackedChangeDeleted?.Invoke(this, new TrackedChangeEventArgs(m_core, TextPart.MainText, ((IDocumentObject)change).Id, true)));
+                TrackedChangeDeleted?.Invoke(this, new TrackedChangeEventArgs(m_core, TextPart.MainText, ((IDocumentObject)change).Id, change));
             foreach (KeyValuePair<TrackedChange, Tuple<string, bool>> change in changes)
             {
                 Tuple<string, bool> before;
@@ -66,20 +66,6 @@ namespace NorvoZo
                     TrackedChangeStateChanged?.Invoke(this, e);
             }
             ReportCommentAtInput();
-        }
-
-        /// <summary>A deleted object can still be found by its id while its deletion is reported.</summary>
-        private void WhileFound(IDocumentObject item, Action report)
-        {
-            m_core.m_items.Add(item);
-            try
-            {
-                report();
-            }
-            finally
-            {
-                m_core.m_items.Remove(item);
-            }
         }
 
         private void ReportCommentAtInput()
