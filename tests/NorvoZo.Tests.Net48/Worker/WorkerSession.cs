@@ -88,8 +88,9 @@ namespace NorvoZo.Tests.Worker
                     m_received.Add(packet);
                 }
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
             {
+                // the pipe broke, or the session closed it while a read waited
             }
             finally
             {

@@ -26,10 +26,20 @@ namespace NorvoZo.Web.Server.Process
 			public Point pt;
 		}
 
+		/// <summary>
+		/// A thread's id is never given to another thread of the process, so a thread never takes
+		/// the messages left in the queue of one that has ended (managed thread ids are reused).
+		/// </summary>
 		public static uint GetCurrentThreadId()
 		{
-			return (uint)Thread.CurrentThread.ManagedThreadId;
+			if (t_threadId == 0)
+				t_threadId = (uint)Interlocked.Increment(ref s_lastThreadId);
+			return t_threadId;
 		}
+
+		[ThreadStatic]
+		private static uint t_threadId;
+		private static int s_lastThreadId;
 
 		private static BlockingCollection<MSG> GetQueue(uint threadId)
 		{
