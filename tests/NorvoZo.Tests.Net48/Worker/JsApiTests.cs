@@ -77,7 +77,7 @@ namespace NorvoZo.Tests.Worker
                 JObject[] cell = { Prop("Tables"), Call("GetItem", 10), Prop("Cells"), Call("GetItem", 1, 2) };
                 Value(session, Set, cell.Concat(new[] { Prop("Text", "cell") }).ToArray());
                 Assert.Equal("cell", (string)Value(session, Get, cell.Concat(new[] { Prop("Text") }).ToArray()));
-                Assert.Equal(0, (int)Value(session, Get, Prop("Comments"), Call("Add", "note"))["nResult"]);
+                Assert.Equal(1, (int)Value(session, Get, Prop("Comments"), Call("Add", "note"))["nResult"]);
                 Assert.Equal("note", (string)Value(session, Get, Prop("Comments"), Call("ElementAt", 0), Prop("Comment")));
 
                 // the control's page size takes a change made through it

@@ -27,8 +27,7 @@ namespace App.Overlays
 		private readonly AnonymousPipeClientStream m_inputReadStream;
 		private readonly AnonymousPipeClientStream m_outputWriteStream;
 		/// <summary>
-		/// Zero until the handler thread starts; until then posts are skipped, and the handler
-		/// thread posts the wake-up messages of the commands queued in that window when it starts.
+		/// Zero until the handler thread starts; the receiver thread starts only after it is set.
 		/// </summary>
 		private uint m_threadId;
 		private EditorBridge m_sender; 
@@ -137,12 +136,8 @@ namespace App.Overlays
 			bool handlingOfCommandsIssuedForReleasedComponent = false;
 			bool endThread = false;
 			// Set before the loop so that the receiver thread can post to this thread's message
-			// queue; under the queue's lock, so each command queued before gets one wake-up.
-			lock (m_receivedCommandsQueueLock) {
-				m_threadId = Win32.GetCurrentThreadId();
-				for (int i = 0; i < m_receivedCommandsQueue.Count; i++)
-					SignalNewCommandInQueue();
-			}
+			// queue.
+			m_threadId = Win32.GetCurrentThreadId();
 			do {
 				Win32.MSG msg;
 				// GetMessage returns false on WM_QUIT, which also ends the loop.
