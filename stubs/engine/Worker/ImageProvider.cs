@@ -39,7 +39,10 @@ namespace NorvoZo
             return 16;
         }
 
-        /// <summary>The SVG markup of the named image: a blank placeholder of the kind's size.</summary>
+        /// <summary>
+        /// The SVG markup of the named image: a blank placeholder of the kind's size, with the empty
+        /// color rectangle that buttons showing a color fill.
+        /// </summary>
         public static string GetSVG(string imageID, ImageKind kind)
         {
             return GetSVG(imageID, kind, CultureInfo.CurrentUICulture);
@@ -49,7 +52,7 @@ namespace NorvoZo
         {
             int size = Pixels(kind);
             return string.Format(CultureInfo.InvariantCulture,
-                "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{0}\" height=\"{0}\" viewBox=\"0 0 {0} {0}\"></svg>", size);
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{0}\" height=\"{0}\" viewBox=\"0 0 {0} {0}\"><rect name=\"ColorRect\" width=\"0\" height=\"0\"/></svg>", size);
         }
     }
 }

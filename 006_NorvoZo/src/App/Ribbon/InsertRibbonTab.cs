@@ -702,6 +702,21 @@ namespace App.Ribbon
             public static readonly ShapeType[] FlowChartShapes;
             public static readonly ShapeType[] StarsAndBannersShapes;
             public static readonly ShapeType[] CalloutShapes;
+
+            // Each category is a run of the engine's shape types, first to last.
+            static ShapeCategories()
+            {
+                Func<ShapeType, ShapeType, ShapeType[]> run = (first, last) =>
+                    ((ShapeType[])Enum.GetValues(typeof(ShapeType))).Where(t => t >= first && t <= last).ToArray();
+                LineShapes = run(ShapeType.Line, ShapeType.CurvedConnector3);
+                RectangleShapes = run(ShapeType.Rectangle, ShapeType.Round2DiagonalRectangle);
+                BasicShapeTypes = run(ShapeType.Ellipse, ShapeType.RightBrace);
+                BlockArrowShapes = run(ShapeType.RightArrow, ShapeType.CircularArrow);
+                EquationShapes = run(ShapeType.MathPlus, ShapeType.MathNotEqual);
+                FlowChartShapes = run(ShapeType.FlowChartProcess, ShapeType.FlowChartDisplay);
+                StarsAndBannersShapes = run(ShapeType.IrregularSeal1, ShapeType.Star8);
+                CalloutShapes = new ShapeType[0];
+            }
         }
     }
 }

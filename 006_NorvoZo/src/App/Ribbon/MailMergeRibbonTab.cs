@@ -526,8 +526,8 @@ namespace App.Ribbon
             // called with no null check here, while the merge block menu handler checks it for
             // null.
             dynamic details = m_txWrapper.ApplicationFields.GetItem().GetDetails();
-            var fieldType = details.fieldType;
-            var field = details.field;
+            var fieldType = details.FieldType;
+            var field = details.Details;
 
             if (field != null)
             {
