@@ -185,7 +185,7 @@ namespace NorvoZo
         public string[] GetFontFamilies()
         {
             using (InstalledFontCollection fonts = new InstalledFontCollection())
-                return fonts.Families.Select(f => f.Name).ToArray();
+                return fonts.Families.Select(f => f.Name).Distinct().ToArray();
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace NorvoZo
 
         internal InputFormat InputFormat
         {
-            get { return m_inputFormat ?? (m_inputFormat = new InputFormat()); }
+            get { return m_inputFormat ?? (m_inputFormat = new InputFormat(this)); }
         }
     }
 }

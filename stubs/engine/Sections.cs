@@ -253,6 +253,7 @@ namespace NorvoZo
                 ((IDocumentObject)m_firstSection).Core = this;
                 ((IDocumentObject)m_firstSection).Id = m_nextItemId++;
                 m_items.Add(m_firstSection);
+                PageFollows(m_firstSection.Format);
             }
             ((IRangeObject)m_firstSection).RangeStart = 0;
             return Items<Section>();

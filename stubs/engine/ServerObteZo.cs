@@ -131,6 +131,8 @@ namespace NorvoZo
             get { return m_editMode; }
             set
             {
+                // UsePassword only asks for a password on a change of protection; the mode is kept without it
+                value &= ~EditMode.UsePassword;
                 if (m_editMode == value)
                     return;
                 m_editMode = value;
