@@ -546,8 +546,8 @@ namespace NorvoZo
         {
             if (textPosition < 0 || textPosition > m_tx.Text.Length)
                 return false;
-            m_tx.ReplaceRange(textPosition, 0, "\n");
-            m_tx.Select(textPosition + 1, 0);
+            m_tx.Select(textPosition, 0);
+            m_tx.ReplaceSelection("\n");
             return true;
         }
 

@@ -176,7 +176,7 @@ namespace NorvoZo
         /// </summary>
         public bool Activate()
         {
-            m_section.m_tx.ActiveHeaderFooter = this;
+            m_section.m_tx.SetActiveHeaderFooter(this);
             return true;
         }
 
@@ -184,7 +184,7 @@ namespace NorvoZo
         {
             if (m_section.m_tx.ActiveHeaderFooter != this)
                 return false;
-            m_section.m_tx.ActiveHeaderFooter = null;
+            m_section.m_tx.SetActiveHeaderFooter(null);
             return true;
         }
     }
@@ -217,6 +217,8 @@ namespace NorvoZo
 
         public bool Remove(HeaderFooterType type)
         {
+            if (m_section.m_headersAndFooters.Exists(h => (h.Type & type) != 0 && h == m_section.m_tx.ActiveHeaderFooter))
+                m_section.m_tx.SetActiveHeaderFooter(null);
             int removed = m_section.m_headersAndFooters.RemoveAll(h => (h.Type & type) != 0);
             m_section.m_tx.OnChanged();
             return removed > 0;

@@ -25,6 +25,7 @@ namespace NorvoZo
             m_undo = new UndoList(m_core);
             m_core.Changed += OnCoreChanged;
             m_core.SelectionChanged += OnCoreSelectionChanged;
+            m_core.HeaderFooterActivationChanged += OnHeaderFooterActivationChanged;
         }
 
         internal ObteZoCore Core

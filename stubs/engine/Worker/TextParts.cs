@@ -91,7 +91,7 @@ namespace NorvoZo
                 return headerFooter.Activate();
             if (textPart == null || textPart is TextFrame)
                 return false;
-            m_tx.ActiveHeaderFooter = null;
+            m_tx.SetActiveHeaderFooter(null);
             m_tx.Notify(EventCode.TX_MAINTEXTACTIVATED, 0, (int)TextPart.MainText);
             return true;
         }
