@@ -26,6 +26,7 @@ namespace NorvoZo
             m_core.Changed += OnCoreChanged;
             m_core.SelectionChanged += OnCoreSelectionChanged;
             AttachReviewEvents();
+            m_core.HeaderFooterActivationChanged += OnHeaderFooterActivationChanged;
         }
 
         internal ObteZoCore Core
@@ -132,6 +133,8 @@ namespace NorvoZo
             get { return m_editMode; }
             set
             {
+                // UsePassword only asks for a password on a change of protection; the mode is kept without it
+                value &= ~EditMode.UsePassword;
                 if (m_editMode == value)
                     return;
                 m_editMode = value;
