@@ -28,7 +28,7 @@ if __name__ == '__main__':
     if sys.argv[1:2] == ['direct']:
         import direct; c = direct.Direct()
     else:
-        c = t.Client()
+        c = t.Client(); c.send('SetConnectionID', 0, 0, 0, '%s-%d' % (__file__, id(c)))
     s.setup(c)
     run(c, 'LoadText', 16, 0, 0, 'Hello world.\nSecond paragraph.')
     ribbon(c)
@@ -48,5 +48,5 @@ if __name__ == '__main__':
     run(c, 'InsertItem', 12, 1)            # header
     run(c, 'DeleteItem', 12, 1)
     run(c, 'GetDocumentTargets')
-    print('text:', repr(base64.b64decode(s.save(c, 16)[0]['result']).decode('utf-8')))
+    print('text:', repr(base64.b64decode(s.save(c, 16)[0]['data']).decode('utf-8')))
     c.send('Close')

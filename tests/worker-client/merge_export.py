@@ -17,7 +17,7 @@ def shown(packets, *names):
     return [t.show(p, 200) for p in packets if t.NAME.get(p[0]) in names]
 
 def text(c):
-    return base64.b64decode(s.save(c, 16)[0]['result']).decode('utf-8')
+    return base64.b64decode(s.save(c, 16)[0]['data']).decode('utf-8')
 
 def main():
     args = [a for a in sys.argv[1:] if a != '--direct']
@@ -26,7 +26,7 @@ def main():
         from direct import Direct
         c = Direct()
     else:
-        c = t.Client()
+        c = t.Client(); c.send('SetConnectionID', 0, 0, 0, '%s-%d' % (__file__, id(c)))
     s.setup(c)
 
     print('== proofing (spell checker absent)')
@@ -64,7 +64,7 @@ def main():
         print(name, len(p[4]), 'bytes', 'with print script' if b'/JavaScript' in p[4] else '')
     for st in (4, 8, 16, 32, 64, 512, 1024):
         r, _ = s.save(c, st)
-        print(st, r['message'] or '%d bytes' % len(base64.b64decode(r['result'])))
+        print(st, r['excMsg'] or '%d bytes' % len(base64.b64decode(r['data'])))
     c.send('Close')
 
 if __name__ == '__main__':
