@@ -71,15 +71,6 @@ namespace NorvoZo.Web.Server
 		TrackChangesView = 5
 	}
 
-	internal enum ConsoleLogType
-	{
-		Log = 0,
-		Debug = 1,
-		Info = 2,
-		Warn = 3,
-		Error = 4
-	}
-
 	[Obfuscation(Exclude = true)]
 	internal enum DataBaseType
 	{

@@ -22,6 +22,7 @@ using Internal;
 using NorvoZo.Web.Json;
 using NorvoZo.Web.Server;
 using Timer = System.Timers.Timer;
+using MessageType = NorvoZo.Web.Server.ConsoleLogType;
 
 namespace NorvoZo.Web
 {
