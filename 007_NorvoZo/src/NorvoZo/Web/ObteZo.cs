@@ -891,6 +891,14 @@ namespace NorvoZo.Web
         /// <param name="url">Name of the embedded resource (without "NorvoZo.Web.").</param>
         /// <param name="root">Root directory of current asp.net application</param>
         /// <returns>Relative URI</returns>
+        private string LoadEmbeddedResourceUrl(string url, string root)
+        {
+            // Slashes become dots to form the manifest resource name. For example, "img/a.png"
+            // with root "NorvoZo.Web" becomes "NorvoZo.Web.img.a.png".
+            var relativeNewUrl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), root + "." + url.Replace("/", "."));
+
+            return relativeNewUrl;
+        }
         /// <summary>
         /// Reads a text resource named under "Resources." (as the Web API controller asks for it)
         /// and gives its content type; null when there is no such resource.
@@ -904,14 +912,6 @@ namespace NorvoZo.Web
                 return null;
 
             return ReadEmbeddedResource(name);
-        }
-        private string LoadEmbeddedResourceUrl(string url, string root)
-        {
-            // Slashes become dots to form the manifest resource name. For example, "img/a.png"
-            // with root "NorvoZo.Web" becomes "NorvoZo.Web.img.a.png".
-            var relativeNewUrl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), root + "." + url.Replace("/", "."));
-
-            return relativeNewUrl;
         }
 
         /// <summary>
