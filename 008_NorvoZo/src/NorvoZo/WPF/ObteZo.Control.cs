@@ -612,7 +612,13 @@ namespace NorvoZo.WPF
 		public bool AllowDrag { get; set; }
 		public bool AcceptsTab { get; set; }
 		public bool IsUndoEnabled { get; set; }
-		public bool IsTrackChangesEnabled { get; set; }
+
+		public bool IsTrackChangesEnabled
+		{
+			get { return window.IsTrackChangesOn; }
+			set { window.IsTrackChangesOn = value; OnPropertyChanged("IsTrackChangesEnabled"); }
+		}
+
 		public bool IsHyphenationEnabled { get; set; }
 		public bool IsLanguageDetectionEnabled { get; set; }
 		public bool IsFormulaCalculationEnabled { get; set; }
