@@ -704,21 +704,20 @@ namespace NorvoZo.WPF
 		#region Dialogs
 
 		/// <summary>
-		/// The engine's formatting dialogs: the stand-in engine has none; the color dialogs use the
-		/// system's color dialog.
+		/// The engine's formatting dialogs; the color dialogs use the system's color dialog.
 		/// </summary>
-		public DialogResult FormattingStylesDialog() { return DialogResult.Cancel; }
-		public DialogResult ListFormatDialog() { return DialogResult.Cancel; }
-		public DialogResult FontDialog() { return DialogResult.Cancel; }
-		public DialogResult ParagraphFormatDialog() { return DialogResult.Cancel; }
-		public DialogResult TabDialog() { return DialogResult.Cancel; }
-		public DialogResult LanguageDialog() { return DialogResult.Cancel; }
-		public DialogResult TableFormatDialog() { return DialogResult.Cancel; }
-		public DialogResult TableFormatDialog(int page) { return DialogResult.Cancel; }
-		public DialogResult TableOfContentsDialog() { return DialogResult.Cancel; }
-		public DialogResult BarcodeLayoutDialog(int page) { return DialogResult.Cancel; }
-		public DialogResult DrawingLayoutDialog(int page) { return DialogResult.Cancel; }
-		public DialogResult TextFrameAttributesDialog(int page) { return DialogResult.Cancel; }
+		public DialogResult FormattingStylesDialog() { return (DialogResult)window.FormattingStylesDialog(); }
+		public DialogResult ListFormatDialog() { return (DialogResult)window.ListFormatDialog(); }
+		public DialogResult FontDialog() { return (DialogResult)window.FontDialog(); }
+		public DialogResult ParagraphFormatDialog() { return (DialogResult)window.ParagraphFormatDialog(); }
+		public DialogResult TabDialog() { return (DialogResult)window.TabDialog(); }
+		public DialogResult LanguageDialog() { return (DialogResult)window.LanguageDialog(); }
+		public DialogResult TableFormatDialog() { return (DialogResult)window.TableFormatDialog(); }
+		public DialogResult TableFormatDialog(int page) { return (DialogResult)window.TableFormatDialog(page); }
+		public DialogResult TableOfContentsDialog() { return (DialogResult)window.TableOfContentsDialog(); }
+		public DialogResult BarcodeLayoutDialog(int page) { return (DialogResult)window.BarcodeLayoutDialog(page); }
+		public DialogResult DrawingLayoutDialog(int page) { return (DialogResult)window.DrawingLayoutDialog(page); }
+		public DialogResult TextFrameAttributesDialog(int page) { return (DialogResult)window.TextFrameAttributesDialog(page); }
 
 		public DialogResult ForeColorDialog()
 		{
