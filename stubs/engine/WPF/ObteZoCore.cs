@@ -1,7 +1,8 @@
 // Engine stand-in: what the WPF control asks of the document core. The core gets a window handle of
 // its own and sends its notifications (EventCode) to the window procedure the control hands in, as
 // EventMessage structures in unmanaged memory; it keeps a stack of pushed selections and answers
-// the kernel queries on text length, words, positions and rectangles from its layout.
+// the kernel queries on text length, words, positions and rectangles from its layout, and on
+// permissions from the control's edit mode.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -95,6 +96,11 @@ namespace NorvoZo
         {
             m_textPartsHandled = value;
         }
+
+        /// <summary>
+        /// The control's edit mode: in every mode but Edit the permissions query answers read only.
+        /// </summary>
+        internal EditMode EditMode = EditMode.Edit;
 
         /// <summary>
         /// The proxies of the barcodes and drawings the control shows, by frame id.
@@ -320,6 +326,8 @@ namespace NorvoZo
                     tx.ScrollTo(tx.PositionAt(new Point(0, Math.Max(0, lParam))));
                     tx.Notify(EventCode.TX_VERTSCROLLEVENT, 0, (int)TextPart.MainText);
                     return 1;
+                case 1991:
+                    return tx.EditMode != EditMode.Edit ? 16 : 0;
                 case (int)global::ᜀ.SelectionAction.ContextMenuCommand:
                     return tx.ContextMenuCommand((MenuItemId)(wParam & 0xFFFF)) ? 1 : 0;
             }

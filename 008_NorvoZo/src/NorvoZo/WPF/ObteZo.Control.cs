@@ -555,6 +555,7 @@ namespace NorvoZo.WPF
 					m_protectionPassword = null;
 				}
 				_editMode = mode;
+				window.EditMode = mode;
 				OnPropertyChanged("EditMode");
 				OnPropertyChanged("CanEdit");
 			}
