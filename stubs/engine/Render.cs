@@ -1,5 +1,5 @@
 // Engine stand-in: drawing with GDI+. A page is drawn white with its text in the document font,
-// each character in its layout cell, the frames at their anchor, and, when asked, the selection
+// each character in its layout cell (narrowed to the cell when it is wider), the frames at their anchor, and, when asked, the selection
 // and the caret.
 using System;
 using System.Collections.Generic;
@@ -74,7 +74,14 @@ namespace NorvoZo
                         if (m_text[position] == '\n')
                             continue;
                         Rectangle cell = CharBounds(position);
-                        g.DrawString(m_text[position].ToString(), font, fore, cell.X, cell.Y, format);
+                        string character = m_text[position].ToString();
+                        float width = g.MeasureString(character, font, PointF.Empty, format).Width;
+                        GraphicsState state = g.Save();
+                        g.TranslateTransform(cell.X, cell.Y);
+                        if (width > cell.Width)
+                            g.ScaleTransform(cell.Width / width, 1);
+                        g.DrawString(character, font, fore, 0, 0, format);
+                        g.Restore(state);
                         if (selection && position >= m_selStart && position < m_selStart + m_selLength)
                             g.FillRectangle(highlight, cell);
                     }
