@@ -9,7 +9,7 @@ namespace NorvoZo
     public partial class ObteZoCore
     {
         /// <summary>
-        /// Deletes the text and every object in it, then reports ContentsReset.
+        /// Deletes the text and every object in it, then reports ContentsReset and Update.
         /// </summary>
         internal void ResetContents()
         {
@@ -31,6 +31,7 @@ namespace NorvoZo
             m_notifiedFrames.Clear();
             Array.Clear(m_itemsAtInput, 0, m_itemsAtInput.Length);
             Notify(WM.ContentsReset, TextPart.MainText, 0);
+            Notify(WM.Update, TextPart.MainText, 0);
         }
     }
 

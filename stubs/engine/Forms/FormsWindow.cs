@@ -1,6 +1,7 @@
 // Engine stand-in: the kernel's side of a Windows Forms control window. The control gives the
-// core its window; the core then sends its notifications there (Notify), and answers the queries
-// the control sends to that window (NativeMethods.SendMessage).
+// core its window; the core then paints into it and takes its input (FormsView.cs), sends its
+// notifications there (Notify), and answers the queries the control sends to that window
+// (NativeMethods.SendMessage).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -16,8 +17,9 @@ namespace NorvoZo
         private bool m_suppressNotifications;
 
         /// <summary>
-        /// The control window the core notifies; zero while the control has no handle. Text and
-        /// selection changes are sent as Changed and InputPositionChanged.
+        /// The control window the core notifies, paints and takes input from; zero while the
+        /// control has no handle. Text and selection changes are sent as Changed and
+        /// InputPositionChanged, each followed by Update.
         /// </summary>
         internal IntPtr FormsWindow
         {
@@ -33,6 +35,7 @@ namespace NorvoZo
                         SelectionChanged -= NotifySelectionChanged;
                     }
                     m_formsWindow = value;
+                    OwnWindow(Control.FromHandle(value));
                     if (value != IntPtr.Zero)
                     {
                         formsWindows[value] = this;
@@ -59,7 +62,10 @@ namespace NorvoZo
 
         internal void SetFocused(bool focused)
         {
+            bool changed = Focused != focused;
             Focused = focused;
+            if (changed)
+                Notify(WM.Update, TextPart.MainText, 0);
         }
 
         /// <summary>
@@ -125,6 +131,7 @@ namespace NorvoZo
         private void NotifyChanged(object sender, EventArgs e)
         {
             Notify(WM.Changed, TextPart.MainText, 0);
+            Notify(WM.Update, TextPart.MainText, 0);
 
             Control control = Control.FromHandle(m_formsWindow);
             if (control != null && !m_objectsReportPosted)
@@ -190,6 +197,7 @@ namespace NorvoZo
         private void NotifySelectionChanged(object sender, EventArgs e)
         {
             Notify(WM.InputPositionChanged, TextPart.MainText, 0);
+            Notify(WM.Update, TextPart.MainText, 0);
             NotifyItemsAtInput();
         }
 

@@ -39,6 +39,40 @@ namespace NorvoZo.Tests.Forms
         }
 
         [Fact]
+        public void ClicksAndTypedKeysReachTheDocumentWhichIsRepaintedAndDrawn()
+        {
+            ObteZo obteZo = CreateControl();
+            obteZo.Size = new Size(300, 150);
+            obteZo.Text = "Hello world";
+            int invalidated = 0;
+            obteZo.Invalidated += (s, e) => invalidated++;
+            Action<int, int, int> send = (msg, wParam, lParam) =>
+            {
+                Message m = Message.Create(obteZo.Handle, msg, new IntPtr(wParam), new IntPtr(lParam));
+                obteZo.WindowTarget.OnMessage(ref m);
+            };
+
+            // A left click after "Hello" (1 inch margin, 8 pixels a character), a typed comma.
+            send(0x0201, 1, (96 + 5 * 8) | (96 + 5) << 16);
+            send(0x0102, ',', 0);
+            Assert.Equal("Hello, world", obteZo.Text);
+            Assert.Equal(6, obteZo.Selection.Start);
+            Assert.NotEqual(0, invalidated);
+
+            // The painted window shows the text: dark pixels in the comma's cell.
+            using (Bitmap bitmap = new Bitmap(300, 150))
+            {
+                obteZo.DrawToBitmap(bitmap, new Rectangle(0, 0, 300, 150));
+                int dark = 0;
+                for (int x = 96 + 5 * 8; x < 96 + 6 * 8; x++)
+                    for (int y = 96; y < 96 + 18; y++)
+                        if (bitmap.GetPixel(x, y).R < 160)
+                            dark++;
+                Assert.NotEqual(0, dark);
+            }
+        }
+
+        [Fact]
         public void EngineNotificationsAndCallbacksRaiseTheirEvents()
         {
             ObteZo obteZo = CreateControl();
