@@ -405,7 +405,7 @@ namespace NorvoZo
 
         public CommentedTextEnumerator GetEnumerator()
         {
-            return new CommentedTextEnumerator(m_tx.Items<CommentedText>());
+            return new CommentedTextEnumerator(m_tx);
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -415,12 +415,14 @@ namespace NorvoZo
 
         public class CommentedTextEnumerator : IEnumerator
         {
-            private readonly List<CommentedText> m_items;
+            private readonly ObteZoCore m_tx;
+            private List<CommentedText> m_items;
             private int m_index = -1;
 
-            internal CommentedTextEnumerator(List<CommentedText> items)
+            internal CommentedTextEnumerator(ObteZoCore tx)
             {
-                m_items = items;
+                m_tx = tx;
+                m_items = tx.Items<CommentedText>();
             }
 
             public CommentedText Current { get { return m_items[m_index]; } }
@@ -429,7 +431,10 @@ namespace NorvoZo
 
             public bool MoveNext() { return ++m_index < m_items.Count; }
 
-            public void Reset() { m_index = -1; }
+            /// <summary>
+            /// Starts again on the collection as it is now.
+            /// </summary>
+            public void Reset() { m_items = m_tx.Items<CommentedText>(); m_index = -1; }
         }
     }
 
@@ -558,7 +563,7 @@ namespace NorvoZo
 
         public TrackedChangeEnumerator GetEnumerator()
         {
-            return new TrackedChangeEnumerator(m_tx.Items<TrackedChange>());
+            return new TrackedChangeEnumerator(m_tx);
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -568,12 +573,14 @@ namespace NorvoZo
 
         public class TrackedChangeEnumerator : IEnumerator
         {
-            private readonly List<TrackedChange> m_items;
+            private readonly ObteZoCore m_tx;
+            private List<TrackedChange> m_items;
             private int m_index = -1;
 
-            internal TrackedChangeEnumerator(List<TrackedChange> items)
+            internal TrackedChangeEnumerator(ObteZoCore tx)
             {
-                m_items = items;
+                m_tx = tx;
+                m_items = tx.Items<TrackedChange>();
             }
 
             public TrackedChange Current { get { return m_items[m_index]; } }
@@ -582,7 +589,10 @@ namespace NorvoZo
 
             public bool MoveNext() { return ++m_index < m_items.Count; }
 
-            public void Reset() { m_index = -1; }
+            /// <summary>
+            /// Starts again on the collection as it is now.
+            /// </summary>
+            public void Reset() { m_items = m_tx.Items<TrackedChange>(); m_index = -1; }
         }
     }
 

@@ -1,6 +1,7 @@
 extern alias worker;
 
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -19,7 +20,7 @@ namespace NorvoZo.Tests.Worker
     /// </summary>
     public class DialogReviewTests
     {
-        private const int PlainText = 16, KeyDown = 0, Delete = 46, Home = 36, Enter = 13, ShiftRight = 39;
+        private const int PlainText = 16, KeyDown = 0, Delete = 46, Home = 36, End = 35, Down = 40, Enter = 13, ShiftRight = 39;
         private const int TXDialog = 0, HTMLDialog = 1, FontDialog = 1, ParagraphFormatDialog = 2;
         private const int OptionsDialog = 15, SaveDocumentAsDialog = 18, CannotTrackChangeDialog = 29;
         private const int TrackChanges = 1, Comments = 4, TrackChangesView = 5;
@@ -153,6 +154,66 @@ namespace NorvoZo.Tests.Worker
         private static int Count(WorkerSession session, ServerCommand command)
         {
             return Next(session, command).Param1;
+        }
+
+        /// <summary>A review tab button's click and what it made (a Ping's Pong ends them).</summary>
+        private static List<Packet> Click(WorkerSession session, string name)
+        {
+            Button(session, name);
+            session.Send(ServerCommand.Ping);
+            return session.ReceiveUntil(p => p.Command == ServerCommand.Pong);
+        }
+
+        private static void Select(WorkerSession session, int characters)
+        {
+            for (int i = 0; i < characters; i++)
+                session.Send(ServerCommand.ComponentEvent, KeyDown, 0, 0, "{\"key\":" + ShiftRight + ",\"modifierKeys\":1}");
+        }
+
+        [Fact]
+        public void ReviewTab_AfterTheRibbonRoundTrip_TogglesAndSpellingAct()
+        {
+            using (var session = Start())
+            {
+                FormattingCommandTests.BuildRibbon(session);
+                Assert.Equal(new[] { TrackChanges }, Click(session, "tglBtnTrackedChanges").Where(p => p.Command == ServerCommand.ShowSideBar).Select(p => p.Param1));
+                Assert.Equal(new[] { Comments }, Click(session, "tglBtnComments").Where(p => p.Command == ServerCommand.ShowSideBar).Select(p => p.Param1));
+                Assert.Contains(Click(session, "btnSpelling"), p => p.Command == ServerCommand.ShowDialog || p.Command == ServerCommand.TCPServerMessage);
+            }
+        }
+
+        [Fact]
+        public void ReviewTab_AllChangesAcceptedOrRejected_AllCommentsDeleted()
+        {
+            using (var session = StartWithRibbon())
+            {
+                Button(session, "btnTrackChanges");
+                session.Type("ab");
+                session.Key(KeyDown, End);
+                session.Type("c");
+                Next(session, ServerCommand.TrackedChangesCount, p => p.Param1 == 2);
+                MenuItem(session, "mnuAcceptTrackedChange", "mnuItemAcceptTrackedChange_AcceptAllChanges", "AcceptAll");
+                Next(session, ServerCommand.TrackedChangesCount, p => p.Param1 == 0);
+
+                session.Key(KeyDown, Home);
+                session.Type("x");
+                session.Key(KeyDown, Delete);
+                Next(session, ServerCommand.TrackedChangesCount, p => p.Param1 == 2);
+                MenuItem(session, "mnuRejectTrackedChange", "mnuItmRejectTrackedChange_RejectAllChanges", "RejectAll");
+                Next(session, ServerCommand.TrackedChangesCount, p => p.Param1 == 0);
+                Assert.Equal("abHello world.c\r\nSecond.", session.SavePlainText());
+
+                Button(session, "btnTrackChanges");
+                Button(session, "tglBtnComments");
+                Select(session, 5);
+                Button(session, "btnAddComment");
+                session.Key(KeyDown, Down);
+                Select(session, 3);
+                Button(session, "btnAddComment");
+                Next(session, ServerCommand.CommentsCount, p => p.Param1 == 2);
+                MenuItem(session, "mnuDeleteComment", "mnuItemDeleteComment_AllComments", "AllComments");
+                Next(session, ServerCommand.CommentsCount, p => p.Param1 == 0);
+            }
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace NorvoZo.Tests.Worker
         }
 
         /// <summary>The ribbon as the browser builds it: generated tabs, their definitions, each tab created.</summary>
-        private static List<JObject> BuildRibbon(WorkerSession session)
+        internal static List<JObject> BuildRibbon(WorkerSession session)
         {
             session.Send(ServerCommand.GenerateRibbonTabsAsync);
             var infos = session.ReceiveUntil(p => p.Command == ServerCommand.RibbonTabsGenerated).Last();

@@ -939,7 +939,13 @@ namespace App.Overlays
 
 			try
 			{
-				this.CreateRibbonTabs(ribbonTabInfos);
+				// Tabs already generated (with the seeds the client sends back) are the ones it gets
+				// and whose events are handled; new ones would leave the old ones subscribed.
+				if (ribbonTabs.Count == 0)
+				{
+					this.CreateRibbonTabs(ribbonTabInfos);
+					SubscribeRibbonEvents();
+				}
 
 				this.SendRibbonTabsToClient();
 			}
