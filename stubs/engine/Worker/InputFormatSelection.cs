@@ -82,7 +82,7 @@ namespace NorvoZo
                 Take<bool?>("BulletedList", list.Type == ListType.Bulleted);
                 Take<bool?>("NumberedList", list.Type == ListType.Numbered);
                 Take<bool?>("StructuredList", list.Type == ListType.Structured);
-                Take<char?>("BulletCharacter", list.BulletCharacter);
+                Take<char?>("BulletCharacter", list.Type == ListType.Bulleted ? list.BulletCharacter : (char?)null);
                 Take("NumberedListFormat", list.Type == ListType.Numbered ? list.NumberFormat : default(NumberFormat));
                 Take("StructuredListFormat", list.Type == ListType.Structured ? list.NumberFormat : default(NumberFormat));
             }
