@@ -364,6 +364,9 @@ namespace NorvoZo.ServerVisualisation
 
             private ObteZoCore Core => m_owner.Core;
 
+            /// <summary>The text part that takes typing and keys: an activated header or footer, else the main text.</summary>
+            private ObteZoCore ActivePart => m_owner.Core.ActiveHeaderFooter?.Content ?? m_owner.Core;
+
             internal override void KeyDown(int keyCode, UserInput.ModifierKeys modifierKeys)
             {
                 bool shift = (modifierKeys & UserInput.ModifierKeys.Shift) != 0;
@@ -377,10 +380,10 @@ namespace NorvoZo.ServerVisualisation
                 else if (keyCode == VK_DELETE)
                 {
                     if (m_owner.CanEdit)
-                        Core.KeyDown(Keys.Delete, shift);
+                        ActivePart.KeyDown(Keys.Delete, shift);
                 }
                 else if (keyCode != VK_BACK && keyCode != VK_RETURN)
-                    Core.KeyDown((Keys)keyCode, shift);
+                    ActivePart.KeyDown((Keys)keyCode, shift);
             }
 
             internal override void KeyPress(int keyChar, UserInput.ModifierKeys modifierKeys)
@@ -388,9 +391,9 @@ namespace NorvoZo.ServerVisualisation
                 if (!m_owner.CanEdit || (modifierKeys & (UserInput.ModifierKeys.Control | UserInput.ModifierKeys.Alt)) == UserInput.ModifierKeys.Control)
                     return;
                 if (keyChar == VK_BACK)
-                    Core.KeyDown(Keys.Back, false);
+                    ActivePart.KeyDown(Keys.Back, false);
                 else if (keyChar <= char.MaxValue)
-                    Core.TypeChar((char)keyChar);
+                    ActivePart.TypeChar((char)keyChar);
             }
 
             internal override void MouseDown(Point location, UserInput.MouseButtons buttons, UserInput.ModifierKeys modifierKeys)
