@@ -41,7 +41,7 @@ namespace NorvoZo
 
         internal bool Add(T item, string text)
         {
-            return Holds(item) && m_tx.AddItem(item, text);
+            return Holds(item) && m_tx.InputCore.AddItem(item, text);
         }
 
         internal bool Remove(T item, bool removeText)

@@ -18,6 +18,12 @@ namespace NorvoZo
         internal bool m_hasRange;
 
         /// <summary>
+        /// The table row the part spans when it was added over a selected row (at the table's
+        /// anchor), else null.
+        /// </summary>
+        internal TableRow m_row;
+
+        /// <summary>
         /// A part over the selection, once added.
         /// </summary>
         public SubTextPart(string name, int id)
@@ -165,12 +171,22 @@ namespace NorvoZo
         public int Count { get { return m_tx.Items<SubTextPart>().Count; } }
 
         /// <summary>
-        /// Adds a part. Parts may nest but not overlap, and names are unique.
+        /// Adds a part. Parts may nest but not overlap, and names are unique. Over a selected
+        /// table row, the part spans that row.
         /// </summary>
         public AddResult Add(SubTextPart subTextPart)
         {
             int start = subTextPart.m_hasRange ? subTextPart.Start - 1 : m_tx.SelStart;
             int length = subTextPart.m_hasRange ? subTextPart.Length : m_tx.SelLength;
+            Table table = m_tx.CurrentTable;
+            TableRow row = null;
+            if (!subTextPart.m_hasRange && table != null && table.m_selRow1 == table.m_selRow2 &&
+                Math.Min(table.m_selColumn1, table.m_selColumn2) == 1 && Math.Max(table.m_selColumn1, table.m_selColumn2) == table.m_columns.Count)
+            {
+                row = table.m_rows[table.m_selRow1 - 1];
+                start = table.m_textPosition;
+                length = 0;
+            }
             if (start < 0 || start + length > m_tx.Text.Length)
                 return AddResult.InvalidPosition;
             List<SubTextPart> parts = m_tx.Items<SubTextPart>();
@@ -185,7 +201,10 @@ namespace NorvoZo
                 if (!inside && !around && !apart)
                     return AddResult.Overlapping;
             }
-            return m_tx.AddItemRange(subTextPart, start, length) ? AddResult.Success : AddResult.UnknownError;
+            if (!m_tx.AddItemRange(subTextPart, start, length))
+                return AddResult.UnknownError;
+            subTextPart.m_row = row;
+            return AddResult.Success;
         }
 
         /// <summary>

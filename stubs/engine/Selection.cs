@@ -1,6 +1,7 @@
 // Engine stand-in: the selection of a document. A selection the core hands out reads and changes
-// the document's selection and its formatting values; a selection made by the caller keeps its
-// range, text and values until a document takes it (ObteZoCore.Selection).
+// the document's selection (or a selected table cell's) and its formatting values; a selection
+// made by the caller keeps its range, text and values until a document takes it
+// (ObteZoCore.Selection).
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -326,15 +327,16 @@ namespace NorvoZo
         internal readonly ListFormat m_selectionListFormat = new ListFormat();
 
         /// <summary>
-        /// The document's selection. Setting a selection made by the caller selects its range,
-        /// puts in its text when it has one (the caret after it), and takes over the values set on it.
+        /// The document's selection (in a selected table cell, the cell's). Setting a selection
+        /// made by the caller selects its range, puts in its text when it has one (the caret after
+        /// it), and takes over the values set on it.
         /// </summary>
         internal Selection Selection
         {
-            get { return new Selection(this); }
+            get { return new Selection(InputCore); }
             set
             {
-                if (value.m_tx == this)
+                if (value.m_tx == this || value.m_tx == InputCore)
                     return;
                 Select(value.Start, value.Length);
                 if (value.TextToInsert != null)

@@ -284,7 +284,9 @@ namespace NorvoZo
 
         public void Append(byte[] data, BinaryStreamType streamType, LoadSettings loadSettings, AppendSettings settings)
         {
-            AppendText(ObteZoCore.ReadBytes(data, (StreamType)streamType, loadSettings));
+            string text = ObteZoCore.ReadBytes(data, (StreamType)streamType, loadSettings);
+            AppendText(text);
+            m_core.ReadItems(data, (StreamType)streamType, m_core.Text.Length - text.Length);
         }
 
         public void Append(string text, StringStreamType streamType, LoadSettings loadSettings, AppendSettings settings)

@@ -1,5 +1,5 @@
 // Engine stand-in: tables. A table is a grid of cells anchored at a text position; each cell has
-// its own text. A cell formula is a function over a cell range (SUM(A1:B2), ...) or a single cell
+// its own text, with its own objects (merge fields...); a selected cell takes the input. A cell formula is a function over a cell range (SUM(A1:B2), ...) or a single cell
 // reference; the cell shows its result in the cell's number format.
 using System;
 using System.Collections;
@@ -87,8 +87,8 @@ namespace NorvoZo
             for (int c = Math.Min(m_selColumn1, m_selColumn2) + 1; c <= Math.Max(m_selColumn1, m_selColumn2); c++)
             {
                 TableCell cell = Cell(m_selRow1, c);
-                first.m_text += cell.m_text;
-                cell.m_text = string.Empty;
+                first.m_content.Text += cell.m_content.Text;
+                cell.m_content.Text = string.Empty;
                 first.m_span += cell.m_span;
                 cell.m_span = 0;
             }
@@ -260,8 +260,8 @@ namespace NorvoZo
     public partial class TableCell
     {
         private static readonly string[] s_functions = { "SUM", "AVERAGE", "MIN", "MAX", "COUNT" };
-        private readonly TableRow m_row;
-        internal string m_text = string.Empty;
+        internal readonly TableRow m_row;
+        internal readonly ObteZoCore m_content = new ObteZoCore();
         internal int m_span = 1;
         private string m_formula;
         private TableCellFormat m_cellFormat = new TableCellFormat();
@@ -269,6 +269,7 @@ namespace NorvoZo
         internal TableCell(TableRow row)
         {
             m_row = row;
+            m_content.Changed += (sender, e) => Table.Changed();
         }
 
         internal static string[] SupportedFunctions
@@ -297,12 +298,12 @@ namespace NorvoZo
 
         public string Text
         {
-            get { return m_text; }
+            get { return m_content.Text; }
             set
             {
-                m_text = value ?? string.Empty;
                 m_formula = null;
-                Table.Changed();
+                m_content.ClearItems();
+                m_content.Text = value;
             }
         }
 
@@ -317,7 +318,7 @@ namespace NorvoZo
                 m_formula = value;
                 double result;
                 if (!string.IsNullOrEmpty(value) && Evaluate(value, out result))
-                    m_text = result.ToString(string.IsNullOrEmpty(CellFormat.NumberFormat) ? "G" : CellFormat.NumberFormat, CultureInfo.CurrentCulture);
+                    m_content.Text = result.ToString(string.IsNullOrEmpty(CellFormat.NumberFormat) ? "G" : CellFormat.NumberFormat, CultureInfo.CurrentCulture);
                 Table.Changed();
             }
         }
@@ -333,7 +334,7 @@ namespace NorvoZo
         /// </summary>
         public int Start { get { return Table.m_textPosition + 1; } }
 
-        public int Length { get { return m_text.Length; } }
+        public int Length { get { return m_content.Text.Length; } }
 
         /// <summary>
         /// Width in twips.
@@ -353,9 +354,15 @@ namespace NorvoZo
             set { Table.m_columns[Column - 1].Position = value; }
         }
 
+        /// <summary>
+        /// Makes the cell the current one; it takes the input (text and objects) until the
+        /// selection leaves it.
+        /// </summary>
         public void Select()
         {
             Table.Select(Row, Column, Row, Column);
+            if (Table.m_tx != null)
+                Table.m_tx.m_inputCell = this;
         }
 
         private bool Evaluate(string formula, out double result)
@@ -378,7 +385,7 @@ namespace NorvoZo
                 {
                     TableCell cell = Table.Cell(r, c);
                     double value;
-                    if (cell != null && cell != this && double.TryParse(cell.m_text, NumberStyles.Any, CultureInfo.CurrentCulture, out value))
+                    if (cell != null && cell != this && double.TryParse(cell.m_content.Text, NumberStyles.Any, CultureInfo.CurrentCulture, out value))
                         values.Add(value);
                 }
             }
@@ -638,8 +645,25 @@ namespace NorvoZo
     public partial class ObteZoCore
     {
         private Table m_currentTable;
+        internal TableCell m_inputCell;
 
         internal bool TableGridLines = true;
+
+        /// <summary>
+        /// The selected cell of the current table, null when the input is not in one.
+        /// </summary>
+        internal TableCell InputCell
+        {
+            get { return m_inputCell != null && CurrentTable != null && m_inputCell.m_row.m_table == CurrentTable ? m_inputCell : null; }
+        }
+
+        /// <summary>
+        /// What takes the input: the selected cell's text, else the document's.
+        /// </summary>
+        internal ObteZoCore InputCore
+        {
+            get { return InputCell != null ? InputCell.m_content : this; }
+        }
 
         /// <summary>
         /// The table the input is in, null when the input is in the text.
@@ -647,7 +671,7 @@ namespace NorvoZo
         internal Table CurrentTable
         {
             get { return m_currentTable != null && m_currentTable.m_tx == this ? m_currentTable : null; }
-            set { m_currentTable = value; OnSelectionChanged(); }
+            set { m_currentTable = value; m_inputCell = null; OnSelectionChanged(); }
         }
     }
 }

@@ -1,7 +1,8 @@
 // Engine stand-in: the data a mail merge merges, kept in a DataSet. The master table gives one
 // merged document per row; its child tables are the tables merge blocks can repeat. A merge
 // fills the merge fields of a template with the values of the row's columns and repeats each
-// merge block for the rows of its table; the result is plain text.
+// merge block for the rows of its table (a block over a table row repeats that row); the result
+// is plain text with its tables.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -144,9 +145,9 @@ namespace NorvoZo.DocumentServer.DataSources
                 var core = m_part.m_tx;
                 if (core == null)
                     return new string[0];
-                return core.Items<ApplicationField>()
-                    .Where(f => f.TypeName == "MERGEFIELD" && f.Start >= m_part.Start && f.Start < m_part.Start + m_part.Length)
-                    .Select(f => new Fields.MergeField(f).Name).Distinct().ToArray();
+                var fields = m_part.m_row != null ? m_part.m_row.m_cells.SelectMany(c => c.m_content.Items<ApplicationField>())
+                    : core.Items<ApplicationField>().Where(f => f.Start >= m_part.Start && f.Start < m_part.Start + m_part.Length);
+                return fields.Where(f => f.TypeName == "MERGEFIELD").Select(f => new Fields.MergeField(f).Name).Distinct().ToArray();
             }
         }
 
@@ -316,8 +317,11 @@ namespace NorvoZo.DocumentServer.DataSources
             foreach (DataRow row in m_master.Table.Rows.Cast<DataRow>().Take(recordCount))
             {
                 tx.Load(template, BinaryStreamType.InternalUnicodeFormat);
-                string merged = MergeRange(tx.Core, 0, tx.Core.Text.Length, null, new List<DataRow> { row });
+                var tables = new List<Table>();
+                string merged = MergeRange(tx.Core, 0, tx.Core.Text.Length, null, new List<DataRow> { row }, tables);
                 tx.Load(merged, StringStreamType.PlainText);
+                foreach (Table table in tables)
+                    tx.Core.AddItem(table, null);
                 byte[] result;
                 tx.Save(out result, BinaryStreamType.InternalUnicodeFormat);
                 yield return result;
@@ -328,20 +332,34 @@ namespace NorvoZo.DocumentServer.DataSources
         /// The text of a range with its merge fields filled from the rows (the innermost first; a
         /// value gets the field's text before and after it) and each merge block in it repeated
         /// for the rows of its table: the child rows of the current row, else all rows, filtered
-        /// and sorted as the block says.
+        /// and sorted as the block says. The tables anchored in the range are merged into tables
+        /// (their positions in the returned text).
         /// </summary>
-        private string MergeRange(ObteZoCore core, int start, int end, SubTextPart outer, List<DataRow> rows)
+        private string MergeRange(ObteZoCore core, int start, int end, SubTextPart outer, List<DataRow> rows, List<Table> tables)
         {
             Func<IRangeObject, bool> inside = o => o != outer && o.RangeStart >= start && o.RangeStart + o.RangeLength <= end;
-            var blocks = core.Items<SubTextPart>().Where(p => IsMergeBlock(p) && inside(p)).Cast<IRangeObject>().ToList();
+            var blocks = core.Items<SubTextPart>().Where(p => IsMergeBlock(p) && p.m_row == null && inside(p)).Cast<IRangeObject>().ToList();
             blocks.RemoveAll(b => blocks.Any(o => o != b && o.RangeStart <= b.RangeStart && o.RangeStart + o.RangeLength >= b.RangeStart + b.RangeLength && o.RangeLength > b.RangeLength));
             var fields = core.Items<ApplicationField>().Where(f => f.TypeName == "MERGEFIELD" && inside(f)).Cast<IRangeObject>()
                 .Where(f => !blocks.Any(b => f.RangeStart >= b.RangeStart && f.RangeStart < b.RangeStart + b.RangeLength));
+            var anchored = core.Items<Table>().Where(t => t.m_textPosition >= start && (t.m_textPosition < end || outer == null && t.m_textPosition == end) &&
+                !blocks.Any(b => t.m_textPosition >= b.RangeStart && t.m_textPosition < b.RangeStart + b.RangeLength));
             var text = new StringBuilder();
             int pos = start;
-            foreach (IRangeObject item in blocks.Concat(fields).OrderBy(o => o.RangeStart))
+            foreach (var entry in blocks.Concat(fields).Select(o => new KeyValuePair<int, object>(o.RangeStart, o))
+                .Concat(anchored.Select(t => new KeyValuePair<int, object>(t.m_textPosition, t))).OrderBy(e => e.Key).ThenBy(e => e.Value is Table ? 0 : 1))
             {
-                text.Append(core.TextOf(pos, item.RangeStart - pos));
+                text.Append(core.TextOf(pos, entry.Key - pos));
+                var table = entry.Value as Table;
+                if (table != null)
+                {
+                    pos = entry.Key;
+                    Table merged = MergeTable(table, rows);
+                    merged.m_textPosition = text.Length;
+                    tables.Add(merged);
+                    continue;
+                }
+                var item = (IRangeObject)entry.Value;
                 pos = item.RangeStart + item.RangeLength;
                 var block = item as SubTextPart;
                 if (block == null)
@@ -353,9 +371,43 @@ namespace NorvoZo.DocumentServer.DataSources
                     continue;
                 }
                 foreach (DataRow child in BlockRows(block, rows[0]))
-                    text.Append(MergeRange(core, item.RangeStart, pos, block, new[] { child }.Concat(rows).ToList()));
+                {
+                    var nested = new List<Table>();
+                    string repeated = MergeRange(core, item.RangeStart, pos, block, new[] { child }.Concat(rows).ToList(), nested);
+                    nested.ForEach(t => t.m_textPosition += text.Length);
+                    tables.AddRange(nested);
+                    text.Append(repeated);
+                }
             }
             return text.Append(core.TextOf(pos, end - pos)).ToString();
+        }
+
+        /// <summary>
+        /// A table with its cells merged from the rows; a row a merge block spans is repeated for
+        /// the rows of the block's table.
+        /// </summary>
+        private Table MergeTable(Table template, List<DataRow> rows)
+        {
+            var merged = new Table(0, template.m_columns.Count, 0) { ID = template.ID };
+            for (int c = 0; c < template.m_columns.Count; c++)
+                merged.m_columns[c].Width = template.m_columns[c].Width;
+            var blocks = template.m_tx.Items<SubTextPart>().Where(p => p.m_row != null && IsMergeBlock(p)).ToList();
+            foreach (TableRow row in template.m_rows)
+            {
+                SubTextPart block = blocks.FirstOrDefault(p => p.m_row == row);
+                var rowValues = block == null ? new[] { rows } : BlockRows(block, rows[0]).Select(child => new[] { child }.Concat(rows).ToList());
+                foreach (List<DataRow> values in rowValues)
+                {
+                    var copy = new TableRow(merged) { IsHeader = row.IsHeader };
+                    for (int c = 0; c < row.m_cells.Count; c++)
+                    {
+                        ObteZoCore cell = row.m_cells[c].m_content;
+                        copy.m_cells[c].m_content.Text = MergeRange(cell, 0, cell.Text.Length, null, values, new List<Table>());
+                    }
+                    merged.m_rows.Add(copy);
+                }
+            }
+            return merged;
         }
 
         private IEnumerable<DataRow> BlockRows(SubTextPart block, DataRow row)

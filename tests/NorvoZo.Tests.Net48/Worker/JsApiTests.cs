@@ -20,12 +20,12 @@ namespace NorvoZo.Tests.Worker
     {
         private const int Get = 1, Set = 2, Attach = 0, Detach = 1, EventCategory = 0, FormatCategory = 1;
 
-        private static JObject Prop(string name, object value = null)
+        internal static JObject Prop(string name, object value = null)
         {
             return JObject.FromObject(new { type = 1, name, value });
         }
 
-        private static JObject Call(string name, params object[] args)
+        internal static JObject Call(string name, params object[] args)
         {
             return JObject.FromObject(new { type = 2, name, parameters = args.Select(a => new { value = a }) });
         }
@@ -49,7 +49,7 @@ namespace NorvoZo.Tests.Worker
             return Tuple.Create((string)json["ExcMsg"], json["Content"]["value"]);
         }
 
-        private static JToken Value(WorkerSession session, int direction, params JObject[] chain)
+        internal static JToken Value(WorkerSession session, int direction, params JObject[] chain)
         {
             Tuple<string, JToken> answer = Access(session, direction, chain);
             Assert.Equal("", answer.Item1);

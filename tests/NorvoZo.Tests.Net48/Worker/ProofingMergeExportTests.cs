@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using ServerCommand = worker::NorvoZo.Web.Server.ServerCommand;
 
@@ -84,6 +85,46 @@ namespace NorvoZo.Tests.Worker
                 // the merge blocks go, each record's merged text is appended
                 Run(session, ServerCommand.FinishAndMerge);
                 Assert.Equal("Dear «Name»\r\n\r\nDear Ann\r\nPen\r\nInk\r\n\r\nDear Bob\r\nCup\r\n", session.SavePlainText());
+            }
+        }
+
+        /// <summary>The texts of a table's cells, row by row, through the JS object API.</summary>
+        private static string[] Cells(WorkerSession session, int index)
+        {
+            const int Get = 1;
+            int id = (int)JsApiTests.Value(session, Get, JsApiTests.Prop("Tables"), JsApiTests.Call("ElementAt", index), JsApiTests.Prop("ID"));
+            Func<string, JObject[]> table = member => new[] { JsApiTests.Prop("Tables"), JsApiTests.Call("GetItem", id), JsApiTests.Prop(member) };
+            int rows = (int)JsApiTests.Value(session, Get, table("Rows").Concat(new[] { JsApiTests.Prop("Count") }).ToArray());
+            int columns = (int)JsApiTests.Value(session, Get, table("Columns").Concat(new[] { JsApiTests.Prop("Count") }).ToArray());
+            return Enumerable.Range(1, rows).SelectMany(r => Enumerable.Range(1, columns).Select(c => (string)JsApiTests.Value(session, Get,
+                table("Cells").Concat(new[] { JsApiTests.Call("GetItem", r, c), JsApiTests.Prop("Text") }).ToArray()))).ToArray();
+        }
+
+        [Fact]
+        public void MailMerge_TableBlock_ItsRowRepeatedForEachChildRow()
+        {
+            using (var session = Start("Order for "))
+            {
+                Run(session, ServerCommand.OpenFile, DataBase, JSON, 1,
+                    "[{\"Name\":\"Ann\",\"Orders\":[{\"Item\":\"Pen\",\"Qty\":\"2\"},{\"Item\":\"Ink\",\"Qty\":\"1\"}]},{\"Name\":\"Bob\",\"Orders\":[{\"Item\":\"Cup\",\"Qty\":\"4\"}]}]");
+                Run(session, ServerCommand.SelectMasterTable, 0, 0, 0, "Table");
+                session.Key(0, 35);
+                Run(session, ServerCommand.InsertItem, FieldAdapter, 0, 0, "{\"Name\":\"Name\"}");
+                Run(session, ServerCommand.InsertItem, MergeBlock, 0, 0, "{\"type\":0,\"name\":\"Orders\",\"columnNames\":[\"Item\",\"Qty\"],\"headerRow\":true}");
+                Assert.Equal("Order for «Name»", session.SavePlainText());
+                Assert.Equal(new[] { "Item", "Qty", "«Item»", "«Qty»" }, Cells(session, 0));
+
+                Run(session, ServerCommand.SetAppMode, 1);
+                Run(session, ServerCommand.DialogResult, MaxPreviewRowsDialog, 0, 0, "{\"value\":5,\"dialogResult\":true}");
+                Assert.Equal("Order for Ann", session.SavePlainText());
+                Assert.Equal(new[] { "Item", "Qty", "Pen", "2", "Ink", "1" }, Cells(session, 0));
+                Run(session, ServerCommand.MailMergePrevNav, 2);
+                Assert.Equal(new[] { "Item", "Qty", "Cup", "4" }, Cells(session, 0));
+
+                // the merged records are appended with their tables
+                Run(session, ServerCommand.SetAppMode, 0);
+                Run(session, ServerCommand.FinishAndMerge);
+                Assert.Equal(new[] { "Item", "Qty", "Cup", "4" }, Cells(session, 2));
             }
         }
 
