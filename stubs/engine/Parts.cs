@@ -1150,6 +1150,41 @@ namespace NorvoZo
     public partial class ObteZoCore
     {
         /// <summary>
+        /// Marks the misspelled words (1-based starts) without a change event: a word marked at
+        /// the same range before keeps its mark, and whether it is ignored; the other marks go.
+        /// True when the marks changed.
+        /// </summary>
+        internal bool SetMisspelledWords(List<MisspelledWord> words)
+        {
+            bool changed = false;
+            List<MisspelledWord> marks = Items<MisspelledWord>();
+            foreach (MisspelledWord mark in marks)
+                if (!words.Any(w => w.Start == mark.Start && w.Length == mark.Length))
+                {
+                    m_items.Remove(mark);
+                    mark.m_tx = null;
+                    changed = true;
+                }
+            foreach (MisspelledWord word in words)
+            {
+                MisspelledWord mark = marks.FirstOrDefault(m => m.m_tx == this && m.Start == word.Start && m.Length == word.Length);
+                if (mark != null)
+                {
+                    mark.IsDuplicate = word.IsDuplicate;
+                    continue;
+                }
+                word.m_tx = this;
+                ((IDocumentObject)word).Id = m_nextItemId++;
+                m_items.Add(word);
+                changed = true;
+            }
+            return changed;
+        }
+    }
+
+    public partial class ObteZoCore
+    {
+        /// <summary>
         /// While set, replacing the selection keeps the replaced text, marked as a deletion, and
         /// marks the new text as an insertion.
         /// </summary>

@@ -90,6 +90,22 @@ namespace NorvoZo
                         g.DrawLine(pen, x, caret.Top, x, caret.Bottom);
                 }
             }
+            DrawMisspelledWords(g);
+        }
+
+        /// <summary>
+        /// Underlines the misspelled words that are not ignored, plainly, in red.
+        /// </summary>
+        private void DrawMisspelledWords(Graphics g)
+        {
+            using (Pen pen = new Pen(Color.Red, 15))
+                foreach (MisspelledWord word in Items<MisspelledWord>())
+                    if (!word.IsIgnored)
+                        for (int position = word.Start - 1; position < word.Start - 1 + word.Length && position < m_text.Length; position++)
+                        {
+                            Rectangle cell = CharBounds(position);
+                            g.DrawLine(pen, cell.Left, cell.Bottom - 15, cell.Right, cell.Bottom - 15);
+                        }
         }
 
         private void DrawFrame(Graphics g, EngineObject o)

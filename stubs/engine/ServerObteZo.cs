@@ -1,11 +1,14 @@
 // Engine stand-in: the text control without a window, as the worker process uses it. It holds one
 // document (an ObteZoCore): plain text in paragraphs with a selection, loaded and saved in the
-// formats of the document core. Every text change can be undone and redone.
+// formats of the document core. Every text change can be undone and redone. While spell checking
+// is on, the spell checker it is given marks the misspelled words of the main text.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 
 namespace NorvoZo
@@ -63,7 +66,11 @@ namespace NorvoZo
 
         protected virtual void OnCoreChanged(object sender, EventArgs e)
         {
-            m_undo.TextChanged();
+            if (!m_misspelledWordsOnly)
+            {
+                m_undo.TextChanged();
+                MarkMisspelledWords();
+            }
             Changed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -652,8 +659,6 @@ namespace NorvoZo
         public VersionInfo GetVersionInfo() => new VersionInfo();
 
         public string FormattingPrinter { get; set; }
-        public object SpellChecker { get; set; }
-        public bool IsSpellCheckingEnabled { get; set; }
         public bool IsHyphenationEnabled { get; set; }
         public bool IsLanguageDetectionEnabled { get; set; }
         public bool IsFormulaCalculationEnabled { get; set; }
@@ -684,5 +689,62 @@ namespace NorvoZo
         public bool CanDocumentFormat => CanEdit && DocumentPermissions.AllowFormatting;
         public bool CanStyleFormat => CanEdit && DocumentPermissions.AllowFormattingStyles;
         public bool CanPrint => DocumentPermissions.AllowPrinting;
+    }
+
+    public partial class ServerObteZo
+    {
+        private object m_spellChecker;
+        private bool m_isSpellCheckingEnabled, m_misspelledWordsOnly;
+
+        /// <summary>
+        /// The spell checker (the spell checker assembly's TXSpell) that finds the misspelled
+        /// words of the main text while spell checking is on.
+        /// </summary>
+        public object SpellChecker
+        {
+            get { return m_spellChecker; }
+            set { m_spellChecker = value; RemarkMisspelledWords(); }
+        }
+
+        public bool IsSpellCheckingEnabled
+        {
+            get { return m_isSpellCheckingEnabled; }
+            set { m_isSpellCheckingEnabled = value; RemarkMisspelledWords(); }
+        }
+
+        /// <summary>
+        /// Marks the misspelled words of the main text that the spell checker finds, none while
+        /// spell checking is off. The checker is known by its CheckText(string): each word's
+        /// 0-based start, length, whether it repeats the word before it, and its language. True
+        /// when the marks changed.
+        /// </summary>
+        private bool MarkMisspelledWords()
+        {
+            List<MisspelledWord> words = new List<MisspelledWord>();
+            MethodInfo check = m_spellChecker?.GetType().GetMethod("CheckText", new[] { typeof(string) });
+            if (m_isSpellCheckingEnabled && check != null)
+                foreach (Tuple<int, int, bool, CultureInfo> word in (Tuple<int, int, bool, CultureInfo>[])check.Invoke(m_spellChecker, new object[] { m_core.Text }))
+                    words.Add(new MisspelledWord(word.Item1 + 1, word.Item2, MisspelledWordKind.Misspelled, word.Item4) { IsDuplicate = word.Item3 });
+            return m_core.SetMisspelledWords(words);
+        }
+
+        /// <summary>
+        /// Marks the words anew after the checker or its settings changed; new marks are drawn
+        /// and reported as a change, though not as an undo step, as the text stays.
+        /// </summary>
+        private void RemarkMisspelledWords()
+        {
+            if (!MarkMisspelledWords())
+                return;
+            m_misspelledWordsOnly = true;
+            try
+            {
+                m_core.OnChanged();
+            }
+            finally
+            {
+                m_misspelledWordsOnly = false;
+            }
+        }
     }
 }

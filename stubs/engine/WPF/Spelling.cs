@@ -1,7 +1,7 @@
 // Engine stand-in: the spell checker (TXSpellChecker) the WPF control uses. It knows the words of its dictionaries (a
 // built-in word list and a user dictionary the user adds to), marks the words of a text that no
 // checked dictionary holds, and suggests the dictionary words nearest to a word (fewest letters
-// added, removed or changed).
+// added, removed or changed: SpellingSuggestions.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -163,44 +163,17 @@ namespace NorvoZo.Proofing
         /// </summary>
         public void CreateSuggestions(string word, int max)
         {
-            List<KeyValuePair<int, string>> found = new List<KeyValuePair<int, string>>();
+            List<IEnumerable<string>> lists = new List<IEnumerable<string>>();
             foreach (Dictionary d in m_dictionaries)
                 if (d.IsChecked)
-                    foreach (string w in d.m_words)
-                    {
-                        int distance = Distance(word.ToLowerInvariant(), w.ToLowerInvariant());
-                        if (distance <= Math.Max(1, word.Length / 3))
-                            found.Add(new KeyValuePair<int, string>(distance, w));
-                    }
-            found.Sort(delegate (KeyValuePair<int, string> a, KeyValuePair<int, string> b)
-            {
-                return a.Key != b.Key ? a.Key.CompareTo(b.Key) : string.CompareOrdinal(a.Value, b.Value);
-            });
+                    lists.Add(d.m_words);
             m_suggestions.Clear();
-            for (int i = 0; i < found.Count && m_suggestions.Count < max; i++)
-                if (!m_suggestions.Contains(found[i].Value))
-                    m_suggestions.Add(found[i].Value);
+            m_suggestions.AddRange(SpellingSuggestions.Nearest(word, lists, max));
         }
 
         public IList<string> Suggestions
         {
             get { return m_suggestions; }
-        }
-
-        private static int Distance(string a, string b)
-        {
-            int[,] d = new int[a.Length + 1, b.Length + 1];
-            for (int i = 0; i <= a.Length; i++) d[i, 0] = i;
-            for (int j = 0; j <= b.Length; j++) d[0, j] = j;
-            for (int i = 1; i <= a.Length; i++)
-                for (int j = 1; j <= b.Length; j++)
-                {
-                    d[i, j] = Math.Min(Math.Min(d[i - 1, j] + 1, d[i, j - 1] + 1), d[i - 1, j - 1] + (a[i - 1] == b[j - 1] ? 0 : 1));
-                    // Two letters swapped count as one edit.
-                    if (i > 1 && j > 1 && a[i - 1] == b[j - 2] && a[i - 2] == b[j - 1])
-                        d[i, j] = Math.Min(d[i, j], d[i - 2, j - 2] + 1);
-                }
-            return d[a.Length, b.Length];
         }
 
         /// <summary>
