@@ -115,7 +115,7 @@ namespace NorvoZo.Proofing
                 {
                     if (p.m_word == null)
                         return false;
-                    IgnoreCaseFlags flags = p.m_spell.IgnoreCase;
+                    IgnoreCaseFlags flags = p.m_spell.CaseRules;
                     if ((flags & IgnoreCaseFlags.Title) != 0)
                         return true;
                     if ((flags & IgnoreCaseFlags.Digit) != 0)

@@ -25,7 +25,7 @@ namespace NorvoZo.Proofing
     /// duplicate); Phrase, nothing.
     /// </summary>
     [Flags]
-    public enum IgnoreWordFlags
+    internal enum IgnoreWordFlags
     {
         Word = 1,
         Phrase = 2,
@@ -41,7 +41,7 @@ namespace NorvoZo.Proofing
     /// run, for a word met before in the run, never; with none of them, always.
     /// </summary>
     [Flags]
-    public enum IgnoreCaseFlags
+    internal enum IgnoreCaseFlags
     {
         Upper = 1,
         Lower = 2,
@@ -97,9 +97,24 @@ namespace NorvoZo.Proofing
         /// </summary>
         public string Language { get; set; }
 
-        public IgnoreWordFlags IgnoreWord { get; set; }
+        /// <summary>
+        /// The ignore rules, as IgnoreWordFlags values. Typed Enum: the worker sets them as flags of
+        /// an enum type of its own, which Mono's reflection does not convert to another enum type.
+        /// </summary>
+        public Enum IgnoreWord { get; set; }
 
-        public IgnoreCaseFlags IgnoreCase { get; set; }
+        /// <summary>The case rules, as IgnoreCaseFlags values (typed Enum, as IgnoreWord).</summary>
+        public Enum IgnoreCase { get; set; }
+
+        internal IgnoreWordFlags WordRules
+        {
+            get { return (IgnoreWordFlags)Convert.ToInt32(IgnoreWord); }
+        }
+
+        internal IgnoreCaseFlags CaseRules
+        {
+            get { return (IgnoreCaseFlags)Convert.ToInt32(IgnoreCase); }
+        }
 
         /// <summary>The OpenOffice dictionaries of the machine: the .dic files with an .aff beside them.</summary>
         public string[] AvailableDictionaries
@@ -190,12 +205,12 @@ namespace NorvoZo.Proofing
         {
             if (!word.Any(char.IsLetter))
                 return true;
-            if ((IgnoreWord & IgnoreWordFlags.Prefix) != 0 && word.Any(char.IsDigit))
+            if ((WordRules & IgnoreWordFlags.Prefix) != 0 && word.Any(char.IsDigit))
                 return true;
             bool allCapitals = word.Length > 1 && !word.Any(char.IsLower);
-            if ((IgnoreWord & IgnoreWordFlags.Word) != 0 && word.Skip(1).Any(char.IsUpper))
+            if ((WordRules & IgnoreWordFlags.Word) != 0 && word.Skip(1).Any(char.IsUpper))
                 return true;
-            return (IgnoreCase & IgnoreCaseFlags.Lower) != 0 && allCapitals;
+            return (CaseRules & IgnoreCaseFlags.Lower) != 0 && allCapitals;
         }
 
         /// <summary>
@@ -206,9 +221,9 @@ namespace NorvoZo.Proofing
         public Tuple<int, int, bool, CultureInfo>[] CheckText(string text)
         {
             List<Match> skipped = new List<Match>();
-            if ((IgnoreWord & IgnoreWordFlags.Wildcard) != 0)
+            if ((WordRules & IgnoreWordFlags.Wildcard) != 0)
                 skipped.AddRange(Regex.Matches(text, @"\b(?:[A-Za-z][A-Za-z0-9+.-]*://|www\.)\S+").Cast<Match>());
-            if ((IgnoreWord & IgnoreWordFlags.Regex) != 0)
+            if ((WordRules & IgnoreWordFlags.Regex) != 0)
                 skipped.AddRange(Regex.Matches(text, @"[\w.+-]+@[\w-]+(?:\.[\w-]+)+").Cast<Match>());
             CultureInfo language = CheckingDictionaries.Select(d => d.Language).FirstOrDefault(c => c != null);
             List<Tuple<int, int, bool, CultureInfo>> found = new List<Tuple<int, int, bool, CultureInfo>>();
@@ -220,7 +235,7 @@ namespace NorvoZo.Proofing
                 previous = m;
                 if (skipped.Any(s => m.Index >= s.Index && m.Index < s.Index + s.Length))
                     continue;
-                if (repeated && (IgnoreWord & IgnoreWordFlags.Suffix) == 0 && m.Value.Any(char.IsLetter))
+                if (repeated && (WordRules & IgnoreWordFlags.Suffix) == 0 && m.Value.Any(char.IsLetter))
                     found.Add(Tuple.Create(m.Index, m.Length, true, language));
                 else if (!IsIgnored(m.Value) && !IsKnown(m.Value))
                     found.Add(Tuple.Create(m.Index, m.Length, false, language));
