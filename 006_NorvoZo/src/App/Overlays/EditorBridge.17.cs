@@ -648,6 +648,7 @@ namespace App.Overlays
 			this.editMode = global::NorvoZo.EditMode.ReadAndSelect;
 			this.imageBuffers = new global::System.Collections.Generic.List<byte[]>();
 			this.documentState = new global::App.Overlays.DocumentExportSettings();
+			this.documentState.SpellCheckSettingsChanged += this.RefreshSpellChecking;
 			this.rulerFormulaMode = global::NorvoZo.ServerVisualisation.RulerBarFormulaMode.Word;
 			this.eventQueue = new global::System.Collections.Generic.List<global::Frames.DataContainer>();
 		}
