@@ -1,5 +1,6 @@
 // The payload classes the worker sends to the client as JSON: each is a read-only pair, triple ... of
-// values, named by the lower-case properties the client reads (JavaScriptSerializer writes public properties).
+// values, named by the properties their readers read (JavaScriptSerializer writes public properties): the
+// client's lower-case names, the web parts' Start, Length and DocData.
 
 internal sealed class ValueArgs<TValue>
 {
@@ -432,13 +433,13 @@ internal sealed class RangeResponse<TCommand, TStart, TLength>
     public RangeResponse(TCommand command, TStart start, TLength length)
     {
         this.command = command;
-        this.start = start;
-        this.length = length;
+        this.Start = start;
+        this.Length = length;
     }
 
     public TCommand command { get; }
-    public TStart start { get; }
-    public TLength length { get; }
+    public TStart Start { get; }
+    public TLength Length { get; }
 }
 
 internal sealed class StreamResponse<TCommand, TData, TStreamType>
@@ -446,12 +447,12 @@ internal sealed class StreamResponse<TCommand, TData, TStreamType>
     public StreamResponse(TCommand command, TData data, TStreamType streamType)
     {
         this.command = command;
-        this.data = data;
+        this.DocData = data;
         this.streamType = streamType;
     }
 
     public TCommand command { get; }
-    public TData data { get; }
+    public TData DocData { get; }
     public TStreamType streamType { get; }
 }
 

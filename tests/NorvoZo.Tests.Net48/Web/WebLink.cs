@@ -65,7 +65,7 @@ namespace Web.Tests
 
         public void Send(ServerCommand command, int p1 = 0, int p2 = 0, int p3 = 0, object json = null)
         {
-            var data = json == null ? new byte[0] : Encoding.UTF8.GetBytes(JsonConvert.Serialize(json));
+            var data = json == null ? new byte[0] : json as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.Serialize(json));
             var writer = new BinaryWriter(Stream);
             writer.Write(16 + data.Length);
             writer.Write((int)command); writer.Write(p1); writer.Write(p2); writer.Write(p3);

@@ -1,3 +1,5 @@
+extern alias worker;
+
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,7 +17,9 @@ using NorvoZo.Web;
 using NorvoZo.Web.Json;
 using NorvoZo.Web.MVC.Controllers;
 using NorvoZo.Web.Server;
+using NorvoZo.Tests.Worker;
 using Xunit;
+using WorkerCommand = worker::NorvoZo.Web.Server.ServerCommand;
 
 namespace Web.Tests
 {
@@ -30,6 +34,16 @@ namespace Web.Tests
         static void Reply(FakeService service, Packet request, object content)
         {
             service.Send(request.Command, request.P3, 0, 0, new { ExcMsg = "", Content = content });
+        }
+
+        /// <summary>Hands the handler's next request of the command to the worker, and its answer back.</summary>
+        static Packet Relay(FakeService service, WorkerSession worker, ServerCommand command)
+        {
+            var request = service.Expect(command);
+            worker.Send((WorkerCommand)command, request.P1, request.P2, request.P3, request.Text);
+            var answer = worker.ReceiveUntil(p => p.Command == (WorkerCommand)command).Last();
+            service.Send(command, answer.Param1, answer.Param2, answer.Param3, answer.Data);
+            return request;
         }
 
         [Fact]
@@ -123,6 +137,7 @@ namespace Web.Tests
         {
             using (var service = new FakeService())
             using (var link = new WebLink(service))
+            using (var worker = new WorkerSession())
             {
                 var handler = link.Handler;
                 handler.EditMode = EditMode.ReadAndSelect;
@@ -138,42 +153,37 @@ namespace Web.Tests
                 printer.Wait(10000);
                 Assert.Equal("PDF printer", handler.FormattingPrinter);
 
-                var selection = Task.Run(() => handler.Selection);
-                request = service.Expect(ServerCommand.Selection);
-                Assert.Equal((int)SelectionCommand.GetStartAndLength, request.P1);
-                Reply(service, request, new { Start = 2, Length = 3 });
-                Assert.Equal(new[] { 2, 3 }, new[] { selection.Result.Start, selection.Result.Length });
+                // the selection and the text parts, answered by the worker
+                worker.Start();
+                worker.Send(WorkerCommand.LoadText, (int)StreamType.PlainText, 0, 0, "Hello world");
+                worker.ReceiveUntil(p => p.Command == WorkerCommand.LoadText);
 
-                // the text parts: count, the first part, activate it, load text into its selection
-                var parts = Task.Run(() => handler.TextParts.First());
-                request = service.Expect(ServerCommand.TextPart);
-                Assert.Equal((int)TextPartCommand.GetTextPart, request.P1);
-                Reply(service, request, new { Type = 3, Index = 5, Section = 0, HeaderFooterType = 0 });
-                var frame = Assert.IsType<TextFrame>(parts.Result);
-
-                var activate = Task.Run(() => handler.TextParts.Activate(frame));
-                request = service.Expect(ServerCommand.TextPart);
-                Assert.Equal((int)TextPartCommand.Activate, request.P1);
-                Assert.Equal(new object[] { 3, 5 }, new[] { request.Json["type"], request.Json["id"] });
-                Reply(service, request, new { CouldActivate = true });
-                Assert.True(activate.Result);
-
-                var load = Task.Run(() => frame.Selection.Load("Frame text", StringStreamType.PlainText));
-                Reply(service, service.Expect(ServerCommand.Selection), new { Start = 0, Length = 0 });
-                request = service.Expect(ServerCommand.Selection);
-                Assert.Equal((int)SelectionCommand.Load, request.P1);
-                Assert.Equal("Frame text", Encoding.UTF8.GetString(Convert.FromBase64String((string)request.Json["DocData"])));
-                Assert.Equal(5, request.Json["id"]);
-                Reply(service, request, null);
-                Assert.True(load.Wait(10000));
-
-                // a user-made selection is sent as the new one
-                var set = Task.Run(() => handler.Selection = new Selection(1, 4));
-                Reply(service, service.Expect(ServerCommand.Selection), new { Start = 0, Length = 0 });
-                request = service.Expect(ServerCommand.Selection);
+                var set = Task.Run(() => handler.Selection = new Selection(6, 5));
+                Relay(service, worker, ServerCommand.Selection);
+                request = Relay(service, worker, ServerCommand.Selection);
                 Assert.Equal((int)SelectionCommand.SetStartAndLength, request.P1);
-                Assert.Equal(new object[] { 1, 4 }, new[] { request.Json["start"], request.Json["length"] });
                 Assert.True(set.Wait(10000));
+                var selection = Task.Run(() => handler.Selection);
+                Relay(service, worker, ServerCommand.Selection);
+                Assert.Equal(new[] { 6, 5 }, new[] { selection.Result.Start, selection.Result.Length });
+
+                var save = Task.Run(() => { string text; selection.Result.Save(out text, StringStreamType.PlainText); return text; });
+                Assert.Equal((int)SelectionCommand.Save, Relay(service, worker, ServerCommand.Selection).P1);
+                Assert.Equal("world", save.Result);
+                var load = Task.Run(() => selection.Result.Load("planet", StringStreamType.PlainText));
+                Assert.Equal((int)SelectionCommand.Load, Relay(service, worker, ServerCommand.Selection).P1);
+                Assert.True(load.Wait(10000));
+                Assert.Equal("Hello planet", worker.SavePlainText());
+
+                var count = Task.Run(() => handler.TextParts.Count);
+                Relay(service, worker, ServerCommand.TextPart);
+                Assert.Equal(1, count.Result);
+                var parts = Task.Run(() => handler.TextParts.First());
+                Relay(service, worker, ServerCommand.TextPart);
+                var main = Assert.IsType<MainText>(parts.Result);
+                var activate = Task.Run(() => handler.TextParts.Activate(main));
+                Assert.Equal((int)TextPartCommand.Activate, Relay(service, worker, ServerCommand.TextPart).P1);
+                Assert.True(activate.Result);
             }
         }
 

@@ -130,31 +130,56 @@ namespace NorvoZo.Tests.Web
             await using var session = await WebSession.StartAsync();
             var handler = session.Handler;
 
+            // the worker's answers as it sends them: {ExcMsg, Content}
+            void Answer(Frame request, string content) =>
+                session.SendFrame(request.Command, request.Param3, 0, 0, "{\"ExcMsg\":\"\",\"Content\":" + content + "}");
+
             var get = Task.Run(() => handler.Selection);
             Frame request = session.ReadFrame(Selection);
             Assert.Equal((0, "{\"TextPartType\":0,\"Index\":0}"), (request.Param1, request.Text));
-            session.SendFrame(Selection, request.Param3, 0, 0, "{\"ExcMsg\":\"\",\"Content\":{\"Start\":3,\"Length\":4}}");
+            Answer(request, "{\"command\":0,\"Start\":3,\"Length\":4}");
             var selection = await get.WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal((3, 4), (selection.Start, selection.Length));
 
             var set = Task.Run(() => handler.Selection = new web::NorvoZo.Web.Selection(5, 2));
-            request = session.ReadFrame(Selection);
-            session.SendFrame(Selection, request.Param3, 0, 0, "{\"ExcMsg\":\"\",\"Content\":{\"Start\":0,\"Length\":0}}");
+            Answer(session.ReadFrame(Selection), "{\"command\":0,\"Start\":0,\"Length\":0}");
             request = session.ReadFrame(Selection);
             Assert.Equal((1, "{\"Start\":5,\"Length\":2,\"TextPart\":null}"), (request.Param1, request.Text));
             await set.WaitAsync(TimeSpan.FromSeconds(10));
 
+            // the selection's text: saved and loaded in the text part at the input position (type 0, index -1)
+            var save = Task.Run(() => { selection.Save(out string text, StringStreamType.PlainText); return text; });
+            request = session.ReadFrame(Selection);
+            Assert.Equal((4, 16, "{\"TextPartType\":0,\"Index\":-1}"), (request.Param1, request.Param2, request.Text));
+            Answer(request, "{\"command\":4,\"DocData\":\"" + Base64("world") + "\",\"streamType\":16}");
+            Assert.Equal("world", await save.WaitAsync(TimeSpan.FromSeconds(10)));
+            var load = Task.Run(() => selection.Load("planet", StringStreamType.PlainText));
+            request = session.ReadFrame(Selection);
+            Assert.Equal((2, "{\"TextPartType\":0,\"Index\":-1,\"DocData\":\"" + Base64("planet") + "\"}"), (request.Param1, request.Text));
+            Answer(request, "{\"command\":2}");
+            await load.WaitAsync(TimeSpan.FromSeconds(10));
+
             var first = Task.Run(() => handler.TextParts.First());
             request = session.ReadFrame(TextPart);
             Assert.Equal((1, 0), (request.Param1, request.Param2));
-            session.SendFrame(TextPart, request.Param3, 0, 0, "{\"ExcMsg\":\"\",\"Content\":{\"Type\":2,\"Index\":0,\"Section\":1,\"HeaderFooterType\":1}}");
+            Answer(request, "{\"Type\":2,\"Index\":0,\"Section\":1,\"HeaderFooterType\":1}");
             var headerFooter = Assert.IsType<HeaderFooter>(await first.WaitAsync(TimeSpan.FromSeconds(10)));
             Assert.Equal((1, HeaderFooterType.Header), (headerFooter.Section, headerFooter.Type));
 
-            // an error reported for a command is thrown to the caller
             var count = Task.Run(() => handler.TextParts.Count);
             request = session.ReadFrame(TextPart);
             Assert.Equal(0, request.Param1);
+            Answer(request, "{\"Count\":2}");
+            Assert.Equal(2, await count.WaitAsync(TimeSpan.FromSeconds(10)));
+            var activate = Task.Run(() => handler.TextParts.Activate(headerFooter));
+            request = session.ReadFrame(TextPart);
+            Assert.Equal((2, "{\"TextPartType\":2,\"Index\":0}"), (request.Param1, request.Text));
+            Answer(request, "{\"CouldActivate\":true}");
+            Assert.True(await activate.WaitAsync(TimeSpan.FromSeconds(10)));
+
+            // an error reported for a command is thrown to the caller
+            count = Task.Run(() => handler.TextParts.Count);
+            request = session.ReadFrame(TextPart);
             session.SendFrame(TextPart, request.Param3, 0, 0, "{\"ExcMsg\":\"No document\",\"Content\":null}");
             Assert.Equal("No document", (await Assert.ThrowsAsync<Exception>(() => count)).Message);
         }

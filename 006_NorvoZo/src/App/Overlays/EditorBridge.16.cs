@@ -674,7 +674,7 @@ namespace App.Overlays
 
 			var data = new
 			{
-				Parameter = count
+				Count = count
 			};
 
 			SendCommandResponse (command.Command, data, warning, hashcode);
@@ -690,7 +690,7 @@ namespace App.Overlays
 			try {
                 var keyvalues = (Dictionary<string, object>) m_jsSerializer.DeserializeObject(jsonString);
 
-                var textPartIndex = (int)keyvalues["TextPartIndex"];
+                var textPartIndex = (int)keyvalues["Index"];
                 var textPartType = (TextPartKind)keyvalues["TextPartType"];
 
                 var it = ObteZo.GetTextPartArray()[textPartIndex];
@@ -705,7 +705,7 @@ namespace App.Overlays
                 if (textPart == null)
                     throw new IndexOutOfRangeException();
 
-                // Parameter is true only when Activate reports success. It stays false on any
+                // CouldActivate is true only when Activate reports success. It stays false on any
                 // exception.
                 succeeded = ObteZo.TextParts.Activate(textPart);
 			}
@@ -716,7 +716,7 @@ namespace App.Overlays
 
 			var data = new
 			{
-                Parameter = succeeded
+                CouldActivate = succeeded
             };
 
 			SendCommandResponse (command.Command, data, warning, hashcode);

@@ -408,7 +408,7 @@ namespace App.Overlays
                 // These casts throw on missing keys or wrong value types; the catch turns that
                 // into the error text, and the response still carries a 0,0 range.
                 TextPartKind sType = (TextPartKind) requestObject["TextPartType"];
-                int index = (int) requestObject["TextPartIndex"];
+                int index = (int) requestObject["Index"];
 
                 switch (sType)
                 {
@@ -538,7 +538,7 @@ namespace App.Overlays
                         m_jsSerializer.DeserializeObject(requestData);
 
                     var tpType = (TextPartKind) requestObject["TextPartType"];
-                    int index = (int) requestObject["TextPartIndex"];
+                    int index = (int) requestObject["Index"];
                     // The document arrives as a base64 string in "DocData"; invalid base64 is
                     // reported through the error text.
                     byte[] docData = Convert.FromBase64String((string) requestObject["DocData"]);
@@ -601,7 +601,7 @@ namespace App.Overlays
                     m_jsSerializer.DeserializeObject(responseData);
 
                 var tpType = (TextPartKind) requestObject["TextPartType"];
-                int index = (int) requestObject["TextPartIndex"];
+                int index = (int) requestObject["Index"];
 
                 docData = Convert.ToBase64String(SaveTextPart(streamType, tpType, index));
             }
@@ -899,14 +899,15 @@ namespace App.Overlays
         {
             IFormattedText tp = (IFormattedText) (textViewGenerator.TextParts.GetItem() ?? textViewGenerator);
 
-            // Main text at the input position is replaced by the view generator for Any, so
-            // callers act on the visible view.
-            if (type == TextPartKind.Any && tp is MainText)
+            // Main text at the input position is replaced by the view generator for Any and
+            // Current, so callers act on the visible view.
+            if ((type == TextPartKind.Any || type == TextPartKind.Current) && tp is MainText)
             {
                 tp = textViewGenerator;
             }
 
-            if (type != TextPartKind.Any && tp.GetTextPartType() != type)
+            // Current is whatever part is at the input position, as Any.
+            if (type != TextPartKind.Any && type != TextPartKind.Current && tp.GetTextPartType() != type)
             {
                 throw new ArgumentException(
                     "Text part at input position is not of the expected type. Try refetching the" +

@@ -74,7 +74,7 @@ namespace NorvoZo.Web
             if (wsHandler == null)
                 throw new ArgumentNullException("wsHandler");
             this._wsHandler = wsHandler;
-            // A placeholder part (Unset, index -1) stands in when no part is given, so OwnerPart
+            // A placeholder part (Auto, index -1) stands in when no part is given, so OwnerPart
             // is never null here.
             this.OwnerPart = textPart != null ? textPart : new TextPart();
             // The original textPart, which may be null, is passed on, not the placeholder, so the

@@ -81,11 +81,11 @@ namespace NorvoZo.Web
             this._wsHandler = wsHandler;
 		}
         /// <summary>
-        /// Placeholder with kind Unset, index -1 and no handler; it is used when a Selection has no
+        /// Placeholder with kind Auto, index -1 and no handler; it is used when a Selection has no
         /// owner part.
         /// </summary>
         internal TextPart()
-            : this(TextPartType.Undefined, -1, null)
+            : this(TextPartType.Auto, -1, null)
 		{
 		}
 	}

@@ -1459,7 +1459,7 @@ namespace NorvoZo.Web
             var tpi = textPart != null ? (int)textPart.PartType : 0;
             var tpid = textPart != null ? textPart.Index : 0;
 
-            var txtPart = new { type = (TextPartType)tpi, id = tpid };
+            var txtPart = new { TextPartType = (TextPartType)tpi, Index = tpid };
 
             return new Selection((Dictionary<string, object>)SendCommandWithObject(ServerCommand.Selection, 0, txtPart));
         }
@@ -1588,7 +1588,7 @@ namespace NorvoZo.Web
 
         private byte[] GetDocStreamByID(StreamType streamType, TextPart textPart)
         {
-            var txtPart = new { type = textPart.PartType, id = textPart.Index };
+            var txtPart = new { TextPartType = textPart.PartType, Index = textPart.Index };
             var data = (Dictionary<string, object>)SendCommandObjectAndWait(ServerCommand.Selection, 4, (int)streamType, txtPart);
             return Convert.FromBase64String((string)data["DocData"]);
         }
@@ -1596,7 +1596,7 @@ namespace NorvoZo.Web
         private static byte[] GetCmdStreamWithStreamID(byte[] stream, TextPart textPart)
         {
             var docData = Convert.ToBase64String(stream);
-            var jsonString = JsonConvert.Serialize(new { type = textPart.PartType, id = textPart.Index, DocData = docData });
+            var jsonString = JsonConvert.Serialize(new { TextPartType = textPart.PartType, Index = textPart.Index, DocData = docData });
 
             var commandData = Encoding.UTF8.GetBytes(jsonString);
             return commandData;
@@ -1648,11 +1648,11 @@ namespace NorvoZo.Web
 
         private void SendSelection(SelectionCommand mode, int id, int contentType, Selection selection = null)
         {
-            var textPart = selection != null && selection.OwnerPart != null ? new { id = selection.OwnerPart.Index, type = selection.OwnerPart.PartType } : null;
+            var textPart = selection != null && selection.OwnerPart != null ? new { Index = selection.OwnerPart.Index, TextPartType = selection.OwnerPart.PartType } : null;
 
             if (selection != null)
             {
-                var jsonString = JsonConvert.Serialize(new { start = selection.Start, length = selection.Length, textPart = textPart });
+                var jsonString = JsonConvert.Serialize(new { Start = selection.Start, Length = selection.Length, TextPart = textPart });
                 var commandData = Encoding.UTF8.GetBytes(jsonString);
 
                 SendCommand(ServerCommand.Selection, (int)mode, contentType, id, commandData);
@@ -1762,7 +1762,7 @@ namespace NorvoZo.Web
 
         internal object SendTextPartCommand(TextPartCommand kind, TextPartType type, int index)
         {
-            var txtPart = new { type = type, id = index };
+            var txtPart = new { TextPartType = type, Index = index };
             return SendCommandWithObject(ServerCommand.TextPart, (int)kind, txtPart);
         }
 
