@@ -128,7 +128,7 @@ namespace App.Overlays
 		{
 			var data = new
 			{
-				Resources = GetResourcesWithPrefix ("WEBCONTROL_")
+				Strings = GetResourcesWithPrefix ("WEBCONTROL_")
 			};
 			SendCommand (ServerCommand.ControlResources, data);
 		}
