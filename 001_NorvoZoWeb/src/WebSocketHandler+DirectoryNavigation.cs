@@ -261,8 +261,7 @@ namespace NorvoZo.Web
                 return;
             }
 
-            // Relies on enum order: types after PlainTextUnicode are binary.
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 SaveBinaryDocumentDataAs(docData, filePath);
             }

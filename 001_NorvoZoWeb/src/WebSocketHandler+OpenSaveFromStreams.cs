@@ -220,9 +220,7 @@ namespace NorvoZo.Web
 
         internal void SelectionLoad(string path, StreamType streamType, TextPart textPart)
         {
-            // Relies on enum order: types after PlainTextUnicode are read as raw bytes, others as
-            // UTF-8 text.
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 var data = File.ReadAllBytes(path);
                 SendSelectionLoadCommandAndWait(streamType, data, textPart);
@@ -242,7 +240,7 @@ namespace NorvoZo.Web
         // Load data from the FileStream
         internal void SelectionLoad(FileStream fileStream, StreamType streamType, TextPart textPart)
         {
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 byte[] data;
 
@@ -297,7 +295,7 @@ namespace NorvoZo.Web
             if (docData == null || docData.Length == 0)
                 return;
 
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 File.WriteAllBytes(path, docData);
             }
@@ -315,7 +313,7 @@ namespace NorvoZo.Web
             if (docData == null || docData.Length == 0)
                 return;
 
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 using (var ms = new MemoryStream(docData))
                 {

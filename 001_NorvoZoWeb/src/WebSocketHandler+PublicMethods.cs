@@ -28,8 +28,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">A StreamType for the target document.</param>
         public void LoadText(string path, StreamType streamType)
         {
-            // Relies on enum order: types after PlainTextUnicode are read as raw bytes.
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 var docData = File.ReadAllBytes(path);
                 // Set before the wait, then cleared again if the load fails.
@@ -60,7 +59,7 @@ namespace NorvoZo.Web
         //       to prevent that no data is read
         public void LoadText(FileStream fileStream, StreamType streamType)
         {
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 byte[] data;
                 using (MemoryStream ms = new MemoryStream())
@@ -313,7 +312,7 @@ namespace NorvoZo.Web
             if (string.IsNullOrEmpty(path))
                 return;
 
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 // Use the binary data as-is
                 File.WriteAllBytes(path, data);
@@ -335,7 +334,7 @@ namespace NorvoZo.Web
             if (data == null)
                 return;
 
-            if (streamType > StreamType.PlainTextUnicode)
+            if (streamType > StreamType.PlainTextUnicode || streamType == StreamType.InternalFormat)
             {
                 // Copy the binary data as-is
                 using (var ms = new MemoryStream(data))

@@ -185,6 +185,28 @@ namespace NorvoZo.Tests.Web
         }
 
         [Fact]
+        public async Task TheInternalFormatIsSavedAndLoadedAsBytes()
+        {
+            await using var session = await WebSession.StartAsync();
+            byte[] document = Encoding.Unicode.GetBytes("Café Ørsted\0");
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tx");
+            var save = Task.Run(() => session.Handler.SaveText(path, StreamType.InternalFormat));
+            Frame request = session.ReadFrame(SaveDocumentFile);
+            Assert.Equal(2, request.Param1);
+            session.SendFrame(SaveDocumentFile, 2, request.Param2, 0, "{\"excMsg\":\"\",\"data\":\"" + Convert.ToBase64String(document) + "\"}");
+            await save.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal(document, File.ReadAllBytes(path));
+
+            var load = Task.Run(() => session.Handler.LoadText(path, StreamType.InternalFormat));
+            request = session.ReadFrame(LoadText);
+            Assert.Equal(2, request.Param1);
+            Assert.Equal(document, request.Data);
+            session.SendFrame(LoadText, 2, request.Param2, 0, "{\"excMsg\":\"\"}");
+            await load.WaitAsync(TimeSpan.FromSeconds(10));
+            File.Delete(path);
+        }
+
+        [Fact]
         public async Task MailMergeDataIsSentAsTheWorkerExpects()
         {
             await using var session = await WebSession.StartAsync();

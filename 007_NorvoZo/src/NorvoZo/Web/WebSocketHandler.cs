@@ -528,8 +528,8 @@ namespace NorvoZo.Web
                 return;
             }
 
-            // StreamType values above PlainText are treated as binary and written unchanged.
-            if (streamType > StreamType.PlainText)
+            // InternalFormat and the types above PlainText are binary and written unchanged.
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 SaveBinaryFile(data, serverFile);
             else
                 SaveTextFile(data, streamType, serverFile);
@@ -902,7 +902,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">StreamType.</param>
         public void LoadText(string path, StreamType streamType)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 var documentData = File.ReadAllBytes(path);
 
@@ -938,7 +938,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">Stream format.</param>
         public void LoadText(FileStream fileStream, StreamType streamType)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 byte[] documentData;
 
@@ -1177,7 +1177,7 @@ namespace NorvoZo.Web
             if (string.IsNullOrEmpty(path))
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 File.WriteAllBytes(path, data);
             else
                 SaveTextFile(data, path, streamType);
@@ -1191,7 +1191,7 @@ namespace NorvoZo.Web
             if (data == null)
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 using (var stream = new MemoryStream(data))
                     stream.CopyTo(fileStream);
             else
@@ -1471,7 +1471,7 @@ namespace NorvoZo.Web
 
         internal void LoadBrowserText(string path, StreamType streamType, TextPart textPart)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 var stream = File.ReadAllBytes(path);
                 LoadBrowserText(streamType, stream, textPart);
@@ -1490,7 +1490,7 @@ namespace NorvoZo.Web
 
         internal void LoadBrowserText(FileStream fileStream, StreamType streamType, TextPart textPart)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 byte[] documentData;
 
@@ -1543,7 +1543,7 @@ namespace NorvoZo.Web
             if (stream == null || stream.Length == 0)
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 File.WriteAllBytes(path, stream);
             else
                 SaveTextFile(stream, path, streamType);
@@ -1556,7 +1556,7 @@ namespace NorvoZo.Web
             if (stream == null || stream.Length == 0)
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 using (var ms = new MemoryStream(stream))
                     ms.CopyTo(fileStream);
             else
