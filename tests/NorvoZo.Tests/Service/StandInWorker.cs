@@ -2,11 +2,13 @@
 // framing (int32 length, 16-byte header {Command,Param1,Param2,Param3}, payload), sends TXSettings
 // with a reconnect timeout of 3 seconds, then echoes every packet. As the worker does, it answers
 // ClientConnectionLost with ClientConnectionLost; then it sends one ConsoleLog packet "queued", which
-// waits for the client to reconnect. It ends after echoing Close.
+// waits for the client to reconnect. A SaveDocumentFile is echoed after a second, as a save that takes
+// its time. It ends after echoing Close.
 using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
+using System.Threading;
 
 class StandInWorker
 {
@@ -20,6 +22,8 @@ class StandInWorker
         while (true)
         {
             var packet = reader.ReadBytes(reader.ReadInt32());
+            if (BitConverter.ToInt32(packet, 0) == 94) // SaveDocumentFile
+                Thread.Sleep(1000);
             output.Write(BitConverter.GetBytes(packet.Length), 0, 4);
             output.Write(packet, 0, packet.Length);
             var command = BitConverter.ToInt32(packet, 0);

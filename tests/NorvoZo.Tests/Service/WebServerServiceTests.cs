@@ -45,7 +45,7 @@ namespace NorvoZo.Tests.Service
 
     public class WebServerServiceTests : IClassFixture<WebServerFixture>
     {
-        const int Close = 4, ConsoleLog = 51, SetConnectionID = 103, TXSettings = 133,
+        const int Close = 4, ConsoleLog = 51, SaveDocumentFile = 94, SetConnectionID = 103, TXSettings = 133,
             ReconnectionSuccessful = 204, AbortReconnect = 205;
 
         static TcpClient Connect(string id, bool reconnect)
@@ -116,6 +116,26 @@ namespace NorvoZo.Tests.Service
             {
                 Assert.Equal(Tuple.Create(AbortReconnect, 1, ""), Receive(client));
                 Assert.Null(Receive(client));
+            }
+        }
+
+        [Fact]
+        public void AReconnectAfterADropWithASaveInFlightGetsTheSaveAndGoesOnAnswering()
+        {
+            using (var client = Connect("inflight", false))
+                Send(client, SaveDocumentFile, 512, "pdf"); // answered a second later, after the drop
+            Thread.Sleep(1500);
+            using (var client = Connect("inflight", true))
+            {
+                Assert.Equal(ReconnectionSuccessful, Receive(client).Item1);
+                Assert.Equal(Tuple.Create(SaveDocumentFile, 512, "pdf"), Receive(client));
+                Assert.Equal(Tuple.Create(ConsoleLog, 0, "queued"), Receive(client));
+                Assert.Equal(ReconnectionSuccessful, Receive(client).Item1);
+                // past the worker's reconnect timeout (3 seconds) the worker still answers
+                Thread.Sleep(4000);
+                Send(client, 1, 8, "after");
+                Assert.Equal(Tuple.Create(1, 8, "after"), Receive(client));
+                Send(client, Close, 0, "");
             }
         }
 

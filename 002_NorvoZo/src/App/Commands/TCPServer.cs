@@ -507,6 +507,9 @@ namespace App.Commands
 
       lock (ci.SendLock)
       {
+        // a forwarder that failed to write left its lost connection's ClientConnectionLost answer queued
+        var staleConnectionLost = ci.CurrentMessage != null;
+
         if (ci.CurrentMessage != null)
         {
           var wd = ci.CurrentMessage.Bytes;
@@ -537,6 +540,12 @@ namespace App.Commands
               {
                 if (code == NorvoZo.Web.Server.ServerCommand.ClientConnectionLost)
                 {
+                  if (staleConnectionLost)
+                  {
+                    staleConnectionLost = false;
+                    continue;
+                  }
+
                   ci.IsStopping = false;
 
                   lock (ci.ReceiveLock)
