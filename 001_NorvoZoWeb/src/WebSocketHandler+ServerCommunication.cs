@@ -304,7 +304,7 @@ namespace NorvoZo.Web
         // send a server message to a ObteZo TextBox control (via JavaScript function)
         void ShowClientMessageBox(string caption, string message)
         {
-            string data = JsonConvert.Serialize(new { Caption = caption, Message = message });
+            string data = JsonConvert.Serialize(new { caption = caption, message = message });
             DataContainer tcpServerMessage = new DataContainer(ServerCommand.TCPServerMessage, Encoding.UTF8.GetBytes(data));
             m_serverCommands.Add(tcpServerMessage);
         }

@@ -263,7 +263,7 @@ namespace NorvoZo.Tests.Web
             Assert.Contains("root directory", (await session.ReceiveBrowserAsync(ConsoleLog)).GetProperty("Data").GetProperty("Message").GetString());
 
             await session.SendBrowserAsync("{\"CommandID\":15,\"Param1\":0,\"Data\":\"../a.txt\"}");
-            Assert.Contains("a.txt", (await session.ReceiveBrowserAsync(TCPServerMessage)).GetProperty("Data").GetProperty("Message").GetString());
+            Assert.Contains("a.txt", (await session.ReceiveBrowserAsync(TCPServerMessage)).GetProperty("Data").GetProperty("message").GetString());
 
             await session.SendBrowserAsync("{\"CommandID\":15,\"Param1\":0,\"Data\":\"b.rtf\"}");
             Frame open = session.ReadFrame(OpenFile);

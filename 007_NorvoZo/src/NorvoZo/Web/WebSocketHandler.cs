@@ -2503,7 +2503,7 @@ namespace NorvoZo.Web
 
         private void ShowExceptionDialog(string title, string message)
         {
-            var messageData = JsonConvert.Serialize(new { title = title, message = message });
+            var messageData = JsonConvert.Serialize(new { caption = title, message = message });
             var serverCmd = new ServerMessage(ServerCommand.TCPServerMessage, Encoding.UTF8.GetBytes(messageData));
 
             m_serverCommands.Add(serverCmd);
