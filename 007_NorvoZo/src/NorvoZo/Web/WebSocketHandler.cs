@@ -528,8 +528,8 @@ namespace NorvoZo.Web
                 return;
             }
 
-            // StreamType values above PlainText are treated as binary and written unchanged.
-            if (streamType > StreamType.PlainText)
+            // InternalFormat and the types above PlainText are binary and written unchanged.
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 SaveBinaryFile(data, serverFile);
             else
                 SaveTextFile(data, streamType, serverFile);
@@ -902,7 +902,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">StreamType.</param>
         public void LoadText(string path, StreamType streamType)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 var documentData = File.ReadAllBytes(path);
 
@@ -938,7 +938,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">Stream format.</param>
         public void LoadText(FileStream fileStream, StreamType streamType)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 byte[] documentData;
 
@@ -1177,7 +1177,7 @@ namespace NorvoZo.Web
             if (string.IsNullOrEmpty(path))
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 File.WriteAllBytes(path, data);
             else
                 SaveTextFile(data, path, streamType);
@@ -1191,7 +1191,7 @@ namespace NorvoZo.Web
             if (data == null)
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 using (var stream = new MemoryStream(data))
                     stream.CopyTo(fileStream);
             else
@@ -1459,7 +1459,7 @@ namespace NorvoZo.Web
             var tpi = textPart != null ? (int)textPart.PartType : 0;
             var tpid = textPart != null ? textPart.Index : 0;
 
-            var txtPart = new { type = (TextPartType)tpi, id = tpid };
+            var txtPart = new { TextPartType = (TextPartType)tpi, Index = tpid };
 
             return new Selection((Dictionary<string, object>)SendCommandWithObject(ServerCommand.Selection, 0, txtPart));
         }
@@ -1471,7 +1471,7 @@ namespace NorvoZo.Web
 
         internal void LoadBrowserText(string path, StreamType streamType, TextPart textPart)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 var stream = File.ReadAllBytes(path);
                 LoadBrowserText(streamType, stream, textPart);
@@ -1490,7 +1490,7 @@ namespace NorvoZo.Web
 
         internal void LoadBrowserText(FileStream fileStream, StreamType streamType, TextPart textPart)
         {
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
             {
                 byte[] documentData;
 
@@ -1543,7 +1543,7 @@ namespace NorvoZo.Web
             if (stream == null || stream.Length == 0)
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 File.WriteAllBytes(path, stream);
             else
                 SaveTextFile(stream, path, streamType);
@@ -1556,7 +1556,7 @@ namespace NorvoZo.Web
             if (stream == null || stream.Length == 0)
                 return;
 
-            if (streamType > StreamType.PlainText)
+            if (streamType > StreamType.PlainText || streamType == StreamType.InternalFormat)
                 using (var ms = new MemoryStream(stream))
                     ms.CopyTo(fileStream);
             else
@@ -1588,7 +1588,7 @@ namespace NorvoZo.Web
 
         private byte[] GetDocStreamByID(StreamType streamType, TextPart textPart)
         {
-            var txtPart = new { type = textPart.PartType, id = textPart.Index };
+            var txtPart = new { TextPartType = textPart.PartType, Index = textPart.Index };
             var data = (Dictionary<string, object>)SendCommandObjectAndWait(ServerCommand.Selection, 4, (int)streamType, txtPart);
             return Convert.FromBase64String((string)data["DocData"]);
         }
@@ -1596,7 +1596,7 @@ namespace NorvoZo.Web
         private static byte[] GetCmdStreamWithStreamID(byte[] stream, TextPart textPart)
         {
             var docData = Convert.ToBase64String(stream);
-            var jsonString = JsonConvert.Serialize(new { type = textPart.PartType, id = textPart.Index, DocData = docData });
+            var jsonString = JsonConvert.Serialize(new { TextPartType = textPart.PartType, Index = textPart.Index, DocData = docData });
 
             var commandData = Encoding.UTF8.GetBytes(jsonString);
             return commandData;
@@ -1648,11 +1648,11 @@ namespace NorvoZo.Web
 
         private void SendSelection(SelectionCommand mode, int id, int contentType, Selection selection = null)
         {
-            var textPart = selection != null && selection.OwnerPart != null ? new { id = selection.OwnerPart.Index, type = selection.OwnerPart.PartType } : null;
+            var textPart = selection != null && selection.OwnerPart != null ? new { Index = selection.OwnerPart.Index, TextPartType = selection.OwnerPart.PartType } : null;
 
             if (selection != null)
             {
-                var jsonString = JsonConvert.Serialize(new { start = selection.Start, length = selection.Length, textPart = textPart });
+                var jsonString = JsonConvert.Serialize(new { Start = selection.Start, Length = selection.Length, TextPart = textPart });
                 var commandData = Encoding.UTF8.GetBytes(jsonString);
 
                 SendCommand(ServerCommand.Selection, (int)mode, contentType, id, commandData);
@@ -1762,7 +1762,7 @@ namespace NorvoZo.Web
 
         internal object SendTextPartCommand(TextPartCommand kind, TextPartType type, int index)
         {
-            var txtPart = new { type = type, id = index };
+            var txtPart = new { TextPartType = type, Index = index };
             return SendCommandWithObject(ServerCommand.TextPart, (int)kind, txtPart);
         }
 
@@ -2503,7 +2503,7 @@ namespace NorvoZo.Web
 
         private void ShowExceptionDialog(string title, string message)
         {
-            var messageData = JsonConvert.Serialize(new { title = title, message = message });
+            var messageData = JsonConvert.Serialize(new { caption = title, message = message });
             var serverCmd = new ServerMessage(ServerCommand.TCPServerMessage, Encoding.UTF8.GetBytes(messageData));
 
             m_serverCommands.Add(serverCmd);
