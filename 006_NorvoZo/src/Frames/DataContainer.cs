@@ -161,7 +161,10 @@ namespace Frames
 			try
 			{
 				stream.Write(dataSize, 0, dataSize.Length);
-				stream.Write(data, 0, data.Length);
+				// Written in pieces of at most PIPE_BUF (4096) bytes, which a pipe takes whole: under
+				// Mono a larger write to a full pipe loses its rest when a signal (the GC's) cuts it short.
+				for (int offset = 0; offset < data.Length; offset += 4096)
+					stream.Write(data, offset, Math.Min(4096, data.Length - offset));
 			}
 			catch
 			{
