@@ -11,6 +11,31 @@ using System.Text;
 
 namespace NorvoZo
 {
+    /// <summary>
+    /// An enumerator of the document's objects of one kind; Reset starts again on them as they
+    /// are now.
+    /// </summary>
+    public class ItemEnumerator<T> : IEnumerator where T : class
+    {
+        private readonly ObteZoCore m_tx;
+        private List<T> m_items;
+        private int m_index = -1;
+
+        internal ItemEnumerator(ObteZoCore tx)
+        {
+            m_tx = tx;
+            m_items = tx.Items<T>();
+        }
+
+        public T Current { get { return m_items[m_index]; } }
+
+        object IEnumerator.Current { get { return Current; } }
+
+        public bool MoveNext() { return ++m_index < m_items.Count; }
+
+        public void Reset() { m_items = m_tx.Items<T>(); m_index = -1; }
+    }
+
     public partial class SubTextPart : IRangeObject
     {
         internal ObteZoCore m_tx;
@@ -432,28 +457,9 @@ namespace NorvoZo
             return GetEnumerator();
         }
 
-        public class CommentedTextEnumerator : IEnumerator
+        public class CommentedTextEnumerator : ItemEnumerator<CommentedText>
         {
-            private readonly ObteZoCore m_tx;
-            private List<CommentedText> m_items;
-            private int m_index = -1;
-
-            internal CommentedTextEnumerator(ObteZoCore tx)
-            {
-                m_tx = tx;
-                m_items = tx.Items<CommentedText>();
-            }
-
-            public CommentedText Current { get { return m_items[m_index]; } }
-
-            object IEnumerator.Current { get { return Current; } }
-
-            public bool MoveNext() { return ++m_index < m_items.Count; }
-
-            /// <summary>
-            /// Starts again on the collection as it is now.
-            /// </summary>
-            public void Reset() { m_items = m_tx.Items<CommentedText>(); m_index = -1; }
+            internal CommentedTextEnumerator(ObteZoCore tx) : base(tx) { }
         }
     }
 
@@ -590,28 +596,9 @@ namespace NorvoZo
             return GetEnumerator();
         }
 
-        public class TrackedChangeEnumerator : IEnumerator
+        public class TrackedChangeEnumerator : ItemEnumerator<TrackedChange>
         {
-            private readonly ObteZoCore m_tx;
-            private List<TrackedChange> m_items;
-            private int m_index = -1;
-
-            internal TrackedChangeEnumerator(ObteZoCore tx)
-            {
-                m_tx = tx;
-                m_items = tx.Items<TrackedChange>();
-            }
-
-            public TrackedChange Current { get { return m_items[m_index]; } }
-
-            object IEnumerator.Current { get { return Current; } }
-
-            public bool MoveNext() { return ++m_index < m_items.Count; }
-
-            /// <summary>
-            /// Starts again on the collection as it is now.
-            /// </summary>
-            public void Reset() { m_items = m_tx.Items<TrackedChange>(); m_index = -1; }
+            internal TrackedChangeEnumerator(ObteZoCore tx) : base(tx) { }
         }
     }
 
@@ -1148,7 +1135,7 @@ namespace NorvoZo
 
         public MisspelledWordEnumerator GetEnumerator()
         {
-            return new MisspelledWordEnumerator(m_tx.Items<MisspelledWord>());
+            return new MisspelledWordEnumerator(m_tx);
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -1156,23 +1143,9 @@ namespace NorvoZo
             return GetEnumerator();
         }
 
-        public class MisspelledWordEnumerator : IEnumerator
+        public class MisspelledWordEnumerator : ItemEnumerator<MisspelledWord>
         {
-            private readonly List<MisspelledWord> m_items;
-            private int m_index = -1;
-
-            internal MisspelledWordEnumerator(List<MisspelledWord> items)
-            {
-                m_items = items;
-            }
-
-            public MisspelledWord Current { get { return m_items[m_index]; } }
-
-            object IEnumerator.Current { get { return Current; } }
-
-            public bool MoveNext() { return ++m_index < m_items.Count; }
-
-            public void Reset() { m_index = -1; }
+            internal MisspelledWordEnumerator(ObteZoCore tx) : base(tx) { }
         }
     }
 

@@ -1,6 +1,6 @@
 // Engine stand-in: drawing with GDI+. A page is drawn white with its text in the document font,
-// each character in its layout cell (narrowed to the cell when it is wider), the frames at their anchor, and, when asked, the selection
-// and the caret.
+// each character in its layout cell (narrowed to the cell when it is wider), the frames at their
+// anchor, and, when asked, the selection and the caret.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,6 +1,7 @@
 // Engine stand-in: tables. A table is a grid of cells anchored at a text position; each cell has
-// its own text, with its own objects (merge fields...); a selected cell takes the input. A cell formula is a function over a cell range (SUM(A1:B2), ...) or a single cell
-// reference; the cell shows its result in the cell's number format.
+// its own text, with its own objects (merge fields...); a selected cell takes the input. A cell
+// formula is a function over a cell range (SUM(A1:B2), ...) or a single cell reference;
+// the cell shows its result in the cell's number format.
 using System;
 using System.Collections;
 using System.Collections.Generic;
