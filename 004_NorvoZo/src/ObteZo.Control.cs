@@ -301,6 +301,7 @@ namespace NorvoZo
         {
             bool editable = _editMode == EditMode.Edit
                 || (_editMode == EditMode.ReadOnly && _core.EditableRegions.GetItem() != null);
+            _core.CanEdit = editable;
 
             if (editable != canEdit)
             {

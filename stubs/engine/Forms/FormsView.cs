@@ -14,6 +14,11 @@ namespace NorvoZo
         private Control m_formsControl;
 
         /// <summary>
+        /// Whether the window's input may change the text, as the control computes it.
+        /// </summary>
+        internal bool CanEdit = true;
+
+        /// <summary>
         /// Paints into the control's window and takes its input; null lets the last window go.
         /// </summary>
         private void OwnWindow(Control control)
