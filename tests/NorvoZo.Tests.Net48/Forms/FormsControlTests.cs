@@ -73,6 +73,40 @@ namespace NorvoZo.Tests.Forms
         }
 
         [Fact]
+        public void InputMovesTheCaretButChangesNoTextWhereTheControlCannotEdit()
+        {
+            ObteZo obteZo = CreateControl();
+            obteZo.Size = new Size(300, 150);
+            obteZo.Text = "Hello world";
+            Action<int, int, int> send = (msg, wParam, lParam) =>
+            {
+                Message m = Message.Create(obteZo.Handle, msg, new IntPtr(wParam), new IntPtr(lParam));
+                obteZo.WindowTarget.OnMessage(ref m);
+            };
+            Action<int> click = column => send(0x0201, 1, (96 + column * 8) | (96 + 5) << 16);
+
+            // Read and select: a click moves the caret; a typed character, Backspace, Enter and
+            // Delete change nothing.
+            obteZo.EditMode = EditMode.ReadAndSelect;
+            click(3);
+            Assert.Equal(3, obteZo.Selection.Start);
+            foreach (char c in ",\b\r")
+                send(0x0102, c, 0);
+            send(0x0100, 0x2E, 0);
+            Assert.Equal("Hello world", obteZo.Text);
+
+            // Read only: typing goes in inside the editable region over "world", not outside it.
+            obteZo.EditMode = EditMode.ReadOnly;
+            Assert.Equal(EditableRegionCollection.AddResult.Success, obteZo.EditableRegions.Add(new EditableRegion("me", 1, 7, 5)));
+            click(8);
+            send(0x0102, 'o', 0);
+            Assert.Equal("Hello woorld", obteZo.Text);
+            click(2);
+            send(0x0102, 'o', 0);
+            Assert.Equal("Hello woorld", obteZo.Text);
+        }
+
+        [Fact]
         public void EngineNotificationsAndCallbacksRaiseTheirEvents()
         {
             ObteZo obteZo = CreateControl();
