@@ -1,7 +1,7 @@
 // Engine stand-in: the kernel's view in a Windows Forms control window. The core paints its
 // document into the window (at 100 %, from the top of the first page) and takes the window's
-// typed characters, Backspace/Delete, arrows, Home/End, Enter and left clicks, unless a handler
-// of the control's own events has handled them.
+// typed characters, Backspace/Delete and Enter (where the text can be edited), arrows, Home/End
+// and left clicks, unless a handler of the control's own events has handled them.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -62,13 +62,13 @@ namespace NorvoZo
         // Backspace and Enter arrive as typed characters.
         private void WindowKeyDown(object sender, KeyEventArgs e)
         {
-            if (!e.Handled && e.KeyCode != Keys.Back && e.KeyCode != Keys.Return)
+            if (!e.Handled && e.KeyCode != Keys.Back && e.KeyCode != Keys.Return && (CanEdit || e.KeyCode != Keys.Delete))
                 e.Handled = KeyDown(e.KeyCode, e.Shift);
         }
 
         private void WindowKeyPress(object sender, KeyPressEventArgs e)
         {
-            if (!e.Handled)
+            if (!e.Handled && CanEdit)
                 e.Handled = e.KeyChar == '\b' ? KeyDown(Keys.Back, false) : TypeChar(e.KeyChar);
         }
 
