@@ -233,13 +233,15 @@ namespace NorvoZo
         }
 
         /// <summary>
-        /// Removes a part, with its text unless keepText is set; with keepNested unset, the parts
-        /// nested in it go too.
+        /// Removes a part, with its text (a row part: its table row) unless keepText is set; with
+        /// keepNested unset, the parts nested in it go too.
         /// </summary>
         public bool Remove(SubTextPart subTextPart, bool keepText, bool keepNested)
         {
             if (subTextPart == null || subTextPart.m_tx != m_tx)
                 return false;
+            if (!keepText && subTextPart.m_row != null)
+                subTextPart.m_row.m_table.m_rows.Remove(subTextPart.m_row);
             if (!keepNested)
                 foreach (SubTextPart child in subTextPart.GetChildren())
                     m_tx.RemoveItem(child, false);
