@@ -121,7 +121,8 @@ namespace NorvoZo.Tests.Worker
                 Run(session, ServerCommand.MailMergePrevNav, 2);
                 Assert.Equal(new[] { "Item", "Qty", "Cup", "4" }, Cells(session, 0));
 
-                // the block's row goes with the block, the template keeps its header row; the merged records are appended with their tables
+                // the block's row goes with the block, the template keeps its header row; the merged
+                // records are appended with their tables
                 Run(session, ServerCommand.SetAppMode, 0);
                 Run(session, ServerCommand.FinishAndMerge);
                 Assert.Equal(new[] { "Item", "Qty" }, Cells(session, 0));
