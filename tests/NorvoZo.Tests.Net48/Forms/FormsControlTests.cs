@@ -31,6 +31,13 @@ namespace NorvoZo.Tests.Forms
             return obteZo;
         }
 
+        /// <summary>Sends a message to the control's window, as Windows would.</summary>
+        static void Send(ObteZo obteZo, int msg, int wParam, int lParam)
+        {
+            Message m = Message.Create(obteZo.Handle, msg, new IntPtr(wParam), new IntPtr(lParam));
+            obteZo.WindowTarget.OnMessage(ref m);
+        }
+
         [Fact]
         public void CreatingTheControlWithoutKeyIsRefused()
         {
@@ -46,11 +53,7 @@ namespace NorvoZo.Tests.Forms
             obteZo.Text = "Hello world";
             int invalidated = 0;
             obteZo.Invalidated += (s, e) => invalidated++;
-            Action<int, int, int> send = (msg, wParam, lParam) =>
-            {
-                Message m = Message.Create(obteZo.Handle, msg, new IntPtr(wParam), new IntPtr(lParam));
-                obteZo.WindowTarget.OnMessage(ref m);
-            };
+            Action<int, int, int> send = (msg, wParam, lParam) => Send(obteZo, msg, wParam, lParam);
 
             // A left click after "Hello" (1 inch margin, 8 pixels a character), a typed comma.
             send(0x0201, 1, (96 + 5 * 8) | (96 + 5) << 16);
@@ -78,11 +81,7 @@ namespace NorvoZo.Tests.Forms
             ObteZo obteZo = CreateControl();
             obteZo.Size = new Size(300, 150);
             obteZo.Text = "Hello world";
-            Action<int, int, int> send = (msg, wParam, lParam) =>
-            {
-                Message m = Message.Create(obteZo.Handle, msg, new IntPtr(wParam), new IntPtr(lParam));
-                obteZo.WindowTarget.OnMessage(ref m);
-            };
+            Action<int, int, int> send = (msg, wParam, lParam) => Send(obteZo, msg, wParam, lParam);
             Action<int> click = column => send(0x0201, 1, (96 + column * 8) | (96 + 5) << 16);
 
             // Read and select: a click moves the caret; a typed character, Backspace, Enter and
