@@ -42,7 +42,10 @@ namespace NorvoZo.Web
                     #endregion
                 }
             }
-            catch { }
+            catch
+            {
+                throw;
+            }
 
             return strResult;
         } // !ReceiveStringAsync
