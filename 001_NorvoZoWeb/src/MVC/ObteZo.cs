@@ -548,12 +548,12 @@ namespace NorvoZo.Web.MVC
 
 					// Width and Height are only emitted if Unit.Parse accepts them, which keeps
 					// invalid text out of the style attribute. A bare number such as "500" passes
-					// and is written without a unit.
+					// and is written in pixels.
 					if (TryParseUnit(out unit, m_settings.Width))
-						strWidth = m_settings.Width;
+						strWidth = AddPixelUnit(m_settings.Width);
 
 					if (TryParseUnit(out unit, m_settings.Height))
-						strHeight = m_settings.Height;
+						strHeight = AddPixelUnit(m_settings.Height);
 
 					// If both values fail to parse, the div gets no size and only the inline-block
 					// style.
@@ -619,6 +619,14 @@ namespace NorvoZo.Web.MVC
 			// The content type comes from the extension of the name after remapping, here "js".
 			strContentType = resourceName.ToContentType();
 			return ObteZo.GetStringResourceByName(resourceName);
+		}
+
+		private static string AddPixelUnit(string text)
+		{
+			double value;
+			if (double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+				return text.Trim() + "px";
+			return text;
 		}
 
 		static bool TryParseUnit(out Unit result, string text)
