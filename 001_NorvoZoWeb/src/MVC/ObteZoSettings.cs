@@ -281,6 +281,7 @@ namespace NorvoZo.Web.MVC
 			this.SaveDocumentQuestionDialogEnabled = otherSettings.SaveDocumentQuestionDialogEnabled;
 
 			this.TableGridLines = otherSettings.TableGridLines;
+			this.TextFrameMarkerLines = otherSettings.TextFrameMarkerLines;
 
 			this.ControlChars = otherSettings.ControlChars;
 
