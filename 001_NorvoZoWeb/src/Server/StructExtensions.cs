@@ -15,7 +15,7 @@ namespace NorvoZo.Web.Server
 
             try
             {
-                Marshal.StructureToPtr(structure, p, true);
+                Marshal.StructureToPtr(structure, p, false);
                 Marshal.Copy(p, arrResult, 0, size);
             }
             finally
