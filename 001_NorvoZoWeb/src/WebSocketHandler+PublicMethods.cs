@@ -229,8 +229,8 @@ namespace NorvoZo.Web
         public void SaveText(string path, StreamType streamType)
         {
             var docData = SendSaveCommandAndWait(streamType);
-            // Throws if the browser reports an error. An empty result after teardown still writes
-            // an empty file.
+            // Throws if the browser reports an error. A null result after teardown writes
+            // nothing.
             SaveDocumentDataToPath(docData, path, streamType);
         }
 
@@ -258,7 +258,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">A BinaryStreamType for the target document.</param>
         public void SaveText(out byte[] data, BinaryStreamType streamType)
         {
-            data = SendSaveCommandAndWait((StreamType)streamType);
+            data = SendSaveCommandAndWait((StreamType)streamType) ?? new byte[0];
         }
 
         /// <summary>
@@ -272,8 +272,8 @@ namespace NorvoZo.Web
         public void SaveText(out string stringData, StringStreamType streamType)
         {
             var docData = SendSaveCommandAndWait((StreamType)streamType);
-            // docData is never null on this path; after teardown it is empty and gives "".
-            stringData = Encoding.UTF8.GetString(docData);
+            // docData is null after teardown, which gives "".
+            stringData = docData == null ? "" : Encoding.UTF8.GetString(docData);
         }
         
         /// <summary>
@@ -384,7 +384,7 @@ namespace NorvoZo.Web
 
             // we should get notified when the browser is closed
             if (cmdData == null)
-                return new byte[0];
+                return null;
 
             m_saveDocumentWaitHandles.Remove(nWaitHandleID);
 
