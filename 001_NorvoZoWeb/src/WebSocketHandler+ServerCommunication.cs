@@ -145,7 +145,10 @@ namespace NorvoZo.Web
         void CollectServerCommands(AutoResetEvent waitHandle)
         {
             if (m_serverStream == null)
+            {
+                waitHandle.Set();
                 return;
+            }
 
             try
             {
@@ -190,8 +193,8 @@ namespace NorvoZo.Web
                         if (!ProcessServerCommand(serverMessage)) // kill the thread upon failure
                             break;
 
-                        // Stops at once after completion, even if messages are still queued.
-                        if (m_serverCommands.IsAddingCompleted)
+                        // Stops once completion is marked and no messages are left queued.
+                        if (m_serverCommands.IsCompleted)
                             break;
                     }
                 }
