@@ -92,7 +92,7 @@ namespace App.Commands
     {
       var timeoutTime = (int)Math.Round(TimeSpan.FromMinutes(5).TotalMilliseconds);
 
-      while (true)
+      while (!this.listenerShutdown)
       {
         var connectionInformationItems = this.connections.Values.ToArray();
         var currentTime = DateTime.UtcNow;
@@ -882,7 +882,7 @@ namespace App.Commands
     private void MonitorReconnectTimeout(WorkerConnection ci)
     {
       // close the process if the client does not reconnect after the client was lost for one timespan
-      while (true)
+      while (!ci.Process.HasExited)
       {
         TimeSpan? timeDifference;
 
