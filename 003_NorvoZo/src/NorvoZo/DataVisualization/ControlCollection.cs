@@ -145,7 +145,7 @@ namespace NorvoZo.DataVisualization
             this.dictionary.Add(currentPosition, iObj);
 
             // insert object
-            blnRet = frm.ᜀ(internalControl, internalTX, (int)InsertionMode, TextPosition, new Point(0, 0), 0, Zoom, tnr);
+            blnRet = frm.ᜀ(internalControl, internalTX, (int)InsertionMode, TextPosition, Position, iAngle, Zoom, tnr);
 
             // remove if failed
             if ((!blnRet) || (currentPosition != frm.wa))
@@ -380,6 +380,7 @@ namespace NorvoZo.DataVisualization
             {
                 if (drawGraphics != null) drawGraphics.Dispose();
                 if (g != null) g.Dispose();
+                if (bmp != null) bmp.Dispose();
             }
             return rReturn;
         }
@@ -388,6 +389,8 @@ namespace NorvoZo.DataVisualization
         {
             Graphics g = null;
             Graphics drawGraphics = null;
+            Metafile mf = null;
+            MemoryStream mfStream = null;
 
             IntPtr rReturn = IntPtr.Zero;
 
@@ -397,7 +400,8 @@ namespace NorvoZo.DataVisualization
                 ᜂ.ᝎ obj = this.dictionary[iPosition];
 
                 // create temporary metafile
-                Metafile mf = new Metafile(new MemoryStream(), nHDC);
+                mfStream = new MemoryStream();
+                mf = new Metafile(mfStream, nHDC);
 
                 // draw the content in the metafile
                 drawGraphics = Graphics.FromImage(mf);
@@ -427,6 +431,8 @@ namespace NorvoZo.DataVisualization
             {
                 if (drawGraphics != null) drawGraphics.Dispose();
                 if (g != null) g.Dispose();
+                if (mf != null) mf.Dispose();
+                if (mfStream != null) mfStream.Dispose();
             }
             return rReturn;
         }
