@@ -176,6 +176,11 @@ namespace NorvoZo
                     if( hDLL == System.IntPtr.Zero )
                     {
                         hDLL = GetModuleHandleA(strDLL);
+
+                        if( hDLL != System.IntPtr.Zero )
+                        {
+                            hDLL = LoadLibraryA(strDLL);
+                        }
                     }
                 }
             }
