@@ -228,7 +228,7 @@ namespace NorvoZo
 			if (oldPermission2 != vv.ᜂ())
 				ᜏ();
 
-			if (oldPermission3 != vv.ᜂ())
+			if (oldPermission3 != vv.ᜃ())
 				ᜐ();
 
 			if (oldAllowFormatting != vv.AllowFormatting)
