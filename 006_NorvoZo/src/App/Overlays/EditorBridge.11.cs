@@ -49,17 +49,21 @@ namespace App.Overlays
             // While a native dialog is open the HTML view is active, and the closed handler hands
             // control back to the server obtezo.
             ViewActivation = ActivationState.HtmlObteZo;
-            // Only one dialog is tracked; opening another replaces the reference, and each closed
-            // handler sets the field to null whichever dialog it belongs to.
-            activeDialog = new DialogWindow(e.DialogBox, textViewGenerator, TXDialogType.Unknown, this);
+            // Only one dialog is tracked; opening another replaces the reference, and a closed
+            // handler clears the field only while it still refers to its own dialog.
+            var dialog = new DialogWindow(e.DialogBox, textViewGenerator, TXDialogType.Unknown, this);
+            activeDialog = dialog;
             EventHandler closedHandler = null;
             closedHandler = (s, e_) =>
             {
                 // The handler unhooks itself first, so a dialog that raises DialogClosed more than
                 // once clears the state only on the first call.
-                activeDialog.DialogClosed -= closedHandler;
-                activeDialog = null;
-                ViewActivation = ActivationState.ServerObteZo;
+                dialog.DialogClosed -= closedHandler;
+                if (activeDialog == dialog)
+                {
+                    activeDialog = null;
+                    ViewActivation = ActivationState.ServerObteZo;
+                }
             };
             activeDialog.DialogClosed += closedHandler;
             activeDialog.ShowDialog();
