@@ -1136,10 +1136,10 @@ namespace App.Overlays
 
             try
             {
-                // Fractional coordinates are not handled here and make the cast throw, which logs
-                // the error and leaves the point at the origin or keeps X only.
-                pointFromJson.X = (int)pointJson["X"];
-                pointFromJson.Y = (int)pointJson["Y"];
+                // The JSON serializer returns decimals for numbers with a fraction and ints
+                // otherwise, so both are handled; fractions are truncated.
+                pointFromJson.X = (int)Convert.ToDouble(pointJson["X"]);
+                pointFromJson.Y = (int)Convert.ToDouble(pointJson["Y"]);
 
                 if (resolutionFactor != 1)
                 {
