@@ -733,7 +733,7 @@ namespace App.Overlays
             {
                 ImageName = Extensions.ToTXItemName(ChartTemplateType.Scatter),
                 ImageKind = ImageKind.Large,
-                Parameter = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.BoxPlot.ToString()
+                Parameter = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Point.ToString()
             };
             var stockParent = new RibbonMenuItem(baseId + "Stock", ResourceExtensions.ToLocalizedChartCategory("Stock"), commandSender, container, null)
             {
