@@ -102,9 +102,9 @@ namespace App.Overlays
                 return;
             }
 
-            // When no "SubTextPart" entry was given, or no part matched Name and ID, the request
-            // falls back to the item returned by GetItem() with no arguments.
-            if (foundSubTextPart == null)
+            // When no "SubTextPart" entry was given, the request falls back to the item returned
+            // by GetItem() with no arguments; a named part that did not match removes nothing.
+            if (foundSubTextPart == null && !dict.ContainsKey("SubTextPart"))
             {
                 foundSubTextPart = formattedText.SubTextParts.GetItem();
             }
