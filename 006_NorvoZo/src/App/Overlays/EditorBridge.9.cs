@@ -498,7 +498,8 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.TrackedChangesViewerRefresh:
-                    this.trackChangesViewer.ApplyTrackChanges();
+                    if (this.trackChangesViewer != null)
+                        this.trackChangesViewer.ApplyTrackChanges();
                     break;
 
                 case ServerCommand.CommentsViewerRefresh:
