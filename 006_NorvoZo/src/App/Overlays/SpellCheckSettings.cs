@@ -231,10 +231,9 @@ namespace App.Overlays
             IgnoreContainingNumbers = (checker.IgnoreWord).HasFlag(SpellChecker.IgnoreWordFlags.Prefix);
             IgnoreURLs              = (checker.IgnoreWord).HasFlag(SpellChecker.IgnoreWordFlags.Wildcard);
             IgnoreEmailAddresses    = (checker.IgnoreWord).HasFlag(SpellChecker.IgnoreWordFlags.Regex);
-            // Reads Suffix set as "flag repeated words" while ApplyToChecker sets Suffix when
-            // repeated words are not flagged, so a round trip through the checker inverts this
-            // option.
-            FlagRepeatedWords       = (checker.IgnoreWord).HasFlag(SpellChecker.IgnoreWordFlags.Suffix);
+            // ApplyToChecker sets Suffix when repeated words are not flagged, so Suffix set reads
+            // as "do not flag repeated words".
+            FlagRepeatedWords       = !(checker.IgnoreWord).HasFlag(SpellChecker.IgnoreWordFlags.Suffix);
 
             // Title wins over Digit, and Digit over Symbol; with none set the mode stays OFF.
             IgnoreAll = IgnoreAllMode.OFF;
@@ -380,8 +379,9 @@ namespace App.Overlays
             // An empty result is never written; the fallback value is stored instead of zero.
             checker.IgnoreWord = flags != 0 ? flags : (SpellChecker.IgnoreWordFlags)2;
 
-            // Each mode clears one case bit before setting its own flag; the bits set by the other
-            // modes are left as they are.
+            // The bits set by the other modes are cleared first, then each mode clears one case
+            // bit before setting its own flag.
+            checker.IgnoreCase &= ~(SpellChecker.IgnoreCaseFlags.Title | SpellChecker.IgnoreCaseFlags.Digit | SpellChecker.IgnoreCaseFlags.Symbol);
             switch (IgnoreAll)
             {
                 case IgnoreAllMode.OFF:
