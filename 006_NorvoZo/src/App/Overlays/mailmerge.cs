@@ -316,7 +316,7 @@ namespace App.Overlays
                     OrderBy = s.OrderBy,
                     SortOrder = s.SortOrder.ToString(),
                 }),
-                HashCode = _textPart.GetHashCode()
+                HashCode = HashCode
             };
         }
 
