@@ -1973,6 +1973,8 @@ namespace App.Ribbon
         {
             var chart = (Chart)cf.Chart;
 
+            if (chart.Titles.Count == 0) return;
+
             var firstTitle = chart.Titles.First();
 
             var titleFontName = firstTitle.Font.Name;
@@ -2011,6 +2013,8 @@ namespace App.Ribbon
         private void _ChangeLegendFont(ChartFrame cf)
         {
             var chart = (Chart)cf.Chart;
+            if (chart.Legends.Count == 0) return;
+
             var firstLegend = chart.Legends.First();
 
             var titleFontName = firstLegend.Font.Name;
