@@ -473,7 +473,7 @@ namespace App.Ribbon
 
 		private void OnBulletListItemSelected(object sender, SourceEventArgs e)
 		{
-			if (String.IsNullOrEmpty(e.Message))
+			if (String.IsNullOrEmpty(e.Message) || e.Info == null)
 			{
 				return;
 			}
@@ -488,10 +488,11 @@ namespace App.Ribbon
 			else
 			{
 				// Only the first character of the message is used as the bullet character. It is
-				// set only when it differs, so choosing the current bullet again sends nothing.
+				// set only when it differs, so choosing the current bullet again does not resend it.
 				char cmd = e.Message[0];
 				if(cmd != this.m_txWrapper.InputFormatting.BulletCharacter)
 					this.m_txWrapper.InputFormatting.BulletCharacter = cmd;
+				this.m_txWrapper.InputFormatting.BulletedList = true;
 			}
 		}
 
