@@ -132,7 +132,8 @@ namespace App.Ribbon
 			// The toggle shows as on only while the button is enabled and the edit mode is
 			// ReadAndSelect.
 			btnEnforceProtection.IsToggled =
-				btnEnforceProtection.Enabled && m_tx.EditMode == EditMode.ReadAndSelect;
+				btnEnforceProtection.Enabled && (m_tx.EditMode & ~EditMode.UsePassword) == EditMode.ReadAndSelect;
+			SetDPButtonStates();
 			EnableDisableNavigationButtons();
 			LoadUserNames(only_regions);
 		}
@@ -424,7 +425,7 @@ namespace App.Ribbon
 
 		public void UpdateEditModeState()
 		{
-			btnEnforceProtection.IsToggled = m_tx.EditMode == EditMode.ReadAndSelect;
+			btnEnforceProtection.IsToggled = (m_tx.EditMode & ~EditMode.UsePassword) == EditMode.ReadAndSelect;
 			SetDPButtonStates();
 		}
 
