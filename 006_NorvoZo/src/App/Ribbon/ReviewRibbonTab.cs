@@ -371,11 +371,15 @@ namespace App.Ribbon
             if (m_txWrapper.obteZo == null)
                 return;
 
+            bool checkIfUnknownUser = menuItem.Parameter == unknownUserCommentText;
+
             foreach (TrackedChange change in m_txWrapper.TrackedChanges)
             {
-                // Changes with a null or empty user name never match here, since their menu item
+                // Changes with a null or empty user name follow the unknown-user item, since it
                 // carries the localized unknown-user text instead.
-                if (change.UserName == reviewerName)
+                if (string.IsNullOrEmpty(change.UserName) && checkIfUnknownUser)
+                    change.Active = menuItem.IsChecked;
+                else if (change.UserName == reviewerName)
                     change.Active = menuItem.IsChecked;
             }
 
@@ -711,7 +715,7 @@ namespace App.Ribbon
             // enumerated, including once per menu item in the Contains check below.
             IEnumerable<string> knownAuthors = NorvoZo.Web.Server.Process.Extensions
                 .GetTrackedChanges(m_txWrapper.obteZo)
-                .Select(c => c.UserName)
+                .Select(c => string.IsNullOrEmpty(c.UserName) ? unknownUserCommentText : c.UserName)
                 .Distinct();
 
             foreach (string author in knownAuthors)
