@@ -264,6 +264,10 @@ namespace App.Ribbon
 			if (itemTable.ContainsKey("smallImageResourceName"))
                 resourceName = (string)itemTable["smallImageResourceName"];
 
+			// A small image resource name takes the place of the checkmark icon.
+			if (!String.IsNullOrEmpty(resourceName) && ItemType == RibbonMenuItemType.CheckMark)
+				smallImageDataUrl = null;
+
 			#region With ImageProvider
 			// smallImage wins when both smallImage and largeImage are given.
 			if (itemTable.ContainsKey("smallImage"))
