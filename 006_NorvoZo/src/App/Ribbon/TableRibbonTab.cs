@@ -74,6 +74,7 @@ namespace App.Ribbon
 		private RibbonButton alignBottomCenterButton;
 		private RibbonButton alignBottomRightButton;
 		private RibbonButton alignBottomJustifyButton;
+		private bool handlersAttached;
 
 		internal TableRibbonTab(global::System.Collections.Generic.Dictionary<string, object> clientFeatures, global::App.Overlays.EditorBridge txWrapper, int? userIDValue) : 
 				base(clientFeatures, txWrapper, userIDValue)
@@ -84,12 +85,16 @@ namespace App.Ribbon
 		}
 
 		/// <summary>
-		/// Handlers are attached first, then the buttons are brought in line with the current
-		/// table.
+		/// Handlers are attached on the first call only, then the buttons are brought in line with
+		/// the current table.
 		/// </summary>
 		public void RefreshTableState()
 		{
-			AttachHandlers();
+			if (!handlersAttached)
+			{
+				handlersAttached = true;
+				AttachHandlers();
+			}
 			UpdateState();
 		}
 
@@ -374,9 +379,9 @@ namespace App.Ribbon
 
 		private void OnWrapperPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			// Only a change to CanTableFormat triggers a full refresh. Other property changes are
+			// Only a change to CanFormatTables triggers a full refresh. Other property changes are
 			// ignored here.
-			if (e.PropertyName == "CanTableFormat")
+			if (e.PropertyName == "CanFormatTables")
 			{
 				UpdateState();
 			}
