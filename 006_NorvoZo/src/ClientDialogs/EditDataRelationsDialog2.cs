@@ -26,8 +26,8 @@ namespace ClientDialogs
             DataSet dsProxy)
             : this(sender, dsProxy.Relations.OfType<DataRelation>().ToArray())
         {
-            // Only this overload sets DataSet; InvokeClientDialog reads DataSet.GetValues(), so a
-            // dialog built with the relations-only constructor has DataSet still null there.
+            // Only this overload sets DataSet; a dialog built with the relations-only constructor
+            // sends no data set.
             this.DataSet = dsProxy;
         }
 
@@ -64,7 +64,7 @@ namespace ClientDialogs
             var dlgData = new
             {
                 relationProxies = this.Relations,
-                dataSetProxy = this.DataSet.GetValues()
+                dataSetProxy = this.DataSet?.GetValues()
             };
 
             InvokeClientDialog(dlgData);
