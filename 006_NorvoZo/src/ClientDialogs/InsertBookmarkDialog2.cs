@@ -108,10 +108,10 @@ namespace ClientDialogs
                 bookmarks = from dt in targets
                             select new
                             {
-                                // isReadOnly is true exactly when AutoGenerationType is None.
+                                // isReadOnly is true exactly when AutoGenerationType is not None.
                                 name = dt.TargetName,
                                 deleteable = dt.Deleteable,
-                                isReadOnly = dt.AutoGenerationType == AutoGenerationType.None,
+                                isReadOnly = dt.AutoGenerationType != AutoGenerationType.None,
                                 hash = dt.GetHashCode()
                             },
                 caption = caption,
