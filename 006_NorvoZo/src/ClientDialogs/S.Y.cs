@@ -37,14 +37,25 @@ namespace ClientDialogs
                 {
                     // Culture is read once, on first access, and cached per instance. Later
                     // changes to CurrentUICulture on this thread are not picked up by the same
-                    // sender. The arguments (createIfNotExists, tryParents) let a missing culture
-                    // fall back to its parent cultures, so keys missing from a specific culture
-                    // come from a broader one.
-                    var typeEnum = NorvoZo.Web.Server.Process.Properties.Resources.ResourceManager.GetResourceSet(System.Globalization.CultureInfo.CurrentUICulture, true, true).Cast<System.Collections.DictionaryEntry>();
+                    // sender. The resource sets of the culture and each of its parent cultures are
+                    // combined, so keys missing from a specific culture come from a broader one.
+                    var typeEnum = Enumerable.Empty<System.Collections.DictionaryEntry>();
+                    for (var culture = System.Globalization.CultureInfo.CurrentUICulture; ; culture = culture.Parent)
+                    {
+                        var set = NorvoZo.Web.Server.Process.Properties.Resources.ResourceManager.GetResourceSet(culture, true, true);
+                        if (set != null)
+                        {
+                            typeEnum = typeEnum.Concat(set.Cast<System.Collections.DictionaryEntry>());
+                        }
+                        if (string.IsNullOrEmpty(culture.Name))
+                        {
+                            break;
+                        }
+                    }
                     // Only string entries are kept, so images or other objects in the same
-                    // resource file never reach the client. ToDictionary cannot hit a duplicate
-                    // key because a resource set's keys are already unique.
-                    this.localizedResources = typeEnum.Where(r => r.Value is string).ToDictionary(r => (string)r.Key, r => (string)r.Value);
+                    // resource file never reach the client. A key present in several sets takes
+                    // the value from the most specific culture, which comes first.
+                    this.localizedResources = typeEnum.Where(r => r.Value is string).GroupBy(r => (string)r.Key).ToDictionary(g => g.Key, g => (string)g.First().Value);
                 }
                 return this.localizedResources;
             }
