@@ -254,9 +254,9 @@ namespace ClientDialogs
                 BtnChangeAll = new DialogItem()
             };
 
-            // In thesaurus mode the ignore button is relabelled as undo edit and follows the undo
-            // state instead.
-            if (stateManager.Mode != SpellChecker.SpellOperation.Thesaurus)
+            // While the word is being edited the ignore button is relabelled as undo edit and
+            // follows the undo state instead.
+            if (!stateManager.IsWordToCorrectEditing)
             {
                 buttons.BtnIgnore.Text = GetResourceText("ID_SPELL_BTN_IGNORE_ONCE");
                 buttons.BtnIgnore.Enabled = correctionHandler.IsIgnoreEnabled;
