@@ -167,10 +167,13 @@ namespace DialogViewers
                 int imagePacketUid;
                 // Returns 0 as the uid when nothing was pending, so a stopwatch can end up stored
                 // under key 0.
+                bool hadPendingUpdate = m_lazyViewChangedEvent != null;
                 FinalizeLazyViewChangedEvent(out imagePacketUid);
                 m_combinedViewChangedStopwatches[imagePacketUid] = packetUpdateWatch;
 
-                IsWaiting = false;
+                if (!hadPendingUpdate) {
+                    IsWaiting = false;
+                }
             }
             OnImageAckReceived();
         }
@@ -486,9 +489,9 @@ namespace DialogViewers
                 int imageUid, imagePacketUid;
 
                 imagePacketUid = commandSender.SendComponentImageCommand(ComponentType, data, docClipRect, out imageUid, NorvoZo.Web.Server.Process.KnownImageFormat.Png, false);
-                // The value stored is the return of SendComponentImageCommand, under the image
-                // uid, not a byte count like the other entries in m_imageSizes.
-                m_imageSizes[imageUid] = imagePacketUid;
+                // The value stored is the byte count of the image, under the image uid, like
+                // the other entries in m_imageSizes.
+                m_imageSizes[imageUid] = data.Length;
             }
         }
         #endregion Update Image (Bitmap)
@@ -501,7 +504,7 @@ namespace DialogViewers
             var data = Encoding.UTF8.GetBytes(svg);
             int imageUid, imagePacketUid;
             imagePacketUid = commandSender.SendComponentImageCommand(ComponentType, data, docClipRect, out imageUid, NorvoZo.Web.Server.Process.KnownImageFormat.Svg, true);
-            m_imageSizes[imageUid] = imagePacketUid;
+            m_imageSizes[imageUid] = data.Length;
         }
         #endregion Update Image (Vector)
 
@@ -513,10 +516,11 @@ namespace DialogViewers
             if (m_lazyViewChangedEvent == null) {
                 return;
             }
-            UpdateRectangle(m_lazyViewChangedEvent.ClipRectangle, m_lazyViewChangedEvent.ScrollDelta, out imagePacketUid);
-            // Cleared only after sending, so a change merged during the send is folded into the
+            var pendingUpdate = m_lazyViewChangedEvent;
+            // Cleared before sending, so a change merged during the send is folded into the
             // next update.
             m_lazyViewChangedEvent = null;
+            UpdateRectangle(pendingUpdate.ClipRectangle, pendingUpdate.ScrollDelta, out imagePacketUid);
         }
 
         #endregion Update Image (Vector, Scroll)
