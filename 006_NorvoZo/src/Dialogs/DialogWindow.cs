@@ -162,6 +162,8 @@ namespace Dialogs
 		}
 
 		private void DialogReleased(bool sendCloseMessage) {
+			// An open child dialog is released first, while this dialog's generator still exists.
+			m_childDialogState?.DialogReleased(sendCloseMessage);
 			m_userInputIntercepter?.DetachEventHandlers();
 
 			if (m_parentDialogState != null) {
