@@ -17,9 +17,9 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
         public HeaderFooterAdapter GetItem(int headerFooterType)
         {
-            // The result is always wrapped, even if the editor returns null for a missing type, so
-            // the client receives an adapter in either case.
-            return new HeaderFooterAdapter(m_wrapped.GetItem((HeaderFooterType)headerFooterType));
+            // The result is wrapped only when the editor returns an item; a missing type yields null.
+            HeaderFooter item = m_wrapped.GetItem((HeaderFooterType)headerFooterType);
+            return item == null ? null : new HeaderFooterAdapter(item);
         }
 
         public bool Remove(int headerFootertype)
