@@ -523,9 +523,9 @@ namespace NorvoZo.Web.Server.Process.Adapters
             }
             set
             {
-                // Unlike the frame colors, null is not mapped to a null Color here; the string
-                // goes straight to the translator.
-                m_wrapped.TextBackColor = HtmlColorTranslator.FromHtml(value);
+                // As with the frame colors, null is mapped to a null Color here.
+                m_wrapped.TextBackColor = value == null ? default(Color?) :
+                    HtmlColorTranslator.FromHtml(value);
             }
         }
 
@@ -538,7 +538,8 @@ namespace NorvoZo.Web.Server.Process.Adapters
             }
             set
             {
-                m_wrapped.TextColor = HtmlColorTranslator.FromHtml(value);
+                m_wrapped.TextColor = value == null ? default(Color?) :
+                    HtmlColorTranslator.FromHtml(value);
             }
         }
 
