@@ -89,11 +89,11 @@ namespace MemberInfoConverters
             Parameters = new List<ParameterValue>();
         }
         /// <summary>
-        /// Without "parameters", Parameters stays null, while the name-only constructor gives an
-        /// empty list.
+        /// Without "parameters", Parameters is an empty list, as with the name-only constructor.
         /// </summary>
         public MethodMemberInfo(IDictionary<String, Object> dictionary) : base(MemberType.Method, dictionary)
         {
+            Parameters = new List<ParameterValue>();
             if (dictionary.ContainsKey("parameters"))
             {
                 var serializer = new JavaScriptSerializer();
