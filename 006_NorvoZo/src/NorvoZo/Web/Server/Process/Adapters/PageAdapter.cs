@@ -94,6 +94,7 @@ namespace NorvoZo.Web.Server.Process.Adapters {
             byte[] nBinaryImage;
             // The image is encoded into memory so it can be returned as text to the browser
             // editor.
+            using(imgReturn)
             using(System.IO.MemoryStream ms = new System.IO.MemoryStream()) {
                 imgReturn.Save(ms, enuFormat.ToSystemDrawingImaging());
                 nBinaryImage = ms.ToArray();
