@@ -106,9 +106,8 @@ namespace NorvoZo.Web.Server.Process.Adapters
                     // Dates before 1601-01-01 are rejected. The message gives that limit as a Unix
                     // time number.
                     var unixnil = new DateTime(1601, 1, 1);
-                    // The value must be a boxed long. Any other boxed numeric type makes the cast
-                    // throw.
-                    var date = DateTimeExtensions.FromUnixDateTime(Convert.ToInt64((long)value));
+                    // The value may be any boxed numeric type and is converted to a long.
+                    var date = DateTimeExtensions.FromUnixDateTime(Convert.ToInt64(value));
 
                     if (unixnil <= date)
                         m_wrapped.Date = date;
