@@ -75,7 +75,7 @@ namespace NorvoZo.Web.Server.Process
             // Once CompleteAdding has run, any later Add on the collection throws
             // InvalidOperationException.
             m_commands.CompleteAdding();
-            m_sender.Abort();
+            m_sender.Join();
         }
 
         /// <summary>
@@ -84,6 +84,7 @@ namespace NorvoZo.Web.Server.Process
         /// </summary>
         private void SendCommands()
         {
+            bool streamFailed = false;
             foreach (DataContainer command in m_commands.GetConsumingEnumerable())
             {
                 // These handlers run on the sender thread, before the command's bytes are written,
@@ -100,7 +101,21 @@ namespace NorvoZo.Web.Server.Process
                         break;
                 }
 
-                command.WriteTo(m_stream);
+                if (streamFailed)
+                    continue;
+
+                try
+                {
+                    command.WriteTo(m_stream);
+                }
+                catch (IOException)
+                {
+                    streamFailed = true;
+                }
+                catch (ObjectDisposedException)
+                {
+                    streamFailed = true;
+                }
             }
         }
         #region Sender commands
