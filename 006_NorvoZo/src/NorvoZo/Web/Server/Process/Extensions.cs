@@ -1188,6 +1188,10 @@ namespace NorvoZo.Web.Server.Process
                 
                 dataSet.Relations.Add(dataRelation);
             }
+            catch (ArgumentNullException)
+            {
+                return false; // A column was not found.
+            }
             catch (ArgumentException)
             {
                 return true; // Apparently already exists.
@@ -1815,7 +1819,7 @@ namespace NorvoZo.Web.Server.Process
             int minStart = table.Start();
     
             TableCell lastCell = table.Cells.GetItem(table.Rows.Count, table.Columns.Count);            
-            int maxLenPlusStart = minStart + lastCell.Start + lastCell.Length;
+            int maxLenPlusStart = lastCell.Start + lastCell.Length - minStart;
             return maxLenPlusStart;
         }
 
