@@ -322,8 +322,8 @@ namespace NorvoZo.Web.Server.Process.Ribbon
                     BackgroundColor = barcodeControl.BackColor.WithFullOpacity(),
                     LeftIndent = barcodeControl.BackColor.GetTxTransparency(),
                     RightIndent = barcodeControl.Angle,
-                    KeepTogether = barcodeControl.ForeColor.ToArgb() == SystemColors.Window.ToArgb(),
-                    AutoHyphenate = barcodeControl.BackColor.ToArgb() == SystemColors.WindowText.ToArgb()
+                    KeepTogether = barcodeControl.ForeColor.ToArgb() == SystemColors.WindowText.ToArgb(),
+                    AutoHyphenate = barcodeControl.BackColor.ToArgb() == SystemColors.Window.ToArgb()
                 };
             }
             catch
