@@ -126,6 +126,8 @@ namespace TrackedChangeViews {
 		internal int ReplaceContent(byte[] data) {
 			if ((mControl != null) && (data != null)) {
 				mData = data;
+				if (!mActive)
+					return 0;
 				int iConnectionPos;
 				mControl.EditMode = EditMode.ReadAndSelect;
 
@@ -240,7 +242,7 @@ namespace TrackedChangeViews {
 			TrackedChangeEntry entry;
 			int index = FindByHash(hashCode, out entry);
 			if (index >= 0) {
-				int newLength = entry.RemoveHeader();
+				int newLength = entry.Active ? entry.RemoveHeader() : 0;
 				List.Remove(entry);
 				// The entry is already gone from the list, so index now points at its successor,
 				// which is the first one to shift.
