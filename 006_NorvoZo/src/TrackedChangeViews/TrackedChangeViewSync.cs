@@ -48,11 +48,11 @@ namespace TrackedChangeViews {
 				TextChar clickedChar = txControl.TextChars.GetItem(e.Location, true);
 				if (clickedChar != null) {
 					// Character numbers are 1-based, text positions 0-based. The end bound is
-					// inclusive, so a click on an entry's last position still counts.
+					// exclusive, so a click on the next entry's first position is not counted.
 					int charIndex = clickedChar.Number - 1;
 					for (int i = 0; i < items.Count; i++) {
 						TrackedChangeEntry entry = items[i];
-						if (entry.Position <= charIndex && charIndex <= entry.Position + entry.Length) {
+						if (entry.Position <= charIndex && charIndex < entry.Position + entry.Length) {
 							// Entry i maps to change i + 1 because the owner's change collection
 							// is 1-based. This relies on the list holding one entry per change, in
 							// owner order.
