@@ -535,6 +535,7 @@ namespace NorvoZo.Web
                 SaveTextFile(data, streamType, serverFile);
 
             m_serverFileName = serverFile;
+            m_serverFileFormat = streamType;
         }
 
         private static void SaveBinaryFile(byte[] data, string serverFile)
@@ -1130,7 +1131,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">StreamType.</param>
         public void SaveText(out byte[] data, BinaryStreamType streamType)
         {
-            data = GetDocumentData((StreamType)streamType);
+            data = GetDocumentData((StreamType)streamType) ?? new byte[0];
         }
 
         /// <summary>
@@ -1140,7 +1141,7 @@ namespace NorvoZo.Web
         /// <param name="streamType">StreamType.</param>
         public void SaveText(out string stringData, StringStreamType streamType)
         {
-            var data = GetDocumentData((StreamType)streamType);
+            var data = GetDocumentData((StreamType)streamType) ?? new byte[0];
             stringData = Encoding.UTF8.GetString(data);
         }
 
@@ -1160,7 +1161,8 @@ namespace NorvoZo.Web
         public static WebSocketHandler GetInstance(string connectionID)
         {
             WebSocketHandler view;
-            s_webSocketHandlers.TryGetValue(connectionID, out view);
+            lock (s_webSocketHandlers)
+                s_webSocketHandlers.TryGetValue(connectionID, out view);
 
             return view;
         }
@@ -1243,10 +1245,10 @@ namespace NorvoZo.Web
             catch { }
 
             // A null here means the wait was released by shutdown and no reply arrived. In that
-            // case the key stays in the dictionary and the caller gets an empty array instead of
+            // case the key stays in the dictionary and the caller gets null instead of
             // an exception.
             if (commandData == null)
-                return new byte[0];
+                return null;
 
             MyExtensions.Remove(m_documentDataWaitHandles, id);
 
@@ -2173,8 +2175,9 @@ namespace NorvoZo.Web
             // The handler leaves the static registry only after its threads have finished, so
             // GetInstance stops returning it once the connection is gone.
             if (!string.IsNullOrEmpty(m_connectionID))
-                if (s_webSocketHandlers.ContainsKey(m_connectionID))
-                    s_webSocketHandlers.Remove(m_connectionID);
+                lock (s_webSocketHandlers)
+                    if (s_webSocketHandlers.ContainsKey(m_connectionID) && s_webSocketHandlers[m_connectionID] == this)
+                        s_webSocketHandlers.Remove(m_connectionID);
         }
 
         #endregion
@@ -2565,7 +2568,8 @@ namespace NorvoZo.Web
         {
             var connectionID = Encoding.UTF8.GetString(browserCmd.CommandData);
             // A repeated connection ID replaces the earlier handler in the registry.
-            s_webSocketHandlers[connectionID] = this;
+            lock (s_webSocketHandlers)
+                s_webSocketHandlers[connectionID] = this;
             m_connectionID = connectionID;
         }
 
