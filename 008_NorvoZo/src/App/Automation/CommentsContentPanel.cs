@@ -1592,6 +1592,10 @@ namespace App.Automation
                 if (this.viewer != null && query_interactText != null)
                 {
                     this.commentText = query_interactText;
+                    if (!this.active)
+                    {
+                        return 0;
+                    }
 
                     this.viewer.Core.SetInternalUpdate(true);
                     this.viewer.EditMode = NorvoZo.EditMode.ReadAndSelect;
