@@ -173,7 +173,10 @@ namespace App.Automation
             object sender, KeyboardFocusChangedEventArgs e)
         {
             // Losing focus keeps the typed text, unlike Escape.
-            ItemText = _oTextBox.Text;
+            if (_bActive)
+            {
+                ItemText = _oTextBox.Text;
+            }
 
             Deactivate(NorvoZo.WPF.EditableListBox.EventTrigger.MouseClick);
         }
