@@ -609,7 +609,7 @@ namespace App.Automation
 					bool flag = true;
 					for (int j = 0; j < this.edListDropDownItems.SelectedItems.Count; j++)
 					{
-						if (this.edListDropDownItems.SelectedIndex == i)
+						if (this.edListDropDownItems.SelectedItems[j] == this.edListDropDownItems.Items[i])
 						{
 							flag = false;
 							break;
@@ -654,7 +654,7 @@ namespace App.Automation
 					double value;
 					if (!string.IsNullOrEmpty(this.nudEmptyWidth.Text) && decimal.TryParse(this.nudEmptyWidth.Text, NumberStyles.Any, CultureInfo.CurrentCulture, out num))
 					{
-						value = TwipsConverter.DotNet2Tw((int)num + offset, this.captMeasuringUnit) * this.multiplier;
+						value = TwipsConverter.DotNet2Tw((double)num + offset, this.captMeasuringUnit) * this.multiplier;
 					}
 					else
 					{
