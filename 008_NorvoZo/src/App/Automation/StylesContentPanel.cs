@@ -773,6 +773,7 @@ namespace App.Automation
                     // was not rendered, so the widest measured width is used.
                     if (m.Index > tc)
                     {
+                        cw = cw / 15;
                         return Math.Max(width, ccw + 1);
                     }
 
