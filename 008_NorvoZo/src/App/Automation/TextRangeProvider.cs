@@ -393,7 +393,7 @@ namespace App.Automation
                         {
                             wordInfo[0] = this.endOffset;
 
-                            obteZo.ajw.ᜀ((global::ᜀ.SelectionAction)1989, 3, wordInfo);
+                            obteZo.ajw.ᜀ(textPart, 1989, 3, wordInfo);
                             this.startOffset = wordInfo[1];
                             this.endOffset = wordInfo[2];
                             n--;
@@ -983,10 +983,10 @@ namespace App.Automation
                                                                                     // including none, come back as -1.
                                                                                     sValue = (selection.IsCommonValueSelected(NorvoZo.Selection.Attribute.Underline)) ?
                                                                                     (object)
-                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.Single) ? 0 :
-                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.Dashed) ? 1 :
-                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.Dotted) ? 2 :
-                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.DashDot) ? 3 : (-1))))) :
+                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.Single) ? (int)TextDecorationLineStyle.Single :
+                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.Dashed) ? (int)TextDecorationLineStyle.Dash :
+                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.Dotted) ? (int)TextDecorationLineStyle.Dot :
+                                                                                    ((fUnderlineStyle == NorvoZo.FontUnderlineStyle.DashDot) ? (int)TextDecorationLineStyle.DashDot : (-1))))) :
                                                                                      TextPatternIdentifiers.MixedAttributeValue;
                                                                                 }
                                                                                 else
