@@ -1063,7 +1063,7 @@ namespace App.Automation {
 
                 this.viewer.Selection.RemoveInlineStyles();
                 this.viewer.Selection.Text = "\r\n ";
-                header.FormattingStyle = "UserStyle";
+                this.viewer.Selection.FormattingStyle = "UserStyle";
                                 
                 this.InsertUserImage(this.viewer.Selection.Start);
                 this.viewer.Selection.Start = this.viewer.Selection.Start + 1;
@@ -1115,6 +1115,9 @@ namespace App.Automation {
             internal int ReloadContent(byte[] e) {
                 if (this.viewer != null && e != null) {
                     this.content = e;
+
+                    if (!this.isActive)
+                        return 0;
 
                     this.viewer.Core.SetInternalUpdate(true);
                     this.viewer.EditMode = EditMode.Edit;
