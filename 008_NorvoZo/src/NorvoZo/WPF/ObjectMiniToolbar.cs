@@ -1483,10 +1483,9 @@ namespace NorvoZo.WPF {
 
 							if(txDrawingControl != null && int.TryParse(itmClicked.Tag as string, out int value)) {
 								if(txDrawingControl.IsCanvasVisible) {
-									// Unlike the getters, the canvas width is written only when
-									// the control is hidden. A visible control with no selection
-									// changes no shapes.
-									if(!txDrawingControl.IsVisible) {
+									// As in the getters, the canvas width is written when nothing
+									// is selected or the control is hidden.
+									if(txDrawingControl.Selection.Shapes.Length == 0 || !txDrawingControl.IsVisible) {
 
 										txDrawingControl.BorderWidth = value;
 
