@@ -102,6 +102,7 @@ namespace NorvoZo.WPF
         }
         void _obteZo_HeaderFooterActivated(object sender, HeaderFooterEventArgs e)
         {
+            FetchChildPeers();
             SetActivePeerParent(e.HeaderFooter.Part());
         }
         void _obteZo_TextFrameActivated(object sender, TextFrameEventArgs e)
