@@ -156,6 +156,8 @@ namespace NorvoZo.WPF
 			switch (e)
 			{
 				case tools.EventCode.NOTIFYTEXTSCROLLED:
+				case tools.EventCode.NOTIFYTEXTSCROLLEDX:
+				case tools.EventCode.NOTIFYTEXTSCROLLEDY:
 					m_tbPresenter.RefreshBitmap(GetClipRectangle((tools.EventCode)(int)t.idFrom, (short)(int)t.item));
 					break;
 			}
@@ -237,7 +239,8 @@ namespace NorvoZo.WPF
 				tools.User32.NativeRect rc = new tools.User32.NativeRect();
 				tools.User32.GetWindowRect(m_ObteZo.Handle, ref rc);
 				
-				tools.User32.SetWindowPos(m_Handle, IntPtr.Zero, rc.Left + (int)v.X, rc.Top + (int)v.Y, 0, 0,
+				tools.User32.NativePoint pv = App.Automation.PointConversion.WpfToDevicePixels(this, new Point(v.X, v.Y));
+				tools.User32.SetWindowPos(m_Handle, IntPtr.Zero, rc.Left + pv.X, rc.Top + pv.Y, 0, 0,
 					tools.User32.SWP.NOSIZE | tools.User32.SWP.NOZORDER | tools.User32.SWP.NOREDRAW | tools.User32.SWP.NOACTIVATE);
 			}
 		}
