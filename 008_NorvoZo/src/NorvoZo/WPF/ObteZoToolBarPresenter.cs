@@ -299,6 +299,13 @@ namespace NorvoZo.WPF
             }
         }
 
+        protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+        {
+            base.OnRenderSizeChanged(sizeInfo);
+            // Re-run the flow direction coercion so the mirror follows the new width.
+            CoerceValue(FlowDirectionProperty);
+        }
+
         static object ForceLeftToRight(DependencyObject d, object baseValue)
         {
             ObteZoToolBarPresenter tbpresenter = d as ObteZoToolBarPresenter;
@@ -316,6 +323,8 @@ namespace NorvoZo.WPF
             }
             else
             {
+                if (tbpresenter != null && tbpresenter.TemplatedParent is RulerBar)
+                    tbpresenter.VisualTransform = null;
                 return baseValue;
             }
         }
