@@ -556,6 +556,8 @@ namespace NorvoZo.WPF
 			{
 				// The accept button is enabled only while the typed text differs from the current
 				// number format.
+				if (this.obteZo == null)
+					return;
 				this.acceptNumberFormatButton.IsEnabled = (sender as RibbonComboBox).Text != this.obteZo.InputFormat.NumberFormat;
 			} // numberFormatComboBox_TextChanged
 
