@@ -313,9 +313,9 @@ namespace NorvoZo.WPF
         {
             if (s.PropertyName == "EditMode")
             {
-                // Only a plain ReadAndSelect value counts as enforced; a mode combined with other
-                // flags, such as UsePassword, leaves the toggle unchecked.
-                enforceProtectionToggle.IsChecked = (_obteZo.EditMode == EditMode.ReadAndSelect);
+                // ReadAndSelect, with or without UsePassword, counts as enforced; any other mode
+                // leaves the toggle unchecked.
+                enforceProtectionToggle.IsChecked = ((_obteZo.EditMode & ~EditMode.UsePassword) == EditMode.ReadAndSelect);
                 SetProtectionState(enforceProtectionToggle.IsChecked.Value);
             }
         }
@@ -478,9 +478,9 @@ namespace NorvoZo.WPF
                 // Enforcing switches to read-and-select with password use; turning it off returns
                 // to full editing.
                 _obteZo.EditMode = enforceProtectionToggle.IsChecked.Value ? EditMode.ReadAndSelect | EditMode.UsePassword : EditMode.Edit;
-                // The toggle is re-read from the control, so if the mode differs from plain
-                // ReadAndSelect afterwards the toggle shows unchecked.
-                enforceProtectionToggle.IsChecked = (_obteZo.EditMode == EditMode.ReadAndSelect);
+                // The toggle is re-read from the control, so if the mode is not ReadAndSelect
+                // (with or without UsePassword) afterwards the toggle shows unchecked.
+                enforceProtectionToggle.IsChecked = ((_obteZo.EditMode & ~EditMode.UsePassword) == EditMode.ReadAndSelect);
                 // Exceptions can only be edited while the document is read-only and protection is
                 // not enforced.
                 readOnlyExceptionsGroup.Visibility = (enforceProtectionToggle.IsChecked.Value || !readOnlyToggle.IsChecked.Value) ? Visibility.Collapsed : Visibility.Visible;
@@ -693,7 +693,7 @@ namespace NorvoZo.WPF
                 {
                     foreach (EditableRegion _editableRegion in _part.EditableRegions)
                     {
-                        string _userName = _editableRegion.UserName;
+                        string _userName = _editableRegion.UserName ?? "";
                         CheckBox _userItem;
                         if (!_usersDict.TryGetValue(_userName, out _userItem))
                         {
@@ -702,6 +702,12 @@ namespace NorvoZo.WPF
                         }
                     }
                 }
+
+                CheckBox[] _items = new CheckBox[_usersDict.Values.Count];
+                _usersDict.Values.CopyTo(_items, 0);
+                // Dictionary order puts the all-users item first, followed by the users in the
+                // order found.
+                usersListBox.ItemsSource = _items;
 
                 // Every existing region checks its user's item, so a user is checked exactly when
                 // at least one region names them.
@@ -716,12 +722,6 @@ namespace NorvoZo.WPF
                         }
                     }
                 }
-
-                CheckBox[] _items = new CheckBox[_usersDict.Values.Count];
-                _usersDict.Values.CopyTo(_items, 0);
-                // Dictionary order puts the all-users item first, followed by the users in the
-                // order found.
-                usersListBox.ItemsSource = _items;
             }
             else
             {
