@@ -2274,6 +2274,7 @@ namespace NorvoZo.WPF {
                // handler resolves the name.
                if ((d as RibbonProofingTab).IsActive) {
                     string value = e.NewValue as string;
+                    Sidebar oldSidebar = (d as RibbonProofingTab).m_commentsHorizontalTXSidebar;
                     // The previous sidebar is cut from the ObteZo before the field points to
                     // the new one.
                     if ((d as RibbonProofingTab).m_commentsHorizontalTXSidebar != null) {
@@ -2287,7 +2288,7 @@ namespace NorvoZo.WPF {
                             (d as RibbonProofingTab).m_commentsHorizontalTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
-                    (d as RibbonProofingTab).UpdateCommentsSidebars(e.OldValue as Sidebar);}})));
+                    (d as RibbonProofingTab).UpdateCommentsSidebars(oldSidebar);}})));
         /// <summary>Identifies the <see cref="NorvoZo.WPF.RibbonProofingTab.CommentsSidebarProperty" /> dependency property.</summary>
         public static readonly DependencyProperty CommentsSidebarProperty = 
             DependencyProperty.Register("CommentsSidebar", typeof(string),
