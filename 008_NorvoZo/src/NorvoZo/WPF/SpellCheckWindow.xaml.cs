@@ -786,10 +786,16 @@ namespace NorvoZo.WPF
             else
             {
                 this.Close();
+                return;
             }
 
             this.txParentControl.Selection.Start = 0;
             this.fillDataControls();
+
+            if (this.mwcMisspelledWords == null)
+            {
+                return;
+            }
 
             if (this.mwcMisspelledWords.GetCount(MisspelledWordKind.Misspelled | 
                 MisspelledWordKind.NegativeWord) > 0)
