@@ -183,6 +183,8 @@ namespace NorvoZo.WPF
 
 			if (mi == null) return;
 
+			e.Handled = true;
+
 			// Items without an int tag, or with a tag of zero, send no command.
 			int iTag = (mi.Tag != null && mi.Tag.GetType() == typeof(int)) ? (int)mi.Tag : 0;
 
@@ -592,10 +594,11 @@ namespace NorvoZo.WPF
 			// keeps the alpha channel that BMP would drop.
 			img.MakeTransparent(System.Drawing.Color.White);
 			img.Save(memStrTemp, System.Drawing.Imaging.ImageFormat.Png);
+			memStrTemp.Position = 0;
 
 			BitmapImage imgTemp = new BitmapImage();
 			imgTemp.BeginInit();
-			// The stream is neither rewound nor disposed before decoding.
+			// The stream is rewound but not disposed before decoding.
 			imgTemp.StreamSource = memStrTemp;
 			imgTemp.EndInit();
 
