@@ -36,7 +36,10 @@ namespace NorvoZo.WPF
                 else
                 {
                     this.ValueInput.Visibility = System.Windows.Visibility.Visible;
-                    this.ValueInput.Text = this.PasswordInput.Password;
+                    if (this.IsPassword)
+                    {
+                        this.ValueInput.Text = this.PasswordInput.Password;
+                    }
                     this.PasswordInput.Visibility = System.Windows.Visibility.Collapsed;
                 }
             }
