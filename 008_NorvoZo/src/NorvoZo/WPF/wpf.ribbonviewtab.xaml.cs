@@ -456,6 +456,7 @@ namespace NorvoZo.WPF
 			if (this.obteZo != null && !string.IsNullOrEmpty(this.obteZo.RulerBar))
 			{
 				this._horizontalRuler = this.obteZo.FindName(this.obteZo.RulerBar) as FrameworkElement;
+				this.TXITEM_HorizontalRuler.IsEnabled = this._horizontalRuler != null;
 				areElementsVisible = true;
 			}
 			else
@@ -469,6 +470,7 @@ namespace NorvoZo.WPF
 			if (this.obteZo != null && !string.IsNullOrEmpty(this.obteZo.VerticalRulerBar))
 			{
 				this._verticalRuler = this.obteZo.FindName(this.obteZo.VerticalRulerBar) as FrameworkElement;
+				this.TXITEM_VerticalRuler.IsEnabled = this._verticalRuler != null;
 				areElementsVisible = true;
 			}
 			else
@@ -482,6 +484,7 @@ namespace NorvoZo.WPF
 			if (this.obteZo != null && !string.IsNullOrEmpty(this.obteZo.StatusBar))
 			{
 				this._statusBar = this.obteZo.FindName(this.obteZo.StatusBar) as FrameworkElement;
+				this.TXITEM_StatusBar.IsEnabled = this._statusBar != null;
 				areElementsVisible = true;
 			}
 			else
@@ -489,11 +492,15 @@ namespace NorvoZo.WPF
 				this.TXITEM_StatusBar.IsEnabled = this.obteZo == null;
 			}
 
-			// The group is collapsed only if none of the three names is set. Nothing here makes it
-			// visible again once collapsed.
+			// The group is collapsed only if none of the three names is set, and shown again
+			// otherwise.
 			if (!areElementsVisible)
 			{
 				this.TXITEM_ToolbarsGroup.Visibility = System.Windows.Visibility.Collapsed;
+			}
+			else
+			{
+				this.TXITEM_ToolbarsGroup.Visibility = System.Windows.Visibility.Visible;
 			}
 		}
 
