@@ -400,7 +400,7 @@ namespace ObteZoAutomation
                         while (this.endPosition < iPos && operations > 0)
                         {
                             word[0] = this.endPosition;
-                            this.obteZo.Core.SendMessage(NativeMessage.GetWordBounds, 3, word);
+                            this.obteZo.Core.SendMessage(this.textPart, GetWordBoundsMessage, 3, word);
 
                             this.startPosition = word[1];
                             this.endPosition = word[2];
