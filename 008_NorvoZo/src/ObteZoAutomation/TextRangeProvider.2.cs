@@ -587,12 +587,13 @@ namespace ObteZoAutomation
                             int i = count;
 
                             // Each step uses the word bounds around the character before the
-                            // endpoint. The loop condition tests the start position whichever
-                            // endpoint moves.
-                            for (; _startPosition > 0 && i < 0; ++i)
+                            // endpoint. The loop condition tests the position of the endpoint
+                            // that moves.
+                            for (; currentCursor > 0 && i < 0; ++i)
                             {
                                 words[0] = currentCursor - 1;
                                 _obteZo.InnerControl.PerformAction(_textPart, (int)ViewMessage.GetWordBoundsFromPosition, 3, words);
+                                currentCursor = words[1];
 
                                 if (endpoint == TextPatternRangeEndpoint.Start)
                                     _startPosition = words[1];
@@ -614,12 +615,13 @@ namespace ObteZoAutomation
                             int[] words2 = new int[3];
                             int j = count;
 
-                            for (; _endPosition < _document && j > 0; j--)
+                            for (; currentCursor < _document && j > 0; j--)
                             {
                                 // The word that contains the endpoint gives the word's end as the
                                 // new position.
                                 words2[0] = currentCursor;
                                 _obteZo.InnerControl.PerformAction(_textPart, (int)ViewMessage.GetWordBoundsFromPosition, 3, words2);
+                                currentCursor = words2[2];
 
                                 if (endpoint == TextPatternRangeEndpoint.Start)
                                     _startPosition = words2[2];
