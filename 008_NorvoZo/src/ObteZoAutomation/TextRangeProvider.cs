@@ -298,7 +298,7 @@ namespace ObteZoAutomation
 							while (rangeEnd < iTextLength && iCounter  > 0)
 							{
 								arrPosition[0] = rangeEnd;
-								obteZo.NorvoZo.Execute(ObteZoCommand.TX_ID_FIND_WORD_FROM_POS, 3, arrPosition);
+								obteZo.NorvoZo.Execute(textPart, (Int32)ObteZoCommand.TX_ID_FIND_WORD_FROM_POS, 3, arrPosition);
 
 								rangeStart = arrPosition[1];
 								rangeEnd = arrPosition[2];
