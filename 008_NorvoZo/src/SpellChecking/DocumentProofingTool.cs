@@ -111,7 +111,7 @@ namespace SpellChecking
 				_ignoredObteZo.CaretPosition;
 
 			TextPointer startMarker =
-				fullRange.Start.GetPositionAtOffset(_start);
+				GetTextStart().GetPositionAtOffset(_start);
 
 			// The end marker is counted back from the document end, so the text after the word
 			// keeps its length; with 20 characters, _start 4 and _length 5, the offset is -11.
@@ -143,7 +143,7 @@ namespace SpellChecking
 				_ignoredObteZo.CaretPosition;
 
 			TextPointer startMarker =
-				fullRange.Start.GetPositionAtOffset(_start);
+				GetTextStart().GetPositionAtOffset(_start);
 
 			TextPointer endMarker =
 				fullRange.End.GetPositionAtOffset(
@@ -251,7 +251,7 @@ namespace SpellChecking
 					_ignoredObteZo.CaretPosition;
 
 				TextPointer startMarker =
-					fullRange.Start.GetPositionAtOffset(_start);
+					GetTextStart().GetPositionAtOffset(_start);
 
 				TextPointer endMarker =
 					fullRange.End.GetPositionAtOffset(
@@ -267,6 +267,18 @@ namespace SpellChecking
 					_ignoredObteZo.CaretPosition = endMarker;
 				}
 			}
+		}
+
+		private TextPointer GetTextStart()
+		{
+			TextPointer startPos = _ignoredObteZo.Document.ContentStart;
+
+			for (; startPos.GetPointerContext(LogicalDirection.Forward) != TextPointerContext.Text;
+				startPos = startPos.GetNextContextPosition(LogicalDirection.Forward))
+			{
+			}
+
+			return startPos;
 		}
 
 		void _ignoredObteZo_LostFocus(object sender, RoutedEventArgs e)
