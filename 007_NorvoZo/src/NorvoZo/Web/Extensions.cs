@@ -15,8 +15,8 @@ namespace NorvoZo.Web
     internal static class Extensions
     {
         /// <summary>
-        /// Gathers frames into one UTF-8 string. It returns null on a close frame and an empty
-        /// string on any exception, so callers must handle both.
+        /// Gathers frames into one UTF-8 string. It returns null on a close frame and passes any
+        /// exception on to the caller.
         /// </summary>
         public static async Task<string> ReceiveStringAsync(this WebSocket socket)
         {
@@ -41,7 +41,8 @@ namespace NorvoZo.Web
                 }                 
             }
             catch
-            {                
+            {
+                throw;
             }
             return strResult;
         }
