@@ -2354,7 +2354,10 @@ namespace NorvoZo.Web
         private void CollectServerCommands(AutoResetEvent waitHandle)
         {
             if (m_socketStream == null)
+            {
+                waitHandle.Set();
                 return;
+            }
 
             try
             {
@@ -2399,9 +2402,8 @@ namespace NorvoZo.Web
                 {
                     foreach (var serverCmd in m_serverCommands.GetConsumingEnumerable())
                     {
-                        // Once the queue is completed, any commands still buffered after the
-                        // current one are dropped rather than forwarded.
-                        if (!ProcessServerCommand(serverCmd) || m_serverCommands.IsAddingCompleted)
+                        // Stops once the queue is completed and no commands are left buffered.
+                        if (!ProcessServerCommand(serverCmd) || m_serverCommands.IsCompleted)
                             break;
                     }
                 }
