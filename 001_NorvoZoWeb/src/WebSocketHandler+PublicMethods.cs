@@ -299,7 +299,9 @@ namespace NorvoZo.Web
         public static WebSocketHandler GetInstance(string connectionID)
         {
             // Throws ArgumentNullException for a null ID; an unknown ID gives null.
-            s_instances.TryGetValue(connectionID, out WebSocketHandler wsHandler);
+            WebSocketHandler wsHandler;
+            lock (s_instances)
+                s_instances.TryGetValue(connectionID, out wsHandler);
             return wsHandler;
         }
 

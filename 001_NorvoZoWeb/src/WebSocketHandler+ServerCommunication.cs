@@ -300,7 +300,8 @@ namespace NorvoZo.Web
         {
             string connId = Encoding.UTF8.GetString(command.Data);
             // A later connection with the same ID replaces the entry.
-            s_instances[connId] = this;
+            lock (s_instances)
+                s_instances[connId] = this;
             m_connectionID = connId;
         }
 

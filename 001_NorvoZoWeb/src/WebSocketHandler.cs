@@ -325,8 +325,9 @@ namespace NorvoZo.Web
             {
                 // Removes the entry only if this handler is still registered; a reconnect may
                 // already have mapped the ID to another instance.
-                if (s_instances.ContainsKey(m_connectionID) && s_instances.ContainsValue(instance))
-                    s_instances.Remove(m_connectionID);
+                lock (s_instances)
+                    if (s_instances.ContainsKey(m_connectionID) && s_instances.ContainsValue(instance))
+                        s_instances.Remove(m_connectionID);
             }
             #endregion
         }
