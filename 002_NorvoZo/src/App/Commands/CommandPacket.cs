@@ -368,7 +368,7 @@ namespace App.Commands
             byte[] bytes = new byte[size];
 
             IntPtr pointer = Marshal.AllocHGlobal(size);
-            Marshal.StructureToPtr(structure, pointer, true);
+            Marshal.StructureToPtr(structure, pointer, false);
             Marshal.Copy(pointer, bytes, 0, size);
             Marshal.FreeHGlobal(pointer);
 
