@@ -93,6 +93,20 @@ namespace NorvoZo.Tests.Web
         }
 
         [Fact]
+        public async Task ASaveToAPathCutShortByTheServiceClosingLeavesTheFileAsItWas()
+        {
+            await using var session = await WebSession.StartAsync();
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(path, "Kept");
+            var save = Task.Run(() => session.Handler.SaveText(path, StreamType.PlainText));
+            session.ReadFrame(SaveDocumentFile);
+            session.ServiceConnection.Close();
+            await save.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal("Kept", File.ReadAllText(path));
+            File.Delete(path);
+        }
+
+        [Fact]
         public async Task SettingsGoToTheServiceAndTheServiceStateIsApplied()
         {
             await using var session = await WebSession.StartAsync();
