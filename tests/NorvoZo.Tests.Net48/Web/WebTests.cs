@@ -133,6 +133,23 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void Api_SaveToAFileCutShortByTheServiceClosing_LeavesTheFileAsItWas()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "Kept");
+            using (var service = new FakeService())
+            using (var link = new WebLink(service))
+            {
+                var save = Task.Run(() => link.Handler.SaveText(path, StreamType.PlainText));
+                service.Expect(ServerCommand.SaveDocumentFile);
+                service.Dispose();
+                Assert.True(save.Wait(10000));
+            }
+            Assert.Equal("Kept", File.ReadAllText(path));
+            File.Delete(path);
+        }
+
+        [Fact]
         public void Api_SendsSettingsSelectionAndTextPartCommands_AndReturnsTheAnswers()
         {
             using (var service = new FakeService())
