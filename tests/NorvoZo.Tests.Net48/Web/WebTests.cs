@@ -150,6 +150,25 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void Handler_ReconnectingWithTheSameID_StaysFoundAfterTheOldConnectionEnds()
+        {
+            using (var oldService = new FakeService())
+            using (var newService = new FakeService())
+            using (var oldLink = new WebLink(oldService))
+            using (var newLink = new WebLink(newService))
+            {
+                oldLink.BrowserSends(new { CommandID = ServerCommand.SetConnectionID, Data = "same-id" });
+                oldService.Expect(ServerCommand.SetConnectionID);
+                newLink.BrowserSends(new { CommandID = ServerCommand.SetConnectionID, Data = "same-id" });
+                newService.Expect(ServerCommand.SetConnectionID);
+
+                oldService.Dispose();
+                Assert.True(oldLink.Connection.Wait(10000));
+                Assert.Same(newLink.Handler, WebSocketHandler.GetInstance("same-id"));
+            }
+        }
+
+        [Fact]
         public void Api_SendsSettingsSelectionAndTextPartCommands_AndReturnsTheAnswers()
         {
             using (var service = new FakeService())
