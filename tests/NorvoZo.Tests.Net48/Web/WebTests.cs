@@ -169,6 +169,31 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void Handler_SaveAfterSaveAsInAnotherFormat_AsksForTheNewFormat()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            using (var service = new FakeService())
+            using (var link = new WebLink(service))
+            {
+                link.Handler.SetFileDirectory(root, FileType.Document);
+                service.Send(ServerCommand.SaveDocumentAs, 0, 0, 0, new
+                {
+                    msgBoxCaption = "Save As",
+                    msgSuccess = "Saved",
+                    documentData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<p>Hi</p>")),
+                    streamType = (int)StreamType.HTMLFormat,
+                    filename = "a.htm"
+                });
+                service.Expect(ServerCommand.Save);
+
+                link.BrowserSends(new { CommandID = ServerCommand.Save });
+                Assert.Equal((int)StreamType.HTMLFormat, service.Expect(ServerCommand.SaveDocumentFile).P1);
+            }
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void Api_SendsSettingsSelectionAndTextPartCommands_AndReturnsTheAnswers()
         {
             using (var service = new FakeService())
