@@ -124,6 +124,23 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void Click_FractionalCoordinates_PlaceTheCaretThere()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                session.Send(ServerCommand.LoadText, PlainText, 0, 0, "First line.\nSecond line.");
+                session.ReceiveUntil(p => p.Command == ServerCommand.LoadText);
+
+                // a click at the second line's start, as a scaled page reports it
+                foreach (int kind in new[] { 4, 5 })
+                    session.Send(ServerCommand.ComponentEvent, kind, 0, 0, "{\"mousePos\":{\"X\":97.5,\"Y\":120.25},\"buttons\":1,\"modifierKeys\":0}");
+                session.Type("Z");
+                Assert.Equal("First line.\r\nZSecond line.", session.SavePlainText());
+            }
+        }
+
+        [Fact]
         public void Save_AnswersWithTheDocumentInTheFormatAsked()
         {
             using (var session = new WorkerSession())
