@@ -141,6 +141,18 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void TrackedChangesViewerRefresh_BeforeTheViewerIsOpened_SessionGoesOn()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                session.Send(ServerCommand.TrackedChangesViewerRefresh);
+                session.Type("A");
+                Assert.Equal("A", session.SavePlainText());
+            }
+        }
+
+        [Fact]
         public void Save_AnswersWithTheDocumentInTheFormatAsked()
         {
             using (var session = new WorkerSession())
