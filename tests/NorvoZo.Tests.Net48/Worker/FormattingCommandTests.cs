@@ -148,5 +148,22 @@ namespace NorvoZo.Tests.Worker
                 Assert.Contains("Site", session.SavePlainText());
             }
         }
+
+        [Fact]
+        public void SubTextPart_RemoveByANameNoPartHas_RemovesNothing()
+        {
+            const int AddItem = 4, RemoveItem = 5;
+            using (var session = Open("Hello world."))
+            {
+                Run(session, ServerCommand.ClientSubTextPart, AddItem, 0, 0,
+                    new { TextPartType = 1, TextPartIndex = -1, SubTextPart = new { Name = "greeting", ID = 1, Start = 1, Length = 5 } });
+                // the input position stands in the part; the request names a part that is gone
+                var answer = Run(session, ServerCommand.ClientSubTextPart, RemoveItem, 0, 0,
+                    new { TextPartType = 1, TextPartIndex = -1, SubTextPart = new { Name = "farewell", ID = 2 }, KeepText = false, KeepNested = false })
+                    .Last(p => p.Command == ServerCommand.ClientSubTextPart);
+                Assert.DoesNotContain("true", answer.Text);
+                Assert.Equal("Hello world.", session.SavePlainText());
+            }
+        }
     }
 }
