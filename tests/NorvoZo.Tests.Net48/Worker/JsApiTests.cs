@@ -128,6 +128,18 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void AccessObteZoMember_MethodWithoutParametersEntry_IsCalled()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                Value(session, Set, Prop("Text", "Hello world."));
+                Value(session, Get, JObject.FromObject(new { type = 2, name = "SelectAll" }));
+                Assert.Equal("Hello world.", (string)Value(session, Get, Prop("Selection"), Prop("Text")));
+            }
+        }
+
+        [Fact]
         public void ObteZoEvent_SubscribedEventsReachTheClient()
         {
             using (var session = new WorkerSession())
