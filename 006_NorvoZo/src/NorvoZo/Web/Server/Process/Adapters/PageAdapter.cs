@@ -18,14 +18,14 @@ namespace NorvoZo.Web.Server.Process.Adapters {
         /// Footer of the Page.
         /// </summary>
         public HeaderFooterAdapter Footer {
-            get { return new HeaderFooterAdapter(m_wrapped.Footer); }
+            get { return m_wrapped.Footer == null ? null : new HeaderFooterAdapter(m_wrapped.Footer); }
         }
 
         /// <summary>
         /// Header of the Page.
         /// </summary>
         public HeaderFooterAdapter Header {
-            get { return new HeaderFooterAdapter(m_wrapped.Header); }
+            get { return m_wrapped.Header == null ? null : new HeaderFooterAdapter(m_wrapped.Header); }
         }
 
         /// <summary>
