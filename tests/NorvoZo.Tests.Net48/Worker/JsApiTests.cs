@@ -140,6 +140,18 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void AccessObteZoMember_AMissingHeaderOrFooterIsNull()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                Value(session, Set, Prop("Text", "Hello world."));
+                Assert.Equal(JTokenType.Null, Value(session, Get, Prop("Sections"), Call("GetItem", 1), Prop("HeadersAndFooters"), Call("GetItem", 1)).Type);
+                Assert.Equal(JTokenType.Null, Value(session, Get, Prop("GetPages"), Call("GetItem"), Prop("Header")).Type);
+            }
+        }
+
+        [Fact]
         public void ObteZoEvent_SubscribedEventsReachTheClient()
         {
             using (var session = new WorkerSession())
