@@ -152,6 +152,22 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void AccessObteZoMember_TheInputFormatTakesBackTheNullColoursItGave()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                foreach (string color in new[] { "TextColor", "TextBackColor" })
+                {
+                    JToken given = Value(session, Get, Prop("InputFormat"), Prop(color));
+                    Assert.Equal(JTokenType.Null, given.Type);
+                    Value(session, Set, Prop("InputFormat"), Prop(color, given));
+                    Assert.Equal(JTokenType.Null, Value(session, Get, Prop("InputFormat"), Prop(color)).Type);
+                }
+            }
+        }
+
+        [Fact]
         public void ObteZoEvent_SubscribedEventsReachTheClient()
         {
             using (var session = new WorkerSession())
