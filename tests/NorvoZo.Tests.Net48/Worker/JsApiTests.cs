@@ -168,6 +168,25 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void AccessObteZoMember_ATableHasTheSameLengthWhereverItStands()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                Value(session, Set, Prop("Text", "Hello world."));
+                foreach (int id in new[] { 10, 11 })
+                {
+                    Value(session, Set, Prop("Selection"), Prop("Bounds", new { start = id == 10 ? 0 : 12, length = 0 }));
+                    Assert.True((bool)Value(session, Get, Prop("Tables"), Call("Add", 1, 2, id)));
+                }
+                JToken atStart = Value(session, Get, Prop("Tables"), Call("GetItem", 10));
+                JToken afterText = Value(session, Get, Prop("Tables"), Call("GetItem", 11));
+                Assert.True((int)afterText["start"] > (int)atStart["start"]);
+                Assert.Equal((int)atStart["length"], (int)afterText["length"]);
+            }
+        }
+
+        [Fact]
         public void ObteZoEvent_SubscribedEventsReachTheClient()
         {
             using (var session = new WorkerSession())
