@@ -26,23 +26,29 @@ namespace NorvoZo.Web.Server.Process
 			m_culture = culture ?? CultureInfo.CurrentUICulture;
 		}
 
-		/// <summary>The names and values of the strings.</summary>
+		/// <summary>The names and values of the strings; a key missing in the culture comes from its parent cultures.</summary>
 		public IEnumerable<KeyValuePair<string, string>> ToEnumerable()
 		{
 			if (m_assembly != Assembly.Process)
 				yield break;
-			ResourceSet set;
-			try
+			var keys = new HashSet<string>();
+			for (CultureInfo culture = m_culture; ; culture = culture.Parent)
 			{
-				set = Properties.Resources.ResourceManager.GetResourceSet(m_culture, true, true);
+				ResourceSet set;
+				try
+				{
+					set = Properties.Resources.ResourceManager.GetResourceSet(culture, true, true);
+				}
+				catch (MissingManifestResourceException)
+				{
+					yield break;
+				}
+				foreach (DictionaryEntry entry in set)
+					if (entry.Value is string && keys.Add((string)entry.Key))
+						yield return new KeyValuePair<string, string>((string)entry.Key, (string)entry.Value);
+				if (string.IsNullOrEmpty(culture.Name))
+					break;
 			}
-			catch (MissingManifestResourceException)
-			{
-				yield break;
-			}
-			foreach (DictionaryEntry entry in set)
-				if (entry.Value is string)
-					yield return new KeyValuePair<string, string>((string)entry.Key, (string)entry.Value);
 		}
 	}
 }
