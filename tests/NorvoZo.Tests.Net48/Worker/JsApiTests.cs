@@ -187,6 +187,17 @@ namespace NorvoZo.Tests.Worker
         }
 
         [Fact]
+        public void AccessObteZoMember_ADateFormFieldTakesADateThatFitsAnInt()
+        {
+            using (var session = new WorkerSession())
+            {
+                session.Start();
+                Value(session, Set, Prop("FormFields"), Call("AddDateFormField", 100), Prop("Date", 86400000));
+                Assert.Equal(86400000, (long)Value(session, Get, Prop("FormFields"), Call("GetItem"), Prop("Date")));
+            }
+        }
+
+        [Fact]
         public void ObteZoEvent_SubscribedEventsReachTheClient()
         {
             using (var session = new WorkerSession())
