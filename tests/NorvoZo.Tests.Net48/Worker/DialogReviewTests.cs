@@ -22,7 +22,7 @@ namespace NorvoZo.Tests.Worker
     {
         private const int PlainText = 16, KeyDown = 0, Delete = 46, Home = 36, End = 35, Down = 40, Enter = 13, ShiftRight = 39;
         private const int TXDialog = 0, HTMLDialog = 1, FontDialog = 1, ParagraphFormatDialog = 2;
-        private const int OptionsDialog = 15, SaveDocumentAsDialog = 18, CannotTrackChangeDialog = 29;
+        private const int OptionsDialog = 15, SaveDocumentAsDialog = 18, CannotTrackChangeDialog = 29, InsertBookmarkDialog = 38;
         private const int TrackChanges = 1, Comments = 4, TrackChangesView = 5;
         private const int ReplySent = 1, CommentDeleted = 2;
         private const string Text = "Hello world.\nSecond.";
@@ -83,6 +83,18 @@ namespace NorvoZo.Tests.Worker
                 Answer(session, OptionsDialog, "not json");
                 Answer(session, OptionsDialog, "{\"dialogResult\":false," + options.Replace("true", "false"));
                 Assert.True((bool)Dialog(session, HTMLDialog, OptionsDialog).Json["txsettings"]["hyphEnabled"]);
+            }
+        }
+
+        [Fact]
+        public void InsertBookmarkDialog_AUserBookmarkIsNotReadOnly()
+        {
+            using (var session = Start())
+            {
+                JsApiTests.Value(session, 1, JsApiTests.Prop("DocumentTargets"), JsApiTests.Call("Add", "mark"));
+                JToken bookmark = Dialog(session, HTMLDialog, InsertBookmarkDialog).Json["bookmarks"].Single();
+                Assert.Equal("mark", (string)bookmark["name"]);
+                Assert.False((bool)bookmark["isReadOnly"]);
             }
         }
 
