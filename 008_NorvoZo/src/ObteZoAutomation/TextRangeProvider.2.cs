@@ -417,7 +417,7 @@ namespace ObteZoAutomation
                             for (; _endPosition < count_to_move && loc_count > 0; loc_count--)
                             {
                                 loc_words[0] = _endPosition;
-                                _obteZo.InnerControl.PerformAction(ViewMessage.GetWordBoundsFromPosition, 3, loc_words);
+                                _obteZo.InnerControl.PerformAction(_textPart, (int)ViewMessage.GetWordBoundsFromPosition, 3, loc_words);
 
                                 _startPosition = loc_words[1];
                                 _endPosition = loc_words[2];
