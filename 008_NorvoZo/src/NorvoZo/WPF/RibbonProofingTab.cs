@@ -2297,6 +2297,7 @@ namespace NorvoZo.WPF {
                 // Same steps as for CommentsHorizontalSidebar, for the vertical comments sidebar.
                 if ((d as RibbonProofingTab).IsActive) {
                     string value = e.NewValue as string;
+                    Sidebar oldSidebar = (d as RibbonProofingTab).m_commentsTXSidebar;
                     if ((d as RibbonProofingTab).m_commentsTXSidebar != null) {
                         (d as RibbonProofingTab).m_commentsTXSidebar.ObteZo = null;
                         (d as RibbonProofingTab).m_commentsTXSidebar = null;
@@ -2307,7 +2308,7 @@ namespace NorvoZo.WPF {
                             (d as RibbonProofingTab).m_commentsTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
-                    (d as RibbonProofingTab).UpdateCommentsSidebars(e.OldValue as Sidebar); }})));
+                    (d as RibbonProofingTab).UpdateCommentsSidebars(oldSidebar); }})));
         /// <summary>Identifies the <see cref="NorvoZo.WPF.RibbonProofingTab.TrackedChangesHorizontalSidebarProperty" /> dependency property.</summary>
         public static readonly DependencyProperty TrackedChangesHorizontalSidebarProperty = DependencyProperty.Register("TrackedChangesHorizontalSidebar", typeof(string),
             typeof(RibbonProofingTab), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.AffectsRender,
@@ -2315,6 +2316,7 @@ namespace NorvoZo.WPF {
                 // Same steps, for the horizontal tracked changes sidebar.
                 if ((d as RibbonProofingTab).IsActive) {
                     string value = e.NewValue as string;
+                    Sidebar oldSidebar = (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar;
                     if ((d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar != null) {
                         (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar.ObteZo = null;
                         (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar = null;
@@ -2325,7 +2327,7 @@ namespace NorvoZo.WPF {
                             (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
-                    (d as RibbonProofingTab).UpdateTrackedChangesSidebars(e.OldValue as Sidebar); } })));
+                    (d as RibbonProofingTab).UpdateTrackedChangesSidebars(oldSidebar); } })));
         /// <summary>Identifies the <see cref="NorvoZo.WPF.RibbonProofingTab.TrackedChangesSidebarProperty" /> dependency property.</summary>
         public static readonly DependencyProperty TrackedChangesSidebarProperty = DependencyProperty.Register("TrackedChangesSidebar", typeof(string),
             typeof(RibbonProofingTab), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.AffectsRender,
@@ -2333,6 +2335,7 @@ namespace NorvoZo.WPF {
                 // Same steps, for the vertical tracked changes sidebar.
                 if ((d as RibbonProofingTab).IsActive) {
                     string value = e.NewValue as string;
+                    Sidebar oldSidebar = (d as RibbonProofingTab).m_trackedChangesTXSidebar;
                     if ((d as RibbonProofingTab).m_trackedChangesTXSidebar != null) {
                         (d as RibbonProofingTab).m_trackedChangesTXSidebar.ObteZo = null;
                         (d as RibbonProofingTab).m_trackedChangesTXSidebar = null;
@@ -2343,7 +2346,7 @@ namespace NorvoZo.WPF {
                             (d as RibbonProofingTab).m_trackedChangesTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
-                    (d as RibbonProofingTab).UpdateTrackedChangesSidebars(e.OldValue as Sidebar); } })));
+                    (d as RibbonProofingTab).UpdateTrackedChangesSidebars(oldSidebar); } })));
 
         /// <summary>Gets whether the tab has been loaded and is not shown in a designer.</summary>
         internal bool IsActive { get { return m_IsLoaded && !DesignerProperties.GetIsInDesignMode(this); } }
