@@ -292,6 +292,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_findHorizontalSidebar_sidebar;
 
 				if (sender.m_findHorizontalSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -314,9 +315,7 @@ namespace NorvoZo.WPF
 						sender.m_findHorizontalSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                // OldValue is the previous name string, so the as-cast yields null. Handlers of
-                // the former sidebar are therefore not removed here.
-                sender.UpdateFindSidebars(e.OldValue as Sidebar);
+                sender.UpdateFindSidebars(oldSidebar);
 			}
 		}
 
@@ -349,6 +348,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_findSidebar_sidebar;
 
 				if (sender.m_findSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -365,9 +365,7 @@ namespace NorvoZo.WPF
 						sender.m_findSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                // The previous sidebar's handlers are not removed by this call, because OldValue
-                // is a string.
-                sender.UpdateFindSidebars(e.OldValue as Sidebar);
+                sender.UpdateFindSidebars(oldSidebar);
 			}
 		}
 		
@@ -398,6 +396,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_gotoHorizontalSidebar_sidebar;
 
 				if (sender.m_gotoHorizontalSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -414,7 +413,7 @@ namespace NorvoZo.WPF
 						sender.m_gotoHorizontalSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                sender.UpdateGotoSidebars(e.OldValue as Sidebar);
+                sender.UpdateGotoSidebars(oldSidebar);
 			}
 		}
 
@@ -446,6 +445,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_gotoSidebar_sidebar;
 
 				if (sender.m_gotoSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -462,7 +462,7 @@ namespace NorvoZo.WPF
 						sender.m_gotoSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                sender.UpdateGotoSidebars(e.OldValue as Sidebar);
+                sender.UpdateGotoSidebars(oldSidebar);
 			}
 		}
 		
@@ -494,6 +494,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_replaceHorizontalSidebar_sidebar;
 
 				if (sender.m_replaceHorizontalSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -510,7 +511,7 @@ namespace NorvoZo.WPF
 						sender.m_replaceHorizontalSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                sender.UpdateReplaceSidebars(e.OldValue as Sidebar);
+                sender.UpdateReplaceSidebars(oldSidebar);
 			}
 		}
 
@@ -543,6 +544,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_replaceSidebar_sidebar;
 
 				if (sender.m_replaceSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -559,7 +561,7 @@ namespace NorvoZo.WPF
 						sender.m_replaceSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                sender.UpdateReplaceSidebars(e.OldValue as Sidebar);
+                sender.UpdateReplaceSidebars(oldSidebar);
 			}
 		}
 
@@ -591,6 +593,7 @@ namespace NorvoZo.WPF
 			if (sender.IsReady && sender != null)
 			{
 				string newId = e.NewValue as string;
+				Sidebar oldSidebar = sender.m_stylesSidebar_sidebar;
 
 				if (sender.m_stylesSidebar_sidebar != null)
 				{ // remove former sidebar connection
@@ -607,7 +610,7 @@ namespace NorvoZo.WPF
 						sender.m_stylesSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
-                sender.UpdateStylesSidebar(e.OldValue as Sidebar);
+                sender.UpdateStylesSidebar(oldSidebar);
 			}
 		}
 		#endregion // NonStandard DependencyProperties
