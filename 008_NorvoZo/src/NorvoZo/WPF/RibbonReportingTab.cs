@@ -129,6 +129,7 @@ namespace NorvoZo.WPF
                 reportingTab != null)
             {
                 string newValue = s.NewValue as string;
+                Sidebar oldSidebar = reportingTab._fieldNavigatorSidebar;
 
                 if (reportingTab._fieldNavigatorSidebar != null)
                 {
@@ -147,7 +148,7 @@ namespace NorvoZo.WPF
 					}
 				}
 
-                reportingTab.AttachSidebar(s.OldValue as Sidebar);
+                reportingTab.AttachSidebar(oldSidebar);
             }
         }
 
@@ -379,9 +380,9 @@ namespace NorvoZo.WPF
 				this._fieldNavigatorSidebar_IsPinned
 					.RemoveValueChanged(oldSidebar, this.FieldNavigatorSidebar_IsPinned_Changed);
 				this._fieldNavigatorSidebar_IsShown
-					.RemoveValueChanged(this._fieldNavigatorSidebar, this.FieldNavigatorSidebar_IsShown_Changed);
+					.RemoveValueChanged(oldSidebar, this.FieldNavigatorSidebar_IsShown_Changed);
 				this._fieldNavigatorSidebar_ContentLayout
-					.RemoveValueChanged(this._fieldNavigatorSidebar, this.FieldNavigatorSidebar_ContentLayout_Changed);
+					.RemoveValueChanged(oldSidebar, this.FieldNavigatorSidebar_ContentLayout_Changed);
 
 				oldSidebar.DialogOpening -= this.FieldNavigatorSidebar_DialogOpening;
 				oldSidebar.DialogClosed -= this.FieldNavigatorSidebar_DialogClosed;
