@@ -420,7 +420,7 @@ namespace Frames
 			IntPtr buffer = Marshal.AllocHGlobal(size);
 
 			// Memory from AllocHGlobal is freed only if StructureToPtr and Copy do not throw.
-			Marshal.StructureToPtr(obj, buffer, true);
+			Marshal.StructureToPtr(obj, buffer, false);
 			Marshal.Copy(buffer, raw, 0, size);
 			Marshal.FreeHGlobal(buffer);
 
