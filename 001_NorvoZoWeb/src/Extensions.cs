@@ -14,37 +14,30 @@ namespace NorvoZo.Web
             var receiveBufSeg = new ArraySegment<byte>(buf);
 
             var strResult = "";
-            try
+            using (var ms = new System.IO.MemoryStream())
             {
-                using (var ms = new System.IO.MemoryStream())
+                WebSocketReceiveResult res;
+
+                //do-while since message can be fragmented
+                do
                 {
-                    WebSocketReceiveResult res;
 
-                    //do-while since message can be fragmented
-                    do
+                    res = await socket.ReceiveAsync(receiveBufSeg, CancellationToken.None);
+
+                    // this indicates that the connection was closed at the client side
+                    if (res.MessageType == WebSocketMessageType.Close)
                     {
+                        return null;
+                    }
 
-                        res = await socket.ReceiveAsync(receiveBufSeg, CancellationToken.None);
+                    //write into stream
+                    ms.Write(buf, 0, res.Count);
 
-                        // this indicates that the connection was closed at the client side
-                        if (res.MessageType == WebSocketMessageType.Close)
-                        {
-                            return null;
-                        }
+                } while (res.EndOfMessage == false);
 
-                        //write into stream
-                        ms.Write(buf, 0, res.Count);
-
-                    } while (res.EndOfMessage == false);
-
-                    #region Convert stream into array
-                    strResult = Encoding.UTF8.GetString(ms.ToArray());
-                    #endregion
-                }
-            }
-            catch
-            {
-                throw;
+                #region Convert stream into array
+                strResult = Encoding.UTF8.GetString(ms.ToArray());
+                #endregion
             }
 
             return strResult;

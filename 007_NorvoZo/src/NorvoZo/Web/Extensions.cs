@@ -25,25 +25,18 @@ namespace NorvoZo.Web
             var buf = new byte[4096];
             var rbSeg = new ArraySegment<byte>(buf);
             string strResult = "";
-            try
+            using (var ms = new MemoryStream())
             {
-                using (var ms = new MemoryStream())
+                WebSocketReceiveResult result;
+                do
                 {
-                    WebSocketReceiveResult result;
-                    do
-                    {
-                        result = await socket.ReceiveAsync(rbSeg, CancellationToken.None);
-                        if (result.MessageType == WebSocketMessageType.Close)
-                            return null;
-                        ms.Write(buf, 0, result.Count);
-                    } while (!result.EndOfMessage);
-                    strResult = Encoding.UTF8.GetString(ms.ToArray());                    
-                }                 
-            }
-            catch
-            {
-                throw;
-            }
+                    result = await socket.ReceiveAsync(rbSeg, CancellationToken.None);
+                    if (result.MessageType == WebSocketMessageType.Close)
+                        return null;
+                    ms.Write(buf, 0, result.Count);
+                } while (!result.EndOfMessage);
+                strResult = Encoding.UTF8.GetString(ms.ToArray());                    
+            }                 
             return strResult;
         }
         /// <summary>
