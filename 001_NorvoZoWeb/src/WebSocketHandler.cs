@@ -42,7 +42,7 @@ namespace NorvoZo.Web
         /// Fixes the endpoint for this instance only; the shared static settings are ignored for
         /// it. The port must be 0..65535.
         /// </summary>
-        public WebSocketHandler(IPAddress serviceAddress, int servicePort = 4283) : this()
+        public WebSocketHandler(IPAddress serviceAddress, int servicePort = DefaultServicePort) : this()
         {
             if (servicePort < 0 || servicePort > 65535)
                 throw new ArgumentOutOfRangeException("servicePort");
@@ -51,7 +51,7 @@ namespace NorvoZo.Web
             m_servicePort = servicePort;
         }
 
-        public WebSocketHandler(string hostNameOrAddress, int servicePort = 4283) : this()
+        public WebSocketHandler(string hostNameOrAddress, int servicePort = DefaultServicePort) : this()
         {
             if (servicePort < 0 || servicePort > 65535)
                 throw new ArgumentOutOfRangeException("servicePort");

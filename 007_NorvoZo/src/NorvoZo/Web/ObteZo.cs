@@ -1410,7 +1410,7 @@ namespace NorvoZo.Web
             }
         }
 
-        [DefaultValue(4282)]
+        [DefaultValue(WebSocketHandler.DefaultServicePort)]
         [Category("Behavior")]
         public int ServicePort
         {

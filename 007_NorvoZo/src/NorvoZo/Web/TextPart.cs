@@ -122,7 +122,7 @@ namespace NorvoZo.Web
             {
                 // The count is asked from the client on every read and is -1 when there is no
                 // response.
-                object jsonResponse = this.SocketHandler.SendCommandWithInt(Server.ServerCommand.TextPart, 0);
+                object jsonResponse = this.SocketHandler.SendCommandWithInt(Server.ServerCommand.TextPart, (int)Server.TextPartCommand.GetCount);
                 if (jsonResponse != null)
                     return (int)((Dictionary<string, object>)jsonResponse)["Count"];
                 else
@@ -206,7 +206,7 @@ namespace NorvoZo.Web
                 if (this._index == -1)
                     return null;
                 return TextPart.CreateFromDictionary(
-                    (Dictionary<string, object>)this._wsHandler.SendCommandAndWaitEmpty(Server.ServerCommand.TextPart, 1, this._index), 
+                    (Dictionary<string, object>)this._wsHandler.SendCommandAndWaitEmpty(Server.ServerCommand.TextPart, (int)Server.TextPartCommand.GetTextPart, this._index), 
                     this._wsHandler);
             }            
         }

@@ -54,7 +54,7 @@ namespace NorvoZo.Web
         /// Creates a Web Socket handler with the specified socket server IP address and TCP port.
         /// </summary>
         /// <exception cref="ArgumentOutOfRangeException"></exception>
-        public WebSocketHandler(IPAddress serviceAddress, int servicePort = 4282) : this()
+        public WebSocketHandler(IPAddress serviceAddress, int servicePort = DefaultServicePort) : this()
         {
             // The port must lie between 0 and 65535.
             if (servicePort < 0 || servicePort > UInt16.MaxValue)
@@ -68,7 +68,7 @@ namespace NorvoZo.Web
         /// Creates a Web Socket handler with the specified socket server hostname or IP address and TCP port.
         /// </summary>
         /// <exception cref="ArgumentOutOfRangeException"></exception>
-        public WebSocketHandler(string hostNameOrAddress, int servicePort = 4282) : this()
+        public WebSocketHandler(string hostNameOrAddress, int servicePort = DefaultServicePort) : this()
         { 
             if (servicePort < 0 || servicePort > UInt16.MaxValue)
                 throw new ArgumentOutOfRangeException("servicePort");
@@ -297,7 +297,7 @@ namespace NorvoZo.Web
         private byte[] GetCommandsResponse()
         {
             var eventData = new { args = new { fileName = m_serverFileName } };
-            var srvCmd = new ServerMessage(ServerCommand.ServerEvent, 1, eventData);
+            var srvCmd = new ServerMessage(ServerCommand.ServerEvent, (int)ServerEventType.DocumentLoaded, eventData);
             return srvCmd.Serialize();
         }
 
@@ -740,7 +740,7 @@ namespace NorvoZo.Web
             set
             {
                 m_bDocTargetMarkersEnabled = value;
-                SendCommand(ServerCommand.DisplayVisualElement, 2, value ? 1 : 0);
+                SendCommand(ServerCommand.DisplayVisualElement, (int)VisualElement.BookmarkMarkers, value ? 1 : 0);
             }
         }
 
@@ -750,7 +750,7 @@ namespace NorvoZo.Web
             set
             {
                 m_bTableGridLinesEnabled = value;
-                SendCommand(ServerCommand.DisplayVisualElement, 3, value ? 1 : 0);
+                SendCommand(ServerCommand.DisplayVisualElement, (int)VisualElement.TableGridLines, value ? 1 : 0);
             }
         }
 
@@ -760,7 +760,7 @@ namespace NorvoZo.Web
             set
             {
                 m_bTextFrameMarkerLinesEnabled = value;
-                SendCommand(ServerCommand.DisplayVisualElement, 1, value ? 1 : 0);
+                SendCommand(ServerCommand.DisplayVisualElement, (int)VisualElement.TextFrameMarkerLines, value ? 1 : 0);
             }
         }
 
@@ -770,7 +770,7 @@ namespace NorvoZo.Web
             set
             {
                 m_bControlCharsEnabled = value;
-                SendCommand(ServerCommand.DisplayVisualElement, 0, value ? 1 : 0);
+                SendCommand(ServerCommand.DisplayVisualElement, (int)VisualElement.ControlChars, value ? 1 : 0);
             }
         }
 
@@ -1463,7 +1463,7 @@ namespace NorvoZo.Web
 
             var txtPart = new { TextPartType = (TextPartType)tpi, Index = tpid };
 
-            return new Selection((Dictionary<string, object>)SendCommandWithObject(ServerCommand.Selection, 0, txtPart));
+            return new Selection((Dictionary<string, object>)SendCommandWithObject(ServerCommand.Selection, (int)SelectionCommand.GetStartAndLength, txtPart));
         }
 
         internal void SetSelection(Selection selection)
@@ -1585,13 +1585,13 @@ namespace NorvoZo.Web
         private void LoadBrowserText(StreamType streamType, byte[] data, TextPart textPart)
         {
             var stream = GetCmdStreamWithStreamID(data, textPart);
-            this.SendCommandAndWait(ServerCommand.Selection, 2, (int)streamType, stream);
+            this.SendCommandAndWait(ServerCommand.Selection, (int)SelectionCommand.Load, (int)streamType, stream);
         }
 
         private byte[] GetDocStreamByID(StreamType streamType, TextPart textPart)
         {
             var txtPart = new { TextPartType = textPart.PartType, Index = textPart.Index };
-            var data = (Dictionary<string, object>)SendCommandObjectAndWait(ServerCommand.Selection, 4, (int)streamType, txtPart);
+            var data = (Dictionary<string, object>)SendCommandObjectAndWait(ServerCommand.Selection, (int)SelectionCommand.Save, (int)streamType, txtPart);
             return Convert.FromBase64String((string)data["DocData"]);
         }
 
@@ -1952,10 +1952,10 @@ namespace NorvoZo.Web
 
         private byte[] GetDialogResources(ServerMessage browserCmd)
         {
-            // For TaskID 21 the dialog caption is read from the supplied strings only once, the
+            // For the open file dialog the caption is read from the supplied strings only once, the
             // first time. The file-dialog state is reset on every such request so browsing
             // restarts at the document root.
-            if (browserCmd.TaskID == 21)
+            if (browserCmd.TaskID == (int)HTMLDialogType.OpenFileDialog)
             {
                 if (string.IsNullOrEmpty(m_dialogCaption))
                 {
@@ -2498,7 +2498,7 @@ namespace NorvoZo.Web
             }
             else
             {
-                SendCommand(ServerCommand.ShowDialog, 1, 18);
+                SendCommand(ServerCommand.ShowDialog, (int)DialogCategory.HTMLDialog, (int)HTMLDialogType.SaveDocumentAsDialog);
             }
         }
 
