@@ -247,7 +247,7 @@ namespace NorvoZo.Web
                 // reaches the caller.
                 Task.Run(() =>
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                     // A null list is stored as an empty array.
                     innerWebSocketHandler.UserNames = (value == null) ? new string[0] : value;
@@ -271,7 +271,7 @@ namespace NorvoZo.Web
             // seconds for the editor.
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadText(path, streamType);
             });
@@ -281,7 +281,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadText(fileStream, streamType);
             });
@@ -291,7 +291,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadText(binaryData, binaryStreamType);
             });
@@ -301,7 +301,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadText(stringData, stringStreamType);
             });
@@ -423,7 +423,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 SetFileDirectory(directory, type);
             });
@@ -433,7 +433,7 @@ namespace NorvoZo.Web
         {
             return await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 return GetFileDirectory(type);
             });
@@ -516,7 +516,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadXMLDatabase(fileName);
             });
@@ -526,7 +526,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadXMLDatabase(xmlDocument);
             });
@@ -536,7 +536,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadDataSet(dataSet);
             });
@@ -546,7 +546,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadXMLDatabase(fileStream);
             });
@@ -556,7 +556,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadDataFromModel(
                     model, numberAndDateTimeFormat);
@@ -567,7 +567,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadDataFromModel(model);
             });
@@ -577,7 +577,7 @@ namespace NorvoZo.Web
         {
             await Task.Run(() =>
             {
-                WaitUntilLoaded(30);
+                WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
 
                 LoadDataFromJson(json);
             });
@@ -1028,7 +1028,7 @@ namespace NorvoZo.Web
                 {
                     // At runtime the getter blocks for up to 30 seconds until the editor is
                     // loaded, and only then reads the value from the handler.
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.BackColor;
                 }
             }
@@ -1043,7 +1043,7 @@ namespace NorvoZo.Web
                     // backend value.
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.BackColor = value;
                     });
                 }
@@ -1060,7 +1060,7 @@ namespace NorvoZo.Web
                     return this._statusBarColor;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.StatusBarColor;
                 }
             }
@@ -1072,7 +1072,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.StatusBarColor = value;
                     });
                 }
@@ -1089,7 +1089,7 @@ namespace NorvoZo.Web
                     return _editMode;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.EditMode;
                 }
             }
@@ -1101,7 +1101,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.EditMode = value;
                     });
                 }
@@ -1118,7 +1118,7 @@ namespace NorvoZo.Web
                     return _saveDocumentQuestionDialogEnabled;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.SaveDocumentQuestionDialogEnabled;
                 }                    
             }
@@ -1130,7 +1130,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.SaveDocumentQuestionDialogEnabled = value;
                     });
                 }
@@ -1147,7 +1147,7 @@ namespace NorvoZo.Web
                     return _contextMenusEnabled;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.ContextMenusEnabled;
                 }
             }
@@ -1159,7 +1159,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.ContextMenusEnabled = value;
                     });
                 }
@@ -1176,7 +1176,7 @@ namespace NorvoZo.Web
                     return _documentTargetMarkers;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.DocumentTargetMarkers;
                 }
             }
@@ -1188,7 +1188,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.DocumentTargetMarkers = value;
                     });
                 }
@@ -1205,7 +1205,7 @@ namespace NorvoZo.Web
                     return _tableGridLines;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.TableGridLines;
                 }
             }
@@ -1217,7 +1217,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.TableGridLines = value;
                     });
                 }
@@ -1234,7 +1234,7 @@ namespace NorvoZo.Web
                     return _textFrameMarkerLines;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.TextFrameMarkerLines;
                 }
             }
@@ -1246,7 +1246,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.TextFrameMarkerLines = value;
                     });
                 }
@@ -1263,7 +1263,7 @@ namespace NorvoZo.Web
                     return _controlChars;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.ControlChars;
                 }
             }
@@ -1275,7 +1275,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.ControlChars = value;
                     });
                 }
@@ -1335,7 +1335,7 @@ namespace NorvoZo.Web
                     return this._textFieldsEditable;
                 else
                 {
-                    this.WaitUntilLoaded(30);
+                    this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                     return innerWebSocketHandler.TextFieldsEditable;
                 }
             }
@@ -1347,7 +1347,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.TextFieldsEditable = value;
                     });
                 }
@@ -1388,7 +1388,7 @@ namespace NorvoZo.Web
             // Blocks for up to 30 seconds and then throws if the editor still is not ready.
             get
             {
-                this.WaitUntilLoaded(30);
+                this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                 return innerWebSocketHandler.TextParts;
             }
         }
@@ -1449,7 +1449,7 @@ namespace NorvoZo.Web
                 {
                     Task.Run(() =>
                     {
-                        this.WaitUntilLoaded(30);
+                        this.WaitUntilLoaded(WebSocketHandler.MaxWaitSeconds);
                         innerWebSocketHandler.FormattingPrinter = value;
                     });
                 }
