@@ -65,7 +65,7 @@ namespace NorvoZo.Web
                 strExcMsg = (string)dictJson["excMsg"];
                 string strDoc = (string)dictJson["data"];
                 if(strDoc != null) 
-                    docData = Convert.FromBase64String((string)strDoc);
+                    docData = Convert.FromBase64String(strDoc);
                 // if the Document is not sent, the browser doesn't receive the parameter -> (the parameter is null)
             }
             catch { }

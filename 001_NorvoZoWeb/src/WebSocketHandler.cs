@@ -196,7 +196,7 @@ namespace NorvoZo.Web
                 port = m_servicePort ?? s_servicePort;
                 // Prefers an IPv6 socket when the OS has it, so that with DualMode set it can also
                 // reach IPv4 addresses as IPv4-mapped.
-                AddressFamily addrFamily = (AddressFamily)(Socket.OSSupportsIPv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork);
+                AddressFamily addrFamily = Socket.OSSupportsIPv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork;
                 bool dualMode = Socket.OSSupportsIPv6 && Socket.OSSupportsIPv4;
                 m_serverConnection = new TcpClient(addrFamily);
 
