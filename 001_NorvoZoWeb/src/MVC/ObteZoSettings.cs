@@ -340,7 +340,7 @@ namespace NorvoZo.Web.MVC
 
 			// The property names of this anonymous object become the JSON keys the page script
 			// reads, so renaming one changes what the client receives.
-			var obj = new
+			return new
 			{
 				TargetElementID = "__txWebControlTempContainer",
 				IsMVC = true,
@@ -367,8 +367,6 @@ namespace NorvoZo.Web.MVC
 				WebSocketProtocols = WebSocketProtocols,
 				IsNuGet = true
 			};
-
-			return obj;
 		}
 	}
 }

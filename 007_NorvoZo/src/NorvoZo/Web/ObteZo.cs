@@ -895,9 +895,7 @@ namespace NorvoZo.Web
         {
             // Slashes become dots to form the manifest resource name. For example, "img/a.png"
             // with root "NorvoZo.Web" becomes "NorvoZo.Web.img.a.png".
-            var relativeNewUrl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), root + "." + url.Replace("/", "."));
-
-            return relativeNewUrl;
+            return this.Page.ClientScript.GetWebResourceUrl(this.GetType(), root + "." + url.Replace("/", "."));
         }
         /// <summary>
         /// Reads a text resource named under "Resources." (as the Web API controller asks for it)

@@ -153,13 +153,11 @@ namespace NorvoZo.Web
 
         public TextPartEnumerator GetEnumerator()
         {
-            TextPartEnumerator tpe = new TextPartEnumerator(this);
-            return tpe;
+            return new TextPartEnumerator(this);
         }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            TextPartEnumerator tpe = new TextPartEnumerator(this);
-            return tpe;
+            return new TextPartEnumerator(this);
         }
         System.Collections.Generic.IEnumerator<IFormattedText> System.Collections.Generic.IEnumerable<IFormattedText>.GetEnumerator()
         {

@@ -1600,8 +1600,7 @@ namespace NorvoZo.Web
             var docData = Convert.ToBase64String(stream);
             var jsonString = JsonConvert.Serialize(new { TextPartType = textPart.PartType, Index = textPart.Index, DocData = docData });
 
-            var commandData = Encoding.UTF8.GetBytes(jsonString);
-            return commandData;
+            return Encoding.UTF8.GetBytes(jsonString);
         }
 
         private void SendDocument(FileType fileType, int format, byte[] data)
@@ -1673,8 +1672,6 @@ namespace NorvoZo.Web
         /// <param name="commandData">Additional command parameters.</param>
         internal object SendCommandAndWait(ServerCommand commandID, int intArg, int intArg2, byte[] commandData)
         {
-            var currCommandID = commandID;
-
             // The key is sent as the third integer argument. The browser's reply must carry the
             // same command and a Length equal to this key to be accepted.
             int nWaitHandleID = MyExtensions.GetNextFreeRandomKey(m_responseWaitHandles);
@@ -1691,7 +1688,7 @@ namespace NorvoZo.Web
             {
                 // Both checks are needed. Selection, TextPart and SetFormattingPrinter replies all
                 // arrive through the same CommandResponseReceived event.
-                if (e.Command != currCommandID || e.Length != nWaitHandleID)
+                if (e.Command != commandID || e.Length != nWaitHandleID)
                     return;
 
                 cmdData = e.Data;
@@ -1702,7 +1699,7 @@ namespace NorvoZo.Web
 
             this.CommandResponseReceived += handler;
 
-            this.SendCommand(currCommandID, intArg, intArg2, nWaitHandleID, commandData);
+            this.SendCommand(commandID, intArg, intArg2, nWaitHandleID, commandData);
 
             try
             {
@@ -2300,9 +2297,7 @@ namespace NorvoZo.Web
 
                         // The connection is registered before the ID command is forwarded to the
                         // service.
-                        var __result = this.SendResponseToBrowser(browserCmd);
-
-                        if (!__result)
+                        if (!this.SendResponseToBrowser(browserCmd))
                             return false;
 
                         // Control resources are requested only while the built-in default strings
