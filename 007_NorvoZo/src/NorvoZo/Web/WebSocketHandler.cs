@@ -285,7 +285,7 @@ namespace NorvoZo.Web
                     break;
 
                 case ServerEventType.DocumentLoaded:
-                    return GetCommandsResponse();
+                    return GetDocumentLoadedResponse();
             }
 
             return new byte[0];
@@ -294,7 +294,7 @@ namespace NorvoZo.Web
         /// <summary>
         /// Builds the server event response that carries the current server file name.
         /// </summary>
-        private byte[] GetCommandsResponse()
+        private byte[] GetDocumentLoadedResponse()
         {
             var eventData = new { args = new { fileName = m_serverFileName } };
             var srvCmd = new ServerMessage(ServerCommand.ServerEvent, (int)ServerEventType.DocumentLoaded, eventData);
@@ -406,7 +406,7 @@ namespace NorvoZo.Web
                     // lie inside the root. For example, "..\..\x" is rejected.
                     if (!IsRequestedServerFileInRootDirectory(path))
                     {
-                        ShowExceptionDialog("Requested directory is not inside the specified root directory.", MessageType.Error);
+                        SendConsoleLogMessage("Requested directory is not inside the specified root directory.", MessageType.Error);
                         return;
                     }
 
@@ -491,7 +491,7 @@ namespace NorvoZo.Web
             // requested type.
             if (!IsRequestedServerFileInRootDirectory(Path.GetDirectoryName(serverFile), type))
             {
-                ShowExceptionDialog("Requested file path is not inside the specified root directory.", MessageType.Error);
+                SendConsoleLogMessage("Requested file path is not inside the specified root directory.", MessageType.Error);
                 return false;
             }
 
@@ -524,7 +524,7 @@ namespace NorvoZo.Web
 
             if (!IsRequestedServerFileInRootDirectory(Path.GetDirectoryName(serverFile), FileType.Document))
             {
-                ShowExceptionDialog("File path is not inside the specified root directory.", MessageType.Error);
+                SendConsoleLogMessage("File path is not inside the specified root directory.", MessageType.Error);
                 return;
             }
 
@@ -1367,7 +1367,7 @@ namespace NorvoZo.Web
                 // A failed load forgets the server file name, so a later Save does not overwrite
                 // the old file with whatever the browser now holds.
                 m_serverFileName = "";
-                ShowExceptionDialog(errMessage, MessageType.Error);
+                SendConsoleLogMessage(errMessage, MessageType.Error);
             }
         }
 
@@ -1815,7 +1815,7 @@ namespace NorvoZo.Web
             }
             catch (ArgumentException e)
             {
-                ShowExceptionDialog("Exception in WebSocketHandler.SendCommand(): " + e.Message, MessageType.Error);
+                SendConsoleLogMessage("Exception in WebSocketHandler.SendCommand(): " + e.Message, MessageType.Error);
             }
         }
 
@@ -2090,7 +2090,7 @@ namespace NorvoZo.Web
             // The monitor ticks every 5 × 1000 = 5000 ms. Each tick checks against the 3-minute
             // inactivity limit.
             m_connectionMonitor.Interval = MonitorIntervalSeconds * 1000;
-            m_connectionMonitor.Elapsed += m_singleConnectionMonitor_OnTimeout;
+            m_connectionMonitor.Elapsed += ConnectionMonitor_Elapsed;
             m_connectionMonitor.Start();
 
             m_webSocket = socket;
@@ -2136,7 +2136,7 @@ namespace NorvoZo.Web
             try
             {
                 // Completing the server queue ends ProcessServerCommands and makes
-                // CollectServerCommands stop adding. Later ShowExceptionDialog(string,
+                // CollectServerCommands stop adding. Later SendConsoleLogMessage(string,
                 // MessageType) calls are then skipped.
                 m_serverCommands.CompleteAdding();
             }
@@ -2162,7 +2162,7 @@ namespace NorvoZo.Web
 
             await CloseWebSocket();
 
-            m_connectionMonitor.Elapsed -= m_singleConnectionMonitor_OnTimeout;
+            m_connectionMonitor.Elapsed -= ConnectionMonitor_Elapsed;
             m_connectionMonitor.Stop();
 
             srvCmdCollectorThread.Join();
@@ -2209,7 +2209,7 @@ namespace NorvoZo.Web
             }
             catch (Exception e)
             {
-                this.ShowExceptionDialog("CollectBrowserCommands: " + e.Message, MessageType.Error);
+                this.SendConsoleLogMessage("CollectBrowserCommands: " + e.Message, MessageType.Error);
             }
             finally
             { 
@@ -2264,7 +2264,7 @@ namespace NorvoZo.Web
 
                         // Only commands that TryOpenFile accepts are forwarded. A rejected file
                         // has already produced its own error message.
-                        if (this.TryOpenFile(browserCmd) && !this.SendResponseToBrowser(browserCmd))
+                        if (this.TryOpenFile(browserCmd) && !this.ForwardToService(browserCmd))
                             return false;
 
                         break;
@@ -2281,7 +2281,7 @@ namespace NorvoZo.Web
                         // Save falls back to the dialog.
                         m_serverFileName = "";
 
-                        if (!this.SendResponseToBrowser(browserCmd))
+                        if (!this.ForwardToService(browserCmd))
                             return false;
 
                         break;
@@ -2297,7 +2297,7 @@ namespace NorvoZo.Web
 
                         // The connection is registered before the ID command is forwarded to the
                         // service.
-                        if (!this.SendResponseToBrowser(browserCmd))
+                        if (!this.ForwardToService(browserCmd))
                             return false;
 
                         // Control resources are requested only while the built-in default strings
@@ -2311,7 +2311,7 @@ namespace NorvoZo.Web
                         break;
 
                     default:
-                        if (!this.SendResponseToBrowser(browserCmd))
+                        if (!this.ForwardToService(browserCmd))
                             return false;
 
                         break;
@@ -2324,7 +2324,7 @@ namespace NorvoZo.Web
             catch (Exception e)
             {
                 var message = e.GetType().Name + " in ProcessBrowserCommand(): " + e.Message + "\r\n" + e.StackTrace;
-                this.ShowExceptionDialog(message, MessageType.Error);
+                this.SendConsoleLogMessage(message, MessageType.Error);
                 return false;
             }
 
@@ -2334,7 +2334,7 @@ namespace NorvoZo.Web
             return true;
         }
 
-        private bool SendResponseToBrowser(ServerMessage browserCmd)
+        private bool ForwardToService(ServerMessage browserCmd)
         {
             browserCmd.Send(m_socketStream);
             // IsValid is read after Send, so it reports whether the write to the service
@@ -2371,7 +2371,7 @@ namespace NorvoZo.Web
             }
             catch (Exception e)
             {
-                this.ShowExceptionDialog("WebSocketHandler.CollectServerCommands(): " + e.Message, MessageType.Error);
+                this.SendConsoleLogMessage("WebSocketHandler.CollectServerCommands(): " + e.Message, MessageType.Error);
             }
             finally
             {
@@ -2450,7 +2450,7 @@ namespace NorvoZo.Web
             }
             catch (Exception e)
             {
-                ShowExceptionDialog(String.Format("WebSocketHandler.ProcessServerCommand() (Server command \"{0}\"): {1} ({2})", serverCmd.CommandID, e.Message, e.GetType().Name), MessageType.Error);
+                SendConsoleLogMessage(String.Format("WebSocketHandler.ProcessServerCommand() (Server command \"{0}\"): {1} ({2})", serverCmd.CommandID, e.Message, e.GetType().Name), MessageType.Error);
 
                 try
                 {
@@ -2509,7 +2509,7 @@ namespace NorvoZo.Web
             m_serverCommands.Add(serverCmd);
         }
 
-        private void ShowExceptionDialog(string message, MessageType logType)
+        private void SendConsoleLogMessage(string message, MessageType logType)
         {
             // Messages are dropped when the queue is already completed, because adding to a
             // completed BlockingCollection would throw.
@@ -2520,7 +2520,7 @@ namespace NorvoZo.Web
             m_serverCommands.Add(new ServerMessage(ServerCommand.ConsoleLog, (int)logType, new { message = message }));
         }
 
-        async void m_singleConnectionMonitor_OnTimeout(object s, ElapsedEventArgs e)
+        async void ConnectionMonitor_Elapsed(object s, ElapsedEventArgs e)
         {
             // For example, if the last action was at 10:00, the first tick at or after 10:03
             // closes the connection.
@@ -2539,7 +2539,7 @@ namespace NorvoZo.Web
                 catch { }
 
                 // The handler unsubscribes itself so the timeout runs only once per connection.
-                m_connectionMonitor.Elapsed -= m_singleConnectionMonitor_OnTimeout;
+                m_connectionMonitor.Elapsed -= ConnectionMonitor_Elapsed;
             }
         }
 
