@@ -460,7 +460,7 @@ namespace NorvoZo.Web
             return true;
         }
 
-        private bool GetServerFileData(string filename, FileType type, ref int id, out byte[] data, ServerCommand commandID)
+        private bool GetServerFileData(string filename, FileType type, ref int contentType, out byte[] data, ServerCommand commandID)
         {
             var serverFile = "";
             var extension = Path.GetExtension(filename).ToLower();
@@ -470,7 +470,7 @@ namespace NorvoZo.Web
             switch (type)
             {
                 case FileType.Document:
-                    id = GetDocumentStreamType(extension);
+                    contentType = GetDocumentStreamType(extension);
                     serverFile = m_fileDialogInfo.DirectoryInfo != null ? m_fileDialogInfo.DirectoryInfo.FullName : m_rootDirectories.DocumentRoot;
                     break;
                 case FileType.Image:
@@ -479,8 +479,8 @@ namespace NorvoZo.Web
                 case FileType.DataBase:
                     // An explicit positive format from the browser is kept. Otherwise the format
                     // is derived from the extension, with 0 for unknown extensions.
-                    if (id <= 0)
-                        id = GetDataBaseFormatType(extension);
+                    if (contentType <= 0)
+                        contentType = GetDataBaseFormatType(extension);
                     serverFile = m_fileDialogInfo.DirectoryInfo != null ? m_fileDialogInfo.DirectoryInfo.FullName : m_rootDirectories.DataBaseRoot;
                     break;
             }
@@ -504,7 +504,7 @@ namespace NorvoZo.Web
                 if (FileType.Document == type && ServerCommand.OpenFile == commandID)
                 {
                     m_serverFileName = serverFile;
-                    m_serverFileFormat = (StreamType)id;
+                    m_serverFileFormat = (StreamType)contentType;
                 }
 
                 return true;
@@ -807,8 +807,8 @@ namespace NorvoZo.Web
             get { return new Selection(this); }
             set
             {
-                var __selection = new Selection(this);
-                __selection.SyncWith(value);
+                var selection = new Selection(this);
+                selection.SyncWith(value);
             }
         }
 
@@ -922,12 +922,12 @@ namespace NorvoZo.Web
 
         private void LoadDocument(string path, StringStreamType stringStreamType, Encoding encoding)
         {
-            var stream = File.ReadAllText(path, encoding);
+            var text = File.ReadAllText(path, encoding);
 
             m_serverFileName = path;
             m_serverFileFormat = (StreamType)stringStreamType;
 
-            LoadDocument(stringStreamType, stream);
+            LoadDocument(stringStreamType, text);
         }
 
         #endregion
@@ -1058,12 +1058,12 @@ namespace NorvoZo.Web
         /// <param name="fileStream">FileStream in XML format.</param>
         public void LoadDatabase(FileStream fileStream)
         {
-            var dataTable = new DataSet();
+            var dataSet = new DataSet();
 
             using (var reader = XmlReader.Create(fileStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
-                dataTable.ReadXml(reader);
+                dataSet.ReadXml(reader);
 
-            LoadDatabase(dataTable);
+            LoadDatabase(dataSet);
         }
 
         /// <summary>
@@ -1083,8 +1083,8 @@ namespace NorvoZo.Web
         /// <param name="numberAndDateTimeFormat">format information for number and date time conversion.</param>
         public void LoadDataFromModel(IEnumerable model, IFormatProvider numberAndDateTimeFormat)
         {
-            var dataSet = new ModelSerializer(model, "master");
-            var templateData = dataSet.Serialize(numberAndDateTimeFormat);
+            var serializer = new ModelSerializer(model, "master");
+            var templateData = serializer.Serialize(numberAndDateTimeFormat);
 
             var byData = Encoding.UTF8.GetBytes(templateData);
             LoadDocument(byData);
@@ -1160,11 +1160,11 @@ namespace NorvoZo.Web
         /// <returns>Returns the instance as WebSocketHandler.</returns>
         public static WebSocketHandler GetInstance(string connectionID)
         {
-            WebSocketHandler view;
+            WebSocketHandler handler;
             lock (s_webSocketHandlers)
-                s_webSocketHandlers.TryGetValue(connectionID, out view);
+                s_webSocketHandlers.TryGetValue(connectionID, out handler);
 
-            return view;
+            return handler;
         }
 
         #region Private WebSocketHandler Members
@@ -1375,15 +1375,15 @@ namespace NorvoZo.Web
         /// Extracts an exception message from a response.
         /// </summary>
         /// <param name="httpResponse">Response data.</param>
-        /// <param name="preamble">Fallback Exception message.</param>
+        /// <param name="defaultMessage">Fallback Exception message.</param>
         /// <returns>Error message.</returns>
-        private string GetException(byte[] httpResponse, string preamble)
+        private string GetException(byte[] httpResponse, string defaultMessage)
         {
             var exceptionMessage = "";
 
             // With no reply at all, the fallback text is returned as the error.
             if (httpResponse == null || httpResponse.Length == 0)
-                return preamble;
+                return defaultMessage;
 
             var jsonString = Encoding.UTF8.GetString(httpResponse);
 
@@ -1400,7 +1400,7 @@ namespace NorvoZo.Web
 
             var jsonObject = deserializedObject as Dictionary<string, object>;
             if (jsonObject == null)
-                return preamble;
+                return defaultMessage;
 
             try
             {
@@ -1458,10 +1458,10 @@ namespace NorvoZo.Web
         internal Selection GetTextPartSelection(TextPart textPart)
         {
             // A null text part is sent as type 0 and id 0.
-            var tpi = textPart != null ? (int)textPart.PartType : 0;
-            var tpid = textPart != null ? textPart.Index : 0;
+            var textPartType = textPart != null ? (int)textPart.PartType : 0;
+            var index = textPart != null ? textPart.Index : 0;
 
-            var txtPart = new { TextPartType = (TextPartType)tpi, Index = tpid };
+            var txtPart = new { TextPartType = (TextPartType)textPartType, Index = index };
 
             return new Selection((Dictionary<string, object>)SendCommandWithObject(ServerCommand.Selection, (int)SelectionCommand.GetStartAndLength, txtPart));
         }
@@ -1486,8 +1486,8 @@ namespace NorvoZo.Web
 
         private void LoadBrowserText(string path, StringStreamType streamType, Encoding encoding, TextPart textPart)
         {
-            var stream = File.ReadAllText(path, encoding);
-            LoadBrowserText(streamType, stream, textPart);
+            var text = File.ReadAllText(path, encoding);
+            LoadBrowserText(streamType, text, textPart);
         }
 
         internal void LoadBrowserText(FileStream fileStream, StreamType streamType, TextPart textPart)
@@ -1878,7 +1878,7 @@ namespace NorvoZo.Web
         private void ForwardServerCommand(ServerMessage browserCmd)
         {
             byte[] responsedata = new byte[0];
-            string errMsg = null;
+            string saveAsArgs = null;
 
             switch (browserCmd.CommandID)
             {
@@ -1909,9 +1909,7 @@ namespace NorvoZo.Web
                 case ServerCommand.SaveDocumentAs:
                     try
                     {
-                        // Despite the variable name, errMsg holds the JSON argument string that
-                        // SaveDocumentAs parses.
-                        errMsg = Encoding.UTF8.GetString(browserCmd.CommandData);
+                        saveAsArgs = Encoding.UTF8.GetString(browserCmd.CommandData);
                     }
                     catch (OutOfMemoryException outOfMemoryException)
                     {
@@ -1919,7 +1917,7 @@ namespace NorvoZo.Web
                         break;
                     }
 
-                    SaveDocumentAs(errMsg);
+                    SaveDocumentAs(saveAsArgs);
                     break;
                 case ServerCommand.Selection:
                 case ServerCommand.TextPart:
