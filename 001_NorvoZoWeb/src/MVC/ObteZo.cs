@@ -594,13 +594,13 @@ namespace NorvoZo.Web.MVC
 
 			// Manifest resource names are prefixed with the root namespace, e.g.
 			// "NorvoZo.Web.MVC.Resources.editor-template.html".
-			string str = "NorvoZo.Web.MVC." + resourceName;
+			string manifestName = "NorvoZo.Web.MVC." + resourceName;
 
-			using (var resource = assembly.GetManifestResourceStream(str))
+			using (var resource = assembly.GetManifestResourceStream(manifestName))
 			{
 				if (resource == null)
 				{
-					throw new Exception("Resource not found: " + str);
+					throw new Exception("Resource not found: " + manifestName);
 				}
 
 				using (var streamReader = new StreamReader(resource))
@@ -645,12 +645,12 @@ namespace NorvoZo.Web.MVC
 			return true;
 		}
 
-		private void WriteSettings(ref string strHMTL)
+		private void WriteSettings(ref string strHTML)
 		{
 			// The connection ID travels inside the settings JSON, which ties the page to this
 			// control's server-side handler.
 			string strSettings = Json.JsonConvert.Serialize(m_settings.GetValues(m_connectionID));
-			strHMTL = strHMTL.Replace("__SETTINGS__", strSettings);
+			strHTML = strHTML.Replace("__SETTINGS__", strSettings);
 		}
 
 		private static void InjectScript(ref string strHTML)

@@ -312,12 +312,12 @@ namespace NorvoZo.Web.MVC
 
 		internal object GetValues(string connectionID)
 		{
-			string str = this.APIRoute;
+			string apiRoute = this.APIRoute;
 			// A trailing slash is ensured, so "api" becomes "api/". A route that already ends in
 			// "/" is left unchanged.
-			if (!str.EndsWith("/"))
+			if (!apiRoute.EndsWith("/"))
 			{
-				str += "/";
+				apiRoute += "/";
 			}
 
 			// Alpha is always sent as 255, so any transparency in BackColor or StatusBarColor is
@@ -346,7 +346,7 @@ namespace NorvoZo.Web.MVC
 				IsMVC = true,
 				UseSecureConnection = true,
 				ConnectionID = connectionID,
-				APIRoute = str,
+				APIRoute = apiRoute,
 				DocumentTargetMarkers = DocumentTargetMarkers,
 				BackColor = backColor,
 				StatusBarColor = statusBarColor,

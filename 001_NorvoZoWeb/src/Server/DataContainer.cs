@@ -319,12 +319,12 @@ namespace NorvoZo.Web.Server
         }
         private byte[] ToByteArray()
         {
-            byte[] byteData1 = m_header.ToByteArray();
-            byte[] byteData = new byte[byteData1.Length + (Data != null ? Data.Length : 0)];
-            Array.Copy(byteData1, byteData, byteData1.Length);
+            byte[] headerData = m_header.ToByteArray();
+            byte[] byteData = new byte[headerData.Length + (Data != null ? Data.Length : 0)];
+            Array.Copy(headerData, byteData, headerData.Length);
             if (Data != null && Data.Length > 0)
             {
-                Array.Copy(Data, 0, byteData, byteData1.Length, Data.Length);
+                Array.Copy(Data, 0, byteData, headerData.Length, Data.Length);
             }
             return byteData;
         }
