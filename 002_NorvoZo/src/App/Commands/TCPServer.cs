@@ -446,7 +446,7 @@ namespace App.Commands
 
       do
       {
-        var data = CommandPacket.ReadPacket(ci.InputPipe2);
+        var data = CommandPacket.ReadPacket(ci.InputPipe);
         if (data == null)
           break;
 
@@ -788,7 +788,7 @@ namespace App.Commands
 
         try
         {
-          info.InputPipe2.Dispose();
+          info.InputPipe.Dispose();
         }
         catch
         {

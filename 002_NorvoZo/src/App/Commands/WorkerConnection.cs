@@ -12,7 +12,7 @@ namespace App.Commands
         public const double DefaultTimeout = 30.0;
 
         System.Diagnostics.Process process;
-        System.IO.Pipes.AnonymousPipeServerStream inputPipe2;
+        System.IO.Pipes.AnonymousPipeServerStream inputPipe;
         System.IO.Pipes.AnonymousPipeServerStream outputPipe;
         System.Net.Sockets.TcpClient tcpClient;
         System.Net.Sockets.NetworkStream networkStream;
@@ -34,10 +34,10 @@ namespace App.Commands
         System.Nullable<DateTime> lastRetryTime;
         System.Nullable<DateTime> lastClientRead;
        
-        public WorkerConnection(Process process, AnonymousPipeServerStream inputPipe2, AnonymousPipeServerStream outputPipe)
+        public WorkerConnection(Process process, AnonymousPipeServerStream inputPipe, AnonymousPipeServerStream outputPipe)
         {
             Process = process;
-            InputPipe2 = inputPipe2;
+            InputPipe = inputPipe;
             OutputPipe = outputPipe;
 
             Timeout = DefaultTimeout;
@@ -57,10 +57,10 @@ namespace App.Commands
             get { return process; }
             private set { process = value; }
         }
-        public AnonymousPipeServerStream InputPipe2
+        public AnonymousPipeServerStream InputPipe
         {
-            get { return inputPipe2; }
-            private set { inputPipe2 = value; }
+            get { return inputPipe; }
+            private set { inputPipe = value; }
         }
         public AnonymousPipeServerStream OutputPipe
         {
