@@ -321,7 +321,7 @@ namespace App.Commands
           Name = connectionId,
           TcpClient = c,
           NetworkStream = c.GetStream(),
-          IsStopping = true
+          IsClientConnected = true
         };
         this.connections.TryAdd(connInf.Name, connInf);
 
@@ -373,7 +373,7 @@ namespace App.Commands
         connInf.NetworkStream = clientStream;
 
         // reconnect successful
-        connInf.IsStopping = true;
+        connInf.IsClientConnected = true;
         connInf.RetryCount++;
 
         var reconnectOK = new CommandPacket(NorvoZo.Web.Server.ServerCommand.ReconnectionSuccessful);
@@ -420,7 +420,7 @@ namespace App.Commands
       if (clientReconnects < conInf.RetryCount)
         return;
 
-      conInf.IsStopping = false;
+      conInf.IsClientConnected = false;
 
       // shutdown the entire process if the client does not reconnect after a certain timeout
       lock (conInf.ReceiveLock)
@@ -546,7 +546,7 @@ namespace App.Commands
                     continue;
                   }
 
-                  ci.IsStopping = false;
+                  ci.IsClientConnected = false;
 
                   lock (ci.ReceiveLock)
                   {
@@ -642,7 +642,7 @@ namespace App.Commands
         return;
 
       // dispose the client streams because we are finishing this connection
-      conInf.IsStopping = false;
+      conInf.IsClientConnected = false;
       try
       {
         conInf.NetworkStream.Dispose();

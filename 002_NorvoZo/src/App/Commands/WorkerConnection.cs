@@ -28,7 +28,7 @@ namespace App.Commands
         object receiveLock;
         object stateLock;
 
-        bool isStopping;
+        bool isClientConnected;
 
         int retryCount;
         System.Nullable<DateTime> lastRetryTime;
@@ -132,10 +132,10 @@ namespace App.Commands
             get { return stateLock; }
             private set { stateLock = value; }
         }
-        public bool IsStopping
+        public bool IsClientConnected
         {
-            get { return isStopping; }
-            set { isStopping = value; }
+            get { return isClientConnected; }
+            set { isClientConnected = value; }
         }
         public int RetryCount
         {
