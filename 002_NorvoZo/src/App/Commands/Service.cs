@@ -16,7 +16,7 @@ namespace App.Commands
 
     protected override void OnStart(string[] args)
     {
-      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.IPv6Any, 4281);
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.IPv6Any, TCPServerPort);
       listener.Server.DualMode = true;
       listener.Start();
 
