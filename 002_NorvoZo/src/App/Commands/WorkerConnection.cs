@@ -12,7 +12,7 @@ namespace App.Commands
         public const double DefaultTimeout = 30.0;
 
         System.Diagnostics.Process process;
-        System.IO.Pipes.AnonymousPipeServerStream inputPipe2;
+        System.IO.Pipes.AnonymousPipeServerStream inputPipe;
         System.IO.Pipes.AnonymousPipeServerStream outputPipe;
         System.Net.Sockets.TcpClient tcpClient;
         System.Net.Sockets.NetworkStream networkStream;
@@ -28,16 +28,16 @@ namespace App.Commands
         object receiveLock;
         object stateLock;
 
-        bool isStopping;
+        bool isClientConnected;
 
         int retryCount;
         System.Nullable<DateTime> lastRetryTime;
         System.Nullable<DateTime> lastClientRead;
        
-        public WorkerConnection(Process process, AnonymousPipeServerStream inputPipe2, AnonymousPipeServerStream outputPipe)
+        public WorkerConnection(Process process, AnonymousPipeServerStream inputPipe, AnonymousPipeServerStream outputPipe)
         {
             Process = process;
-            InputPipe2 = inputPipe2;
+            InputPipe = inputPipe;
             OutputPipe = outputPipe;
 
             Timeout = DefaultTimeout;
@@ -57,10 +57,10 @@ namespace App.Commands
             get { return process; }
             private set { process = value; }
         }
-        public AnonymousPipeServerStream InputPipe2
+        public AnonymousPipeServerStream InputPipe
         {
-            get { return inputPipe2; }
-            private set { inputPipe2 = value; }
+            get { return inputPipe; }
+            private set { inputPipe = value; }
         }
         public AnonymousPipeServerStream OutputPipe
         {
@@ -132,10 +132,10 @@ namespace App.Commands
             get { return stateLock; }
             private set { stateLock = value; }
         }
-        public bool IsStopping
+        public bool IsClientConnected
         {
-            get { return isStopping; }
-            set { isStopping = value; }
+            get { return isClientConnected; }
+            set { isClientConnected = value; }
         }
         public int RetryCount
         {
