@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace NorvoZo
 {
     /// <summary>
-    /// The managed side of the text library as ObteZo.9.cs names it: the licence interface, the
+    /// The managed side of the text library as ObteZo.EngineCallbacks.cs names it: the licence interface, the
     /// event attributes, and the window messages the control passes to its helper windows (the
     /// spell check cursor, forms and dialogs). A message goes to the Windows Forms control that
     /// owns the window handle.

@@ -30,7 +30,7 @@ namespace NorvoZo
         private Point? TextContextMenuLocation;
 
         // The windows the spell check notifications are passed on to, and whether the active
-        // drawing was redrawn (ObteZo.9.cs).
+        // drawing was redrawn (ObteZo.EngineCallbacks.cs).
         private Control m_cursor;
         private Control m_form;
         private Control SpellCheckProof;

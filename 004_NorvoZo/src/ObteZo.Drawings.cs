@@ -1,7 +1,7 @@
 namespace NorvoZo
 {
     // DrawingDeactivated, which HandleNotification raises and no file declares; the other drawing
-    // events stand in ObteZo.3.2.cs and ObteZo.4.cs.
+    // events stand in ObteZo.DrawingEvents.cs and ObteZo.DrawingSelectionEvents.cs.
     public partial class ObteZo
     {
         [CategoryId("CAT_DRAWINGS")]
