@@ -398,18 +398,18 @@ namespace NorvoZo
         IntPtr lpAdaptedFontName,
         IntPtr lpInstalledFonts)
     {
-      string s1 = Marshal.PtrToStringUni(lpDesiredFontName);
-      string s2 = Marshal.PtrToStringUni(lpAdaptedFontName);
+      string desiredFontName = Marshal.PtrToStringUni(lpDesiredFontName);
+      string adaptedFontName = Marshal.PtrToStringUni(lpAdaptedFontName);
 
       string[] strFonts = FontNameList.Split(LibManaged.GetString(lpInstalledFonts));
       string strInsFonts = LibManaged.GetString(lpInstalledFonts);
 
-      AdaptFontEventArgs afe = new AdaptFontEventArgs(s1, s2, strFonts);
+      AdaptFontEventArgs afe = new AdaptFontEventArgs(desiredFontName, adaptedFontName, strFonts);
       OnAdaptFont(afe);
 
       // A substitute chosen by a handler is written back only if it is among the installed fonts
       // and shorter than 32 characters. This keeps the copy inside the native name buffer.
-      if (afe.AdaptedFontName != s2)
+      if (afe.AdaptedFontName != adaptedFontName)
       {
         foreach (string str in strFonts)
           if (str == afe.AdaptedFontName && afe.AdaptedFontName.Length < 32)

@@ -28,7 +28,7 @@ namespace NorvoZo
         /// The notification record is read from the message's LParam, and the engine's message code
         /// is in Header.Msg. Handlers run on the thread that pumps this control's messages.
         /// </summary>
-        private void HandleNotification(ref Message c)
+        private void HandleNotification(ref Message message)
         {
             // The engine is queried with these private message codes, sent back to the control's
             // own window. NoEventsState is compared for equality with the whole state value, so a
@@ -38,7 +38,7 @@ namespace NorvoZo
             const int NoEventsState = 0x100000;
 
             NotificationData MessageStats = (NotificationData)
-                c.GetLParam(typeof(NotificationData));
+                message.GetLParam(typeof(NotificationData));
 
             // The code is tracked before any dispatch, so messages that later return early because
             // events are suppressed are still recorded.
@@ -166,7 +166,7 @@ namespace NorvoZo
                 // does not override FieldCursor.
                 case WM.TextFieldMouseEnter:
                     Cursor.Current = FieldCursor;
-                    c.Result = new IntPtr(1);
+                    message.Result = new IntPtr(1);
                     break;
                 // The final argument marks the field as deleted. This is unlike the other field
                 // notifications, which pass false.
@@ -591,7 +591,7 @@ namespace NorvoZo
 
                     OnTextContextMenuOpening(sche);
 
-                    c.Result = (sche.Cancel) ? new IntPtr(1) : IntPtr.Zero;
+                    message.Result = (sche.Cancel) ? new IntPtr(1) : IntPtr.Zero;
                     break;
                 // The mini toolbar's Result is never set, so handlers cannot cancel it through the
                 // message reply.
@@ -678,7 +678,7 @@ namespace NorvoZo
                 case WM.CannotTrackChange:
                     CannotTrackChangeEventArgs ctce = new CannotTrackChangeEventArgs();
                     OnCannotTrackChange(ctce);
-                    c.Result = (ctce.Cancel) ? IntPtr.Zero : new IntPtr(1);
+                    message.Result = (ctce.Cancel) ? IntPtr.Zero : new IntPtr(1);
                     break;
                 case WM.TrackedChangeCreated:
                     OnTrackedChangeCreated(new TrackedChangeEventArgs(_core,
