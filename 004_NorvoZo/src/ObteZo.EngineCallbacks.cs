@@ -529,11 +529,9 @@ namespace NorvoZo
                         // unchanged.
                         start = SpellCheckGBB.GetStart(o) + 1;
                         length = SpellCheckGBB.GetLength(o);
-                        // The literal 2 marks a duplicate here. The event path uses the
-                        // SPELLCHECK_DUPLICATE constant instead, and this path never sets an
-                        // ignored flag.
+                        // Unlike the event path, this path never sets an ignored flag.
                         fl = (short)(SpellCheckGBB.IsDuplicate(o)
-                            ? 2 : 0);
+                            ? (int)LibManaged.SPELL_CHECK_FLAGS.SPELLCHECK_DUPLICATE : 0);
 
                         Marshal.WriteInt32(MisspelledWordsPtr,
                             (4 * i + 1) * 4,
