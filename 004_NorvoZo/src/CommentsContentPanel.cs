@@ -580,7 +580,7 @@ internal class CommentsContentPanel : ContentPanel
                 int previousKey                   = activeKey;
                 // The comment's hash code is the key for items and SubTextParts; -1 stands for
                 // none.
-                int key   = c != null ? ((object)c).GetHashCode() : -1;
+                int key   = c != null ? c.GetHashCode() : -1;
 
                 // When the key is unchanged, nothing is redrawn, which avoids scrolling the viewer
                 // again on every cursor move inside the same comment.
@@ -740,7 +740,7 @@ internal class CommentsContentPanel : ContentPanel
             userName       = commentedText.UserName;
             // The key is the comment object's hash code. Lookups depend on the bound control
             // giving back the same object for the same comment.
-            commentKey     = ((object)commentedText).GetHashCode();
+            commentKey     = commentedText.GetHashCode();
             hasReply       = commentedText.RepliedComment != null;
             creationTime   = commentedText.CreationTime;
             highlightColor = commentedText.HighlightColor;
@@ -1110,7 +1110,7 @@ internal class CommentsContentPanel : ContentPanel
 
         internal void RemoveEntry(CommentedText commentedText)
         {
-            int key           = ((object)commentedText).GetHashCode();
+            int key           = commentedText.GetHashCode();
             CommentItem item;
             int index;
 
@@ -1135,7 +1135,7 @@ internal class CommentsContentPanel : ContentPanel
 
         internal void SetEntryActive(CommentedText commentedText)
         {
-            int key    = ((object)commentedText).GetHashCode();
+            int key    = commentedText.GetHashCode();
 
             CommentItem item;
             int index;
@@ -1223,7 +1223,7 @@ internal class CommentsContentPanel : ContentPanel
 
         internal void UpdateEntryText(CommentedText commentedText)
         {
-            int key   = ((object)commentedText).GetHashCode();
+            int key   = commentedText.GetHashCode();
 
             CommentItem item;
 
@@ -1671,7 +1671,7 @@ this.closeButton.MinimumSize = DpiScaler.ᜀ(MetricsLayout.SidebarMetrics.pᜇ, 
 
                 // The selected item is found again by its hash key, because the shown list does
                 // not hold collection indices.
-                if (selectedComment.CommentKey == ((object)comment).GetHashCode())
+                if (selectedComment.CommentKey == comment.GetHashCode())
                 {
                     // The loop stops right after Remove, since the collection has then changed
                     // under the index.
@@ -1721,7 +1721,7 @@ this.closeButton.MinimumSize = DpiScaler.ᜀ(MetricsLayout.SidebarMetrics.pᜇ, 
             {
                 comment = tcColl[index];
 
-                if (selectedComment.CommentKey == ((object)comment).GetHashCode())
+                if (selectedComment.CommentKey == comment.GetHashCode())
                 {
                     comment.EditComment();
                     break;
@@ -1743,7 +1743,7 @@ this.closeButton.MinimumSize = DpiScaler.ᜀ(MetricsLayout.SidebarMetrics.pᜇ, 
             {
                 comment = tcColl[index];
 
-                if (selectedComment.CommentKey == ((object)comment).GetHashCode())
+                if (selectedComment.CommentKey == comment.GetHashCode())
                 {
                     comment.ReplyToComment();
                     break;
