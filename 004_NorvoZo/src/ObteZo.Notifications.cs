@@ -584,14 +584,14 @@ namespace NorvoZo
                 // When a handler sets Cancel, Result becomes 1, which tells the engine not to show
                 // its own menu. In every other case Result is left at zero.
                 case WM.TextContextMenuOpening:
-                    TextContextMenuEventArgs sche =
+                    TextContextMenuEventArgs tcme =
                         new TextContextMenuEventArgs((ContextMenuLocation)MessageStats.Id, this,
                             _core, _inputHandler,
                             _viewHandler, _stateHandler);
 
-                    OnTextContextMenuOpening(sche);
+                    OnTextContextMenuOpening(tcme);
 
-                    message.Result = (sche.Cancel) ? new IntPtr(1) : IntPtr.Zero;
+                    message.Result = (tcme.Cancel) ? new IntPtr(1) : IntPtr.Zero;
                     break;
                 // The mini toolbar's Result is never set, so handlers cannot cancel it through the
                 // message reply.
