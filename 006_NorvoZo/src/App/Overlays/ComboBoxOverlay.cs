@@ -35,12 +35,12 @@ namespace App.Overlays
             
         }
 
-        public ComboBoxOverlay(string name, Point location, Size size, string text,
-            double fontSize, bool isBold, bool isItalic, string fontName, bool isEditable,
+        public ComboBoxOverlay(string name, Point location, Size size, string fontName,
+            double fontSize, bool isBold, bool isItalic, string text, bool isEditable,
             CommandSender sender)
-            : base(name, location, size, text, fontSize, isBold, isItalic, sender)
+            : base(name, location, size, fontName, fontSize, isBold, isItalic, sender)
         {
-            this.m_text = fontName;
+            this.m_text = text;
             this.IsEditable = isEditable;
         }
 

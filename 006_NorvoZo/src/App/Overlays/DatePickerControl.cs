@@ -6,9 +6,9 @@ namespace App.Overlays
     {
         private string currentValue;
         public const string DatePickerId = "txDatePicker";
-        public DatePickerControl(string id, System.Drawing.Point location, string target, double scale,
+        public DatePickerControl(string name, System.Drawing.Point location, string fontName, double fontSize,
             string initialValue, NorvoZo.Web.Server.Process.CommandSender sender)
-            : base(id, location, null, target, scale, false,
+            : base(name, location, null, fontName, fontSize, false,
                 false, sender)
         {
             this.currentValue = initialValue;
