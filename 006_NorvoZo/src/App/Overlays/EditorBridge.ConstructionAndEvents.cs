@@ -6,38 +6,38 @@ namespace App.Overlays
 	internal partial class EditorBridge : global::NorvoZo.Web.Server.Process.CommandSender, global::System.IDisposable, global::System.ComponentModel.INotifyPropertyChanged {
 
 		private void OnCaretStateChanged(
-		    object a,
-		    NorvoZo.ServerVisualisation.CaretStateEventArgs b)
+		    object sender,
+		    NorvoZo.ServerVisualisation.CaretStateEventArgs e)
 		{
 			var caretState = new global::CaretState<bool, global::System.Drawing.Size, global::System.Drawing.Point, global::NorvoZo.Direction>(
-			b.Visibility, b.Size, b.Location, b.Direction);
+			e.Visibility, e.Size, e.Location, e.Direction);
 		    SendCaretStateChangedCommand(global::NorvoZo.Web.Server.ComponentType.TextView, caretState);
 		}
 
 		private void OnDrawShape(
-		    object a,
-		    NorvoZo.ServerVisualisation.DrawShapeEventArgs b)
+		    object sender,
+		    NorvoZo.ServerVisualisation.DrawShapeEventArgs e)
 		{
 		    var shapeData = new global::DrawShapeData< NorvoZo.ServerVisualisation.DrawShapeEventArgs.Shape, global::System.Drawing.Point, global::System.Drawing.Size>(
-		        b.Kind, b.Location, b.Size);
+		        e.Kind, e.Location, e.Size);
 
             SendDrawShapeCommand(NorvoZo.Web.Server.ComponentType.TextView, shapeData);
 		}
 
-		private void OnHypertextLinkClicked2(object a, global::NorvoZo.HypertextLinkEventArgs b)
+		private void OnHypertextLinkClicked2(object sender, global::NorvoZo.HypertextLinkEventArgs e)
 		{
-		    var linkData = new global::HyperlinkData<string>(b.HypertextLink.Target);
+		    var linkData = new global::HyperlinkData<string>(e.HypertextLink.Target);
 		    SendCommand(NorvoZo.Web.Server.ServerCommand.HypertextLinkClicked, linkData);
 		}
 
-		private void OnDocumentLinkClicked2(object a, global::NorvoZo.DocumentLinkEventArgs b)
+		private void OnDocumentLinkClicked2(object sender, global::NorvoZo.DocumentLinkEventArgs e)
 		{
-			this.OnDocumentLinkClicked(b);
+			this.OnDocumentLinkClicked(e);
 		}
 
 		private void OnHeaderFooterActivated2(
-		    object a,
-		    NorvoZo.HeaderFooterEventArgs b)
+		    object sender,
+		    NorvoZo.HeaderFooterEventArgs e)
 		{
 			// Item 12 is set to state 1 here; the deactivation handler sets item 12 back to 0.
 			SendCommand(
@@ -48,8 +48,8 @@ namespace App.Overlays
 		}
 
 		private void OnHeaderFooterDeactivated2(
-		    object a,
-		    NorvoZo.HeaderFooterEventArgs b)
+		    object sender,
+		    NorvoZo.HeaderFooterEventArgs e)
 		{
 		    // The deactivation state is sent only when the input position has moved into a text
 		    // part that is not a header or footer. Leaving one header for another therefore keeps
@@ -65,15 +65,15 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldEntered2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
 			// The as cast leaves the field null when the entered field is not a FormField.
-			this.activeFormField = b.TextField as global::NorvoZo.FormField;
-			this.SendTextFieldItem(b.TextField, false);
+			this.activeFormField = e.TextField as global::NorvoZo.FormField;
+			this.SendTextFieldItem(e.TextField, false);
 
 			if (this.fieldNavOpen) {
-				var applicationField = b.TextField as global::NorvoZo.ApplicationField;
+				var applicationField = e.TextField as global::NorvoZo.ApplicationField;
 				// A merge field state is sent only for application fields that have a field
 				// adapter, and only while the field navigator is open.
 				if ((null != applicationField)
@@ -85,8 +85,8 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldLeft2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
 			this.activeFormField = null;
 			this.SendTextFieldItem(null, false);
@@ -99,8 +99,8 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldDeleted2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
 			this.activeFormField = null;
 
@@ -108,10 +108,10 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldCreated2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
-		    var applicationField = b.TextField as global::NorvoZo.ApplicationField;
+		    var applicationField = e.TextField as global::NorvoZo.ApplicationField;
 		    if ((null != applicationField)
 		        && (null != applicationField.ToFieldAdapter()))
 		    {
@@ -120,45 +120,45 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldClicked2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
-			this.SendTextFieldItem(b.TextField, true);
+			this.SendTextFieldItem(e.TextField, true);
 		}
 
 		private void OnTextFrameDeactivated2(
-		    object a,
-		    NorvoZo.TextFrameEventArgs b)
+		    object sender,
+		    NorvoZo.TextFrameEventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnTextFrameActivated2(
-		    object a,
-		    NorvoZo.TextFrameEventArgs b)
+		    object sender,
+		    NorvoZo.TextFrameEventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnFootnoteSectionDeactivated2(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnFootnoteSectionActivated2(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnSubTextPartEntered2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
-			this.SyncMergeBlockSelection(b.SubTextPart);
+			this.SyncMergeBlockSelection(e.SubTextPart);
 
 			if (this.fieldNavOpen)
 			{
@@ -173,14 +173,14 @@ namespace App.Overlays
 			    }
 			    else
 			    {
-			        this.SendMergeBlockState(new int?(b.SubTextPart.GetHashCode()));
+			        this.SendMergeBlockState(new int?(e.SubTextPart.GetHashCode()));
 			    }
 			}
 		}
 
 		private void OnSubTextPartLeft2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
 			// Clearing the block selection happens before the navigator update, so the navigator
 			// never shows the block that was just left.
@@ -202,41 +202,41 @@ namespace App.Overlays
 		}
 
 		private void OnSubTextPartDeleted2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
 			this.RefreshFieldNavigator();
 		}
 
 		private void OnSubTextPartCreated2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
 			this.RefreshFieldNavigator();
 		}
 
 		private void OnEditModeChanged(
-		    object a,
-		    global::System.ComponentModel.PropertyChangedEventArgs b)
+		    object sender,
+		    global::System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			// This handler is attached to the generator's PropertyChanged, so every property
 			// change arrives here; only EditMode is forwarded.
-			if (b.PropertyName == "EditMode")
+			if (e.PropertyName == "EditMode")
 			{
 				this.SendEditMode();
 			}
 		}
 
 		private void OnShowErrorMessage(
-		    object a,
-		    NorvoZo.ServerVisualisation.ShowErrorMessageEventArgs b)
+		    object sender,
+		    NorvoZo.ServerVisualisation.ShowErrorMessageEventArgs e)
 		{
-			this.ShowMessageBox(b.Caption, b.ErrorMessage);
+			this.ShowMessageBox(e.Caption, e.ErrorMessage);
 		}
 
 		private void OnTrackedChangesChanged(
-		    object a,
-		    object b)
+		    object sender,
+		    object e)
 		{
 		    SendCommand(NorvoZo.Web.Server.ServerCommand.TrackedChangesCount, 
                 this.textViewGenerator.TrackedChanges.Count);
@@ -324,8 +324,8 @@ namespace App.Overlays
 		}
 
 		private void OnContentsReset(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			// A reset contents and a newly loaded document both drop the cached form field and
 			// resend permissions, because the old field no longer belongs to the document.
@@ -335,8 +335,8 @@ namespace App.Overlays
 		}
 
 		private void OnDocumentLoaded(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			this.activeFormField = (global::NorvoZo.FormField) null;
 			this.SendDocumentPermissions();
@@ -1034,17 +1034,17 @@ namespace App.Overlays
 			}
 		}
 
-		private void OnZoomChanged2(object a, global::System.EventArgs b)
+		private void OnZoomChanged2(object sender, global::System.EventArgs e)
 		{
 			this.RaiseZoomed();
 			this.RaisePropertyChanged("ZoomFactor");
 		}
 
 		private void OnPropertyChangedRelay(
-		    object a,
-		    global::System.ComponentModel.PropertyChangedEventArgs b)
+		    object sender,
+		    global::System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			this.RaisePropertyChanged(b.PropertyName);
+			this.RaisePropertyChanged(e.PropertyName);
 		}
 		
 		private partial class ConditionData

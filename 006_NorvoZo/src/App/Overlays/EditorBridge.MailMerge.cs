@@ -514,9 +514,9 @@ namespace App.Overlays
 		/// Unsubscribes so that the dialog instance does not keep the bridge alive. Changes are
 		/// applied only when the dialog was confirmed.
 		/// </summary>
-		private void OnRelationsDialogClosed(object a, System.EventArgs b)
+		private void OnRelationsDialogClosed(object sender, System.EventArgs e)
 		{
-			EditDataRelationsDialog2 dialog = a as EditDataRelationsDialog2;
+			EditDataRelationsDialog2 dialog = sender as EditDataRelationsDialog2;
 
 			if (dialog == null) return;
 

@@ -191,9 +191,9 @@ namespace App.Ribbon
             lvParStructLevel.AddChildren(lstStyles);
         }
 
-        private void StructureLevelEntry_StructureLevelChanged(object a, StructureLevelEventArgs b)
+        private void StructureLevelEntry_StructureLevelChanged(object sender, StructureLevelEventArgs e)
         {
-            var args = b;
+            var args = e;
 
             WithParagraphStyle(args.Name, (style) =>
             {
@@ -229,9 +229,9 @@ namespace App.Ribbon
             dataitm.IsChecked = true;
         }
 
-        private void AddParagraphMenu_ItemSelected(object a, SourceEventArgs b)
+        private void AddParagraphMenu_ItemSelected(object sender, SourceEventArgs e)
         {
-            var args = b;
+            var args = e;
 
             WithParagraphFormat((fmt) =>
             {
@@ -239,7 +239,7 @@ namespace App.Ribbon
             });
         }
 
-        private void RightAlignPageNumbers_Clicked(object a, EventArgs b)
+        private void RightAlignPageNumbers_Clicked(object sender, EventArgs e)
         {
             // The toggle is flipped locally before the document is updated, so the button reflects
             // the new value even when no table of contents is found.
@@ -251,7 +251,7 @@ namespace App.Ribbon
             });
         }
 
-        private void ShowPageNumbers_Clicked(object a, EventArgs b)
+        private void ShowPageNumbers_Clicked(object sender, EventArgs e)
         {
             btnTOCShowPageNumbers.IsToggled = !btnTOCShowPageNumbers.IsToggled;
 
@@ -264,7 +264,7 @@ namespace App.Ribbon
             });
         }
 
-        private void TocTitle_Changed(object a, EventArgs b)
+        private void TocTitle_Changed(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -272,7 +272,7 @@ namespace App.Ribbon
             });
         }
 
-        private void CreateHyperlinks_Clicked(object a, EventArgs b)
+        private void CreateHyperlinks_Clicked(object sender, EventArgs e)
         {
             btnTOCCreateHyperlinks.IsToggled = !btnTOCCreateHyperlinks.IsToggled;
 
@@ -282,7 +282,7 @@ namespace App.Ribbon
             });
         }
 
-        private void MaxStructLevel_Changed(object a, EventArgs b)
+        private void MaxStructLevel_Changed(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -291,7 +291,7 @@ namespace App.Ribbon
             });
         }
 
-        private void MinStructLevel_Changed(object a, EventArgs b)
+        private void MinStructLevel_Changed(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -299,7 +299,7 @@ namespace App.Ribbon
             });
         }
 
-        private void ModifyToc_Clicked(object a, EventArgs b)
+        private void ModifyToc_Clicked(object sender, EventArgs e)
         {
             if (m_tx == null)
                 return;
@@ -307,7 +307,7 @@ namespace App.Ribbon
             m_txWrapper.ShowDialog(TXDialogType.TableOfContentsDialog, 0);
         }
 
-        private void UpdateToc_Clicked(object a, EventArgs b)
+        private void UpdateToc_Clicked(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -321,7 +321,7 @@ namespace App.Ribbon
             });
         }
 
-        private void DeleteToc_Clicked(object a, EventArgs b)
+        private void DeleteToc_Clicked(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -329,7 +329,7 @@ namespace App.Ribbon
             });
         }
 
-        private void InsertToc_Clicked(object a, EventArgs b)
+        private void InsertToc_Clicked(object sender, EventArgs e)
         {
             if (m_tx == null)
                 return;
@@ -337,7 +337,7 @@ namespace App.Ribbon
             m_txWrapper.ShowDialog(TXDialogType.TableOfContentsDialog, 0);
         }
 
-        private void DeleteFootnote_Clicked(object a, EventArgs b)
+        private void DeleteFootnote_Clicked(object sender, EventArgs e)
         {
             var fn = m_tx?.Footnotes.GetItem();
 
@@ -347,14 +347,14 @@ namespace App.Ribbon
             }
         }
 
-        private void InsertFootnote_Clicked(object a, EventArgs b)
+        private void InsertFootnote_Clicked(object sender, EventArgs e)
         {
             // Inserts an empty footnote; the second argument is passed through to the library as
             // given.
             m_tx?.Footnotes.Add(new NorvoZo.Footnote(""), true);
         }
 
-        private void EditFootnote_Clicked(object a, EventArgs b)
+        private void EditFootnote_Clicked(object sender, EventArgs e)
         {
             var fn = m_tx?.Footnotes.GetItem();
 
@@ -364,40 +364,40 @@ namespace App.Ribbon
             fn.Edit();
         }
 
-        private void NumberFormatMenu_Opening(object a, EventArgs b)
+        private void NumberFormatMenu_Opening(object sender, EventArgs e)
         {
             UpdateNumberFormatMenu();
         }
 
-        private void NumberFormatMenu_ItemSelected(object a, SourceEventArgs b)
+        private void NumberFormatMenu_ItemSelected(object sender, SourceEventArgs e)
         {
             // Menu parameters are parsed back into NumberFormat, the same names
             // UpdateNumberFormatMenu compares against.
-            m_tx.Footnotes.NumberFormat = b.Message.ToEnumValue<NorvoZo.NumberFormat>(false);
+            m_tx.Footnotes.NumberFormat = e.Message.ToEnumValue<NorvoZo.NumberFormat>(false);
         }
 
-        private void PreviousFootnote_Clicked(object a, EventArgs b)
+        private void PreviousFootnote_Clicked(object sender, EventArgs e)
         {
             // GetItem(false) returns the previous footnote and GetItem(true) the next; at the ends
             // nothing is returned and the call does nothing.
             m_tx.Footnotes.GetItem(false)?.ScrollTo();
         }
 
-        private void NextFootnote_Clicked(object a, EventArgs b)
+        private void NextFootnote_Clicked(object sender, EventArgs e)
         {
             m_tx.Footnotes.GetItem(true)?.ScrollTo();
         }
 
-        private void HighlightFootnoteMarks_Clicked(object a, EventArgs b)
+        private void HighlightFootnoteMarks_Clicked(object sender, EventArgs e)
         {
             btnHighlightFootnoteMarks.IsToggled = !btnHighlightFootnoteMarks.IsToggled;
 
             m_tx.Footnotes.HighlightMode = btnHighlightFootnoteMarks.IsToggled ? NorvoZo.HighlightMode.Always : NorvoZo.HighlightMode.Never;
         }
 
-        private void FootnotesStartNumber_Changed(object a, EventArgs b)
+        private void FootnotesStartNumber_Changed(object sender, EventArgs e)
         {
-            var nc = a as RibbonTextBox;
+            var nc = sender as RibbonTextBox;
 
             if (nc == null)
                 return;
@@ -413,31 +413,31 @@ namespace App.Ribbon
         /// Leaving or deleting a table of contents both reset the controls to their no-table
         /// defaults.
         /// </summary>
-        private void ObteZo_TableOfContentsDeleted(object a, NorvoZo.TableOfContentsEventArgs b)
+        private void ObteZo_TableOfContentsDeleted(object sender, NorvoZo.TableOfContentsEventArgs e)
         {
             UpdateTocButtons();
             this.UpdateTocControls();
         }
 
-        private void ObteZo_TableOfContentsLeft(object a, NorvoZo.TableOfContentsEventArgs b)
+        private void ObteZo_TableOfContentsLeft(object sender, NorvoZo.TableOfContentsEventArgs e)
         {
             UpdateTocButtons();
             this.UpdateTocControls();
         }
 
-        private void ObteZo_TableOfContentsEntered(object a, NorvoZo.TableOfContentsEventArgs b)
+        private void ObteZo_TableOfContentsEntered(object sender, NorvoZo.TableOfContentsEventArgs e)
         {
             UpdateTocButtons(true);
             // The event supplies the table of contents entered, so no lookup is needed.
-            this.UpdateTocControls(b.TableOfContents);
+            this.UpdateTocControls(e.TableOfContents);
         }
 
-        private void ObteZo_ParagraphFormatChanged(object a, EventArgs b)
+        private void ObteZo_ParagraphFormatChanged(object sender, EventArgs e)
         {
             UpdateStructureLevelMenu();
         }
 
-        private void ObteZo_StyleNamesChanged(object a, EventArgs b)
+        private void ObteZo_StyleNamesChanged(object sender, EventArgs e)
         {
             FillStructureLevelList();
         }
@@ -452,17 +452,17 @@ namespace App.Ribbon
             RefreshTableOfContents();
         }
 
-        private void ObteZo_InputParagraphChanged(object a, EventArgs b)
+        private void ObteZo_InputParagraphChanged(object sender, EventArgs e)
         {
             UpdateStructureLevelMenu();
         }
 
-        private void ObteZo_FormattingStyleChanged(object a, EventArgs b)
+        private void ObteZo_FormattingStyleChanged(object sender, EventArgs e)
         {
             FillStructureLevelList();
         }
 
-        private void ObteZo_FormattingStyleListChanged(object a, EventArgs b)
+        private void ObteZo_FormattingStyleListChanged(object sender, EventArgs e)
         {
             FillStructureLevelList();
         }

@@ -150,12 +150,12 @@ namespace App.Ribbon
             SelectionCanceled?.Invoke(this, EventArgs.Empty);
         }
 
-		private void OnTextFieldEntered(object a, TextFieldEventArgs b)
+		private void OnTextFieldEntered(object sender, TextFieldEventArgs e)
 		{
 			// Clearing happens before the new field is cached, so the previous field's hash is
 			// recorded and every props group starts hidden.
 			ClearFormField(); //Clear state first as required by all branches
-			m_formField = b.TextField as FormField; //Cache current form field
+			m_formField = e.TextField as FormField; //Cache current form field
 			ShowFormFieldProps();
         }
 
@@ -232,7 +232,7 @@ namespace App.Ribbon
                 this.FillDateFormFieldProps(field);
             }
         }
-		private void OnTextFieldLeft(object a, TextFieldEventArgs b)
+		private void OnTextFieldLeft(object sender, TextFieldEventArgs e)
 		{
 			ClearFormField(); //Clear state
         }
@@ -249,41 +249,41 @@ namespace App.Ribbon
             ClearFormField(); //Clear state
         }
 
-		private void OnObteZoPropertyChanged(object a, System.ComponentModel.PropertyChangedEventArgs b)
+		private void OnObteZoPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-            if (b.PropertyName == "CanEdit")
+            if (e.PropertyName == "CanEdit")
             {
                 UpdateCanEditState();
             }
             
         }
 
-		private void OnFormFieldSettingsChanged(object a, FormFieldEventArgs b)
+		private void OnFormFieldSettingsChanged(object sender, FormFieldEventArgs e)
 		{
-			this.UpdateFormFieldProps(b.FormField);
+			this.UpdateFormFieldProps(e.FormField);
 
-			TextFormField txtfield = b.FormField as TextFormField;
+			TextFormField txtfield = e.FormField as TextFormField;
 			if (txtfield != null)
 			{
 				this.UpdateTextFormFieldProps(txtfield);
 				return;
 			}
 
-			CheckFormField checkField = b.FormField as CheckFormField;
+			CheckFormField checkField = e.FormField as CheckFormField;
 			if (checkField != null)
 			{
 				this.UpdateCheckFormFieldProps(checkField);
 				return;
 			}
 
-			SelectionFormField selectionField = b.FormField as SelectionFormField;
+			SelectionFormField selectionField = e.FormField as SelectionFormField;
 			if (selectionField != null)
 			{
 				this.UpdateSelectionFormFieldProps(selectionField);
 				return;
 			}
 
-			DateFormField dateField = b.FormField as DateFormField;
+			DateFormField dateField = e.FormField as DateFormField;
 			if (dateField != null)
 			{
 				this.UpdateDateFormFieldProps(dateField);
@@ -379,9 +379,9 @@ namespace App.Ribbon
 			this.FillDateFormFieldProps(a);
 		}
 
-		private void OnWrapperPropertyChanged(object a, System.ComponentModel.PropertyChangedEventArgs b)
+		private void OnWrapperPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (b.PropertyName == "IsFormFieldValidationEnabled")
+			if (e.PropertyName == "IsFormFieldValidationEnabled")
 			{
 				SyncFormValidationState();
 			}
@@ -409,7 +409,7 @@ namespace App.Ribbon
 		/// <summary>Shows the props of the form field at the input position again.</summary>
 		internal void Refresh() => OnTextPartActivated(this, EventArgs.Empty);
 
-		private void OnTextPartActivated(object a, EventArgs b)
+		private void OnTextPartActivated(object sender, EventArgs e)
 		{
 			ClearFormField(); //Clear field references
 			// This branch keeps form field props hidden for a read-only document in that edit
@@ -435,13 +435,13 @@ namespace App.Ribbon
 			}
 		}
 
-		private void BtnInsertTextFormField_Clicked(object a, EventArgs b)
+		private void BtnInsertTextFormField_Clicked(object sender, EventArgs e)
         {
             var newField = new TextFormField(this.GetNewFieldWidth());
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertDropDownListField_Clicked(object a, EventArgs b)
+        private void BtnInsertDropDownListField_Clicked(object sender, EventArgs e)
         {
             // Editable = false is what makes this a drop-down list rather than a combo box.
             // ShowSelectionFormFieldProps branches on this flag.
@@ -449,27 +449,27 @@ namespace App.Ribbon
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertComboBoxField_Clicked(object a, EventArgs b)
+        private void BtnInsertComboBoxField_Clicked(object sender, EventArgs e)
         {
             var newField = new SelectionFormField(this.GetNewFieldWidth()); //ComboBox Field
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertCheckBoxField_Clicked(object a, EventArgs b)
+        private void BtnInsertCheckBoxField_Clicked(object sender, EventArgs e)
         {
             // A new check box uses fixed symbols for the checked and unchecked states.
             var newField = new CheckFormField(true) { CheckedCharacter = '☒', UncheckedCharacter = '☐' };
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertDateFormField_Clicked(object a, EventArgs b)
+        private void BtnInsertDateFormField_Clicked(object sender, EventArgs e)
         {
             // The new date field starts with the current local time.
             var newField = new DateFormField(this.GetNewFieldWidth()) { Date = DateTime.Now };
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnDeleteFormField_Clicked(object a, EventArgs b)
+        private void BtnDeleteFormField_Clicked(object sender, EventArgs e)
         {
             if (m_formField == null)
             {
@@ -478,7 +478,7 @@ namespace App.Ribbon
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Remove(m_formField);
         }
 
-        private void BtnRemoveFormFieldsContent_Clicked(object a, EventArgs b)
+        private void BtnRemoveFormFieldsContent_Clicked(object sender, EventArgs e)
         {
             // The content is removed from the fields in every text part, not only the active one.
             foreach (IFormattedText part in ((ServerObteZo)m_txWrapper.TextViewGenerator).TextParts)
@@ -490,7 +490,7 @@ namespace App.Ribbon
             }
         }
 
-        private void TglBtnHighlightFormFields_Clicked(object a, EventArgs b)
+        private void TglBtnHighlightFormFields_Clicked(object sender, EventArgs e)
         {
             m_tglBtnHighlightFormFields.IsToggled = !m_tglBtnHighlightFormFields.IsToggled;
             // Transparent hides the highlighting. Turning it back on restores the colour cached in
@@ -498,61 +498,61 @@ namespace App.Ribbon
             m_txWrapper.TextViewGenerator.DisplayColors.FormFieldColor = m_tglBtnHighlightFormFields.IsToggled ? m_formFieldColor : Color.Transparent;
         }
 
-        private void BtnPreviousFormField_Clicked(object a, EventArgs b)
+        private void BtnPreviousFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetPreviousFormField()?.ScrollTo();
         }
 
-        private void BtnNextFormField_Clicked(object a, EventArgs b)
+        private void BtnNextFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetNextFormField()?.ScrollTo();
         }
 
-        private void MnuCheckedSymbols_ItemSelected(object a, SourceEventArgs b)
+        private void MnuCheckedSymbols_ItemSelected(object sender, SourceEventArgs e)
         {
             // An empty selection is ignored. Otherwise Message[0] would throw below.
-            if (String.IsNullOrEmpty(b.Message))
+            if (String.IsNullOrEmpty(e.Message))
             {
                 return;
             }
-            m_drpDnBtnCheckedSymbol.ButtonText = b.Message; //Update control to show value of field
+            m_drpDnBtnCheckedSymbol.ButtonText = e.Message; //Update control to show value of field
             var field = m_formField as CheckFormField;
             if (field == null)
             {
                 return;
             }
             // Only the first character of the selected menu text is used as the symbol.
-            field.CheckedCharacter = b.Message[0]; //Set the value of the selected field
+            field.CheckedCharacter = e.Message[0]; //Set the value of the selected field
         }
 
-        private void MnuUncheckedSymbols_ItemSelected(object a, SourceEventArgs b)
+        private void MnuUncheckedSymbols_ItemSelected(object sender, SourceEventArgs e)
         {
-            if (String.IsNullOrEmpty(b.Message))
+            if (String.IsNullOrEmpty(e.Message))
             {
                 return;
             }
-            m_drpDnBtnUncheckedSymbol.ButtonText = b.Message;
+            m_drpDnBtnUncheckedSymbol.ButtonText = e.Message;
             var field = m_formField as CheckFormField;
             if (field == null)
             {
                 return;
             }
-            field.UncheckedCharacter = b.Message[0];
+            field.UncheckedCharacter = e.Message[0];
         }
 
-        private void ListItems_ItemTextChanged(object a, ItemIndexEventArgs b)
+        private void ListItems_ItemTextChanged(object sender, ItemIndexEventArgs e)
         {
-            var lb = a as RibbonStringListBox2; //Retrieve concrete list box
+            var lb = sender as RibbonStringListBox2; //Retrieve concrete list box
             // Clearing an item's text deletes the item, and the field's item list is then
             // rewritten to match.
-            if (String.IsNullOrEmpty(b.Descriptor.Text)) //If the item text was cleared
+            if (String.IsNullOrEmpty(e.Descriptor.Text)) //If the item text was cleared
             {//Remove the empty item
-                lb.RemoveItemAt(b.Index);
+                lb.RemoveItemAt(e.Index);
             }
             this.UpdateFieldItems(lb); //Update items in field
         }
 
-        private void ListItems_Focused(object a, EventArgs b)
+        private void ListItems_Focused(object sender, EventArgs e)
         {
             // While list items are being edited, remove-content is disabled and the field's arrow
             // is hidden, the same as when a new item is added.
@@ -560,9 +560,9 @@ namespace App.Ribbon
             HideDropDownArrow();
         }
 
-        private void TxtSelectionFieldEmptyWidth_Changed(object a, EventArgs b)
+        private void TxtSelectionFieldEmptyWidth_Changed(object sender, EventArgs e)
         {
-            var txtbox = a as RibbonTextBox;
+            var txtbox = sender as RibbonTextBox;
             var field = m_formField as SelectionFormField;
             if (field == null)
             {
@@ -571,7 +571,7 @@ namespace App.Ribbon
             field.EmptyWidth = EditorBridge.MillimetersToTwips(txtbox.Number);
         }
 
-        private void BtnNewComboBoxListItem_Clicked(object a, EventArgs b)
+        private void BtnNewComboBoxListItem_Clicked(object sender, EventArgs e)
         {
             m_btnComboBoxFieldRemoveContent.Enabled = false; //Disable remove content button
             HideDropDownArrow(); //Hide dropdown arrow
@@ -580,14 +580,14 @@ namespace App.Ribbon
             m_lbComboBoxListItems.AddItem("", false).SetEditable(); //Add an empty item and make it editable
         }
 
-        private void BtnNewDropDownListItem_Clicked(object a, EventArgs b)
+        private void BtnNewDropDownListItem_Clicked(object sender, EventArgs e)
         {
             m_btnDropDownListFieldRemoveContent.Enabled = false; //Disable remove content button
             HideDropDownArrow(); //Hide dropdown arrow
             m_lbDropDownListItems.AddItem("", false).SetEditable(); //Add an empty item and make it editable
         }
 
-        private void LbComboBoxListItems_SelectedIndexChanged(object a, EventArgs b)
+        private void LbComboBoxListItems_SelectedIndexChanged(object sender, EventArgs e)
         {
             var index = m_lbComboBoxListItems.SelectedIndex;
 
@@ -599,7 +599,7 @@ namespace App.Ribbon
             m_btnComboBoxListItemMoveDown.Enabled = index > -1 && index < m_lbComboBoxListItems.Items.Length - 1;
         }
 
-        private void LbDropDownListItems_SelectedIndexChanged(object a, EventArgs b)
+        private void LbDropDownListItems_SelectedIndexChanged(object sender, EventArgs e)
         {
             var index = m_lbDropDownListItems.SelectedIndex;
 
@@ -608,49 +608,49 @@ namespace App.Ribbon
             m_btnDropDownListItemMoveDown.Enabled = index > -1 && index < m_lbDropDownListItems.Items.Length - 1;
         }
 
-        private void BtnDeleteComboBoxListItem_Clicked(object a, EventArgs b)//Delete selected combobox list item
+        private void BtnDeleteComboBoxListItem_Clicked(object sender, EventArgs e)//Delete selected combobox list item
         {
             m_lbComboBoxListItems.RemoveSelectedItem();
             this.UpdateFieldItems(m_lbComboBoxListItems); //Update items in field
         }
 
-        private void BtnDeleteDropDownListItem_Clicked(object a, EventArgs b)//Delete selected dropdown list item
+        private void BtnDeleteDropDownListItem_Clicked(object sender, EventArgs e)//Delete selected dropdown list item
         {
             m_lbDropDownListItems.RemoveSelectedItem();
             this.UpdateFieldItems(m_lbDropDownListItems);
         }
 
-        private void BtnComboBoxListItemMoveUp_Clicked(object a, EventArgs b)
+        private void BtnComboBoxListItemMoveUp_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemUp(m_lbComboBoxListItems); //Move combobox list item up
         }
 
-        private void BtnComboBoxListItemMoveDown_Clicked(object a, EventArgs b)
+        private void BtnComboBoxListItemMoveDown_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemDown(m_lbComboBoxListItems); //Move combobox list item down
         }
 
-        private void BtnDropDownListItemMoveUp_Clicked(object a, EventArgs b)
+        private void BtnDropDownListItemMoveUp_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemUp(m_lbDropDownListItems); //Move dropdown list item up
         }
 
-        private void BtnDropDownListItemMoveDown_Clicked(object a, EventArgs b)
+        private void BtnDropDownListItemMoveDown_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemDown(m_lbDropDownListItems); //Move dropdown list item down
         }
 
-        private void BtnComboBoxFieldRemoveContent_Clicked(object a, EventArgs b)
+        private void BtnComboBoxFieldRemoveContent_Clicked(object sender, EventArgs e)
         {
             this.CancelSelection(m_lbComboBoxListItems);
         }
 
-        private void BtnDropDownListFieldRemoveContent_Clicked(object a, EventArgs b)
+        private void BtnDropDownListFieldRemoveContent_Clicked(object sender, EventArgs e)
         {
             this.CancelSelection(m_lbDropDownListItems);
         }
 
-        private void TxtTextFormFieldEmptyWidth_Changed(object a, EventArgs b)
+        private void TxtTextFormFieldEmptyWidth_Changed(object sender, EventArgs e)
         {
             var field = m_formField as TextFormField;
             if (field == null)
@@ -660,7 +660,7 @@ namespace App.Ribbon
             field.EmptyWidth = EditorBridge.MillimetersToTwips(m_txtTextFormFieldEmptyWidth.Number); //Set text form field empty width
         }
         
-		private void BtnTextFormFieldRemoveContent_Clicked(object a, EventArgs b)
+		private void BtnTextFormFieldRemoveContent_Clicked(object sender, EventArgs e)
 		{
 			var field = m_formField as TextFormField;
 			if (field == null)
@@ -670,7 +670,7 @@ namespace App.Ribbon
 			field.Text = "";
 		}
 
-		private void TxtDateFormFieldEmptyWidth_Changed(object a, EventArgs b)
+		private void TxtDateFormFieldEmptyWidth_Changed(object sender, EventArgs e)
 		{
 			var field = m_formField as DateFormField;
 			if (field == null)
@@ -680,7 +680,7 @@ namespace App.Ribbon
 			field.EmptyWidth = EditorBridge.MillimetersToTwips(m_txtDateFormFieldEmptyWidth.Number); //Set date form field empty width
 		}
 
-		private void CbDateFormat_Change(object a, TextHolder b)
+		private void CbDateFormat_Change(object sender, TextHolder e)
 		{
 			var field = m_formField as DateFormField;
 			if (field == null)
@@ -688,10 +688,10 @@ namespace App.Ribbon
 				return;
 			}
 			// A null format from the combo box, as for the default entry, becomes an empty string.
-			field.DateFormat = b.Text ?? ""; //Set date format
+			field.DateFormat = e.Text ?? ""; //Set date format
 		}
 
-		private void BtnDateFormFieldRemoveContent_Clicked(object a, EventArgs b)
+		private void BtnDateFormFieldRemoveContent_Clicked(object sender, EventArgs e)
         {
             var field = m_formField as DateFormField;
             if (field == null)
@@ -701,7 +701,7 @@ namespace App.Ribbon
             field.Date = null;
         }
 
-		private void TxtFormFieldID_Changed(object a, EventArgs b)
+		private void TxtFormFieldID_Changed(object sender, EventArgs eventArgs)
 		{
 			if (m_formField == null)
 			{
@@ -720,37 +720,37 @@ namespace App.Ribbon
 			}
 		}
 
-		private void TglBtnEnableFormValidation_Clicked(object a, EventArgs b)
+		private void TglBtnEnableFormValidation_Clicked(object sender, EventArgs e)
         {
             // The flag is set to the inverse of the current toggle. The button itself is updated
             // later, through OnWrapperPropertyChanged and then SyncFormValidationState, not here.
             m_txWrapper.FormFieldValidationEnabled = !m_tglBtnEnableFormValidation.IsToggled; //Toggle form validation
         }
 
-        private void TglBtnHighlightInvalidValues_Clicked(object a, EventArgs b)
+        private void TglBtnHighlightInvalidValues_Clicked(object sender, EventArgs e)
         {
             m_tglBtnHighlightInvalidValues.IsToggled = !m_tglBtnHighlightInvalidValues.IsToggled;
             this.UpdateConditionalHighlighting(m_txWrapper.TextViewGenerator.IsFormFieldValidationEnabled);
         }
 
-        private void BtnPreviousInvalidValueFormField_Clicked(object a, EventArgs b)
+        private void BtnPreviousInvalidValueFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetPreviousInvalidFormField()?.ScrollTo();
         }
 
-        private void BtnNextInvalidValueFormField_Clicked(object a, EventArgs b)
+        private void BtnNextInvalidValueFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetNextInvalidFormField()?.ScrollTo();
         }
 
-        private void BtnManageConditionalInstructions_Clicked(object a, EventArgs b)
+        private void BtnManageConditionalInstructions_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.ShowHtmlDialog(HTMLDialogType.ManageConditionalInstructionsDialog);
         }
 
         //Form Field Props
         //Textbox
-        private void TxtFormFieldName_Changed(object a, EventArgs b)
+        private void TxtFormFieldName_Changed(object sender, EventArgs eventArgs)
         {
 			if (m_formField == null)
 			{
@@ -1033,24 +1033,24 @@ namespace App.Ribbon
             }
         }
 
-        private void OnFormFieldSelectionChanged(object a, SelectionFormFieldEventArgs b)
+        private void OnFormFieldSelectionChanged(object sender, SelectionFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.SelectionFormField);
+            this.HighlightConditionalFields((FormField)e.SelectionFormField);
         }
 
-        private void OnFormFieldTextChanged(object a, TextFormFieldEventArgs b)
+        private void OnFormFieldTextChanged(object sender, TextFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.TextFormField);
+            this.HighlightConditionalFields((FormField)e.TextFormField);
         }
 
-        private void OnFormFieldDateChanged(object a, DateFormFieldEventArgs b)
+        private void OnFormFieldDateChanged(object sender, DateFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.DateFormField);
+            this.HighlightConditionalFields((FormField)e.DateFormField);
         }
 
-        private void OnFormFieldCheckChanged(object a, CheckFormFieldEventArgs b)
+        private void OnFormFieldCheckChanged(object sender, CheckFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.CheckFormField);
+            this.HighlightConditionalFields((FormField)e.CheckFormField);
         }
 
         private void HighlightConditionalFields(FormField a) //< Sets the highlight of the form fields that the conditions of @a assign values to, depending on whether their values are valid
