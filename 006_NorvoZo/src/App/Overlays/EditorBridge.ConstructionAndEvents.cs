@@ -439,7 +439,7 @@ namespace App.Overlays
 			case global::NorvoZo.Web.Server.ItemType.HypertextLink:
 			case global::NorvoZo.Web.Server.ItemType.DocumentLink:
 			case global::NorvoZo.Web.Server.ItemType.Link:
-				// GetLinkItem may change a, so the command sent below carries the resolved link
+				// GetLinkItem may change itemType, so the command sent below carries the resolved link
 				// type.
 				o = this.GetLinkItem(ref a);
 				break;
@@ -489,7 +489,7 @@ namespace App.Overlays
 		}
 
 		private object GetLinkItem(
-		    ref global::NorvoZo.Web.Server.ItemType a)
+		    ref global::NorvoZo.Web.Server.ItemType itemType)
 		{
 			object linkData = null;
 			var documentLink = ((global::NorvoZo.ServerObteZo) this.ObteZo).DocumentLinks.GetItem();
@@ -499,15 +499,15 @@ namespace App.Overlays
 			// actually found, so the GetItem command reports the real link type rather than the
 			// generic one requested.
 			if ((null != hypertextLink)
-				&& a != global::NorvoZo.Web.Server.ItemType.DocumentLink)
+				&& itemType != global::NorvoZo.Web.Server.ItemType.DocumentLink)
 			{
 				linkData = new global::HypertextLinkData<string, string>(hypertextLink.Text, hypertextLink.Target);
-				a = global::NorvoZo.Web.Server.ItemType.HypertextLink;
+				itemType = global::NorvoZo.Web.Server.ItemType.HypertextLink;
 			}
-			else if ((null != documentLink) && 0 != (int) a)
+			else if ((null != documentLink) && 0 != (int) itemType)
 			{
 				linkData = new global::DocumentLinkData<string, string>(documentLink.Text, documentLink.DocumentTarget.TargetName);
-				a = global::NorvoZo.Web.Server.ItemType.DocumentLink;
+				itemType = global::NorvoZo.Web.Server.ItemType.DocumentLink;
 			}
 			return linkData;
 		}
@@ -521,9 +521,9 @@ namespace App.Overlays
                 this.ViewStateFlags, state);
 		}
 
-		private void AddInputPosition(global::System.Collections.Generic.Dictionary<string, object> a)
+		private void AddInputPosition(global::System.Collections.Generic.Dictionary<string, object> state)
 		{
-		    a["InputPosition"] = new global::InputPositionData<int, int, int, int, int>(
+		    state["InputPosition"] = new global::InputPositionData<int, int, int, int, int>(
 		        ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.Column, 
                 ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.Line, 
                 ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.Page, 
@@ -531,11 +531,11 @@ namespace App.Overlays
                 ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.TextPosition);
 		}
 
-		private void AddTableState(global::System.Collections.Generic.Dictionary<string, object> a)
+		private void AddTableState(global::System.Collections.Generic.Dictionary<string, object> state)
 		{
 		    // IsInTable is always set, so the client can rely on the key. The Table entry is added
 		    // only when the input position is inside a table.
-		    a["IsInTable"] = false;
+		    state["IsInTable"] = false;
 		    var table = ((global::NorvoZo.ServerObteZo) this.textViewGenerator).Tables.GetItem();
 		    if (null == table)
 		    {
@@ -544,10 +544,10 @@ namespace App.Overlays
 		    // Each table capability is ANDed with CanTableFormat, so nothing is offered when table
 		    // formatting is disabled at this position.
 		    var canTableFormat = this.textViewGenerator.CanTableFormat;
-		    a["IsInTable"] = true;
+		    state["IsInTable"] = true;
 		    var tableState = new 
                 global::System.Collections.Generic.Dictionary<string, object>();
-		    a["Table"] = tableState;
+		    state["Table"] = tableState;
 		    tableState["CanSplit"] = table.CanSplit & canTableFormat;
 		    tableState["CanMergeCells"] = table.CanMergeCells & canTableFormat;
 		    tableState["CanSplitCells"] = table.CanSplitCells & canTableFormat;
@@ -619,8 +619,8 @@ namespace App.Overlays
 			bodyCellColor = global::System.Drawing.Color.FromArgb(255, 230, 230, 230);
 		}
 
-		public EditorBridge(global::System.IO.Stream a)
-            : base(a)
+		public EditorBridge(global::System.IO.Stream stream)
+            : base(stream)
 		{
 			this.initLock = new object();
 			this.isActive = true;
@@ -805,10 +805,10 @@ namespace App.Overlays
 		}
 
 		/// <summary>
-		/// a is the resolution in dots per inch, defaulting to 96, and it is applied to both rulers
+		/// dpi is the resolution in dots per inch, defaulting to 96, and it is applied to both rulers
 		/// and the status bar.
 		/// </summary>
-		private void InitializeViews(int a = 96)
+		private void InitializeViews(int dpi = 96)
 		{
 			// The views are built under dataLock, the same lock DisposeResources takes, so
 			// disposal cannot interleave with construction.
@@ -822,7 +822,7 @@ namespace App.Overlays
 				this.verticalRuler.Create();
 				this.statusBarGenerator.Create();
 				int resolution;
-				this.verticalRuler.Resolution = (resolution = (this.statusBarGenerator.Resolution = a));
+				this.verticalRuler.Resolution = (resolution = (this.statusBarGenerator.Resolution = dpi));
 				this.horizontalRuler.Resolution = resolution;
 				this.rulerFormulaMode = this.horizontalRuler.FormulaMode;
 				this.statusBarGenerator.SectionText = NorvoZo.Web.Server.Process.Properties.Resources.SECTION_TEXT;
@@ -888,13 +888,13 @@ namespace App.Overlays
 			this.DisposeResources(true);
 		}
 
-		protected virtual void DisposeResources(bool a)
+		protected virtual void DisposeResources(bool disposing)
 		{
-			// Repeated calls do nothing. Generators are released only when a is true, and each
+			// Repeated calls do nothing. Generators are released only when disposing is true, and each
 			// field is set to null so later null checks see it as gone.
 			if (!this.isDisposed)
 			{
-				if (a)
+				if (disposing)
 				{
 					lock (this.dataLock)
 					{
@@ -1010,11 +1010,11 @@ namespace App.Overlays
 			}
 		}
 
-		protected virtual void RaiseSideBarClosed(global::NorvoZo.Web.Server.SideBarType a)
+		protected virtual void RaiseSideBarClosed(global::NorvoZo.Web.Server.SideBarType sideBarType)
 		{
 			if (null != this.sideBarClosedHandlers)
 			{
-				this.sideBarClosedHandlers(this, new global::NorvoZo.Web.Server.Process.GenericEventArgs<global::NorvoZo.Web.Server.SideBarType>(a));
+				this.sideBarClosedHandlers(this, new global::NorvoZo.Web.Server.Process.GenericEventArgs<global::NorvoZo.Web.Server.SideBarType>(sideBarType));
 			}
 		}
 
@@ -1026,11 +1026,11 @@ namespace App.Overlays
 			}
 		}
 
-		protected virtual void RaisePropertyChanged(string a)
+		protected virtual void RaisePropertyChanged(string propertyName)
 		{
 			if (null != this.propertyChangedHandler)
 			{
-				this.propertyChangedHandler(this, new global::System.ComponentModel.PropertyChangedEventArgs(a));
+				this.propertyChangedHandler(this, new global::System.ComponentModel.PropertyChangedEventArgs(propertyName));
 			}
 		}
 

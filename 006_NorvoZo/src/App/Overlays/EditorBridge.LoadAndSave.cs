@@ -787,16 +787,16 @@ namespace App.Overlays
             ShowMessage(Resources.MSG_BOX_CAPTION_MERGEBLOCK, strError);
         }
 
-        void HandleFilterError(FilterException exc, StreamType streamType, byte[] d, string stringData)
+        void HandleFilterError(FilterException exc, StreamType streamType, byte[] data, string stringData)
         {
             // Only a wrong password opens the input dialog. The pending load keeps the original
             // bytes or text so the same data can be loaded again.
             if (exc.Reason == FilterException.FilterError.InvalidPassword)
             {
                 //Prepare a dialog box for user inpit.
-                //d and stringData will be passed to internal callback and 
+                //data and stringData will be passed to internal callback and 
                 //used to reload the document with new password.
-                PendingLoad pendingLoad = new PendingLoad(streamType, d, stringData);
+                PendingLoad pendingLoad = new PendingLoad(streamType, data, stringData);
                 InputBoxDialog2 dialogBoxPassword = new InputBoxDialog2(
                     Resources.USR_INP_PASSWORD_TITLE, documentState.PdfDocPassword,
                     Resources.USR_INP_PASSWORD_LABEL, pendingLoad, this) { IsMultiline = true };

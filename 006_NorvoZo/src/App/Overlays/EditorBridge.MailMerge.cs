@@ -27,12 +27,12 @@ namespace App.Overlays
         /// Reuses the field at the input position only when it is already a MERGEFIELD; otherwise a
         /// new field is built and added, so one dialog serves both insert and edit.
         /// </summary>
-        private void InsertMergeField(Dictionary<string, object> a)
+        private void InsertMergeField(Dictionary<string, object> settings)
 		{
-			if (a == null) return;
+			if (settings == null) return;
 
 			MergeField mFld;
-			string text = a.GetValue<string>("Name");
+			string text = settings.GetValue<string>("Name");
 
 			ApplicationField appField = ObteZo.ApplicationFields.GetItem();
 			if (appField != null && appField.TypeName == "MERGEFIELD")
@@ -47,7 +47,7 @@ namespace App.Overlays
 				mFld = BuildMergeField(text);
 			}
 
-			ApplyMergeFieldSettings(a, mFld);
+			ApplyMergeFieldSettings(settings, mFld);
 
 			if (appField == null)
 			{
@@ -72,33 +72,33 @@ namespace App.Overlays
 		/// Every key is optional. A wrong value type stops the remaining assignments without a
 		/// message, and the values set before it are kept.
 		/// </summary>
-		private void ApplyMergeFieldSettings(Dictionary<string, object> a, MergeField b)
+		private void ApplyMergeFieldSettings(Dictionary<string, object> settings, MergeField field)
 		{
 			string text = null;
 			
 			// Field state comes from the bridge's current editable and highlight settings, so new
 			// and edited fields match those already in the document.
-			b.ApplicationField.DoubledInputPosition = true;
-			b.ApplicationField.Editable = this.fieldsEditable;
-			b.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
+			field.ApplicationField.DoubledInputPosition = true;
+			field.ApplicationField.Editable = this.fieldsEditable;
+			field.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
 
 			try
 			{
-				if (a.ContainsKey("Name")) b.Name = (string)a["Name"];
-				if (a.ContainsKey("DateTimeFormat")) b.DateTimeFormat = (string)a["DateTimeFormat"];
-				if (a.ContainsKey("NumericFormat")) b.NumericFormat = (string)a["NumericFormat"];
-				if (a.ContainsKey("PreserveFormatting")) b.PreserveFormatting = (bool)a["PreserveFormatting"];
-				if (a.ContainsKey("TextAfter")) b.TextAfter = (string)a["TextAfter"];
-				if (a.ContainsKey("TextBefore")) b.TextBefore = (string)a["TextBefore"];
-				if (a.ContainsKey("TextFormat")) b.TextFormat = (TextFormatOptions)a["TextFormat"];
-				if (a.ContainsKey("Text")) text = (string)a["Text"];
+				if (settings.ContainsKey("Name")) field.Name = (string)settings["Name"];
+				if (settings.ContainsKey("DateTimeFormat")) field.DateTimeFormat = (string)settings["DateTimeFormat"];
+				if (settings.ContainsKey("NumericFormat")) field.NumericFormat = (string)settings["NumericFormat"];
+				if (settings.ContainsKey("PreserveFormatting")) field.PreserveFormatting = (bool)settings["PreserveFormatting"];
+				if (settings.ContainsKey("TextAfter")) field.TextAfter = (string)settings["TextAfter"];
+				if (settings.ContainsKey("TextBefore")) field.TextBefore = (string)settings["TextBefore"];
+				if (settings.ContainsKey("TextFormat")) field.TextFormat = (TextFormatOptions)settings["TextFormat"];
+				if (settings.ContainsKey("Text")) text = (string)settings["Text"];
 			}
 			catch
 			{ }
 
 			// An empty or missing "Text" falls back to the field name in guillemets, for example
 			// "«City»" for the name "City".
-			b.Text = !string.IsNullOrEmpty(text) ? text : "«" + b.Name + "»";
+			field.Text = !string.IsNullOrEmpty(text) ? text : "«" + field.Name + "»";
 
 			// The navigator and client adapters are refreshed after every apply, both on insert
 			// and on JSON updates.
@@ -109,9 +109,9 @@ namespace App.Overlays
 		/// <summary>
 		/// Same insert-or-edit rule as merge fields, keyed on the "IF" type name.
 		/// </summary>
-		private void InsertIfField(Dictionary<string, object> a)
+		private void InsertIfField(Dictionary<string, object> settings)
 		{
-			if (a == null) return;
+			if (settings == null) return;
 
 			IfField ifFld;
 			ApplicationField appField = ObteZo.ApplicationFields.GetItem();
@@ -125,7 +125,7 @@ namespace App.Overlays
 				ifFld = new IfField();
 			}
 
-			ApplyIfFieldSettings(a, ifFld);
+			ApplyIfFieldSettings(settings, ifFld);
 
 			try
 			{
@@ -147,19 +147,19 @@ namespace App.Overlays
 		/// All five keys are required. A missing key or a wrong type shows the exception and leaves
 		/// the assignments made before it in place.
 		/// </summary>
-		private void ApplyIfFieldSettings(Dictionary<string, object> a, IfField b)
+		private void ApplyIfFieldSettings(Dictionary<string, object> settings, IfField field)
 		{
-			b.ApplicationField.DoubledInputPosition = true;
-			b.ApplicationField.Editable = this.fieldsEditable;
-			b.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
+			field.ApplicationField.DoubledInputPosition = true;
+			field.ApplicationField.Editable = this.fieldsEditable;
+			field.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
 
 			try
 			{
-				b.Expression1 = (string)a["Expression1"];
-				b.Expression2 = (string)a["Expression2"];
-				b.TrueText = (string)a["TrueText"];
-				b.FalseText = (string)a["FalseText"];
-				b.Operator = (IfField.RelationalOperator)a["Operator"];
+				field.Expression1 = (string)settings["Expression1"];
+				field.Expression2 = (string)settings["Expression2"];
+				field.TrueText = (string)settings["TrueText"];
+				field.FalseText = (string)settings["FalseText"];
+				field.Operator = (IfField.RelationalOperator)settings["Operator"];
 			}
 			catch (Exception ex)
 			{
@@ -172,9 +172,9 @@ namespace App.Overlays
 		/// <summary>
 		/// Same insert-or-edit rule, keyed on "INCLUDETEXT".
 		/// </summary>
-		private void InsertIncludeTextField(Dictionary<string, object> a)
+		private void InsertIncludeTextField(Dictionary<string, object> settings)
 		{
-			if (a == null) return;
+			if (settings == null) return;
 
 			IncludeText inclText;
 			ApplicationField appField = ObteZo.ApplicationFields.GetItem();
@@ -188,7 +188,7 @@ namespace App.Overlays
 				inclText = new IncludeText();
 			}
 
-			ApplyIncludeTextSettings(a, inclText);
+			ApplyIncludeTextSettings(settings, inclText);
 
 			try
 			{
@@ -210,18 +210,18 @@ namespace App.Overlays
 		/// All four keys are required; a failure shows the exception and keeps the earlier
 		/// assignments.
 		/// </summary>
-		private void ApplyIncludeTextSettings(Dictionary<string, object> a, IncludeText b)
+		private void ApplyIncludeTextSettings(Dictionary<string, object> settings, IncludeText field)
 		{
-			b.ApplicationField.DoubledInputPosition = true;
-			b.ApplicationField.Editable = this.fieldsEditable;
-			b.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
+			field.ApplicationField.DoubledInputPosition = true;
+			field.ApplicationField.Editable = this.fieldsEditable;
+			field.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
 
 			try
 			{
-				b.Bookmark = (string)a["Bookmark"];
-				b.Filename = (string)a["Filename"];
-				b.TextFormat = (TextFormatOptions)a["TextFormat"];
-				b.PreserveFormatting = (bool)a["PreserveFormatting"];
+				field.Bookmark = (string)settings["Bookmark"];
+				field.Filename = (string)settings["Filename"];
+				field.TextFormat = (TextFormatOptions)settings["TextFormat"];
+				field.PreserveFormatting = (bool)settings["PreserveFormatting"];
 			}
 			catch (Exception ex)
 			{
@@ -234,9 +234,9 @@ namespace App.Overlays
 		/// <summary>
 		/// Same insert-or-edit rule, keyed on "DATE".
 		/// </summary>
-		private void InsertDateField(Dictionary<string, object> a)
+		private void InsertDateField(Dictionary<string, object> settings)
 		{
-			if (a == null) return;
+			if (settings == null) return;
 
 			DateField dateFld;
 			ApplicationField appField = ObteZo.ApplicationFields.GetItem();
@@ -250,7 +250,7 @@ namespace App.Overlays
 				dateFld = new DateField();
 			}
 
-			ApplyDateFieldSettings(a, dateFld);
+			ApplyDateFieldSettings(settings, dateFld);
 
 			try
 			{
@@ -269,16 +269,16 @@ namespace App.Overlays
 		/// <summary>
 		/// "Format" and "PreserveFormatting" are both required.
 		/// </summary>
-		private void ApplyDateFieldSettings(Dictionary<string, object> a, DateField b)
+		private void ApplyDateFieldSettings(Dictionary<string, object> settings, DateField field)
 		{
-			b.ApplicationField.DoubledInputPosition = true;
-			b.ApplicationField.Editable = this.fieldsEditable;
-			b.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
+			field.ApplicationField.DoubledInputPosition = true;
+			field.ApplicationField.Editable = this.fieldsEditable;
+			field.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
 
 			try
 			{
-				b.Format = (string)a["Format"];
-				b.PreserveFormatting = (bool)a["PreserveFormatting"];
+				field.Format = (string)settings["Format"];
+				field.PreserveFormatting = (bool)settings["PreserveFormatting"];
 			}
 			catch (Exception ex)
 			{
@@ -322,9 +322,9 @@ namespace App.Overlays
 		/// Same insert-or-edit rule, keyed on "NEXTIF"; the settings match the IF field without the
 		/// true and false texts.
 		/// </summary>
-		private void InsertNextIfField(Dictionary<string, object> a)
+		private void InsertNextIfField(Dictionary<string, object> settings)
 		{
-			if (a == null) return;
+			if (settings == null) return;
 
 			NextIfField nextIfFld;
 			ApplicationField appField = ObteZo.ApplicationFields.GetItem();
@@ -338,7 +338,7 @@ namespace App.Overlays
 				nextIfFld = new NextIfField();
 			}
 
-			ApplyNextIfFieldSettings(a, nextIfFld);
+			ApplyNextIfFieldSettings(settings, nextIfFld);
 
 			try
 			{
@@ -354,17 +354,17 @@ namespace App.Overlays
 				ShowMessageBox(ex.GetType().Name, ex.Message);
 			}
 		}
-		private void ApplyNextIfFieldSettings(Dictionary<string, object> a, NextIfField b)
+		private void ApplyNextIfFieldSettings(Dictionary<string, object> settings, NextIfField field)
 		{
-			b.ApplicationField.DoubledInputPosition = true;
-			b.ApplicationField.Editable = this.fieldsEditable;
-			b.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
+			field.ApplicationField.DoubledInputPosition = true;
+			field.ApplicationField.Editable = this.fieldsEditable;
+			field.ApplicationField.HighlightMode = this.highlightMergeFields ? HighlightMode.Always : HighlightMode.Never;
 
 			try
 			{
-				b.Expression1 = (string)a["Expression1"];
-				b.Expression2 = (string)a["Expression2"];
-				b.Operator = (IfField.RelationalOperator)a["Operator"];
+				field.Expression1 = (string)settings["Expression1"];
+				field.Expression2 = (string)settings["Expression2"];
+				field.Operator = (IfField.RelationalOperator)settings["Operator"];
 			}
 			catch (Exception ex)
 			{
@@ -378,9 +378,9 @@ namespace App.Overlays
 		/// An empty payload opens the merge block name dialog. A JSON object is a field or block
 		/// command, and a JSON string is a block name to insert. Any other JSON value is ignored.
 		/// </summary>
-		private void HandleReceivedData(byte[] a)
+		private void HandleReceivedData(byte[] payload)
 		{
-			if (a == null || a.Length == 0)
+			if (payload == null || payload.Length == 0)
 			{
 				ShowMergeBlockNameDialog();
 				return;
@@ -388,7 +388,7 @@ namespace App.Overlays
 
 			
 			// prepare JSON string
-			string text = Encoding.UTF8.GetString(a);
+			string text = Encoding.UTF8.GetString(payload);
 			
 			dynamic data = m_jsSerializer.DeserializeObject(text);
 
@@ -407,7 +407,7 @@ namespace App.Overlays
 		/// "type", "name" and "columnNames" are required, and failures are reported under the mail
 		/// merge caption. The type arrives as a JSON number and is cast to the enum.
 		/// </summary>
-		internal void HandleFieldCommand(Dictionary<string, object> a)
+		internal void HandleFieldCommand(Dictionary<string, object> command)
 		{
 			FilterAndSortInfo relationItem = null;
 			try
@@ -415,19 +415,19 @@ namespace App.Overlays
 				bool flag2 = false;
 
 				// retrieve type
-				FieldSourceKind type = (FieldSourceKind)a["type"];
-				string mergeField = (string)a["name"];
-				string[] mergeFields = Enumerable.ToArray(Enumerable.Cast<string>((object[])a["columnNames"]));
+				FieldSourceKind type = (FieldSourceKind)command["type"];
+				string mergeField = (string)command["name"];
+				string[] mergeFields = Enumerable.ToArray(Enumerable.Cast<string>((object[])command["columnNames"]));
 
-				if (a.ContainsKey("filterAndSortInfo"))
+				if (command.ContainsKey("filterAndSortInfo"))
 				{
 					// retrieve filter and sort information
 					relationItem = new FilterAndSortInfo(
-						(Dictionary<string, object>)a["filterAndSortInfo"]);
+						(Dictionary<string, object>)command["filterAndSortInfo"]);
 				}
-				if (a.ContainsKey("headerRow"))
+				if (command.ContainsKey("headerRow"))
 				{
-					flag2 = (bool)a["headerRow"];
+					flag2 = (bool)command["headerRow"];
 				}
 
 				// With no columns there is nothing to insert, so the command returns without a
@@ -458,7 +458,7 @@ namespace App.Overlays
 		/// A merge block is refused while text is selected, and the user gets a message instead of
 		/// the dialog.
 		/// </summary>
-		internal void InsertMergeBlock(string a)
+		internal void InsertMergeBlock(string tableName)
 		{
 			if (this.ObteZo.Selection.Length > 0)
 			{
@@ -467,7 +467,7 @@ namespace App.Overlays
 					NorvoZo.Web.Server.Process.Properties.Resources.MAILMERGE_MSG_TEXT_SELECTED_PROBLEM);
 				return;
 			}
-			ShowInsertMergeBlockDialog(a);
+			ShowInsertMergeBlockDialog(tableName);
 		}
 		/// <summary>
 		/// Does nothing when the view is not editable, and reports both a missing field and a
@@ -531,16 +531,16 @@ namespace App.Overlays
 		/// Deletions run first. Each edited relation is then removed and added again, so a rename
 		/// or change replaces the old relation instead of clashing with it.
 		/// </summary>
-		private void ApplyDataRelationChanges(EditDataRelationsDialog2 a)
+		private void ApplyDataRelationChanges(EditDataRelationsDialog2 dialog)
 		{
 			var relations = new List<RelationInfo>();
 
-			foreach (string relationName in a.DeletedRelations)
+			foreach (string relationName in dialog.DeletedRelations)
 			{
 				dataSet.RemoveDataRelation(relationName);
 			}
 
-			foreach (RelationInfo op in a.Relations)
+			foreach (RelationInfo op in dialog.Relations)
 			{
 				dataSet.RemoveDataRelation(op.RelationName);
 				if (!dataSet.AddDataRelation(op.RelationName, op.ParentTableName, op.ParentColumnName, op.ChildTableName, op.ChildColumnName))
@@ -563,15 +563,15 @@ namespace App.Overlays
 		/// Entering a merge block makes its table the master table. Leaving all blocks restores the
 		/// master table that was saved before.
 		/// </summary>
-		private void SyncMergeBlockSelection(SubTextPart a)
+		private void SyncMergeBlockSelection(SubTextPart subTextPart)
 		{
-			if (a != null)
+			if (subTextPart != null)
 			{
-				if (DataSourceManager.IsMergeBlock(a))
+				if (DataSourceManager.IsMergeBlock(subTextPart))
 				{
 					// Strips the block prefix, so a sub text part named with the prefix followed
 					// by "orders" selects the table "orders".
-					string mergeBlockName = a.Name.Substring(NorvoZo.DocumentServer.MailMerge.MergeBlockNamePrefix.Length);
+					string mergeBlockName = subTextPart.Name.Substring(NorvoZo.DocumentServer.MailMerge.MergeBlockNamePrefix.Length);
 					SelectDataTableForMergeBlock(mergeBlockName);
 				}
 			}
@@ -592,9 +592,9 @@ namespace App.Overlays
 		/// Table names are matched ignoring case. The previous master is saved only when a match
 		/// exists, so an unknown block name changes nothing.
 		/// </summary>
-		private void SelectDataTableForMergeBlock(string a)
+		private void SelectDataTableForMergeBlock(string blockName)
 		{
-			string mergeBlockName = a;
+			string mergeBlockName = blockName;
 			DataTableInfo info = this.dataSourceManager.DataTables.FirstOrDefault<DataTableInfo>(t => {
 				return t.TableName.Equals(mergeBlockName, StringComparison.OrdinalIgnoreCase);
 			});
@@ -621,9 +621,9 @@ namespace App.Overlays
 			this.ObteZo.Load(this.documentBytes, BinaryStreamType.InternalUnicodeFormat, new LoadSettings { ApplicationFieldFormat = ApplicationFieldFormat.MSWord | ApplicationFieldFormat.MSWordTXFormFields });
 			this.documentBytes = null;
 		}
-		internal void NavigatePreview(MailMergeNavButton a)
+		internal void NavigatePreview(MailMergeNavButton button)
 		{
-			switch (a)
+			switch (button)
 			{
 				case MailMergeNavButton.First:
 					ShowFirstPreview();
@@ -638,7 +638,7 @@ namespace App.Overlays
 					ShowLastPreview();
 					break;
 				default:
-					Console.WriteLine("MailMergePreviewNavigate(): Unknown nav button \"" + a.ToString() + "\".");
+					Console.WriteLine("MailMergePreviewNavigate(): Unknown nav button \"" + button.ToString() + "\".");
 					break;
 			}
 		}
@@ -692,12 +692,12 @@ namespace App.Overlays
 		/// The JSON must hold an "updatedValues" object. Its keys follow the same rules as the
 		/// matching Apply method for the field type.
 		/// </summary>
-		private void UpdateFieldFromJson(string a, FieldType b)
+		private void UpdateFieldFromJson(string json, FieldType fieldType)
 		{
-			FieldType fld = b;
+			FieldType fld = fieldType;
 
 			// deserialize "dictionary"
-			var dictComplete = (Dictionary<string, object>)m_jsSerializer.DeserializeObject(a);
+			var dictComplete = (Dictionary<string, object>)m_jsSerializer.DeserializeObject(json);
 			var updatedValues = (Dictionary<string, object>)dictComplete["updatedValues"];
 			
 			UpdateApplicationFieldFromData(dictComplete, (textField, appField) =>
@@ -772,7 +772,7 @@ namespace App.Overlays
 			{
 			}
 		}
-		internal void SetFieldsEditable(bool a)
+		internal void SetFieldsEditable(bool editable)
 		{
             try
             {
@@ -780,7 +780,7 @@ namespace App.Overlays
                 {
                     foreach (TextField field in text.GetTextFields(TextFieldType.MailMergeField | TextFieldType.DateField | TextFieldType.IfField))
                     {
-                        field.Editable = a;
+                        field.Editable = editable;
                     }
                 }
             }
@@ -790,13 +790,13 @@ namespace App.Overlays
 
             // The flag is stored even if the loop throws, so fields inserted later use the new
             // value.
-            fieldsEditable = a;
+            fieldsEditable = editable;
 		}
-		private void ShowInsertMergeBlockDialog(string a)
+		private void ShowInsertMergeBlockDialog(string tableName)
 		{
 			var o = new
 			{
-				TextContent = a,
+				TextContent = tableName,
 				Values = this.dataSourceManager.GetValues()
 			};
 
@@ -807,17 +807,17 @@ namespace App.Overlays
 		/// <summary>
 		/// The document is refreshed first, and then the client is told the new state as 1 or 0.
 		/// </summary>
-		private void SetHighlightMergeFields(bool a)
+		private void SetHighlightMergeFields(bool highlight)
 		{
-			this.highlightMergeFields = a;
+			this.highlightMergeFields = highlight;
 			RefreshHighlighting();
-			SendCommand(ServerCommand.HighlightMergeFields, a ? 1 : 0);
+			SendCommand(ServerCommand.HighlightMergeFields, highlight ? 1 : 0);
 		}
-		private void SetHighlightMergeBlocks(bool a)
+		private void SetHighlightMergeBlocks(bool highlight)
 		{
-			this.highlightMergeBlocks = a;
+			this.highlightMergeBlocks = highlight;
 			RefreshHighlighting();
-			SendCommand(ServerCommand.HighlightMergeBlocks, a ? 1 : 0);
+			SendCommand(ServerCommand.HighlightMergeBlocks, highlight ? 1 : 0);
 		}
 		/// <summary>
 		/// Returns only sub text parts whose lowercased name starts with the merge block prefix,

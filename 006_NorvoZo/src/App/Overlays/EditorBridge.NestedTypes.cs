@@ -22,11 +22,11 @@ namespace App.Overlays
             /// Copies only the three flags below onto the target instruction. Everything else on
             /// the target is left as it was.
             /// </summary>
-            public void CopyTo(Instruction a)
+            public void CopyTo(Instruction target)
             {
-                a.IsInitialInstruction = this.IsInitialInstruction;
-                a.IsElseInstructionEnabled = this.IsElseInstructionEnabled;
-                a.IsFormFieldChangeInstruction = this.IsFormFieldChangeInstruction;
+                target.IsInitialInstruction = this.IsInitialInstruction;
+                target.IsElseInstructionEnabled = this.IsElseInstructionEnabled;
+                target.IsFormFieldChangeInstruction = this.IsFormFieldChangeInstruction;
             }
         }
 
@@ -94,10 +94,8 @@ namespace App.Overlays
             /// Looks up a merge field by the hash code of its application field. MergeFields is
             /// searched first and Items second, and the first match wins.
             /// </summary>
-            public MergeField FindField(int a)
+            public MergeField FindField(int hashcode)
             {
-                var hashcode = a;
-
                 // Every entry must be a FieldAdapter, or the cast throws. MergeFields must be
                 // non-null.
                 var fieldFromcommentservice = MergeFields.FirstOrDefault(f => ((FieldAdapter)f).ApplicationField.GetHashCode() == hashcode);
@@ -135,10 +133,10 @@ namespace App.Overlays
             private int firstValue;
             private int secondValue;
 
-            public ClipboardState(int a, int b)
+            public ClipboardState(int first, int second)
             {
-                this.First = a;
-                Second = b;
+                this.First = first;
+                Second = second;
             }
 
             public int First
@@ -543,12 +541,12 @@ namespace App.Overlays
                 };
             }
 
-            private void LoadFromDictionary(Dictionary<string, object> a)
+            private void LoadFromDictionary(Dictionary<string, object> dict)
             {
                 // Every key read here must be present in the dictionary and hold the exact boxed
                 // type, or the indexer or the cast throws before any field is built.
-                var name = (string)a["fieldName"];
-                var text = (string)a["fieldText"];
+                var name = (string)dict["fieldName"];
+                var text = (string)dict["fieldText"];
 
                 // An unknown or missing "fieldType" string leaves this value outside the enum, so
                 // neither switch branch runs, textField stays null and none of the field
@@ -557,7 +555,7 @@ namespace App.Overlays
 
                 // Matching is exact and case-sensitive, using the uppercase names that GetValues
                 // produces with ToUpper.
-                switch ((string)a["fieldType"])
+                switch ((string)dict["fieldType"])
                 {
                     case "APPLICATIONFIELD":
                         fieldType = TextFieldType.ApplicationField;
@@ -568,26 +566,26 @@ namespace App.Overlays
                         break;
                 }
 
-                var typeName = (string)a["typeName"];
+                var typeName = (string)dict["typeName"];
 
                 // Start and length from the client are kept as overrides, so Start and Length
                 // report the client's values instead of the new field's own position.
-                this.startOverride = new int?((int)a["start"]);
-                this.lengthOverride = new int?((int)a["length"]);
+                this.startOverride = new int?((int)dict["start"]);
+                this.lengthOverride = new int?((int)dict["length"]);
 
-                int id = (int)a["id"];
+                int id = (int)dict["id"];
 
                 // A null "parameters" entry gives an empty array. Otherwise every element must be
                 // a string, or Cast throws when ToArray runs.
-                var parameters = a["parameters"] != null ? ((object[])a["parameters"]).Cast<string>().ToArray() : new string[0];
+                var parameters = dict["parameters"] != null ? ((object[])dict["parameters"]).Cast<string>().ToArray() : new string[0];
 
-                bool deleteable = (bool)a["deleteable"];
-                bool doubledInputPos = (bool)a["doubledInputPosition"];
-                bool editable = (bool)a["editable"];
-                bool showActivated = (bool)a["showActivated"];
-                bool isSpellCheckingEnabled = (bool)a["isSpellCheckingEnabled"];
+                bool deleteable = (bool)dict["deleteable"];
+                bool doubledInputPos = (bool)dict["doubledInputPosition"];
+                bool editable = (bool)dict["editable"];
+                bool showActivated = (bool)dict["showActivated"];
+                bool isSpellCheckingEnabled = (bool)dict["isSpellCheckingEnabled"];
 
-                var textPart = (Dictionary<string, object>)a["textPart"];
+                var textPart = (Dictionary<string, object>)dict["textPart"];
 
                 // The part type is unboxed directly to the enum, so the value must arrive boxed as
                 // that enum type and not as a plain int.
@@ -663,11 +661,11 @@ namespace App.Overlays
             /// Stores the stream type, the raw bytes and the file name exactly as given. Nothing is
             /// checked or copied.
             /// </summary>
-            public PendingLoad(NorvoZo.Web.StreamType a, byte[] b, string c)
+            public PendingLoad(NorvoZo.Web.StreamType streamType, byte[] data, string fileName)
             {
-                StreamType = a;
-                Data = b;
-                FileName = c;
+                StreamType = streamType;
+                Data = data;
+                FileName = fileName;
             }
 
             public NorvoZo.Web.StreamType StreamType

@@ -122,33 +122,33 @@ namespace App.Ribbon
         /// The flag tells whether the caret is inside a table of contents; Insert and the edit
         /// actions are mutually exclusive.
         /// </summary>
-        private void UpdateTocButtons(bool a = false)
+        private void UpdateTocButtons(bool insideToc = false)
         {
-            btnInsertTOC.Enabled = m_tx.CanEdit && !a;
+            btnInsertTOC.Enabled = m_tx.CanEdit && !insideToc;
 
-            btnDeleteTOC.Enabled = btnUpdateTOC.Enabled = btnModifyTOC.Enabled = m_tx.CanEdit && a;
+            btnDeleteTOC.Enabled = btnUpdateTOC.Enabled = btnModifyTOC.Enabled = m_tx.CanEdit && insideToc;
         }
 
         /// <summary>
         /// With no table of contents the fields show the defaults used for a new one: levels 1 to
         /// 10, page numbers shown and right-aligned, no links, and the localized default title.
         /// </summary>
-        public void UpdateTocControls(NorvoZo.TableOfContents a = null)
+        public void UpdateTocControls(NorvoZo.TableOfContents toc = null)
         {
-            txtTOCMinStructLevel.Number = a?.MinimumStructureLevel ?? 1;
-            txtTOCMaxStructLevel.Number = a?.MaximumStructureLevel ?? 10;
-            btnTOCCreateHyperlinks.IsToggled = a?.HasLinks ?? false;
-            txtTOCTitle.Text = a?.Title ?? "LABEL_TOCTitleTextBoxText".ToLocalizedTXString();
-            btnTOCShowPageNumbers.IsToggled = a?.HasPageNumbers ?? true;
-            btnTOCRightAlignPageNumbers.IsToggled = a?.HasRightAlignedPageNumbers ?? true;
+            txtTOCMinStructLevel.Number = toc?.MinimumStructureLevel ?? 1;
+            txtTOCMaxStructLevel.Number = toc?.MaximumStructureLevel ?? 10;
+            btnTOCCreateHyperlinks.IsToggled = toc?.HasLinks ?? false;
+            txtTOCTitle.Text = toc?.Title ?? "LABEL_TOCTitleTextBoxText".ToLocalizedTXString();
+            btnTOCShowPageNumbers.IsToggled = toc?.HasPageNumbers ?? true;
+            btnTOCRightAlignPageNumbers.IsToggled = toc?.HasRightAlignedPageNumbers ?? true;
             // Right alignment only has meaning when page numbers are shown, so it stays disabled
             // without a table of contents.
-            btnTOCRightAlignPageNumbers.Enabled = a?.HasPageNumbers ?? false;
+            btnTOCRightAlignPageNumbers.Enabled = toc?.HasPageNumbers ?? false;
 
             // Also disables right alignment outright when there is no table of contents or editing
             // is off, overriding the line above; "!= false" keeps the fields enabled when no text
             // control exists but a table of contents is passed.
-            txtTOCMinStructLevel.Enabled = txtTOCMaxStructLevel.Enabled = btnTOCCreateHyperlinks.Enabled = txtTOCTitle.Enabled = btnTOCShowPageNumbers.Enabled = btnTOCRightAlignPageNumbers.Enabled = a != null && m_tx?.CanEdit != false;
+            txtTOCMinStructLevel.Enabled = txtTOCMaxStructLevel.Enabled = btnTOCCreateHyperlinks.Enabled = txtTOCTitle.Enabled = btnTOCShowPageNumbers.Enabled = btnTOCRightAlignPageNumbers.Enabled = toc != null && m_tx?.CanEdit != false;
         }
 
         private void UpdateParagraphStructure()
@@ -526,34 +526,34 @@ namespace App.Ribbon
         /// Runs the action only when the caret is inside a table of contents; otherwise the change
         /// is ignored.
         /// </summary>
-        private void WithTableOfContents(Action<NorvoZo.TableOfContents> a)
+        private void WithTableOfContents(Action<NorvoZo.TableOfContents> action)
         {
             var toc = m_tx?.TablesOfContents.GetItem();
 
             if (toc == null)
                 return;
 
-            a(toc);
+            action(toc);
         }
 
-        private void WithParagraphFormat(Action<NorvoZo.ParagraphFormat> a)
+        private void WithParagraphFormat(Action<NorvoZo.ParagraphFormat> action)
         {
             var f = m_tx?.Selection.ParagraphFormat;
 
             if (f == null)
                 return;
 
-            a(f);
+            action(f);
         }
 
-        private void WithParagraphStyle(string a, Action<NorvoZo.ParagraphStyle> b)
+        private void WithParagraphStyle(string styleName, Action<NorvoZo.ParagraphStyle> action)
         {
-            var ps = m_tx?.ParagraphStyles.GetItem(a);
+            var ps = m_tx?.ParagraphStyles.GetItem(styleName);
 
             if (ps == null)
                 return;
 
-            b(ps);
+            action(ps);
         }
 
         /// <summary>

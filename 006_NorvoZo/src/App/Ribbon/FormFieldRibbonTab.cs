@@ -291,7 +291,7 @@ namespace App.Ribbon
 			}
 		}
 
-		private void UpdateFormFieldProps(FormField a)
+		private void UpdateFormFieldProps(FormField formField)
         {
 			// Nothing is synced while no field props are shown, that is, while no field is
 			// current.
@@ -302,81 +302,81 @@ namespace App.Ribbon
 
 			// The controls are written only when the value differs, which may avoid raising
 			// Changed and writing back to the field.
-			if (m_txtFormFieldID.Number != a.ID)
+			if (m_txtFormFieldID.Number != formField.ID)
 			{
-				m_txtFormFieldID.Number = a.ID;
+				m_txtFormFieldID.Number = formField.ID;
 			}
 
-			if (m_txtFormFieldName.Text != a.Name)
+			if (m_txtFormFieldName.Text != formField.Name)
 			{
-				m_txtFormFieldName.Text = a.Name;
+				m_txtFormFieldName.Text = formField.Name;
 			}
 		}
 
-		private void UpdateTextFormFieldProps(TextFormField a)
+		private void UpdateTextFormFieldProps(TextFormField field)
 		{
             if (!m_grpTextFormFieldProps.Visible) //If child group is not visible
             {
                 return;
             }
-			m_txtTextFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth);
+			m_txtTextFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth);
 		}
 
-        private void UpdateCheckFormFieldProps(CheckFormField a)
+        private void UpdateCheckFormFieldProps(CheckFormField field)
 		{
             if (!m_grpCheckBoxProps.Visible) //If child group is not visible
             {
                 return;
             }
-			m_drpDnBtnCheckedSymbol.ButtonText = a.CheckedCharacter.ToString(); //Show checked char
-			m_drpDnBtnUncheckedSymbol.ButtonText = a.UncheckedCharacter.ToString(); //Show unchecked char
+			m_drpDnBtnCheckedSymbol.ButtonText = field.CheckedCharacter.ToString(); //Show checked char
+			m_drpDnBtnUncheckedSymbol.ButtonText = field.UncheckedCharacter.ToString(); //Show unchecked char
 		}
 
-		private void UpdateSelectionFormFieldProps(SelectionFormField a)
+		private void UpdateSelectionFormFieldProps(SelectionFormField field)
         {
             // This applies the same filtering as ShowSelectionFormFieldProps, so the list box
             // never shows blank entries coming from the field.
-            var itms = a.Items?.Where(itm => !string.IsNullOrEmpty(itm)) ?? new string[0];
+            var itms = field.Items?.Where(itm => !string.IsNullOrEmpty(itm)) ?? new string[0];
 
-            if (a.Editable)
+            if (field.Editable)
             {
-                this.UpdateComboBoxProps(a, itms);
+                this.UpdateComboBoxProps(field, itms);
                 return;
             }
 
-            this.UpdateDropDownListProps(a, itms);
+            this.UpdateDropDownListProps(field, itms);
         }
 
-		private void UpdateComboBoxProps(SelectionFormField a, IEnumerable<string> b)
+		private void UpdateComboBoxProps(SelectionFormField field, IEnumerable<string> items)
 		{
 			if (!m_grpComboBoxProps.Visible) //If child group is not visible
 			{
 				return;
 			}
-			m_lbComboBoxListItems.SetItems(b);
+			m_lbComboBoxListItems.SetItems(items);
 			// The visibility check above already guarantees this group is visible.
 			m_grpComboBoxProps.Visible = true; //Show child group
-			m_txtComboBoxFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth);
+			m_txtComboBoxFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth);
 		}
 
-		private void UpdateDropDownListProps(SelectionFormField a, IEnumerable<string> b)
+		private void UpdateDropDownListProps(SelectionFormField field, IEnumerable<string> items)
         {
             if (!m_grpDropDownListProps.Visible) //If child group is not visible
             {
                 return;
             }
-            m_lbDropDownListItems.SetItems(b);
+            m_lbDropDownListItems.SetItems(items);
             m_grpDropDownListProps.Visible = true; //Show child group
-            m_txtDropDownListFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth);
+            m_txtDropDownListFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth);
         }
 
-		private void UpdateDateFormFieldProps(DateFormField a)
+		private void UpdateDateFormFieldProps(DateFormField field)
 		{
 			if (!m_grpDateFormFieldProps.Visible) //If child group is not visible
 			{
 				return;
 			}
-			this.FillDateFormFieldProps(a);
+			this.FillDateFormFieldProps(field);
 		}
 
 		private void OnWrapperPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -889,48 +889,48 @@ namespace App.Ribbon
             }
         }
 
-        private void UpdateFieldItems(RibbonStringListBox2 a) //< Update field's list contents from current items in the list box
+        private void UpdateFieldItems(RibbonStringListBox2 listBox) //< Update field's list contents from current items in the list box
         {
             var field = m_formField as SelectionFormField;
             if (field != null)
             {
                 // The field's items are replaced wholesale with the list box texts in display
                 // order.
-                field.Items = a.Items.Select(itm => itm.Text).ToArray(); //Update field item list
+                field.Items = listBox.Items.Select(itm => itm.Text).ToArray(); //Update field item list
             }
         }
 
-        private void MoveSelectedItemUp(RibbonStringListBox2 a) //< Move selected list item up
+        private void MoveSelectedItemUp(RibbonStringListBox2 listBox) //< Move selected list item up
         {
-            var index = a.SelectedIndex;
+            var index = listBox.SelectedIndex;
             // This covers both no selection (-1) and the first item, which cannot move up.
             if (index < 1)
             {
                 return;
             }
-            var itmmoving = a.Items[index];
+            var itmmoving = listBox.Items[index];
             // The item is removed before it is re-inserted, so index - 1 still refers to the slot
             // above the original position.
-            a.RemoveSelectedItem(); //Remove the selected item
-            a.InsertItem(index - 1, itmmoving); //Re-insert item at new position
-            a.SelectedIndex = index - 1;
+            listBox.RemoveSelectedItem(); //Remove the selected item
+            listBox.InsertItem(index - 1, itmmoving); //Re-insert item at new position
+            listBox.SelectedIndex = index - 1;
             // The field's Items are rewritten from the list box after each reorder, so the field
             // follows the displayed order.
-            this.UpdateFieldItems(a);
+            this.UpdateFieldItems(listBox);
         }
 
-        private void MoveSelectedItemDown(RibbonStringListBox2 a) //< Move selected list item down
+        private void MoveSelectedItemDown(RibbonStringListBox2 listBox) //< Move selected list item down
         {
-            var index = a.SelectedIndex;
-            if (index == -1 || index >= a.Items.Length - 1)
+            var index = listBox.SelectedIndex;
+            if (index == -1 || index >= listBox.Items.Length - 1)
             {
                 return;
             }
-            var itmmoving = a.Items[index];
-            a.RemoveSelectedItem();
-            a.InsertItem(index + 1, itmmoving);
-            a.SelectedIndex = index + 1;
-            this.UpdateFieldItems(a);
+            var itmmoving = listBox.Items[index];
+            listBox.RemoveSelectedItem();
+            listBox.InsertItem(index + 1, itmmoving);
+            listBox.SelectedIndex = index + 1;
+            this.UpdateFieldItems(listBox);
         }
 		private void ClearFormField() //< Clear any currently resolved form field, hiding its props
 		{
@@ -948,7 +948,7 @@ namespace App.Ribbon
 			m_btnDeleteFormField.Enabled = false; //Disable delete form field button
 		}
 
-        private void CancelSelection(RibbonStringListBox2 a) //< Clears the list box selection and raises SelectionCanceled for selection form fields
+        private void CancelSelection(RibbonStringListBox2 listBox) //< Clears the list box selection and raises SelectionCanceled for selection form fields
         {
             // Remove-content applies only to selection fields. It clears the list selection and
             // then notifies subscribers.
@@ -956,11 +956,11 @@ namespace App.Ribbon
             {
                 return;
             }
-            a.SelectedIndex = -1;
+            listBox.SelectedIndex = -1;
             this.OnSelectionCanceled();
         }
 
-        private void UpdateValidationControls(bool a) //< Sets state of the group's controls, taking into account whether or not form validation is enabled
+        private void UpdateValidationControls(bool validationEnabled) //< Sets state of the group's controls, taking into account whether or not form validation is enabled
         {
             var tx = m_txWrapper.TextViewGenerator;
             if (tx == null)
@@ -969,15 +969,15 @@ namespace App.Ribbon
             }
             // Delete requires an editable document and a current field.
             m_btnDeleteFormField.Enabled = tx.CanEdit && m_formField != null; //Tentatively set delete form field control state
-            m_tglBtnHighlightInvalidValues.Enabled = a; //Tentatively set highlight invalid fields control state
+            m_tglBtnHighlightInvalidValues.Enabled = validationEnabled; //Tentatively set highlight invalid fields control state
             // The next and previous invalid buttons work only in edit mode 2 with validation on.
             // The non-short-circuit & evaluates both operands, which is harmless here.
-            m_btnNextInvalidValueFormField.Enabled = m_btnPreviousInvalidValueFormField.Enabled = tx.EditMode == (EditMode)2 & a; //Tentatively set next and previous invalid field control state
+            m_btnNextInvalidValueFormField.Enabled = m_btnPreviousInvalidValueFormField.Enabled = tx.EditMode == (EditMode)2 & validationEnabled; //Tentatively set next and previous invalid field control state
 
-            this.UpdateConditionalHighlighting(a); //Update conditional field highlighting
+            this.UpdateConditionalHighlighting(validationEnabled); //Update conditional field highlighting
         }
 
-        private void UpdateConditionalHighlighting(bool a) //< Re-highlights conditional instructional form fields or removes conditional instructional highlighting as needed
+        private void UpdateConditionalHighlighting(bool validationEnabled) //< Re-highlights conditional instructional form fields or removes conditional instructional highlighting as needed
         {
             var tx = m_txWrapper.TextViewGenerator;
             if (tx == null)
@@ -987,9 +987,9 @@ namespace App.Ribbon
 
             var conditions = ((ServerObteZo)tx).FormFields.ConditionalInstructions;
 
-            // The & binds tighter than &&, so this reads as toggled && (editMode == 2 & a).
+            // The & binds tighter than &&, so this reads as toggled && (editMode == 2 & validationEnabled).
             // Highlighting needs all three: the toggle on, edit mode 2, and validation enabled.
-            var hlight = m_tglBtnHighlightInvalidValues.IsToggled && tx.EditMode == (EditMode)2 & a; //Cache highlight condition
+            var hlight = m_tglBtnHighlightInvalidValues.IsToggled && tx.EditMode == (EditMode)2 & validationEnabled; //Cache highlight condition
 
             // Only instructions of type 2 are used, and their target fields are deduplicated. A
             // field targeted by several conditions is then coloured once rather than flipping
@@ -1053,12 +1053,12 @@ namespace App.Ribbon
             this.HighlightConditionalFields((FormField)e.CheckFormField);
         }
 
-        private void HighlightConditionalFields(FormField a) //< Sets the highlight of the form fields that the conditions of @a assign values to, depending on whether their values are valid
+        private void HighlightConditionalFields(FormField formField) //< Sets the highlight of the form fields that the conditions of @formField assign values to, depending on whether their values are valid
         {
 			var conditions = ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.ConditionalInstructions;
 			// Only the conditions whose source is the changed field are evaluated, so a single
 			// edit does not rescan every conditional instruction.
-			foreach (var field in conditions.GetItems(a).SelectMany(ci => ci.Instructions).Where(ci => ci.InstructionType == (Instruction.InstructionTypes)2).Select(ci => ci.FormField).Distinct()) //Enumerate distinct form fields
+			foreach (var field in conditions.GetItems(formField).SelectMany(ci => ci.Instructions).Where(ci => ci.InstructionType == (Instruction.InstructionTypes)2).Select(ci => ci.FormField).Distinct()) //Enumerate distinct form fields
 			{
 				if (conditions.HasValidValue(field)) //If conditional field has valid value
 				{
@@ -1073,19 +1073,19 @@ namespace App.Ribbon
 			}
 		}
 
-		private void FillDateFormFieldProps(DateFormField a) //< Fills the date field props from @a
+		private void FillDateFormFieldProps(DateFormField field) //< Fills the date field props from @field
 		{
-            m_txtDateFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth); //Transform to control units
+            m_txtDateFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth); //Transform to control units
             m_cbDateFormat.Clear(); //Clear list items
             // The default entry has a null value, so it is chosen when the field has no format.
             m_cbDateFormat.AddItem(new ComboBoxItem("LABEL_DefaultDateFormat".ToLocalizedTXString(), null)); //Add default date
-            var itms = a.SupportedDateFormats.Select(f2 => new ComboBoxItem(f2)).ToArray(); //Add date formats
+            var itms = field.SupportedDateFormats.Select(f2 => new ComboBoxItem(f2)).ToArray(); //Add date formats
             m_cbDateFormat.AddItems(itms);
             // An empty format leaves the selection untouched after Clear.
-            if (!String.IsNullOrEmpty(a.DateFormat)) //Select date format
+            if (!String.IsNullOrEmpty(field.DateFormat)) //Select date format
             {
                 // If the format is not among the supported ones, SelectedItem becomes null.
-                m_cbDateFormat.SelectedItem = itms.FirstOrDefault(itm => itm.Value == a.DateFormat);
+                m_cbDateFormat.SelectedItem = itms.FirstOrDefault(itm => itm.Value == field.DateFormat);
             }
 		}
 

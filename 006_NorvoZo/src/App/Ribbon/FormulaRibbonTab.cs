@@ -356,10 +356,10 @@ class FormulaRibbonTab : RibbonTab
     OnFormulaTextFieldLeft();
   }
   
-  void RibbonTextBoxCellFormula_KeyPressed(object sender, GenericEventArgs<string> a)
+  void RibbonTextBoxCellFormula_KeyPressed(object sender, GenericEventArgs<string> e)
   {
     // Pressing Enter commits the formula the same way as the accept button.
-    if (a.Value == "Enter")
+    if (e.Value == "Enter")
       UpdateCellFormula();
   }
   

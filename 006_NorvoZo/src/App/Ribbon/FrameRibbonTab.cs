@@ -1399,13 +1399,13 @@ namespace App.Ribbon
             }
         }
 
-        private void UpdateFromInfo(Dictionary<string, object> c)
+        private void UpdateFromInfo(Dictionary<string, object> info)
         {
-            var isFrame = c.ContainsKey("Frame")
-                && c["Frame"] != null;
+            var isFrame = info.ContainsKey("Frame")
+                && info["Frame"] != null;
 
-            var isDrawingControl = c.ContainsKey("DrawingControlInfo")
-                && c["DrawingControlInfo"] != null;
+            var isDrawingControl = info.ContainsKey("DrawingControlInfo")
+                && info["DrawingControlInfo"] != null;
 
             // The controls are updated only in edit mode. In other modes only the tab's visibility
             // changes.
@@ -1413,24 +1413,24 @@ namespace App.Ribbon
             {
                 this.framePropertiesGroup.Visible = true;
 
-                if (isFrame && c["Frame"] != null)
+                if (isFrame && info["Frame"] != null)
                 {
-                    UpdateFrameControls((FormatOptionsBase)c["Frame"], false);
+                    UpdateFrameControls((FormatOptionsBase)info["Frame"], false);
                 }
 
                 if (isDrawingControl)
                 {
-                    UpdateDrawingControls((OptionalFormatOptions)c["DrawingControlInfo"]);
+                    UpdateDrawingControls((OptionalFormatOptions)info["DrawingControlInfo"]);
                 }
 
-                if (c.ContainsKey("BarcodeControlInfo") && c["BarcodeControlInfo"] != null)
+                if (info.ContainsKey("BarcodeControlInfo") && info["BarcodeControlInfo"] != null)
                 {
-                    this.UpdateBarcodeControls((TextFormatOptions)c["BarcodeControlInfo"]);
+                    this.UpdateBarcodeControls((TextFormatOptions)info["BarcodeControlInfo"]);
                 }
 
-                if (c.ContainsKey("TextFrameInfo") && c["TextFrameInfo"] != null)
+                if (info.ContainsKey("TextFrameInfo") && info["TextFrameInfo"] != null)
                 {
-                    this.UpdateTextFrameControls((FrameFormatOptions)c["TextFrameInfo"]);
+                    this.UpdateTextFrameControls((FrameFormatOptions)info["TextFrameInfo"]);
                 }
             }
 
@@ -1563,42 +1563,42 @@ namespace App.Ribbon
             }
         }
 
-        private void UpdateSignerControls(TextValues c)
+        private void UpdateSignerControls(TextValues values)
         {
-            this.signerNameTextBox.Text = c.Hint;
-            this.signerContactInfoTextBox.Text = c.Notes;
-            this.signerTitleTextBox.Text = c.Tag;
-            this.signerReasonTextBox.Text = c.Description;
-            this.signerAddressTextBox.Text = c.Caption;
+            this.signerNameTextBox.Text = values.Hint;
+            this.signerContactInfoTextBox.Text = values.Notes;
+            this.signerTitleTextBox.Text = values.Tag;
+            this.signerReasonTextBox.Text = values.Description;
+            this.signerAddressTextBox.Text = values.Caption;
         }
 
-        private void UpdateFrameControls(FormatOptionsBase c, bool? isTextUnitControl = false)
+        private void UpdateFrameControls(FormatOptionsBase options, bool? isTextUnitControl = false)
         {
-            if (c == null)
+            if (options == null)
             {
                 return;
             }
 
             if (!isTextUnitControl.Value)
             {
-                this.UpdateWrapItems(c);
+                this.UpdateWrapItems(options);
 
-                this.UpdatePositionItems(c.Alignment);
-                this.UpdateFrameSizeAndProperties(c);
+                this.UpdatePositionItems(options.Alignment);
+                this.UpdateFrameSizeAndProperties(options);
                 this.UpdateArrangeControls(isTextUnitControl.Value, false);
             }
 
-            this.ShowGroupsFor(c.Source);
+            this.ShowGroupsFor(options.Source);
         }
 
-        private void ShowGroupsFor(FrameKind c)
+        private void ShowGroupsFor(FrameKind kind)
         {
             // Exactly one of the type-specific groups is visible, matching the frame kind. Other
             // kinds hide all of them.
-            shapesGroup.Visible = c == FrameKind.Drawing2;
-            barcodeGroup.Visible = c == FrameKind.Barcode2;
-            textFrameGroup.Visible = c == FrameKind.Text2;
-            signerInfoGroup.Visible = c == FrameKind.Signature;
+            shapesGroup.Visible = kind == FrameKind.Drawing2;
+            barcodeGroup.Visible = kind == FrameKind.Barcode2;
+            textFrameGroup.Visible = kind == FrameKind.Text2;
+            signerInfoGroup.Visible = kind == FrameKind.Signature;
 
         }
 
@@ -1680,7 +1680,7 @@ namespace App.Ribbon
             }
         }
 
-        private void UpdateWrapItems(FormatOptionsBase c)
+        private void UpdateWrapItems(FormatOptionsBase options)
         {
             foreach (var button in wrapTextMenu.ItemsByName)
             {
@@ -1688,12 +1688,12 @@ namespace App.Ribbon
             }
 
             // All items stay unchecked when there is no frame info.
-            if (c == null)
+            if (options == null)
             {
                 return;
             }
 
-            switch (c.InsertionMode)
+            switch (options.InsertionMode)
             {
                 case FrameInsertionMode.AsCharacter:
                     wrapInlineItem.IsChecked = true;
@@ -2018,17 +2018,17 @@ namespace App.Ribbon
             this.SetInsertionMode(frameBase, insertionMode);
         }
 
-        private void SetInsertionMode(FrameBase frameBase, FrameInsertionMode? c)
+        private void SetInsertionMode(FrameBase frameBase, FrameInsertionMode? mode)
         {
-            if (c == null)
+            if (mode == null)
             {
                 // A null mode opens the object attributes dialog instead of changing the frame.
                 m_txWrapper.ShowDialog(TXDialogType.ObjectAttributesDialog, 0);
             }
-            else if (c == FrameInsertionMode.AsCharacter)
+            else if (mode == FrameInsertionMode.AsCharacter)
             {
                 // Inline frames take the plain mode with no anchoring bits.
-                frameBase.InsertionMode = c.Value;
+                frameBase.InsertionMode = mode.Value;
             }
             else
             {
@@ -2046,7 +2046,7 @@ namespace App.Ribbon
                 }
 
                 frameBase.InsertionMode
-                    = insertionMask | c.Value;
+                    = insertionMask | mode.Value;
             }
 
             this.UpdateFromFrame(frameBase);
