@@ -474,18 +474,18 @@ namespace App.Overlays
                 // the kind of event. Values outside these cases are ignored.
                 var cmd = (MessageTarget)message.Param1;
                 var data = Encoding.UTF8.GetString(message.Data);
-                var arg = (ObteZoEventCategory)message.Param3;
+                var source = (ObteZoEventCategory)message.Param3;
     
                 // Any exception, including a bad cast or bad UTF-8 data, is swallowed by the empty
                 // catch. A failing message is dropped without notice.
                 switch (cmd)
                 {
                     case MessageTarget.Attach:
-                        RouteInputEvent(arg, data);
+                        RouteInputEvent(source, data);
                         break;
     
                     case MessageTarget.Detach:
-                        RouteInputAction(arg, data);
+                        RouteInputAction(source, data);
                         break;
                 }
             }

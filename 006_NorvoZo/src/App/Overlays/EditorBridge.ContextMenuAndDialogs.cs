@@ -565,13 +565,13 @@ namespace App.Overlays
 				return;
 			}
             bool isInFootNote = textViewGenerator.TextParts.GetItem() is FootnoteSection;
-            var dlg = commandBar.SpellingButton;
+            var spellingButton = commandBar.SpellingButton;
             bool flag;
             // The spelling button, the load-dictionary button and the spell-check toggle share one
             // state. They are off inside a footnote, when spell checking is disabled, or when no
             // spell checker is loaded.
             commandBar.LoadDictionaryButton.Enabled = flag = commandBar.EnableSpellCheckButton.IsToggled = !isInFootNote && textViewGenerator.IsSpellCheckingEnabled && textViewGenerator.SpellChecker != null;
-            dlg.Enabled = flag;
+            spellingButton.Enabled = flag;
             commandBar.EnableHyphenationButton.IsToggled = textViewGenerator.IsHyphenationEnabled;
             commandBar.EnableLangDetectButton.IsToggled = textViewGenerator.IsLanguageDetectionEnabled;
         }

@@ -412,7 +412,7 @@ namespace App.Overlays
 			FilterAndSortInfo relationItem = null;
 			try
 			{
-				bool flag2 = false;
+				bool headerRow = false;
 
 				// retrieve type
 				FieldSourceKind type = (FieldSourceKind)command["type"];
@@ -427,7 +427,7 @@ namespace App.Overlays
 				}
 				if (command.ContainsKey("headerRow"))
 				{
-					flag2 = (bool)command["headerRow"];
+					headerRow = (bool)command["headerRow"];
 				}
 
 				// With no columns there is nothing to insert, so the command returns without a
@@ -440,7 +440,7 @@ namespace App.Overlays
 					case FieldSourceKind.MergeBlock:
 
 						// create a merge block
-						InsertMergeBlockTable(mergeField, mergeFields, flag2, relationItem);
+						InsertMergeBlockTable(mergeField, mergeFields, headerRow, relationItem);
 						break;
 
 					case FieldSourceKind.MergeField:
@@ -753,18 +753,18 @@ namespace App.Overlays
 						textField.Editable = fieldsEditable;
 					}
 				}
-				foreach (SubTextPart text2 in ObteZo.SubTextParts)
+				foreach (SubTextPart subTextPart in ObteZo.SubTextParts)
 				{
-					if (text2.Name.ToLower().StartsWith(NorvoZo.DocumentServer.MailMerge.MergeBlockNamePrefix))
+					if (subTextPart.Name.ToLower().StartsWith(NorvoZo.DocumentServer.MailMerge.MergeBlockNamePrefix))
 					{
 						// With block highlighting off, blocks still highlight when activated,
 						// while other sub text parts never do.
-						text2.HighlightMode = (this.highlightMergeBlocks) ?
+						subTextPart.HighlightMode = (this.highlightMergeBlocks) ?
 							HighlightMode.Always : HighlightMode.Activated;
 					}
 					else
 					{
-						text2.HighlightMode = HighlightMode.Never;
+						subTextPart.HighlightMode = HighlightMode.Never;
 					}
 				}
 			}

@@ -98,14 +98,14 @@ namespace App.Overlays
             {
                 // Every entry must be a FieldAdapter, or the cast throws. MergeFields must be
                 // non-null.
-                var fieldFromcommentservice = MergeFields.FirstOrDefault(f => ((FieldAdapter)f).ApplicationField.GetHashCode() == hashcode);
+                var mergeField = MergeFields.FirstOrDefault(f => ((FieldAdapter)f).ApplicationField.GetHashCode() == hashcode);
 
                 // Items is only read when MergeFields has no match, and in that case it must be
                 // non-null.
-                if (fieldFromcommentservice == null)
-                    fieldFromcommentservice = Items.FindField(hashcode);
+                if (mergeField == null)
+                    mergeField = Items.FindField(hashcode);
 
-                return fieldFromcommentservice;
+                return mergeField;
             }
         }
 
@@ -190,8 +190,8 @@ namespace App.Overlays
             /// </summary>
             public override bool Equals(object obj)
             {
-                var a = obj as ClipboardState;
-                return Equality(this, a);
+                var other = obj as ClipboardState;
+                return Equality(this, other);
             }
 
             /// <summary>

@@ -237,7 +237,7 @@ namespace App.Proofing
         private static Assembly LoadSpellAssembly()
         {
             Assembly result = null;
-            string text = null;
+            string installFolder = null;
             AssemblyName assemblyName = new AssemblyName();
             assemblyName.Name = "TXSpell";
             assemblyName.Version = new Version(10, 0, 900, 500);
@@ -264,32 +264,32 @@ namespace App.Proofing
             string[] array = productVariants;
             // Every product variant is tried with every registry prefix; the first key found ends
             // the inner loop, and a non-empty path ends the outer one.
-            foreach (string arg in array)
+            foreach (string productVariant in array)
             {
                 string[] folderKeys = EditorBridge.assemblyFolderKeys;
-                foreach (string arg2 in folderKeys)
+                foreach (string folderKey in folderKeys)
                 {
-                    Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey($"{arg2}TX Spell {assemblyName.Version.Major}.0 .NET for {arg}");
+                    Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey($"{folderKey}TX Spell {assemblyName.Version.Major}.0 .NET for {productVariant}");
                     if (registryKey != null)
                     {
                         // Reads the key's default value, which is the install folder.
-                        text = (string)registryKey.GetValue(null);
+                        installFolder = (string)registryKey.GetValue(null);
                         break;
                     }
                 }
-                if (!string.IsNullOrEmpty(text))
+                if (!string.IsNullOrEmpty(installFolder))
                 {
                     break;
                 }
             }
-            if (!string.IsNullOrEmpty(text) && Directory.Exists(text))
+            if (!string.IsNullOrEmpty(installFolder) && Directory.Exists(installFolder))
             {
-                string text2 = $"{text}{Path.DirectorySeparatorChar}TXSpell.dll";
-                if (File.Exists(text2))
+                string dllPath = $"{installFolder}{Path.DirectorySeparatorChar}TXSpell.dll";
+                if (File.Exists(dllPath))
                 {
                     try
                     {
-                        result = Assembly.LoadFrom(text2);
+                        result = Assembly.LoadFrom(dllPath);
                         // LoadFrom accepts any version, so a file that does not match the
                         // requested version exactly is rejected here.
                         if (!result.GetName().Version.Equals(assemblyName.Version))

@@ -179,10 +179,10 @@ namespace App.Ribbon
 				// This is the same click-time check as for merging, applied to splitting.
 				if (this.m_txWrapper.CanFormatTables)
 				{
-					NorvoZo.Table item2 = this.m_txWrapper.Tables.GetItem();
-					if (item2 != null && item2.CanSplitCells)
+					NorvoZo.Table table = this.m_txWrapper.Tables.GetItem();
+					if (table != null && table.CanSplitCells)
 					{
-						item2.SplitCells();
+						table.SplitCells();
 					}
 				}
 			};
