@@ -791,7 +791,7 @@ namespace App.Overlays
 
 		private void InitializeSideBars()
 		{
-			this.contextMenuState = new global::ClientDialogs.DialogResourceSender(this);
+			this.dialogResourceSender = new global::ClientDialogs.DialogResourceSender(this);
 			// ApplicationMode is assigned through the property, so this already sends SetAppMode
 			// during setup.
 			this.ApplicationMode = global::NorvoZo.Web.Server.ApplicationMode.Normal;

@@ -88,7 +88,7 @@ namespace App.Overlays
                 return;
             }
             CloseInputControls();
-            fieldNavigatorPanel?.UpdateFieldSelectionState();
+            mailMergeTab?.UpdateFieldSelectionState();
             textViewGenerator.ResetContents();
         }
 
@@ -560,20 +560,20 @@ namespace App.Overlays
 		private void UpdateProofingButtons()
 		{
 			// Nothing is updated when no command bar is attached.
-			if (commandBar == null)
+			if (reviewTab == null)
 			{
 				return;
 			}
             bool isInFootNote = textViewGenerator.TextParts.GetItem() is FootnoteSection;
-            var spellingButton = commandBar.SpellingButton;
+            var spellingButton = reviewTab.SpellingButton;
             bool flag;
             // The spelling button, the load-dictionary button and the spell-check toggle share one
             // state. They are off inside a footnote, when spell checking is disabled, or when no
             // spell checker is loaded.
-            commandBar.LoadDictionaryButton.Enabled = flag = commandBar.EnableSpellCheckButton.IsToggled = !isInFootNote && textViewGenerator.IsSpellCheckingEnabled && textViewGenerator.SpellChecker != null;
+            reviewTab.LoadDictionaryButton.Enabled = flag = reviewTab.EnableSpellCheckButton.IsToggled = !isInFootNote && textViewGenerator.IsSpellCheckingEnabled && textViewGenerator.SpellChecker != null;
             spellingButton.Enabled = flag;
-            commandBar.EnableHyphenationButton.IsToggled = textViewGenerator.IsHyphenationEnabled;
-            commandBar.EnableLangDetectButton.IsToggled = textViewGenerator.IsLanguageDetectionEnabled;
+            reviewTab.EnableHyphenationButton.IsToggled = textViewGenerator.IsHyphenationEnabled;
+            reviewTab.EnableLangDetectButton.IsToggled = textViewGenerator.IsLanguageDetectionEnabled;
         }
 
 		void ShowHyperlinkDialog()
@@ -766,26 +766,26 @@ namespace App.Overlays
 
 		private void ShowPermissionsAddUserDialog()
 		{
-			clipboardHandler = new PermissionsAddUserDialog2(this, textViewGenerator, permissionsTab.SortedUserNames, permissionsTab.UserNames, permissionsTab.PermissionsEnabled);
-			clipboardHandler.Closed += (sender, e) =>
+			addUserDialog = new PermissionsAddUserDialog2(this, textViewGenerator, permissionsTab.SortedUserNames, permissionsTab.UserNames, permissionsTab.PermissionsEnabled);
+			addUserDialog.Closed += (sender, e) =>
 			{
 				// The user list is replaced only on a confirmed close.
-				if (clipboardHandler.DialogResult == true)
+				if (addUserDialog.DialogResult == true)
 				{
-					permissionsTab.SortedUserNames = clipboardHandler.Users;
+					permissionsTab.SortedUserNames = addUserDialog.Users;
 				}
                 // The field is cleared when the dialog closes, so any later dialog command is
                 // dropped.
-                clipboardHandler = null;
+                addUserDialog = null;
             };
-            clipboardHandler.Show();
+            addUserDialog.Show();
 		}
 
 		private void ProcessPermissionsAddUserDialogCommand(PermissionsAddUserDialogCommand data, byte[] args)
 		{
             Dictionary<string, object> obj = null;
             // Commands that arrive while the add-user dialog is not open are ignored.
-            if (clipboardHandler == null)
+            if (addUserDialog == null)
             {
                 return;
             }
@@ -799,19 +799,19 @@ namespace App.Overlays
 			switch (data)
 			{
 				case PermissionsAddUserDialogCommand.AddButtonClicked:
-					clipboardHandler.AddTypedUser();
+					addUserDialog.AddTypedUser();
 					break;
 				case PermissionsAddUserDialogCommand.DeleteButtonClicked:
-					clipboardHandler.RemoveSelectedUser();
+					addUserDialog.RemoveSelectedUser();
 					break;
 				case PermissionsAddUserDialogCommand.UserNameChanged:
-					clipboardHandler.SetUserName(obj);
+					addUserDialog.SetUserName(obj);
 					break;
 				case PermissionsAddUserDialogCommand.SelectedIndexChanged:
-					clipboardHandler.SelectUserIndex(obj);
+					addUserDialog.SelectUserIndex(obj);
 					break;
 				case PermissionsAddUserDialogCommand.RegisteredUserSelected:
-					clipboardHandler.AddRegisteredUser(obj);
+					addUserDialog.AddRegisteredUser(obj);
 					break;
 			}
 		}

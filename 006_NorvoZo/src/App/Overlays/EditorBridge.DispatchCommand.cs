@@ -303,7 +303,7 @@ namespace App.Overlays
                     break;
 
                 case ServerCommand.GetDialogResources:
-                    contextMenuState.OpenDialog((HTMLDialogType)clientCommand.Param1);
+                    dialogResourceSender.OpenDialog((HTMLDialogType)clientCommand.Param1);
                     break;
 
                 case ServerCommand.GoToItem:

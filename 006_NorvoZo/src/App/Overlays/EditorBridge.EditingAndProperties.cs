@@ -411,7 +411,7 @@ namespace App.Overlays
 
             Task.Run(() =>
             {
-                while (commandBar == null) Thread.Sleep(200);
+                while (reviewTab == null) Thread.Sleep(200);
 
                 UpdateProofingButtons();
             });
@@ -425,9 +425,9 @@ namespace App.Overlays
 
             Task.Run(() =>
             {
-                while (commandBar == null) Thread.Sleep(200);
+                while (reviewTab == null) Thread.Sleep(200);
 
-                commandBar.EnableLangDetectButton.Checked = value;
+                reviewTab.EnableLangDetectButton.Checked = value;
             });
         }
 
@@ -439,9 +439,9 @@ namespace App.Overlays
 
             Task.Run(() =>
             {
-                while (commandBar == null) Thread.Sleep(200);
+                while (reviewTab == null) Thread.Sleep(200);
 
-                commandBar.EnableHyphenationButton.Checked = value;
+                reviewTab.EnableHyphenationButton.Checked = value;
             });
         }
 

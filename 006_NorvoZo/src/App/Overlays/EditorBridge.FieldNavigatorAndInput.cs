@@ -289,7 +289,7 @@ namespace App.Overlays
             this.textViewGenerator.ApplicationFields.Remove(mergeField.ApplicationField);
             this.RefreshFieldNavigator();
             // After a field is removed, the panel's selection state is updated as well.
-            this.fieldNavigatorPanel.UpdateFieldSelectionState();
+            this.mailMergeTab.UpdateFieldSelectionState();
         }
 
         /// <summary>

@@ -231,12 +231,12 @@ namespace App.Overlays
 
 		void HandleFormatFlagChanged(object sender, GenericEventArgs<bool> e)
 		{
-			commandBar.EnableLangDetectButton.IsChecked = e.Value;
+			reviewTab.EnableLangDetectButton.IsChecked = e.Value;
 		}
 
 		void HandleNestedFlagChanged(object sender, GenericEventArgs<bool> e)
 		{
-			commandBar.EnableHyphenationButton.IsChecked = e.Value;
+			reviewTab.EnableHyphenationButton.IsChecked = e.Value;
 		}
 
 		#endregion Event Handling

@@ -34,7 +34,7 @@ namespace App.Overlays
         /// </summary>
         private void ShowWaitDialog()
         {
-            object data = contextMenuState.GetWaitDialogResources();
+            object data = dialogResourceSender.GetWaitDialogResources();
 
             SendCommand(ServerCommand.WaitDialog, 1, data);
         }
@@ -173,8 +173,8 @@ namespace App.Overlays
             // flags are turned off, so it records those defaults.
             documentState.LoadFromObteZo(textViewGenerator);
 
-            if (commandBar != null)
-                commandBar.ResetProofingButtons();
+            if (reviewTab != null)
+                reviewTab.ResetProofingButtons();
 
             if (permissionsTab != null)
                 permissionsTab.LoadUserNames(true);

@@ -784,19 +784,19 @@ namespace App.Overlays
 				pageLayoutTab = new PageSetupTab(tabData["ribbonTabPageLayout"], this, tabSeeds?["ribbonTabPageLayout"].Seed);
 				ribbonTabs["ribbonTabPageLayout"] = pageLayoutTab;
 
-				fieldNavigatorPanel = new MailMergeRibbonTab(tabData["ribbonTabReports"], this, tabSeeds?["ribbonTabReports"].Seed);
-				ribbonTabs["ribbonTabReports"] = fieldNavigatorPanel;
+				mailMergeTab = new MailMergeRibbonTab(tabData["ribbonTabReports"], this, tabSeeds?["ribbonTabReports"].Seed);
+				ribbonTabs["ribbonTabReports"] = mailMergeTab;
 
-				ribbonButtons = new ViewRibbonTab(tabData["ribbonTabView"], this, tabSeeds?["ribbonTabView"].Seed);
-				ribbonTabs["ribbonTabView"] = ribbonButtons;
+				viewTab = new ViewRibbonTab(tabData["ribbonTabView"], this, tabSeeds?["ribbonTabView"].Seed);
+				ribbonTabs["ribbonTabView"] = viewTab;
 
 				referencesTab = new FootnoteTocRibbonTab(tabData["ribbonTabReferences"], this, tabSeeds?["ribbonTabReferences"].Seed);
 				ribbonTabs["ribbonTabReferences"] = referencesTab;
 
-				commandBar = new ReviewRibbonTab(
+				reviewTab = new ReviewRibbonTab(
 					tabData["ribbonTabProofing"], this, tabSeeds?["ribbonTabProofing"].Seed);
 
-				ribbonTabs["ribbonTabProofing"] = commandBar;
+				ribbonTabs["ribbonTabProofing"] = reviewTab;
 
 				permissionsTab = new PermissionsTab(
 					tabData["ribbonTabPermissions"], this, tabSeeds?["ribbonTabPermissions"].Seed);
@@ -807,9 +807,9 @@ namespace App.Overlays
 					tabData["ribbonTabFormFields"], this, tabSeeds?["ribbonTabFormFields"].Seed);
 				ribbonTabs["ribbonTabFormFields"] = formFieldsTab;
 
-				ribbonLayouts = new TableRibbonTab(
+				tableLayoutTab = new TableRibbonTab(
 					tabData["ribbonTabTableLayout"], this, tabSeeds?["ribbonTabTableLayout"].Seed);
-				ribbonTabs["ribbonTabTableLayout"] = ribbonLayouts;
+				ribbonTabs["ribbonTabTableLayout"] = tableLayoutTab;
 
 				formulaTab = new FormulaRibbonTab(
 					tabData["ribbonTabFormula"], this, tabSeeds?["ribbonTabFormula"].Seed);
@@ -836,22 +836,22 @@ namespace App.Overlays
 			frameFormattingTab.ChartTypeChanged += OnDataChanged;
 			chartFormattingTab.ChartDataRelationButtonClicked += OnMailMergeRequested;
 
-			commandBar.RequestShowDialog += OnDialogRequested;
-			commandBar.RequestEnableSpellChecking += OnSpellCheckChanged;
-			commandBar.RequestEnableHyphenation += OnHyphenationChanged;
-			commandBar.RequestEnableLanguageDetection += OnLanguageDetectionChanged;
+			reviewTab.RequestShowDialog += OnDialogRequested;
+			reviewTab.RequestEnableSpellChecking += OnSpellCheckChanged;
+			reviewTab.RequestEnableHyphenation += OnHyphenationChanged;
+			reviewTab.RequestEnableLanguageDetection += OnLanguageDetectionChanged;
 			textViewAdapter.IsFormulaCalculationEnabledChanged += HandleViewFlagChanged;
 			textViewAdapter.IsLanguageDetectionEnabledChanged += HandleFormatFlagChanged;
 			textViewAdapter.IsHyphenationEnabledChanged += HandleNestedFlagChanged;
-			commandBar.RequestShowSidebar += OnRibbonTabPropertyRequested;
-			commandBar.RequestShowClientMessageBox += OnOverlayControlMessage;
+			reviewTab.RequestShowSidebar += OnRibbonTabPropertyRequested;
+			reviewTab.RequestShowClientMessageBox += OnOverlayControlMessage;
 
 			permissionsTab.RequestShowClientMessageBox += OnOverlayControlMessage;
 			permissionsTab.RequestShowDialog += OnDialogRequested;
 			permissionsTab.DocumentPermissionChanged += OnDocumentPermissionsChanged;
 
 			formFieldsTab.SelectionCanceled += OnComboBoxSelectionCleared;
-			fieldNavigatorPanel.RequestShowSidebar += OnRibbonTabPropertyRequested;
+			mailMergeTab.RequestShowSidebar += OnRibbonTabPropertyRequested;
 
 			ApplicationModeChanged += OnMailMergePreviewChanged;
 		}
@@ -1004,12 +1004,12 @@ namespace App.Overlays
 					break;
 
 				case "ribbonTabReports":
-					fieldNavigatorPanel.RefreshAll();
-					fieldNavigatorPanel.RefreshFromDataSource();
+					mailMergeTab.RefreshAll();
+					mailMergeTab.RefreshFromDataSource();
 					break;
 
 				case "ribbonTabView":
-					ribbonButtons.RefreshAll();
+					viewTab.RefreshAll();
 					break;
 
 				case "ribbonTabReferences":
@@ -1020,7 +1020,7 @@ namespace App.Overlays
 
 					if (SpellChecker.SpellAssembly != null)
 					{
-						commandBar.UpdateProofingButtons();
+						reviewTab.UpdateProofingButtons();
 					}
 
 					break;
@@ -1034,7 +1034,7 @@ namespace App.Overlays
 					break;
 
 				case "ribbonTabTableLayout":
-					ribbonLayouts.RefreshTableState();
+					tableLayoutTab.RefreshTableState();
 					break;
 
 				case "ribbonTabFormula":

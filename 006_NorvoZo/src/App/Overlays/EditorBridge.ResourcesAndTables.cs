@@ -839,8 +839,8 @@ namespace App.Overlays
 
             // The layout and formula ribbon tabs are shown only while the input position is inside
             // a table. Nothing changes until both tabs exist.
-            if (ribbonLayouts != null && formulaTab != null)
-                ribbonLayouts.Visible = formulaTab.Visible = ObteZo.Tables.GetItem() != null;
+            if (tableLayoutTab != null && formulaTab != null)
+                tableLayoutTab.Visible = formulaTab.Visible = ObteZo.Tables.GetItem() != null;
         }
 
         private void OnTextChanged(object sender, EventArgs e)

@@ -33,7 +33,7 @@ namespace App.Overlays
             // The layout and formula tabs are shown only while the input position is inside a
             // table.
             bool bTablesVisible = this.All.Tables.GetItem() != null;
-            ribbonLayouts.Visible = formulaTab.Visible = bTablesVisible;
+            tableLayoutTab.Visible = formulaTab.Visible = bTablesVisible;
             SendInputPosition();
 
             // inform the client that the ribbon tabs has been loaded
@@ -62,7 +62,7 @@ namespace App.Overlays
                     // Every tab is hidden except the field navigator panel, and only tabs that
                     // were visible beforehand are remembered, so leaving preview restores exactly
                     // the tabs the user had and leaves tabs that were already hidden untouched.
-                    ribbonTab.Visible = (ribbonTab == fieldNavigatorPanel);
+                    ribbonTab.Visible = (ribbonTab == mailMergeTab);
                 }
             }
             else
@@ -498,26 +498,26 @@ namespace App.Overlays
         /// </summary>
         void OnSideBarStateChanged(object sender, System.EventArgs e)
         {
-            if (commandBar != null)
+            if (reviewTab != null)
             {
                 // Both flags are reset first, so that only the sidebar that is currently shown is
                 // marked visible and a previously shown one is cleared.
-                commandBar.TrackedChangesVisible = commandBar.CommentsVisible = false;
+                reviewTab.TrackedChangesVisible = reviewTab.CommentsVisible = false;
 
                 // mark the track changes sidebar as visible
 
                 if (sideBarState.Content == SideBarType.TrackChanges)
-                    commandBar.TrackedChangesVisible = sideBarState.Visible;
+                    reviewTab.TrackedChangesVisible = sideBarState.Visible;
 
                 // mark the comments sidebar as visible
 
                 if (sideBarState.Content == SideBarType.Comments)
-                    commandBar.CommentsVisible = sideBarState.Visible;
+                    reviewTab.CommentsVisible = sideBarState.Visible;
             }
 
-            if (fieldNavigatorPanel != null)
+            if (mailMergeTab != null)
             {
-                fieldNavigatorPanel.IsFieldNavigationChecked = (sideBarState.Visible &&
+                mailMergeTab.IsFieldNavigationChecked = (sideBarState.Visible &&
                     sideBarState.Content == SideBarType.FieldNavigator);
             }
 
@@ -544,16 +544,16 @@ namespace App.Overlays
             switch(sideBarState.Content)
             {
                 case SideBarType.TrackChanges:
-                    if(commandBar != null)
-                        commandBar.TrackedChangesVisible = sideBarState.Visible;
+                    if(reviewTab != null)
+                        reviewTab.TrackedChangesVisible = sideBarState.Visible;
                     break;
                 case SideBarType.FieldNavigator:
-                    if (fieldNavigatorPanel != null)
-                        fieldNavigatorPanel.IsFieldNavigationChecked = sideBarState.Visible;
+                    if (mailMergeTab != null)
+                        mailMergeTab.IsFieldNavigationChecked = sideBarState.Visible;
                     break;
                 case SideBarType.Comments:
-                    if (commandBar != null)
-                        commandBar.CommentsVisible = sideBarState.Visible;
+                    if (reviewTab != null)
+                        reviewTab.CommentsVisible = sideBarState.Visible;
                     break;
             }
 

@@ -63,16 +63,16 @@ namespace App.Overlays {
 
         private ChartRibbonTab chartFormattingTab;
         private FrameRibbonTab frameFormattingTab;
-        private ReviewRibbonTab commandBar;
+        private ReviewRibbonTab reviewTab;
         private PermissionsTab permissionsTab;
         private FormFieldRibbonTab formFieldsTab;
         private FormulaRibbonTab formulaTab;
-        private ViewRibbonTab ribbonButtons;
+        private ViewRibbonTab viewTab;
         private FormattingRibbonTab homeTab;
         private InsertRibbonTab insertTab;
         private PageSetupTab pageLayoutTab;
-        private TableRibbonTab ribbonLayouts;
-        private MailMergeRibbonTab fieldNavigatorPanel;
+        private TableRibbonTab tableLayoutTab;
+        private MailMergeRibbonTab mailMergeTab;
         private FootnoteTocRibbonTab referencesTab;
         private readonly List<RibbonTab> ribbonTabList;
         private static string activeRibbonTab;
@@ -95,11 +95,11 @@ namespace App.Overlays {
         private List<MenuItem> menuItems;
         private bool contextMenuEnabled;
 
-        private DialogResourceSender contextMenuState;
+        private DialogResourceSender dialogResourceSender;
         private DialogWindow activeDialog;
         private bool isLayoutValid;
 
-        private PermissionsAddUserDialog2 clipboardHandler;
+        private PermissionsAddUserDialog2 addUserDialog;
         private EventHandler<DocumentLinkEventArgs> documentLinkHandler;
         private EventHandler imageAckHandlers;
         private EventHandler<ItemHolder> commandQueueingHandlers;
