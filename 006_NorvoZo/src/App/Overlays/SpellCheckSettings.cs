@@ -340,8 +340,8 @@ namespace App.Overlays
 
             // Clears the bits set by the previous upper-case mode before the current one is
             // applied.
-            checker.IgnoreWord &= ~(SpellChecker.IgnoreWordFlags)1;
-            checker.IgnoreCase &= ~(SpellChecker.IgnoreCaseFlags)2;
+            checker.IgnoreWord &= ~SpellChecker.IgnoreWordFlags.Word;
+            checker.IgnoreCase &= ~SpellChecker.IgnoreCaseFlags.Lower;
 
             switch (IgnoreUpperCaseWords)
             {
@@ -377,7 +377,7 @@ namespace App.Overlays
                 flags |= SpellChecker.IgnoreWordFlags.Suffix;              // ignore repeated words
 
             // An empty result is never written; the fallback value is stored instead of zero.
-            checker.IgnoreWord = flags != 0 ? flags : (SpellChecker.IgnoreWordFlags)2;
+            checker.IgnoreWord = flags != 0 ? flags : SpellChecker.IgnoreWordFlags.Phrase;
 
             // The bits set by the other modes are cleared first, then each mode clears one case
             // bit before setting its own flag.
@@ -385,22 +385,22 @@ namespace App.Overlays
             switch (IgnoreAll)
             {
                 case IgnoreAllMode.OFF:
-                    checker.IgnoreCase &= ~(SpellChecker.IgnoreCaseFlags)4;
+                    checker.IgnoreCase &= ~SpellChecker.IgnoreCaseFlags.Capitalized;
                     checker.IgnoreCase |= SpellChecker.IgnoreCaseFlags.Mixed;
                     break;
 
                 case IgnoreAllMode.ON:
-                    checker.IgnoreCase &= ~(SpellChecker.IgnoreCaseFlags)8;
+                    checker.IgnoreCase &= ~SpellChecker.IgnoreCaseFlags.Mixed;
                     checker.IgnoreCase |= SpellChecker.IgnoreCaseFlags.Title;
                     break;
 
                 case IgnoreAllMode.WHEN_ATTEMPTED_AFTER_IGNORE_SELECTED:
-                    checker.IgnoreCase &= ~(SpellChecker.IgnoreCaseFlags)64;
+                    checker.IgnoreCase &= ~SpellChecker.IgnoreCaseFlags.Symbol;
                     checker.IgnoreCase |= SpellChecker.IgnoreCaseFlags.Digit;
                     break;
 
                 case IgnoreAllMode.WHEN_ATTEMPTED:
-                    checker.IgnoreCase &= ~(SpellChecker.IgnoreCaseFlags)32;
+                    checker.IgnoreCase &= ~SpellChecker.IgnoreCaseFlags.Digit;
                     checker.IgnoreCase |= SpellChecker.IgnoreCaseFlags.Symbol;
                     break;
             }

@@ -608,14 +608,14 @@ namespace App.Ribbon
                 .Select();
             // The view activation is set even when there is no next comment and nothing was
             // selected.
-            m_txWrapper.ViewActivation = (NorvoZo.ServerVisualisation.ActivationState)1;
+            m_txWrapper.ViewActivation = NorvoZo.ServerVisualisation.ActivationState.Activated;
         }
 
         private void BtnPreviousComment_Clicked(object? sender, EventArgs e)
         {
             ((ServerObteZo)m_txWrapper.obteZo).Comments.GetItem(false)?
                 .Select();
-            m_txWrapper.ViewActivation = (NorvoZo.ServerVisualisation.ActivationState)1;
+            m_txWrapper.ViewActivation = NorvoZo.ServerVisualisation.ActivationState.Activated;
         }
 
         private void BtnAddComment_Clicked(object? sender, EventArgs e)
@@ -646,24 +646,24 @@ namespace App.Ribbon
 
             // This result returns without a message. Any other value not listed in the switch also
             // leaves captionId null and shows nothing.
-            if (result == (NorvoZo.CommentCollection.AddResult)1)
+            if (result == NorvoZo.CommentCollection.AddResult.Success)
                 return;
 
             switch(result)
             {
-                case (NorvoZo.CommentCollection.AddResult)0:
+                case NorvoZo.CommentCollection.AddResult.UnknownError:
                     captionId = "MSG_COMMENTS_UNKNOWN_ERROR_CAPTION";
                     id = "MSG_COMMENTS_UNKNOWN_ERROR_TEXT";
                     break;
-                case (NorvoZo.CommentCollection.AddResult)2:
+                case NorvoZo.CommentCollection.AddResult.InvalidSelection:
                     captionId = "MSG_COMMENTS_NO_SELECTION_CAPTION";
                     id = "MSG_COMMENTS_NO_SELECTION_TEXT";
                     break;
-                case (NorvoZo.CommentCollection.AddResult)4:
+                case NorvoZo.CommentCollection.AddResult.InvalidSelectionPosition:
                     captionId = "MSG_COMMENTS_POSITION_INVALID_CAPTION";
                     id = "MSG_COMMENTS_POSITION_INVALID_TEXT";
                     break;
-                case (NorvoZo.CommentCollection.AddResult)3:
+                case NorvoZo.CommentCollection.AddResult.SelectionTooComplex:
                     captionId = "MSG_COMMENTS_TOO_COMPLEX_CAPTION";
                     id = "MSG_COMMENTS_TOO_COMPLEX_TEXT";
                     break;
