@@ -329,7 +329,7 @@ namespace App.Overlays
 		{
 			// A reset contents and a newly loaded document both drop the cached form field and
 			// resend permissions, because the old field no longer belongs to the document.
-			this.activeFormField = (global::NorvoZo.FormField) null;
+			this.activeFormField = null;
 			this.SendDocumentPermissions();
 			RefreshStatus();
 		}
@@ -338,7 +338,7 @@ namespace App.Overlays
 		    object sender,
 		    global::System.EventArgs e)
 		{
-			this.activeFormField = (global::NorvoZo.FormField) null;
+			this.activeFormField = null;
 			this.SendDocumentPermissions();
 			RefreshStatus();
 		}

@@ -934,7 +934,7 @@ namespace App.Overlays
 
 		private void ProcessGetRibbonTabs(string json)
 		{
-			var ribbonTabInfos = (RibbonTabInfo[])
+			var ribbonTabInfos =
 				JsonConvert.DeserializeArray<RibbonTabInfo>(json);
 
 			try

@@ -255,7 +255,7 @@ namespace App.Overlays {
             // throws.
             this.conditionsDialog.Closed -= this.OnConditionsDialogClosed;
             var dialog = this.conditionsDialog;
-            this.conditionsDialog = (ManageConditionalInstructionsDialog2) null;
+            this.conditionsDialog = null;
 
             // Cancelling the dialog discards all edits, including deletions.
             if (!dialog.DialogResult)
@@ -698,7 +698,7 @@ namespace App.Overlays {
             if (!e.CommentedText.Active)
                 return;
 
-            this.SendCommentsSidebarState((CommentedText) null);
+            this.SendCommentsSidebarState(null);
         }
     }
 }

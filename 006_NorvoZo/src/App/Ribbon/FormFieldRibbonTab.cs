@@ -1123,81 +1123,81 @@ namespace App.Ribbon
 
 		protected override void GetControlInstances()
 		{
-			m_grpInsertFormFields = (RibbonGroup2)Groups["ribbonGroupInsertFormFields"]; //Insert form fields
-			m_btnInsertTextFormField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertTextFormField"];
-			m_btnInsertCheckBoxField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertCheckBoxField"];
-			m_btnInsertComboBoxField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertComboBoxField"];
-			m_btnInsertDropDownListField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertDropDownListField"];
-			m_btnInsertDateFormField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertDateFormField"];
+			m_grpInsertFormFields = Groups["ribbonGroupInsertFormFields"]; //Insert form fields
+			m_btnInsertTextFormField = m_grpInsertFormFields.Sections["btnInsertTextFormField"];
+			m_btnInsertCheckBoxField = m_grpInsertFormFields.Sections["btnInsertCheckBoxField"];
+			m_btnInsertComboBoxField = m_grpInsertFormFields.Sections["btnInsertComboBoxField"];
+			m_btnInsertDropDownListField = m_grpInsertFormFields.Sections["btnInsertDropDownListField"];
+			m_btnInsertDateFormField = m_grpInsertFormFields.Sections["btnInsertDateFormField"];
 
-			m_grpEditFormFields = (RibbonGroup2)Groups["ribbonGroupEditFormFields"]; //Edit form fields
-			m_btnDeleteFormField = (RibbonButton)m_grpEditFormFields.Sections["btnDeleteFormField"];
-			m_btnRemoveFormFieldsContent = (RibbonButton)m_grpEditFormFields.Sections["btnRemoveFormFieldsContent"];
-			m_tglBtnHighlightFormFields = (RibbonButton)m_grpEditFormFields.Sections["tglBtnHighlightFormFields"];
-			m_btnPreviousFormField = (RibbonButton)m_grpEditFormFields.Sections["btnPreviousFormField"];
-			m_btnNextFormField = (RibbonButton)m_grpEditFormFields.Sections["btnNextFormField"];
+			m_grpEditFormFields = Groups["ribbonGroupEditFormFields"]; //Edit form fields
+			m_btnDeleteFormField = m_grpEditFormFields.Sections["btnDeleteFormField"];
+			m_btnRemoveFormFieldsContent = m_grpEditFormFields.Sections["btnRemoveFormFieldsContent"];
+			m_tglBtnHighlightFormFields = m_grpEditFormFields.Sections["tglBtnHighlightFormFields"];
+			m_btnPreviousFormField = m_grpEditFormFields.Sections["btnPreviousFormField"];
+			m_btnNextFormField = m_grpEditFormFields.Sections["btnNextFormField"];
             
-			m_grpFormValidation = (RibbonGroup2)Groups["ribbonGroupFormValidation"]; //Form validation
-			m_tglBtnEnableFormValidation = (RibbonButton)m_grpFormValidation.Sections["tglBtnEnableFormValidation"];
-			m_tglBtnHighlightInvalidValues = (RibbonButton)m_grpFormValidation.Sections["tglBtnHighlightInvalidValues"];
-			m_btnPreviousInvalidValueFormField = (RibbonButton)m_grpFormValidation.Sections["btnPreviousInvalidValueFormField"];
-			m_btnNextInvalidValueFormField = (RibbonButton)m_grpFormValidation.Sections["btnNextInvalidValueFormField"];
-			m_btnManageConditionalInstructions = (RibbonButton)m_grpFormValidation.Sections["btnManageConditionalInstructions"];
+			m_grpFormValidation = Groups["ribbonGroupFormValidation"]; //Form validation
+			m_tglBtnEnableFormValidation = m_grpFormValidation.Sections["tglBtnEnableFormValidation"];
+			m_tglBtnHighlightInvalidValues = m_grpFormValidation.Sections["tglBtnHighlightInvalidValues"];
+			m_btnPreviousInvalidValueFormField = m_grpFormValidation.Sections["btnPreviousInvalidValueFormField"];
+			m_btnNextInvalidValueFormField = m_grpFormValidation.Sections["btnNextInvalidValueFormField"];
+			m_btnManageConditionalInstructions = m_grpFormValidation.Sections["btnManageConditionalInstructions"];
 
-            m_grpFormFieldProps = (RibbonGroup2)Groups["ribbonGroupFormFieldProps"]; //Form field props
-			m_imgFormFieldName = (RibbonImage)m_grpFormFieldProps.Images["imgFormFieldName"];
-			m_lblFormFieldName = (RibbonLabel)m_grpFormFieldProps.Labels["lblFormFieldName"];
-			m_txtFormFieldName = (RibbonTextBox)m_grpFormFieldProps.ComboBoxes["txtFormFieldName"];
-			m_imgFormFieldID = (RibbonImage)m_grpFormFieldProps.Images["imgFormFieldID"];
-			m_lblFormFieldID = (RibbonLabel)m_grpFormFieldProps.Labels["lblFormFieldID"];
-			m_txtFormFieldID = (RibbonTextBox)m_grpFormFieldProps.ComboBoxes["txtFormFieldID"];
+            m_grpFormFieldProps = Groups["ribbonGroupFormFieldProps"]; //Form field props
+			m_imgFormFieldName = m_grpFormFieldProps.Images["imgFormFieldName"];
+			m_lblFormFieldName = m_grpFormFieldProps.Labels["lblFormFieldName"];
+			m_txtFormFieldName = m_grpFormFieldProps.ComboBoxes["txtFormFieldName"];
+			m_imgFormFieldID = m_grpFormFieldProps.Images["imgFormFieldID"];
+			m_lblFormFieldID = m_grpFormFieldProps.Labels["lblFormFieldID"];
+			m_txtFormFieldID = m_grpFormFieldProps.ComboBoxes["txtFormFieldID"];
 
-			m_grpTextFormFieldProps = (RibbonGroup2)Groups["ribbonGroupTextFormFieldProps"]; //Text form field props
-			m_imgTextFormFieldEmptyWidth = (RibbonImage)m_grpTextFormFieldProps.Images["imgTextFormFieldEmptyWidth"];
-			m_lblTextFormFieldEmptyWidth = (RibbonLabel)m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidth"];
-			m_txtTextFormFieldEmptyWidth = (RibbonTextBox)m_grpTextFormFieldProps.ComboBoxes["txtTextFormFieldEmptyWidth"];
-			m_lblTextFormFieldEmptyWidthUnit = (RibbonLabel)m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidthUnit"];
-			m_btnTextFormFieldRemoveContent = (RibbonButton)m_grpTextFormFieldProps.Sections["btnTextFormFieldRemoveContent"];
+			m_grpTextFormFieldProps = Groups["ribbonGroupTextFormFieldProps"]; //Text form field props
+			m_imgTextFormFieldEmptyWidth = m_grpTextFormFieldProps.Images["imgTextFormFieldEmptyWidth"];
+			m_lblTextFormFieldEmptyWidth = m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidth"];
+			m_txtTextFormFieldEmptyWidth = m_grpTextFormFieldProps.ComboBoxes["txtTextFormFieldEmptyWidth"];
+			m_lblTextFormFieldEmptyWidthUnit = m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidthUnit"];
+			m_btnTextFormFieldRemoveContent = m_grpTextFormFieldProps.Sections["btnTextFormFieldRemoveContent"];
 
-			m_grpCheckBoxProps = (RibbonGroup2)Groups["ribbonGroupCheckBoxProps"]; // CheckBox props
-			m_lblCheckedSymbolLabel = (RibbonLabel)m_grpCheckBoxProps.Labels["lblCheckedSymbolLabel"];
-			m_drpDnBtnCheckedSymbol = (RibbonButton)m_grpCheckBoxProps.Sections["drpDnBtnCheckedSymbol"];
-			m_mnuCheckedSymbols = (RibbonMenu)m_grpCheckBoxProps.Popups["mnuCheckedSymbols"];
-			m_lblUncheckedSymbolLabel = (RibbonLabel)m_grpCheckBoxProps.Labels["lblUncheckedSymbolLabel"];
-			m_drpDnBtnUncheckedSymbol = (RibbonButton)m_grpCheckBoxProps.Sections["drpDnBtnUncheckedSymbol"];
-			m_mnuUncheckedSymbols = (RibbonMenu)m_grpCheckBoxProps.Popups["mnuUncheckedSymbols"];
+			m_grpCheckBoxProps = Groups["ribbonGroupCheckBoxProps"]; // CheckBox props
+			m_lblCheckedSymbolLabel = m_grpCheckBoxProps.Labels["lblCheckedSymbolLabel"];
+			m_drpDnBtnCheckedSymbol = m_grpCheckBoxProps.Sections["drpDnBtnCheckedSymbol"];
+			m_mnuCheckedSymbols = m_grpCheckBoxProps.Popups["mnuCheckedSymbols"];
+			m_lblUncheckedSymbolLabel = m_grpCheckBoxProps.Labels["lblUncheckedSymbolLabel"];
+			m_drpDnBtnUncheckedSymbol = m_grpCheckBoxProps.Sections["drpDnBtnUncheckedSymbol"];
+			m_mnuUncheckedSymbols = m_grpCheckBoxProps.Popups["mnuUncheckedSymbols"];
 
-			m_grpComboBoxProps = (RibbonGroup2)Groups["ribbonGroupComboBoxProps"]; //ComboBox props
-			m_imgComboBoxFieldEmptyWidth = (RibbonImage)m_grpComboBoxProps.Images["imgComboBoxFieldEmptyWidth"];
-			m_lblComboBoxFieldEmptyWidth = (RibbonLabel)m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidth"];
-			m_txtComboBoxFieldEmptyWidth = (RibbonTextBox)m_grpComboBoxProps.ComboBoxes["txtComboBoxFieldEmptyWidth"];
-			m_lblComboBoxFieldEmptyWidthUnit = (RibbonLabel)m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidthUnit"];
-			m_btnNewComboBoxListItem = (RibbonButton)m_grpComboBoxProps.Sections["btnNewComboBoxListItem"];
-			m_btnComboBoxFieldRemoveContent = (RibbonButton)m_grpComboBoxProps.Sections["btnComboBoxFieldRemoveContent"];
-			m_btnDeleteComboBoxListItem = (RibbonButton)m_grpComboBoxProps.Sections["btnDeleteComboBoxListItem"];
-			m_lbComboBoxListItems = (RibbonStringListBox2)m_grpComboBoxProps.ToggleButtons["lbComboBoxListItems"];
-			m_btnComboBoxListItemMoveUp = (RibbonButton)m_grpComboBoxProps.Sections["btnComboBoxListItemMoveUp"];
-			m_btnComboBoxListItemMoveDown = (RibbonButton)m_grpComboBoxProps.Sections["btnComboBoxListItemMoveDown"];
+			m_grpComboBoxProps = Groups["ribbonGroupComboBoxProps"]; //ComboBox props
+			m_imgComboBoxFieldEmptyWidth = m_grpComboBoxProps.Images["imgComboBoxFieldEmptyWidth"];
+			m_lblComboBoxFieldEmptyWidth = m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidth"];
+			m_txtComboBoxFieldEmptyWidth = m_grpComboBoxProps.ComboBoxes["txtComboBoxFieldEmptyWidth"];
+			m_lblComboBoxFieldEmptyWidthUnit = m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidthUnit"];
+			m_btnNewComboBoxListItem = m_grpComboBoxProps.Sections["btnNewComboBoxListItem"];
+			m_btnComboBoxFieldRemoveContent = m_grpComboBoxProps.Sections["btnComboBoxFieldRemoveContent"];
+			m_btnDeleteComboBoxListItem = m_grpComboBoxProps.Sections["btnDeleteComboBoxListItem"];
+			m_lbComboBoxListItems = m_grpComboBoxProps.ToggleButtons["lbComboBoxListItems"];
+			m_btnComboBoxListItemMoveUp = m_grpComboBoxProps.Sections["btnComboBoxListItemMoveUp"];
+			m_btnComboBoxListItemMoveDown = m_grpComboBoxProps.Sections["btnComboBoxListItemMoveDown"];
 
-			m_grpDropDownListProps = (RibbonGroup2)Groups["ribbonGroupDropDownListProps"]; //DropDownMenu props
-			m_imgDropDownListFieldEmptyWidth = (RibbonImage)m_grpDropDownListProps.Images["imgDropDownListFieldEmptyWidth"];
-			m_lblDropDownListFieldEmptyWidth = (RibbonLabel)m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidth"];
-			m_txtDropDownListFieldEmptyWidth = (RibbonTextBox)m_grpDropDownListProps.ComboBoxes["txtDropDownListFieldEmptyWidth"];
-			m_lblDropDownListFieldEmptyWidthUnit = (RibbonLabel)m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidthUnit"];
-			m_btnNewDropDownListItem = (RibbonButton)m_grpDropDownListProps.Sections["btnNewDropDownListItem"];
-			m_btnDropDownListFieldRemoveContent = (RibbonButton)m_grpDropDownListProps.Sections["btnDropDownListFieldRemoveContent"];
-			m_btnDeleteDropDownListItem = (RibbonButton)m_grpDropDownListProps.Sections["btnDeleteDropDownListItem"];
-			m_lbDropDownListItems = (RibbonStringListBox2)m_grpDropDownListProps.ToggleButtons["lbDropDownListItems"];
-			m_btnDropDownListItemMoveUp = (RibbonButton)m_grpDropDownListProps.Sections["btnDropDownListItemMoveUp"];
-			m_btnDropDownListItemMoveDown = (RibbonButton)m_grpDropDownListProps.Sections["btnDropDownListItemMoveDown"];
+			m_grpDropDownListProps = Groups["ribbonGroupDropDownListProps"]; //DropDownMenu props
+			m_imgDropDownListFieldEmptyWidth = m_grpDropDownListProps.Images["imgDropDownListFieldEmptyWidth"];
+			m_lblDropDownListFieldEmptyWidth = m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidth"];
+			m_txtDropDownListFieldEmptyWidth = m_grpDropDownListProps.ComboBoxes["txtDropDownListFieldEmptyWidth"];
+			m_lblDropDownListFieldEmptyWidthUnit = m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidthUnit"];
+			m_btnNewDropDownListItem = m_grpDropDownListProps.Sections["btnNewDropDownListItem"];
+			m_btnDropDownListFieldRemoveContent = m_grpDropDownListProps.Sections["btnDropDownListFieldRemoveContent"];
+			m_btnDeleteDropDownListItem = m_grpDropDownListProps.Sections["btnDeleteDropDownListItem"];
+			m_lbDropDownListItems = m_grpDropDownListProps.ToggleButtons["lbDropDownListItems"];
+			m_btnDropDownListItemMoveUp = m_grpDropDownListProps.Sections["btnDropDownListItemMoveUp"];
+			m_btnDropDownListItemMoveDown = m_grpDropDownListProps.Sections["btnDropDownListItemMoveDown"];
 
-			m_grpDateFormFieldProps = (RibbonGroup2)Groups["ribbonGroupDateFormFieldProps"]; //DateForm field props
-			m_lblDateFormFieldEmptyWidth = (RibbonLabel)m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidth"];
-			m_txtDateFormFieldEmptyWidth = (RibbonTextBox)m_grpDateFormFieldProps.ComboBoxes["txtDateFormFieldEmptyWidth"];
-			m_lblDateFormFieldEmptyWidthUnit = (RibbonLabel)m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidthUnit"];
-			m_btnDateFormFieldRemoveContent = (RibbonButton)m_grpDateFormFieldProps.Sections["btnDateFormFieldRemoveContent"];
-			m_lblDateFormat = (RibbonLabel)m_grpDateFormFieldProps.Labels["lblDateFormat"];
-			m_cbDateFormat = (RibbonComboBox)m_grpDateFormFieldProps.Galleries["cbDateFormat"];
+			m_grpDateFormFieldProps = Groups["ribbonGroupDateFormFieldProps"]; //DateForm field props
+			m_lblDateFormFieldEmptyWidth = m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidth"];
+			m_txtDateFormFieldEmptyWidth = m_grpDateFormFieldProps.ComboBoxes["txtDateFormFieldEmptyWidth"];
+			m_lblDateFormFieldEmptyWidthUnit = m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidthUnit"];
+			m_btnDateFormFieldRemoveContent = m_grpDateFormFieldProps.Sections["btnDateFormFieldRemoveContent"];
+			m_lblDateFormat = m_grpDateFormFieldProps.Labels["lblDateFormat"];
+			m_cbDateFormat = m_grpDateFormFieldProps.Galleries["cbDateFormat"];
 		}
     }
 }

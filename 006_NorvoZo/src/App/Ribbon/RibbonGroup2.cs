@@ -156,9 +156,9 @@ namespace App.Ribbon {
 		}
 
 		protected override void PrepareForSerializationInternal(dynamic expando, SerializationDepth fetchType = SerializationDepth.Deep) {
-			((dynamic)expando).title = Title;
+			expando.title = Title;
 			
-			((dynamic)expando).dialogLauncher =DialogLauncher != null ?
+			expando.dialogLauncher =DialogLauncher != null ?
 				DialogLauncher.PrepareForSerialization(fetchType) : null;
 		}
 	}

@@ -27,7 +27,7 @@ namespace App.Ribbon {
 		}
 
 		protected override void PrepareForSerializationInternal(dynamic expando, SerializationDepth fetchType = SerializationDepth.Deep) {
-			((dynamic)expando).imageDataURL = ImageDataUrl;
+			expando.imageDataURL = ImageDataUrl;
 		}
 
 		/// <summary>

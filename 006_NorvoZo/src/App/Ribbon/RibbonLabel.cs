@@ -31,8 +31,8 @@ namespace App.Ribbon {
 		}
 
 		protected override void PrepareForSerializationInternal(dynamic expando, SerializationDepth fetchType = SerializationDepth.Deep) {
-			((dynamic)expando).text = Text;
-			((dynamic)expando).for_ = For;
+			expando.text = Text;
+			expando.for_ = For;
 		}
 
 		/// <summary>

@@ -60,7 +60,7 @@ namespace App.Ribbon {
 		/// Serializes per row so the client can rebuild the grid shape; null cells stay null.
 		/// </summary>
 		protected override void PrepareForSerializationInternal(dynamic expando, SerializationDepth fetchType = SerializationDepth.Deep) {
-			((dynamic)expando).rows = m_rows.Select(r => r.Select(c => c == null ? null : c.PrepareForSerialization(fetchType)).ToArray()).ToArray();
+			expando.rows = m_rows.Select(r => r.Select(c => c == null ? null : c.PrepareForSerialization(fetchType)).ToArray()).ToArray();
 		}
 	}
 }

@@ -356,11 +356,11 @@ namespace App.Ribbon
         protected override void GetControlInstances()
         {
             this.grpDocumentViews = this.Groups["ribbonGroupDocumentViews"];
-            this.btnViewModeDraftLayout = (RibbonButton)this.grpDocumentViews.Sections["btnViewModeDraftLayout"];
-            this.btnViewModePrintLayout = (RibbonButton)this.grpDocumentViews.Sections["btnViewModePrintLayout"];
+            this.btnViewModeDraftLayout = this.grpDocumentViews.Sections["btnViewModeDraftLayout"];
+            this.btnViewModePrintLayout = this.grpDocumentViews.Sections["btnViewModePrintLayout"];
             
             this.grpZoom = this.Groups["ribbonGroupZoom"];
-            this.btnZoom = (RibbonButton)this.grpZoom.Sections["btnZoom"];
+            this.btnZoom = this.grpZoom.Sections["btnZoom"];
             this.mnuZoom = this.grpZoom.Popups["mnuZoom"];
             this.mnuItemZoom25 = this.mnuZoom["mnuItemZoom25"];
             this.mnuItemZoom50 = this.mnuZoom["mnuItemZoom50"];
@@ -368,10 +368,10 @@ namespace App.Ribbon
             this.mnuItemZoom150 = this.mnuZoom["mnuItemZoom150"];
             this.mnuItemZoom200 = this.mnuZoom["mnuItemZoom200"];
             this.mnuItemZoom400 = this.mnuZoom["mnuItemZoom400"];
-            this.btnZoom100 = (RibbonButton)this.grpZoom.Sections["btnZoom100"];
-            this.btnZoomFullPage = (RibbonButton)this.grpZoom.Sections["btnZoomFullPage"];
-            this.btnZoomPageWidth = (RibbonButton)this.grpZoom.Sections["btnZoomPageWidth"];
-            this.btnZoomTextWidth = (RibbonButton)this.grpZoom.Sections["btnZoomTextWidth"];
+            this.btnZoom100 = this.grpZoom.Sections["btnZoom100"];
+            this.btnZoomFullPage = this.grpZoom.Sections["btnZoomFullPage"];
+            this.btnZoomPageWidth = this.grpZoom.Sections["btnZoomPageWidth"];
+            this.btnZoomTextWidth = this.grpZoom.Sections["btnZoomTextWidth"];
             this.grpToolbars = this.Groups["ribbonGroupToolbars"];
             // Single throws if zero or more than one checkbox has this name.
             this.chkShowHorizontalRuler = this.grpToolbars.GetChildrenOfType<RibbonCheckBox>().Single(b => b.Name == "chkShowHorizontalRuler");
@@ -379,12 +379,12 @@ namespace App.Ribbon
 
             this.chkShowStatusBar = this.grpToolbars.GetChildrenOfType<RibbonCheckBox>().Single(b => b.Name == "chkShowStatusBar");
             this.grpShow = this.Groups["ribbonGroupShow"];
-            this.btnShowTableGridlines = (RibbonButton)this.grpShow.Sections["btnShowTableGridlines"];
-            this.btnShowBookmarks = (RibbonButton)this.grpShow.Sections["btnShowBookmarks"];
-            this.btnShowTextframeMarkerLines = (RibbonButton)this.grpShow.Sections["btnShowTextframeMarkerLines"];
-            this.btnShowDrawingMarkerLines = (RibbonButton)this.grpShow.Sections["btnShowDrawingMarkerLines"];
-            this.btnShowControlCharacters = (RibbonButton)this.grpShow.Sections["btnShowControlCharacters"];
-            this.btnShowFrameAnchors = (RibbonButton)this.grpShow.Sections["btnShowFrameAnchors"];
+            this.btnShowTableGridlines = this.grpShow.Sections["btnShowTableGridlines"];
+            this.btnShowBookmarks = this.grpShow.Sections["btnShowBookmarks"];
+            this.btnShowTextframeMarkerLines = this.grpShow.Sections["btnShowTextframeMarkerLines"];
+            this.btnShowDrawingMarkerLines = this.grpShow.Sections["btnShowDrawingMarkerLines"];
+            this.btnShowControlCharacters = this.grpShow.Sections["btnShowControlCharacters"];
+            this.btnShowFrameAnchors = this.grpShow.Sections["btnShowFrameAnchors"];
         }
 
         private RibbonGroup2 grpDocumentViews;
