@@ -261,13 +261,11 @@ namespace App.Proofing
             {
                 return result;
             }
-            string[] array = productVariants;
             // Every product variant is tried with every registry prefix; the first key found ends
             // the inner loop, and a non-empty path ends the outer one.
-            foreach (string productVariant in array)
+            foreach (string productVariant in productVariants)
             {
-                string[] folderKeys = EditorBridge.assemblyFolderKeys;
-                foreach (string folderKey in folderKeys)
+                foreach (string folderKey in EditorBridge.assemblyFolderKeys)
                 {
                     Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey($"{folderKey}TX Spell {assemblyName.Version.Major}.0 .NET for {productVariant}");
                     if (registryKey != null)
