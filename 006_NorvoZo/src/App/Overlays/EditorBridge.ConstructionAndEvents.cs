@@ -990,11 +990,11 @@ namespace App.Overlays
 		{
 			add
 			{
-				this.commentsChangedHandler += value;
+				this.zoomedHandlers += value;
 			}
 			remove
 			{
-				this.commentsChangedHandler -= value;
+				this.zoomedHandlers -= value;
 			}
 		}
 
@@ -1020,9 +1020,9 @@ namespace App.Overlays
 
 		protected virtual void RaiseZoomed()
 		{
-			if (null != this.commentsChangedHandler)
+			if (null != this.zoomedHandlers)
 			{
-				this.commentsChangedHandler(this, global::System.EventArgs.Empty);
+				this.zoomedHandlers(this, global::System.EventArgs.Empty);
 			}
 		}
 

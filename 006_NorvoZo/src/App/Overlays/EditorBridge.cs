@@ -180,7 +180,7 @@ namespace App.Overlays {
         private bool isSidebarVisible;
         private bool isDisposed;
         private EventHandler<GenericEventArgs<SideBarType>> sideBarClosedHandlers;
-        private EventHandler commentsChangedHandler;
+        private EventHandler zoomedHandlers;
         private PropertyChangedEventHandler propertyChangedHandler;
 
         #endregion
