@@ -63,16 +63,16 @@ namespace App.Overlays {
 
         private ChartRibbonTab chartFormattingTab;
         private FrameRibbonTab frameFormattingTab;
-        private ReviewRibbonTab commandBar;
+        private ReviewRibbonTab reviewTab;
         private PermissionsTab permissionsTab;
         private FormFieldRibbonTab formFieldsTab;
         private FormulaRibbonTab formulaTab;
-        private ViewRibbonTab ribbonButtons;
+        private ViewRibbonTab viewTab;
         private FormattingRibbonTab homeTab;
         private InsertRibbonTab insertTab;
         private PageSetupTab pageLayoutTab;
-        private TableRibbonTab ribbonLayouts;
-        private MailMergeRibbonTab fieldNavigatorPanel;
+        private TableRibbonTab tableLayoutTab;
+        private MailMergeRibbonTab mailMergeTab;
         private FootnoteTocRibbonTab referencesTab;
         private readonly List<RibbonTab> ribbonTabList;
         private static string activeRibbonTab;
@@ -95,11 +95,11 @@ namespace App.Overlays {
         private List<MenuItem> menuItems;
         private bool contextMenuEnabled;
 
-        private DialogResourceSender contextMenuState;
+        private DialogResourceSender dialogResourceSender;
         private DialogWindow activeDialog;
         private bool isLayoutValid;
 
-        private PermissionsAddUserDialog2 clipboardHandler;
+        private PermissionsAddUserDialog2 addUserDialog;
         private EventHandler<DocumentLinkEventArgs> documentLinkHandler;
         private EventHandler imageAckHandlers;
         private EventHandler<ItemHolder> commandQueueingHandlers;
@@ -180,7 +180,7 @@ namespace App.Overlays {
         private bool isSidebarVisible;
         private bool isDisposed;
         private EventHandler<GenericEventArgs<SideBarType>> sideBarClosedHandlers;
-        private EventHandler commentsChangedHandler;
+        private EventHandler zoomedHandlers;
         private PropertyChangedEventHandler propertyChangedHandler;
 
         #endregion
@@ -255,7 +255,7 @@ namespace App.Overlays {
             // throws.
             this.conditionsDialog.Closed -= this.OnConditionsDialogClosed;
             var dialog = this.conditionsDialog;
-            this.conditionsDialog = (ManageConditionalInstructionsDialog2) null;
+            this.conditionsDialog = null;
 
             // Cancelling the dialog discards all edits, including deletions.
             if (!dialog.DialogResult)
@@ -698,7 +698,7 @@ namespace App.Overlays {
             if (!e.CommentedText.Active)
                 return;
 
-            this.SendCommentsSidebarState((CommentedText) null);
+            this.SendCommentsSidebarState(null);
         }
     }
 }

@@ -122,33 +122,33 @@ namespace App.Ribbon
         /// The flag tells whether the caret is inside a table of contents; Insert and the edit
         /// actions are mutually exclusive.
         /// </summary>
-        private void UpdateTocButtons(bool a = false)
+        private void UpdateTocButtons(bool insideToc = false)
         {
-            btnInsertTOC.Enabled = m_tx.CanEdit && !a;
+            btnInsertTOC.Enabled = m_tx.CanEdit && !insideToc;
 
-            btnDeleteTOC.Enabled = btnUpdateTOC.Enabled = btnModifyTOC.Enabled = m_tx.CanEdit && a;
+            btnDeleteTOC.Enabled = btnUpdateTOC.Enabled = btnModifyTOC.Enabled = m_tx.CanEdit && insideToc;
         }
 
         /// <summary>
         /// With no table of contents the fields show the defaults used for a new one: levels 1 to
         /// 10, page numbers shown and right-aligned, no links, and the localized default title.
         /// </summary>
-        public void UpdateTocControls(NorvoZo.TableOfContents a = null)
+        public void UpdateTocControls(NorvoZo.TableOfContents toc = null)
         {
-            txtTOCMinStructLevel.Number = a?.MinimumStructureLevel ?? 1;
-            txtTOCMaxStructLevel.Number = a?.MaximumStructureLevel ?? 10;
-            btnTOCCreateHyperlinks.IsToggled = a?.HasLinks ?? false;
-            txtTOCTitle.Text = a?.Title ?? "LABEL_TOCTitleTextBoxText".ToLocalizedTXString();
-            btnTOCShowPageNumbers.IsToggled = a?.HasPageNumbers ?? true;
-            btnTOCRightAlignPageNumbers.IsToggled = a?.HasRightAlignedPageNumbers ?? true;
+            txtTOCMinStructLevel.Number = toc?.MinimumStructureLevel ?? 1;
+            txtTOCMaxStructLevel.Number = toc?.MaximumStructureLevel ?? 10;
+            btnTOCCreateHyperlinks.IsToggled = toc?.HasLinks ?? false;
+            txtTOCTitle.Text = toc?.Title ?? "LABEL_TOCTitleTextBoxText".ToLocalizedTXString();
+            btnTOCShowPageNumbers.IsToggled = toc?.HasPageNumbers ?? true;
+            btnTOCRightAlignPageNumbers.IsToggled = toc?.HasRightAlignedPageNumbers ?? true;
             // Right alignment only has meaning when page numbers are shown, so it stays disabled
             // without a table of contents.
-            btnTOCRightAlignPageNumbers.Enabled = a?.HasPageNumbers ?? false;
+            btnTOCRightAlignPageNumbers.Enabled = toc?.HasPageNumbers ?? false;
 
             // Also disables right alignment outright when there is no table of contents or editing
             // is off, overriding the line above; "!= false" keeps the fields enabled when no text
             // control exists but a table of contents is passed.
-            txtTOCMinStructLevel.Enabled = txtTOCMaxStructLevel.Enabled = btnTOCCreateHyperlinks.Enabled = txtTOCTitle.Enabled = btnTOCShowPageNumbers.Enabled = btnTOCRightAlignPageNumbers.Enabled = a != null && m_tx?.CanEdit != false;
+            txtTOCMinStructLevel.Enabled = txtTOCMaxStructLevel.Enabled = btnTOCCreateHyperlinks.Enabled = txtTOCTitle.Enabled = btnTOCShowPageNumbers.Enabled = btnTOCRightAlignPageNumbers.Enabled = toc != null && m_tx?.CanEdit != false;
         }
 
         private void UpdateParagraphStructure()
@@ -191,9 +191,9 @@ namespace App.Ribbon
             lvParStructLevel.AddChildren(lstStyles);
         }
 
-        private void StructureLevelEntry_StructureLevelChanged(object a, StructureLevelEventArgs b)
+        private void StructureLevelEntry_StructureLevelChanged(object sender, StructureLevelEventArgs e)
         {
-            var args = b;
+            var args = e;
 
             WithParagraphStyle(args.Name, (style) =>
             {
@@ -229,9 +229,9 @@ namespace App.Ribbon
             dataitm.IsChecked = true;
         }
 
-        private void AddParagraphMenu_ItemSelected(object a, SourceEventArgs b)
+        private void AddParagraphMenu_ItemSelected(object sender, SourceEventArgs e)
         {
-            var args = b;
+            var args = e;
 
             WithParagraphFormat((fmt) =>
             {
@@ -239,7 +239,7 @@ namespace App.Ribbon
             });
         }
 
-        private void RightAlignPageNumbers_Clicked(object a, EventArgs b)
+        private void RightAlignPageNumbers_Clicked(object sender, EventArgs e)
         {
             // The toggle is flipped locally before the document is updated, so the button reflects
             // the new value even when no table of contents is found.
@@ -251,7 +251,7 @@ namespace App.Ribbon
             });
         }
 
-        private void ShowPageNumbers_Clicked(object a, EventArgs b)
+        private void ShowPageNumbers_Clicked(object sender, EventArgs e)
         {
             btnTOCShowPageNumbers.IsToggled = !btnTOCShowPageNumbers.IsToggled;
 
@@ -264,7 +264,7 @@ namespace App.Ribbon
             });
         }
 
-        private void TocTitle_Changed(object a, EventArgs b)
+        private void TocTitle_Changed(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -272,7 +272,7 @@ namespace App.Ribbon
             });
         }
 
-        private void CreateHyperlinks_Clicked(object a, EventArgs b)
+        private void CreateHyperlinks_Clicked(object sender, EventArgs e)
         {
             btnTOCCreateHyperlinks.IsToggled = !btnTOCCreateHyperlinks.IsToggled;
 
@@ -282,7 +282,7 @@ namespace App.Ribbon
             });
         }
 
-        private void MaxStructLevel_Changed(object a, EventArgs b)
+        private void MaxStructLevel_Changed(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -291,7 +291,7 @@ namespace App.Ribbon
             });
         }
 
-        private void MinStructLevel_Changed(object a, EventArgs b)
+        private void MinStructLevel_Changed(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -299,7 +299,7 @@ namespace App.Ribbon
             });
         }
 
-        private void ModifyToc_Clicked(object a, EventArgs b)
+        private void ModifyToc_Clicked(object sender, EventArgs e)
         {
             if (m_tx == null)
                 return;
@@ -307,7 +307,7 @@ namespace App.Ribbon
             m_txWrapper.ShowDialog(TXDialogType.TableOfContentsDialog, 0);
         }
 
-        private void UpdateToc_Clicked(object a, EventArgs b)
+        private void UpdateToc_Clicked(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -321,7 +321,7 @@ namespace App.Ribbon
             });
         }
 
-        private void DeleteToc_Clicked(object a, EventArgs b)
+        private void DeleteToc_Clicked(object sender, EventArgs e)
         {
             this.WithTableOfContents((c) =>
             {
@@ -329,7 +329,7 @@ namespace App.Ribbon
             });
         }
 
-        private void InsertToc_Clicked(object a, EventArgs b)
+        private void InsertToc_Clicked(object sender, EventArgs e)
         {
             if (m_tx == null)
                 return;
@@ -337,7 +337,7 @@ namespace App.Ribbon
             m_txWrapper.ShowDialog(TXDialogType.TableOfContentsDialog, 0);
         }
 
-        private void DeleteFootnote_Clicked(object a, EventArgs b)
+        private void DeleteFootnote_Clicked(object sender, EventArgs e)
         {
             var fn = m_tx?.Footnotes.GetItem();
 
@@ -347,14 +347,14 @@ namespace App.Ribbon
             }
         }
 
-        private void InsertFootnote_Clicked(object a, EventArgs b)
+        private void InsertFootnote_Clicked(object sender, EventArgs e)
         {
             // Inserts an empty footnote; the second argument is passed through to the library as
             // given.
             m_tx?.Footnotes.Add(new NorvoZo.Footnote(""), true);
         }
 
-        private void EditFootnote_Clicked(object a, EventArgs b)
+        private void EditFootnote_Clicked(object sender, EventArgs e)
         {
             var fn = m_tx?.Footnotes.GetItem();
 
@@ -364,40 +364,40 @@ namespace App.Ribbon
             fn.Edit();
         }
 
-        private void NumberFormatMenu_Opening(object a, EventArgs b)
+        private void NumberFormatMenu_Opening(object sender, EventArgs e)
         {
             UpdateNumberFormatMenu();
         }
 
-        private void NumberFormatMenu_ItemSelected(object a, SourceEventArgs b)
+        private void NumberFormatMenu_ItemSelected(object sender, SourceEventArgs e)
         {
             // Menu parameters are parsed back into NumberFormat, the same names
             // UpdateNumberFormatMenu compares against.
-            m_tx.Footnotes.NumberFormat = b.Message.ToEnumValue<NorvoZo.NumberFormat>(false);
+            m_tx.Footnotes.NumberFormat = e.Message.ToEnumValue<NorvoZo.NumberFormat>(false);
         }
 
-        private void PreviousFootnote_Clicked(object a, EventArgs b)
+        private void PreviousFootnote_Clicked(object sender, EventArgs e)
         {
             // GetItem(false) returns the previous footnote and GetItem(true) the next; at the ends
             // nothing is returned and the call does nothing.
             m_tx.Footnotes.GetItem(false)?.ScrollTo();
         }
 
-        private void NextFootnote_Clicked(object a, EventArgs b)
+        private void NextFootnote_Clicked(object sender, EventArgs e)
         {
             m_tx.Footnotes.GetItem(true)?.ScrollTo();
         }
 
-        private void HighlightFootnoteMarks_Clicked(object a, EventArgs b)
+        private void HighlightFootnoteMarks_Clicked(object sender, EventArgs e)
         {
             btnHighlightFootnoteMarks.IsToggled = !btnHighlightFootnoteMarks.IsToggled;
 
             m_tx.Footnotes.HighlightMode = btnHighlightFootnoteMarks.IsToggled ? NorvoZo.HighlightMode.Always : NorvoZo.HighlightMode.Never;
         }
 
-        private void FootnotesStartNumber_Changed(object a, EventArgs b)
+        private void FootnotesStartNumber_Changed(object sender, EventArgs e)
         {
-            var nc = a as RibbonTextBox;
+            var nc = sender as RibbonTextBox;
 
             if (nc == null)
                 return;
@@ -413,31 +413,31 @@ namespace App.Ribbon
         /// Leaving or deleting a table of contents both reset the controls to their no-table
         /// defaults.
         /// </summary>
-        private void ObteZo_TableOfContentsDeleted(object a, NorvoZo.TableOfContentsEventArgs b)
+        private void ObteZo_TableOfContentsDeleted(object sender, NorvoZo.TableOfContentsEventArgs e)
         {
             UpdateTocButtons();
             this.UpdateTocControls();
         }
 
-        private void ObteZo_TableOfContentsLeft(object a, NorvoZo.TableOfContentsEventArgs b)
+        private void ObteZo_TableOfContentsLeft(object sender, NorvoZo.TableOfContentsEventArgs e)
         {
             UpdateTocButtons();
             this.UpdateTocControls();
         }
 
-        private void ObteZo_TableOfContentsEntered(object a, NorvoZo.TableOfContentsEventArgs b)
+        private void ObteZo_TableOfContentsEntered(object sender, NorvoZo.TableOfContentsEventArgs e)
         {
             UpdateTocButtons(true);
             // The event supplies the table of contents entered, so no lookup is needed.
-            this.UpdateTocControls(b.TableOfContents);
+            this.UpdateTocControls(e.TableOfContents);
         }
 
-        private void ObteZo_ParagraphFormatChanged(object a, EventArgs b)
+        private void ObteZo_ParagraphFormatChanged(object sender, EventArgs e)
         {
             UpdateStructureLevelMenu();
         }
 
-        private void ObteZo_StyleNamesChanged(object a, EventArgs b)
+        private void ObteZo_StyleNamesChanged(object sender, EventArgs e)
         {
             FillStructureLevelList();
         }
@@ -452,17 +452,17 @@ namespace App.Ribbon
             RefreshTableOfContents();
         }
 
-        private void ObteZo_InputParagraphChanged(object a, EventArgs b)
+        private void ObteZo_InputParagraphChanged(object sender, EventArgs e)
         {
             UpdateStructureLevelMenu();
         }
 
-        private void ObteZo_FormattingStyleChanged(object a, EventArgs b)
+        private void ObteZo_FormattingStyleChanged(object sender, EventArgs e)
         {
             FillStructureLevelList();
         }
 
-        private void ObteZo_FormattingStyleListChanged(object a, EventArgs b)
+        private void ObteZo_FormattingStyleListChanged(object sender, EventArgs e)
         {
             FillStructureLevelList();
         }
@@ -526,34 +526,34 @@ namespace App.Ribbon
         /// Runs the action only when the caret is inside a table of contents; otherwise the change
         /// is ignored.
         /// </summary>
-        private void WithTableOfContents(Action<NorvoZo.TableOfContents> a)
+        private void WithTableOfContents(Action<NorvoZo.TableOfContents> action)
         {
             var toc = m_tx?.TablesOfContents.GetItem();
 
             if (toc == null)
                 return;
 
-            a(toc);
+            action(toc);
         }
 
-        private void WithParagraphFormat(Action<NorvoZo.ParagraphFormat> a)
+        private void WithParagraphFormat(Action<NorvoZo.ParagraphFormat> action)
         {
             var f = m_tx?.Selection.ParagraphFormat;
 
             if (f == null)
                 return;
 
-            a(f);
+            action(f);
         }
 
-        private void WithParagraphStyle(string a, Action<NorvoZo.ParagraphStyle> b)
+        private void WithParagraphStyle(string styleName, Action<NorvoZo.ParagraphStyle> action)
         {
-            var ps = m_tx?.ParagraphStyles.GetItem(a);
+            var ps = m_tx?.ParagraphStyles.GetItem(styleName);
 
             if (ps == null)
                 return;
 
-            b(ps);
+            action(ps);
         }
 
         /// <summary>

@@ -150,12 +150,12 @@ namespace App.Ribbon
             SelectionCanceled?.Invoke(this, EventArgs.Empty);
         }
 
-		private void OnTextFieldEntered(object a, TextFieldEventArgs b)
+		private void OnTextFieldEntered(object sender, TextFieldEventArgs e)
 		{
 			// Clearing happens before the new field is cached, so the previous field's hash is
 			// recorded and every props group starts hidden.
 			ClearFormField(); //Clear state first as required by all branches
-			m_formField = b.TextField as FormField; //Cache current form field
+			m_formField = e.TextField as FormField; //Cache current form field
 			ShowFormFieldProps();
         }
 
@@ -232,7 +232,7 @@ namespace App.Ribbon
                 this.FillDateFormFieldProps(field);
             }
         }
-		private void OnTextFieldLeft(object a, TextFieldEventArgs b)
+		private void OnTextFieldLeft(object sender, TextFieldEventArgs e)
 		{
 			ClearFormField(); //Clear state
         }
@@ -249,41 +249,41 @@ namespace App.Ribbon
             ClearFormField(); //Clear state
         }
 
-		private void OnObteZoPropertyChanged(object a, System.ComponentModel.PropertyChangedEventArgs b)
+		private void OnObteZoPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-            if (b.PropertyName == "CanEdit")
+            if (e.PropertyName == "CanEdit")
             {
                 UpdateCanEditState();
             }
             
         }
 
-		private void OnFormFieldSettingsChanged(object a, FormFieldEventArgs b)
+		private void OnFormFieldSettingsChanged(object sender, FormFieldEventArgs e)
 		{
-			this.UpdateFormFieldProps(b.FormField);
+			this.UpdateFormFieldProps(e.FormField);
 
-			TextFormField txtfield = b.FormField as TextFormField;
+			TextFormField txtfield = e.FormField as TextFormField;
 			if (txtfield != null)
 			{
 				this.UpdateTextFormFieldProps(txtfield);
 				return;
 			}
 
-			CheckFormField checkField = b.FormField as CheckFormField;
+			CheckFormField checkField = e.FormField as CheckFormField;
 			if (checkField != null)
 			{
 				this.UpdateCheckFormFieldProps(checkField);
 				return;
 			}
 
-			SelectionFormField selectionField = b.FormField as SelectionFormField;
+			SelectionFormField selectionField = e.FormField as SelectionFormField;
 			if (selectionField != null)
 			{
 				this.UpdateSelectionFormFieldProps(selectionField);
 				return;
 			}
 
-			DateFormField dateField = b.FormField as DateFormField;
+			DateFormField dateField = e.FormField as DateFormField;
 			if (dateField != null)
 			{
 				this.UpdateDateFormFieldProps(dateField);
@@ -291,7 +291,7 @@ namespace App.Ribbon
 			}
 		}
 
-		private void UpdateFormFieldProps(FormField a)
+		private void UpdateFormFieldProps(FormField formField)
         {
 			// Nothing is synced while no field props are shown, that is, while no field is
 			// current.
@@ -302,86 +302,86 @@ namespace App.Ribbon
 
 			// The controls are written only when the value differs, which may avoid raising
 			// Changed and writing back to the field.
-			if (m_txtFormFieldID.Number != a.ID)
+			if (m_txtFormFieldID.Number != formField.ID)
 			{
-				m_txtFormFieldID.Number = a.ID;
+				m_txtFormFieldID.Number = formField.ID;
 			}
 
-			if (m_txtFormFieldName.Text != a.Name)
+			if (m_txtFormFieldName.Text != formField.Name)
 			{
-				m_txtFormFieldName.Text = a.Name;
+				m_txtFormFieldName.Text = formField.Name;
 			}
 		}
 
-		private void UpdateTextFormFieldProps(TextFormField a)
+		private void UpdateTextFormFieldProps(TextFormField field)
 		{
             if (!m_grpTextFormFieldProps.Visible) //If child group is not visible
             {
                 return;
             }
-			m_txtTextFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth);
+			m_txtTextFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth);
 		}
 
-        private void UpdateCheckFormFieldProps(CheckFormField a)
+        private void UpdateCheckFormFieldProps(CheckFormField field)
 		{
             if (!m_grpCheckBoxProps.Visible) //If child group is not visible
             {
                 return;
             }
-			m_drpDnBtnCheckedSymbol.ButtonText = a.CheckedCharacter.ToString(); //Show checked char
-			m_drpDnBtnUncheckedSymbol.ButtonText = a.UncheckedCharacter.ToString(); //Show unchecked char
+			m_drpDnBtnCheckedSymbol.ButtonText = field.CheckedCharacter.ToString(); //Show checked char
+			m_drpDnBtnUncheckedSymbol.ButtonText = field.UncheckedCharacter.ToString(); //Show unchecked char
 		}
 
-		private void UpdateSelectionFormFieldProps(SelectionFormField a)
+		private void UpdateSelectionFormFieldProps(SelectionFormField field)
         {
             // This applies the same filtering as ShowSelectionFormFieldProps, so the list box
             // never shows blank entries coming from the field.
-            var itms = a.Items?.Where(itm => !string.IsNullOrEmpty(itm)) ?? new string[0];
+            var itms = field.Items?.Where(itm => !string.IsNullOrEmpty(itm)) ?? new string[0];
 
-            if (a.Editable)
+            if (field.Editable)
             {
-                this.UpdateComboBoxProps(a, itms);
+                this.UpdateComboBoxProps(field, itms);
                 return;
             }
 
-            this.UpdateDropDownListProps(a, itms);
+            this.UpdateDropDownListProps(field, itms);
         }
 
-		private void UpdateComboBoxProps(SelectionFormField a, IEnumerable<string> b)
+		private void UpdateComboBoxProps(SelectionFormField field, IEnumerable<string> items)
 		{
 			if (!m_grpComboBoxProps.Visible) //If child group is not visible
 			{
 				return;
 			}
-			m_lbComboBoxListItems.SetItems(b);
+			m_lbComboBoxListItems.SetItems(items);
 			// The visibility check above already guarantees this group is visible.
 			m_grpComboBoxProps.Visible = true; //Show child group
-			m_txtComboBoxFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth);
+			m_txtComboBoxFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth);
 		}
 
-		private void UpdateDropDownListProps(SelectionFormField a, IEnumerable<string> b)
+		private void UpdateDropDownListProps(SelectionFormField field, IEnumerable<string> items)
         {
             if (!m_grpDropDownListProps.Visible) //If child group is not visible
             {
                 return;
             }
-            m_lbDropDownListItems.SetItems(b);
+            m_lbDropDownListItems.SetItems(items);
             m_grpDropDownListProps.Visible = true; //Show child group
-            m_txtDropDownListFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth);
+            m_txtDropDownListFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth);
         }
 
-		private void UpdateDateFormFieldProps(DateFormField a)
+		private void UpdateDateFormFieldProps(DateFormField field)
 		{
 			if (!m_grpDateFormFieldProps.Visible) //If child group is not visible
 			{
 				return;
 			}
-			this.FillDateFormFieldProps(a);
+			this.FillDateFormFieldProps(field);
 		}
 
-		private void OnWrapperPropertyChanged(object a, System.ComponentModel.PropertyChangedEventArgs b)
+		private void OnWrapperPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (b.PropertyName == "IsFormFieldValidationEnabled")
+			if (e.PropertyName == "IsFormFieldValidationEnabled")
 			{
 				SyncFormValidationState();
 			}
@@ -409,7 +409,7 @@ namespace App.Ribbon
 		/// <summary>Shows the props of the form field at the input position again.</summary>
 		internal void Refresh() => OnTextPartActivated(this, EventArgs.Empty);
 
-		private void OnTextPartActivated(object a, EventArgs b)
+		private void OnTextPartActivated(object sender, EventArgs e)
 		{
 			ClearFormField(); //Clear field references
 			// This branch keeps form field props hidden for a read-only document in that edit
@@ -435,13 +435,13 @@ namespace App.Ribbon
 			}
 		}
 
-		private void BtnInsertTextFormField_Clicked(object a, EventArgs b)
+		private void BtnInsertTextFormField_Clicked(object sender, EventArgs e)
         {
             var newField = new TextFormField(this.GetNewFieldWidth());
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertDropDownListField_Clicked(object a, EventArgs b)
+        private void BtnInsertDropDownListField_Clicked(object sender, EventArgs e)
         {
             // Editable = false is what makes this a drop-down list rather than a combo box.
             // ShowSelectionFormFieldProps branches on this flag.
@@ -449,27 +449,27 @@ namespace App.Ribbon
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertComboBoxField_Clicked(object a, EventArgs b)
+        private void BtnInsertComboBoxField_Clicked(object sender, EventArgs e)
         {
             var newField = new SelectionFormField(this.GetNewFieldWidth()); //ComboBox Field
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertCheckBoxField_Clicked(object a, EventArgs b)
+        private void BtnInsertCheckBoxField_Clicked(object sender, EventArgs e)
         {
             // A new check box uses fixed symbols for the checked and unchecked states.
             var newField = new CheckFormField(true) { CheckedCharacter = '☒', UncheckedCharacter = '☐' };
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnInsertDateFormField_Clicked(object a, EventArgs b)
+        private void BtnInsertDateFormField_Clicked(object sender, EventArgs e)
         {
             // The new date field starts with the current local time.
             var newField = new DateFormField(this.GetNewFieldWidth()) { Date = DateTime.Now };
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Add(newField);
         }
 
-        private void BtnDeleteFormField_Clicked(object a, EventArgs b)
+        private void BtnDeleteFormField_Clicked(object sender, EventArgs e)
         {
             if (m_formField == null)
             {
@@ -478,7 +478,7 @@ namespace App.Ribbon
             ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.Remove(m_formField);
         }
 
-        private void BtnRemoveFormFieldsContent_Clicked(object a, EventArgs b)
+        private void BtnRemoveFormFieldsContent_Clicked(object sender, EventArgs e)
         {
             // The content is removed from the fields in every text part, not only the active one.
             foreach (IFormattedText part in ((ServerObteZo)m_txWrapper.TextViewGenerator).TextParts)
@@ -490,7 +490,7 @@ namespace App.Ribbon
             }
         }
 
-        private void TglBtnHighlightFormFields_Clicked(object a, EventArgs b)
+        private void TglBtnHighlightFormFields_Clicked(object sender, EventArgs e)
         {
             m_tglBtnHighlightFormFields.IsToggled = !m_tglBtnHighlightFormFields.IsToggled;
             // Transparent hides the highlighting. Turning it back on restores the colour cached in
@@ -498,61 +498,61 @@ namespace App.Ribbon
             m_txWrapper.TextViewGenerator.DisplayColors.FormFieldColor = m_tglBtnHighlightFormFields.IsToggled ? m_formFieldColor : Color.Transparent;
         }
 
-        private void BtnPreviousFormField_Clicked(object a, EventArgs b)
+        private void BtnPreviousFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetPreviousFormField()?.ScrollTo();
         }
 
-        private void BtnNextFormField_Clicked(object a, EventArgs b)
+        private void BtnNextFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetNextFormField()?.ScrollTo();
         }
 
-        private void MnuCheckedSymbols_ItemSelected(object a, SourceEventArgs b)
+        private void MnuCheckedSymbols_ItemSelected(object sender, SourceEventArgs e)
         {
             // An empty selection is ignored. Otherwise Message[0] would throw below.
-            if (String.IsNullOrEmpty(b.Message))
+            if (String.IsNullOrEmpty(e.Message))
             {
                 return;
             }
-            m_drpDnBtnCheckedSymbol.ButtonText = b.Message; //Update control to show value of field
+            m_drpDnBtnCheckedSymbol.ButtonText = e.Message; //Update control to show value of field
             var field = m_formField as CheckFormField;
             if (field == null)
             {
                 return;
             }
             // Only the first character of the selected menu text is used as the symbol.
-            field.CheckedCharacter = b.Message[0]; //Set the value of the selected field
+            field.CheckedCharacter = e.Message[0]; //Set the value of the selected field
         }
 
-        private void MnuUncheckedSymbols_ItemSelected(object a, SourceEventArgs b)
+        private void MnuUncheckedSymbols_ItemSelected(object sender, SourceEventArgs e)
         {
-            if (String.IsNullOrEmpty(b.Message))
+            if (String.IsNullOrEmpty(e.Message))
             {
                 return;
             }
-            m_drpDnBtnUncheckedSymbol.ButtonText = b.Message;
+            m_drpDnBtnUncheckedSymbol.ButtonText = e.Message;
             var field = m_formField as CheckFormField;
             if (field == null)
             {
                 return;
             }
-            field.UncheckedCharacter = b.Message[0];
+            field.UncheckedCharacter = e.Message[0];
         }
 
-        private void ListItems_ItemTextChanged(object a, ItemIndexEventArgs b)
+        private void ListItems_ItemTextChanged(object sender, ItemIndexEventArgs e)
         {
-            var lb = a as RibbonStringListBox2; //Retrieve concrete list box
+            var lb = sender as RibbonStringListBox2; //Retrieve concrete list box
             // Clearing an item's text deletes the item, and the field's item list is then
             // rewritten to match.
-            if (String.IsNullOrEmpty(b.Descriptor.Text)) //If the item text was cleared
+            if (String.IsNullOrEmpty(e.Descriptor.Text)) //If the item text was cleared
             {//Remove the empty item
-                lb.RemoveItemAt(b.Index);
+                lb.RemoveItemAt(e.Index);
             }
             this.UpdateFieldItems(lb); //Update items in field
         }
 
-        private void ListItems_Focused(object a, EventArgs b)
+        private void ListItems_Focused(object sender, EventArgs e)
         {
             // While list items are being edited, remove-content is disabled and the field's arrow
             // is hidden, the same as when a new item is added.
@@ -560,9 +560,9 @@ namespace App.Ribbon
             HideDropDownArrow();
         }
 
-        private void TxtSelectionFieldEmptyWidth_Changed(object a, EventArgs b)
+        private void TxtSelectionFieldEmptyWidth_Changed(object sender, EventArgs e)
         {
-            var txtbox = a as RibbonTextBox;
+            var txtbox = sender as RibbonTextBox;
             var field = m_formField as SelectionFormField;
             if (field == null)
             {
@@ -571,7 +571,7 @@ namespace App.Ribbon
             field.EmptyWidth = EditorBridge.MillimetersToTwips(txtbox.Number);
         }
 
-        private void BtnNewComboBoxListItem_Clicked(object a, EventArgs b)
+        private void BtnNewComboBoxListItem_Clicked(object sender, EventArgs e)
         {
             m_btnComboBoxFieldRemoveContent.Enabled = false; //Disable remove content button
             HideDropDownArrow(); //Hide dropdown arrow
@@ -580,14 +580,14 @@ namespace App.Ribbon
             m_lbComboBoxListItems.AddItem("", false).SetEditable(); //Add an empty item and make it editable
         }
 
-        private void BtnNewDropDownListItem_Clicked(object a, EventArgs b)
+        private void BtnNewDropDownListItem_Clicked(object sender, EventArgs e)
         {
             m_btnDropDownListFieldRemoveContent.Enabled = false; //Disable remove content button
             HideDropDownArrow(); //Hide dropdown arrow
             m_lbDropDownListItems.AddItem("", false).SetEditable(); //Add an empty item and make it editable
         }
 
-        private void LbComboBoxListItems_SelectedIndexChanged(object a, EventArgs b)
+        private void LbComboBoxListItems_SelectedIndexChanged(object sender, EventArgs e)
         {
             var index = m_lbComboBoxListItems.SelectedIndex;
 
@@ -599,7 +599,7 @@ namespace App.Ribbon
             m_btnComboBoxListItemMoveDown.Enabled = index > -1 && index < m_lbComboBoxListItems.Items.Length - 1;
         }
 
-        private void LbDropDownListItems_SelectedIndexChanged(object a, EventArgs b)
+        private void LbDropDownListItems_SelectedIndexChanged(object sender, EventArgs e)
         {
             var index = m_lbDropDownListItems.SelectedIndex;
 
@@ -608,49 +608,49 @@ namespace App.Ribbon
             m_btnDropDownListItemMoveDown.Enabled = index > -1 && index < m_lbDropDownListItems.Items.Length - 1;
         }
 
-        private void BtnDeleteComboBoxListItem_Clicked(object a, EventArgs b)//Delete selected combobox list item
+        private void BtnDeleteComboBoxListItem_Clicked(object sender, EventArgs e)//Delete selected combobox list item
         {
             m_lbComboBoxListItems.RemoveSelectedItem();
             this.UpdateFieldItems(m_lbComboBoxListItems); //Update items in field
         }
 
-        private void BtnDeleteDropDownListItem_Clicked(object a, EventArgs b)//Delete selected dropdown list item
+        private void BtnDeleteDropDownListItem_Clicked(object sender, EventArgs e)//Delete selected dropdown list item
         {
             m_lbDropDownListItems.RemoveSelectedItem();
             this.UpdateFieldItems(m_lbDropDownListItems);
         }
 
-        private void BtnComboBoxListItemMoveUp_Clicked(object a, EventArgs b)
+        private void BtnComboBoxListItemMoveUp_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemUp(m_lbComboBoxListItems); //Move combobox list item up
         }
 
-        private void BtnComboBoxListItemMoveDown_Clicked(object a, EventArgs b)
+        private void BtnComboBoxListItemMoveDown_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemDown(m_lbComboBoxListItems); //Move combobox list item down
         }
 
-        private void BtnDropDownListItemMoveUp_Clicked(object a, EventArgs b)
+        private void BtnDropDownListItemMoveUp_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemUp(m_lbDropDownListItems); //Move dropdown list item up
         }
 
-        private void BtnDropDownListItemMoveDown_Clicked(object a, EventArgs b)
+        private void BtnDropDownListItemMoveDown_Clicked(object sender, EventArgs e)
         {
             this.MoveSelectedItemDown(m_lbDropDownListItems); //Move dropdown list item down
         }
 
-        private void BtnComboBoxFieldRemoveContent_Clicked(object a, EventArgs b)
+        private void BtnComboBoxFieldRemoveContent_Clicked(object sender, EventArgs e)
         {
             this.CancelSelection(m_lbComboBoxListItems);
         }
 
-        private void BtnDropDownListFieldRemoveContent_Clicked(object a, EventArgs b)
+        private void BtnDropDownListFieldRemoveContent_Clicked(object sender, EventArgs e)
         {
             this.CancelSelection(m_lbDropDownListItems);
         }
 
-        private void TxtTextFormFieldEmptyWidth_Changed(object a, EventArgs b)
+        private void TxtTextFormFieldEmptyWidth_Changed(object sender, EventArgs e)
         {
             var field = m_formField as TextFormField;
             if (field == null)
@@ -660,7 +660,7 @@ namespace App.Ribbon
             field.EmptyWidth = EditorBridge.MillimetersToTwips(m_txtTextFormFieldEmptyWidth.Number); //Set text form field empty width
         }
         
-		private void BtnTextFormFieldRemoveContent_Clicked(object a, EventArgs b)
+		private void BtnTextFormFieldRemoveContent_Clicked(object sender, EventArgs e)
 		{
 			var field = m_formField as TextFormField;
 			if (field == null)
@@ -670,7 +670,7 @@ namespace App.Ribbon
 			field.Text = "";
 		}
 
-		private void TxtDateFormFieldEmptyWidth_Changed(object a, EventArgs b)
+		private void TxtDateFormFieldEmptyWidth_Changed(object sender, EventArgs e)
 		{
 			var field = m_formField as DateFormField;
 			if (field == null)
@@ -680,7 +680,7 @@ namespace App.Ribbon
 			field.EmptyWidth = EditorBridge.MillimetersToTwips(m_txtDateFormFieldEmptyWidth.Number); //Set date form field empty width
 		}
 
-		private void CbDateFormat_Change(object a, TextHolder b)
+		private void CbDateFormat_Change(object sender, TextHolder e)
 		{
 			var field = m_formField as DateFormField;
 			if (field == null)
@@ -688,10 +688,10 @@ namespace App.Ribbon
 				return;
 			}
 			// A null format from the combo box, as for the default entry, becomes an empty string.
-			field.DateFormat = b.Text ?? ""; //Set date format
+			field.DateFormat = e.Text ?? ""; //Set date format
 		}
 
-		private void BtnDateFormFieldRemoveContent_Clicked(object a, EventArgs b)
+		private void BtnDateFormFieldRemoveContent_Clicked(object sender, EventArgs e)
         {
             var field = m_formField as DateFormField;
             if (field == null)
@@ -701,7 +701,7 @@ namespace App.Ribbon
             field.Date = null;
         }
 
-		private void TxtFormFieldID_Changed(object a, EventArgs b)
+		private void TxtFormFieldID_Changed(object sender, EventArgs eventArgs)
 		{
 			if (m_formField == null)
 			{
@@ -720,37 +720,37 @@ namespace App.Ribbon
 			}
 		}
 
-		private void TglBtnEnableFormValidation_Clicked(object a, EventArgs b)
+		private void TglBtnEnableFormValidation_Clicked(object sender, EventArgs e)
         {
             // The flag is set to the inverse of the current toggle. The button itself is updated
             // later, through OnWrapperPropertyChanged and then SyncFormValidationState, not here.
             m_txWrapper.FormFieldValidationEnabled = !m_tglBtnEnableFormValidation.IsToggled; //Toggle form validation
         }
 
-        private void TglBtnHighlightInvalidValues_Clicked(object a, EventArgs b)
+        private void TglBtnHighlightInvalidValues_Clicked(object sender, EventArgs e)
         {
             m_tglBtnHighlightInvalidValues.IsToggled = !m_tglBtnHighlightInvalidValues.IsToggled;
             this.UpdateConditionalHighlighting(m_txWrapper.TextViewGenerator.IsFormFieldValidationEnabled);
         }
 
-        private void BtnPreviousInvalidValueFormField_Clicked(object a, EventArgs b)
+        private void BtnPreviousInvalidValueFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetPreviousInvalidFormField()?.ScrollTo();
         }
 
-        private void BtnNextInvalidValueFormField_Clicked(object a, EventArgs b)
+        private void BtnNextInvalidValueFormField_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.TextViewGenerator.GetNextInvalidFormField()?.ScrollTo();
         }
 
-        private void BtnManageConditionalInstructions_Clicked(object a, EventArgs b)
+        private void BtnManageConditionalInstructions_Clicked(object sender, EventArgs e)
         {
             m_txWrapper.ShowHtmlDialog(HTMLDialogType.ManageConditionalInstructionsDialog);
         }
 
         //Form Field Props
         //Textbox
-        private void TxtFormFieldName_Changed(object a, EventArgs b)
+        private void TxtFormFieldName_Changed(object sender, EventArgs eventArgs)
         {
 			if (m_formField == null)
 			{
@@ -889,48 +889,48 @@ namespace App.Ribbon
             }
         }
 
-        private void UpdateFieldItems(RibbonStringListBox2 a) //< Update field's list contents from current items in the list box
+        private void UpdateFieldItems(RibbonStringListBox2 listBox) //< Update field's list contents from current items in the list box
         {
             var field = m_formField as SelectionFormField;
             if (field != null)
             {
                 // The field's items are replaced wholesale with the list box texts in display
                 // order.
-                field.Items = a.Items.Select(itm => itm.Text).ToArray(); //Update field item list
+                field.Items = listBox.Items.Select(itm => itm.Text).ToArray(); //Update field item list
             }
         }
 
-        private void MoveSelectedItemUp(RibbonStringListBox2 a) //< Move selected list item up
+        private void MoveSelectedItemUp(RibbonStringListBox2 listBox) //< Move selected list item up
         {
-            var index = a.SelectedIndex;
+            var index = listBox.SelectedIndex;
             // This covers both no selection (-1) and the first item, which cannot move up.
             if (index < 1)
             {
                 return;
             }
-            var itmmoving = a.Items[index];
+            var itmmoving = listBox.Items[index];
             // The item is removed before it is re-inserted, so index - 1 still refers to the slot
             // above the original position.
-            a.RemoveSelectedItem(); //Remove the selected item
-            a.InsertItem(index - 1, itmmoving); //Re-insert item at new position
-            a.SelectedIndex = index - 1;
+            listBox.RemoveSelectedItem(); //Remove the selected item
+            listBox.InsertItem(index - 1, itmmoving); //Re-insert item at new position
+            listBox.SelectedIndex = index - 1;
             // The field's Items are rewritten from the list box after each reorder, so the field
             // follows the displayed order.
-            this.UpdateFieldItems(a);
+            this.UpdateFieldItems(listBox);
         }
 
-        private void MoveSelectedItemDown(RibbonStringListBox2 a) //< Move selected list item down
+        private void MoveSelectedItemDown(RibbonStringListBox2 listBox) //< Move selected list item down
         {
-            var index = a.SelectedIndex;
-            if (index == -1 || index >= a.Items.Length - 1)
+            var index = listBox.SelectedIndex;
+            if (index == -1 || index >= listBox.Items.Length - 1)
             {
                 return;
             }
-            var itmmoving = a.Items[index];
-            a.RemoveSelectedItem();
-            a.InsertItem(index + 1, itmmoving);
-            a.SelectedIndex = index + 1;
-            this.UpdateFieldItems(a);
+            var itmmoving = listBox.Items[index];
+            listBox.RemoveSelectedItem();
+            listBox.InsertItem(index + 1, itmmoving);
+            listBox.SelectedIndex = index + 1;
+            this.UpdateFieldItems(listBox);
         }
 		private void ClearFormField() //< Clear any currently resolved form field, hiding its props
 		{
@@ -948,7 +948,7 @@ namespace App.Ribbon
 			m_btnDeleteFormField.Enabled = false; //Disable delete form field button
 		}
 
-        private void CancelSelection(RibbonStringListBox2 a) //< Clears the list box selection and raises SelectionCanceled for selection form fields
+        private void CancelSelection(RibbonStringListBox2 listBox) //< Clears the list box selection and raises SelectionCanceled for selection form fields
         {
             // Remove-content applies only to selection fields. It clears the list selection and
             // then notifies subscribers.
@@ -956,11 +956,11 @@ namespace App.Ribbon
             {
                 return;
             }
-            a.SelectedIndex = -1;
+            listBox.SelectedIndex = -1;
             this.OnSelectionCanceled();
         }
 
-        private void UpdateValidationControls(bool a) //< Sets state of the group's controls, taking into account whether or not form validation is enabled
+        private void UpdateValidationControls(bool validationEnabled) //< Sets state of the group's controls, taking into account whether or not form validation is enabled
         {
             var tx = m_txWrapper.TextViewGenerator;
             if (tx == null)
@@ -969,15 +969,15 @@ namespace App.Ribbon
             }
             // Delete requires an editable document and a current field.
             m_btnDeleteFormField.Enabled = tx.CanEdit && m_formField != null; //Tentatively set delete form field control state
-            m_tglBtnHighlightInvalidValues.Enabled = a; //Tentatively set highlight invalid fields control state
+            m_tglBtnHighlightInvalidValues.Enabled = validationEnabled; //Tentatively set highlight invalid fields control state
             // The next and previous invalid buttons work only in edit mode 2 with validation on.
             // The non-short-circuit & evaluates both operands, which is harmless here.
-            m_btnNextInvalidValueFormField.Enabled = m_btnPreviousInvalidValueFormField.Enabled = tx.EditMode == (EditMode)2 & a; //Tentatively set next and previous invalid field control state
+            m_btnNextInvalidValueFormField.Enabled = m_btnPreviousInvalidValueFormField.Enabled = tx.EditMode == (EditMode)2 & validationEnabled; //Tentatively set next and previous invalid field control state
 
-            this.UpdateConditionalHighlighting(a); //Update conditional field highlighting
+            this.UpdateConditionalHighlighting(validationEnabled); //Update conditional field highlighting
         }
 
-        private void UpdateConditionalHighlighting(bool a) //< Re-highlights conditional instructional form fields or removes conditional instructional highlighting as needed
+        private void UpdateConditionalHighlighting(bool validationEnabled) //< Re-highlights conditional instructional form fields or removes conditional instructional highlighting as needed
         {
             var tx = m_txWrapper.TextViewGenerator;
             if (tx == null)
@@ -987,9 +987,9 @@ namespace App.Ribbon
 
             var conditions = ((ServerObteZo)tx).FormFields.ConditionalInstructions;
 
-            // The & binds tighter than &&, so this reads as toggled && (editMode == 2 & a).
+            // The & binds tighter than &&, so this reads as toggled && (editMode == 2 & validationEnabled).
             // Highlighting needs all three: the toggle on, edit mode 2, and validation enabled.
-            var hlight = m_tglBtnHighlightInvalidValues.IsToggled && tx.EditMode == (EditMode)2 & a; //Cache highlight condition
+            var hlight = m_tglBtnHighlightInvalidValues.IsToggled && tx.EditMode == (EditMode)2 & validationEnabled; //Cache highlight condition
 
             // Only instructions of type 2 are used, and their target fields are deduplicated. A
             // field targeted by several conditions is then coloured once rather than flipping
@@ -1033,32 +1033,32 @@ namespace App.Ribbon
             }
         }
 
-        private void OnFormFieldSelectionChanged(object a, SelectionFormFieldEventArgs b)
+        private void OnFormFieldSelectionChanged(object sender, SelectionFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.SelectionFormField);
+            this.HighlightConditionalFields((FormField)e.SelectionFormField);
         }
 
-        private void OnFormFieldTextChanged(object a, TextFormFieldEventArgs b)
+        private void OnFormFieldTextChanged(object sender, TextFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.TextFormField);
+            this.HighlightConditionalFields((FormField)e.TextFormField);
         }
 
-        private void OnFormFieldDateChanged(object a, DateFormFieldEventArgs b)
+        private void OnFormFieldDateChanged(object sender, DateFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.DateFormField);
+            this.HighlightConditionalFields((FormField)e.DateFormField);
         }
 
-        private void OnFormFieldCheckChanged(object a, CheckFormFieldEventArgs b)
+        private void OnFormFieldCheckChanged(object sender, CheckFormFieldEventArgs e)
         {
-            this.HighlightConditionalFields((FormField)b.CheckFormField);
+            this.HighlightConditionalFields((FormField)e.CheckFormField);
         }
 
-        private void HighlightConditionalFields(FormField a) //< Sets the highlight of the form fields that the conditions of @a assign values to, depending on whether their values are valid
+        private void HighlightConditionalFields(FormField formField) //< Sets the highlight of the form fields that the conditions of @formField assign values to, depending on whether their values are valid
         {
 			var conditions = ((ServerObteZo)m_txWrapper.TextViewGenerator).FormFields.ConditionalInstructions;
 			// Only the conditions whose source is the changed field are evaluated, so a single
 			// edit does not rescan every conditional instruction.
-			foreach (var field in conditions.GetItems(a).SelectMany(ci => ci.Instructions).Where(ci => ci.InstructionType == (Instruction.InstructionTypes)2).Select(ci => ci.FormField).Distinct()) //Enumerate distinct form fields
+			foreach (var field in conditions.GetItems(formField).SelectMany(ci => ci.Instructions).Where(ci => ci.InstructionType == (Instruction.InstructionTypes)2).Select(ci => ci.FormField).Distinct()) //Enumerate distinct form fields
 			{
 				if (conditions.HasValidValue(field)) //If conditional field has valid value
 				{
@@ -1073,19 +1073,19 @@ namespace App.Ribbon
 			}
 		}
 
-		private void FillDateFormFieldProps(DateFormField a) //< Fills the date field props from @a
+		private void FillDateFormFieldProps(DateFormField field) //< Fills the date field props from @field
 		{
-            m_txtDateFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(a.EmptyWidth); //Transform to control units
+            m_txtDateFormFieldEmptyWidth.Number = EditorBridge.TwipsToMillimeters(field.EmptyWidth); //Transform to control units
             m_cbDateFormat.Clear(); //Clear list items
             // The default entry has a null value, so it is chosen when the field has no format.
             m_cbDateFormat.AddItem(new ComboBoxItem("LABEL_DefaultDateFormat".ToLocalizedTXString(), null)); //Add default date
-            var itms = a.SupportedDateFormats.Select(f2 => new ComboBoxItem(f2)).ToArray(); //Add date formats
+            var itms = field.SupportedDateFormats.Select(f2 => new ComboBoxItem(f2)).ToArray(); //Add date formats
             m_cbDateFormat.AddItems(itms);
             // An empty format leaves the selection untouched after Clear.
-            if (!String.IsNullOrEmpty(a.DateFormat)) //Select date format
+            if (!String.IsNullOrEmpty(field.DateFormat)) //Select date format
             {
                 // If the format is not among the supported ones, SelectedItem becomes null.
-                m_cbDateFormat.SelectedItem = itms.FirstOrDefault(itm => itm.Value == a.DateFormat);
+                m_cbDateFormat.SelectedItem = itms.FirstOrDefault(itm => itm.Value == field.DateFormat);
             }
 		}
 
@@ -1123,81 +1123,81 @@ namespace App.Ribbon
 
 		protected override void GetControlInstances()
 		{
-			m_grpInsertFormFields = (RibbonGroup2)Groups["ribbonGroupInsertFormFields"]; //Insert form fields
-			m_btnInsertTextFormField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertTextFormField"];
-			m_btnInsertCheckBoxField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertCheckBoxField"];
-			m_btnInsertComboBoxField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertComboBoxField"];
-			m_btnInsertDropDownListField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertDropDownListField"];
-			m_btnInsertDateFormField = (RibbonButton)m_grpInsertFormFields.Sections["btnInsertDateFormField"];
+			m_grpInsertFormFields = Groups["ribbonGroupInsertFormFields"]; //Insert form fields
+			m_btnInsertTextFormField = m_grpInsertFormFields.Sections["btnInsertTextFormField"];
+			m_btnInsertCheckBoxField = m_grpInsertFormFields.Sections["btnInsertCheckBoxField"];
+			m_btnInsertComboBoxField = m_grpInsertFormFields.Sections["btnInsertComboBoxField"];
+			m_btnInsertDropDownListField = m_grpInsertFormFields.Sections["btnInsertDropDownListField"];
+			m_btnInsertDateFormField = m_grpInsertFormFields.Sections["btnInsertDateFormField"];
 
-			m_grpEditFormFields = (RibbonGroup2)Groups["ribbonGroupEditFormFields"]; //Edit form fields
-			m_btnDeleteFormField = (RibbonButton)m_grpEditFormFields.Sections["btnDeleteFormField"];
-			m_btnRemoveFormFieldsContent = (RibbonButton)m_grpEditFormFields.Sections["btnRemoveFormFieldsContent"];
-			m_tglBtnHighlightFormFields = (RibbonButton)m_grpEditFormFields.Sections["tglBtnHighlightFormFields"];
-			m_btnPreviousFormField = (RibbonButton)m_grpEditFormFields.Sections["btnPreviousFormField"];
-			m_btnNextFormField = (RibbonButton)m_grpEditFormFields.Sections["btnNextFormField"];
+			m_grpEditFormFields = Groups["ribbonGroupEditFormFields"]; //Edit form fields
+			m_btnDeleteFormField = m_grpEditFormFields.Sections["btnDeleteFormField"];
+			m_btnRemoveFormFieldsContent = m_grpEditFormFields.Sections["btnRemoveFormFieldsContent"];
+			m_tglBtnHighlightFormFields = m_grpEditFormFields.Sections["tglBtnHighlightFormFields"];
+			m_btnPreviousFormField = m_grpEditFormFields.Sections["btnPreviousFormField"];
+			m_btnNextFormField = m_grpEditFormFields.Sections["btnNextFormField"];
             
-			m_grpFormValidation = (RibbonGroup2)Groups["ribbonGroupFormValidation"]; //Form validation
-			m_tglBtnEnableFormValidation = (RibbonButton)m_grpFormValidation.Sections["tglBtnEnableFormValidation"];
-			m_tglBtnHighlightInvalidValues = (RibbonButton)m_grpFormValidation.Sections["tglBtnHighlightInvalidValues"];
-			m_btnPreviousInvalidValueFormField = (RibbonButton)m_grpFormValidation.Sections["btnPreviousInvalidValueFormField"];
-			m_btnNextInvalidValueFormField = (RibbonButton)m_grpFormValidation.Sections["btnNextInvalidValueFormField"];
-			m_btnManageConditionalInstructions = (RibbonButton)m_grpFormValidation.Sections["btnManageConditionalInstructions"];
+			m_grpFormValidation = Groups["ribbonGroupFormValidation"]; //Form validation
+			m_tglBtnEnableFormValidation = m_grpFormValidation.Sections["tglBtnEnableFormValidation"];
+			m_tglBtnHighlightInvalidValues = m_grpFormValidation.Sections["tglBtnHighlightInvalidValues"];
+			m_btnPreviousInvalidValueFormField = m_grpFormValidation.Sections["btnPreviousInvalidValueFormField"];
+			m_btnNextInvalidValueFormField = m_grpFormValidation.Sections["btnNextInvalidValueFormField"];
+			m_btnManageConditionalInstructions = m_grpFormValidation.Sections["btnManageConditionalInstructions"];
 
-            m_grpFormFieldProps = (RibbonGroup2)Groups["ribbonGroupFormFieldProps"]; //Form field props
-			m_imgFormFieldName = (RibbonImage)m_grpFormFieldProps.Images["imgFormFieldName"];
-			m_lblFormFieldName = (RibbonLabel)m_grpFormFieldProps.Labels["lblFormFieldName"];
-			m_txtFormFieldName = (RibbonTextBox)m_grpFormFieldProps.ComboBoxes["txtFormFieldName"];
-			m_imgFormFieldID = (RibbonImage)m_grpFormFieldProps.Images["imgFormFieldID"];
-			m_lblFormFieldID = (RibbonLabel)m_grpFormFieldProps.Labels["lblFormFieldID"];
-			m_txtFormFieldID = (RibbonTextBox)m_grpFormFieldProps.ComboBoxes["txtFormFieldID"];
+            m_grpFormFieldProps = Groups["ribbonGroupFormFieldProps"]; //Form field props
+			m_imgFormFieldName = m_grpFormFieldProps.Images["imgFormFieldName"];
+			m_lblFormFieldName = m_grpFormFieldProps.Labels["lblFormFieldName"];
+			m_txtFormFieldName = m_grpFormFieldProps.ComboBoxes["txtFormFieldName"];
+			m_imgFormFieldID = m_grpFormFieldProps.Images["imgFormFieldID"];
+			m_lblFormFieldID = m_grpFormFieldProps.Labels["lblFormFieldID"];
+			m_txtFormFieldID = m_grpFormFieldProps.ComboBoxes["txtFormFieldID"];
 
-			m_grpTextFormFieldProps = (RibbonGroup2)Groups["ribbonGroupTextFormFieldProps"]; //Text form field props
-			m_imgTextFormFieldEmptyWidth = (RibbonImage)m_grpTextFormFieldProps.Images["imgTextFormFieldEmptyWidth"];
-			m_lblTextFormFieldEmptyWidth = (RibbonLabel)m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidth"];
-			m_txtTextFormFieldEmptyWidth = (RibbonTextBox)m_grpTextFormFieldProps.ComboBoxes["txtTextFormFieldEmptyWidth"];
-			m_lblTextFormFieldEmptyWidthUnit = (RibbonLabel)m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidthUnit"];
-			m_btnTextFormFieldRemoveContent = (RibbonButton)m_grpTextFormFieldProps.Sections["btnTextFormFieldRemoveContent"];
+			m_grpTextFormFieldProps = Groups["ribbonGroupTextFormFieldProps"]; //Text form field props
+			m_imgTextFormFieldEmptyWidth = m_grpTextFormFieldProps.Images["imgTextFormFieldEmptyWidth"];
+			m_lblTextFormFieldEmptyWidth = m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidth"];
+			m_txtTextFormFieldEmptyWidth = m_grpTextFormFieldProps.ComboBoxes["txtTextFormFieldEmptyWidth"];
+			m_lblTextFormFieldEmptyWidthUnit = m_grpTextFormFieldProps.Labels["lblTextFormFieldEmptyWidthUnit"];
+			m_btnTextFormFieldRemoveContent = m_grpTextFormFieldProps.Sections["btnTextFormFieldRemoveContent"];
 
-			m_grpCheckBoxProps = (RibbonGroup2)Groups["ribbonGroupCheckBoxProps"]; // CheckBox props
-			m_lblCheckedSymbolLabel = (RibbonLabel)m_grpCheckBoxProps.Labels["lblCheckedSymbolLabel"];
-			m_drpDnBtnCheckedSymbol = (RibbonButton)m_grpCheckBoxProps.Sections["drpDnBtnCheckedSymbol"];
-			m_mnuCheckedSymbols = (RibbonMenu)m_grpCheckBoxProps.Popups["mnuCheckedSymbols"];
-			m_lblUncheckedSymbolLabel = (RibbonLabel)m_grpCheckBoxProps.Labels["lblUncheckedSymbolLabel"];
-			m_drpDnBtnUncheckedSymbol = (RibbonButton)m_grpCheckBoxProps.Sections["drpDnBtnUncheckedSymbol"];
-			m_mnuUncheckedSymbols = (RibbonMenu)m_grpCheckBoxProps.Popups["mnuUncheckedSymbols"];
+			m_grpCheckBoxProps = Groups["ribbonGroupCheckBoxProps"]; // CheckBox props
+			m_lblCheckedSymbolLabel = m_grpCheckBoxProps.Labels["lblCheckedSymbolLabel"];
+			m_drpDnBtnCheckedSymbol = m_grpCheckBoxProps.Sections["drpDnBtnCheckedSymbol"];
+			m_mnuCheckedSymbols = m_grpCheckBoxProps.Popups["mnuCheckedSymbols"];
+			m_lblUncheckedSymbolLabel = m_grpCheckBoxProps.Labels["lblUncheckedSymbolLabel"];
+			m_drpDnBtnUncheckedSymbol = m_grpCheckBoxProps.Sections["drpDnBtnUncheckedSymbol"];
+			m_mnuUncheckedSymbols = m_grpCheckBoxProps.Popups["mnuUncheckedSymbols"];
 
-			m_grpComboBoxProps = (RibbonGroup2)Groups["ribbonGroupComboBoxProps"]; //ComboBox props
-			m_imgComboBoxFieldEmptyWidth = (RibbonImage)m_grpComboBoxProps.Images["imgComboBoxFieldEmptyWidth"];
-			m_lblComboBoxFieldEmptyWidth = (RibbonLabel)m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidth"];
-			m_txtComboBoxFieldEmptyWidth = (RibbonTextBox)m_grpComboBoxProps.ComboBoxes["txtComboBoxFieldEmptyWidth"];
-			m_lblComboBoxFieldEmptyWidthUnit = (RibbonLabel)m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidthUnit"];
-			m_btnNewComboBoxListItem = (RibbonButton)m_grpComboBoxProps.Sections["btnNewComboBoxListItem"];
-			m_btnComboBoxFieldRemoveContent = (RibbonButton)m_grpComboBoxProps.Sections["btnComboBoxFieldRemoveContent"];
-			m_btnDeleteComboBoxListItem = (RibbonButton)m_grpComboBoxProps.Sections["btnDeleteComboBoxListItem"];
-			m_lbComboBoxListItems = (RibbonStringListBox2)m_grpComboBoxProps.ToggleButtons["lbComboBoxListItems"];
-			m_btnComboBoxListItemMoveUp = (RibbonButton)m_grpComboBoxProps.Sections["btnComboBoxListItemMoveUp"];
-			m_btnComboBoxListItemMoveDown = (RibbonButton)m_grpComboBoxProps.Sections["btnComboBoxListItemMoveDown"];
+			m_grpComboBoxProps = Groups["ribbonGroupComboBoxProps"]; //ComboBox props
+			m_imgComboBoxFieldEmptyWidth = m_grpComboBoxProps.Images["imgComboBoxFieldEmptyWidth"];
+			m_lblComboBoxFieldEmptyWidth = m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidth"];
+			m_txtComboBoxFieldEmptyWidth = m_grpComboBoxProps.ComboBoxes["txtComboBoxFieldEmptyWidth"];
+			m_lblComboBoxFieldEmptyWidthUnit = m_grpComboBoxProps.Labels["lblComboBoxFieldEmptyWidthUnit"];
+			m_btnNewComboBoxListItem = m_grpComboBoxProps.Sections["btnNewComboBoxListItem"];
+			m_btnComboBoxFieldRemoveContent = m_grpComboBoxProps.Sections["btnComboBoxFieldRemoveContent"];
+			m_btnDeleteComboBoxListItem = m_grpComboBoxProps.Sections["btnDeleteComboBoxListItem"];
+			m_lbComboBoxListItems = m_grpComboBoxProps.ToggleButtons["lbComboBoxListItems"];
+			m_btnComboBoxListItemMoveUp = m_grpComboBoxProps.Sections["btnComboBoxListItemMoveUp"];
+			m_btnComboBoxListItemMoveDown = m_grpComboBoxProps.Sections["btnComboBoxListItemMoveDown"];
 
-			m_grpDropDownListProps = (RibbonGroup2)Groups["ribbonGroupDropDownListProps"]; //DropDownMenu props
-			m_imgDropDownListFieldEmptyWidth = (RibbonImage)m_grpDropDownListProps.Images["imgDropDownListFieldEmptyWidth"];
-			m_lblDropDownListFieldEmptyWidth = (RibbonLabel)m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidth"];
-			m_txtDropDownListFieldEmptyWidth = (RibbonTextBox)m_grpDropDownListProps.ComboBoxes["txtDropDownListFieldEmptyWidth"];
-			m_lblDropDownListFieldEmptyWidthUnit = (RibbonLabel)m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidthUnit"];
-			m_btnNewDropDownListItem = (RibbonButton)m_grpDropDownListProps.Sections["btnNewDropDownListItem"];
-			m_btnDropDownListFieldRemoveContent = (RibbonButton)m_grpDropDownListProps.Sections["btnDropDownListFieldRemoveContent"];
-			m_btnDeleteDropDownListItem = (RibbonButton)m_grpDropDownListProps.Sections["btnDeleteDropDownListItem"];
-			m_lbDropDownListItems = (RibbonStringListBox2)m_grpDropDownListProps.ToggleButtons["lbDropDownListItems"];
-			m_btnDropDownListItemMoveUp = (RibbonButton)m_grpDropDownListProps.Sections["btnDropDownListItemMoveUp"];
-			m_btnDropDownListItemMoveDown = (RibbonButton)m_grpDropDownListProps.Sections["btnDropDownListItemMoveDown"];
+			m_grpDropDownListProps = Groups["ribbonGroupDropDownListProps"]; //DropDownMenu props
+			m_imgDropDownListFieldEmptyWidth = m_grpDropDownListProps.Images["imgDropDownListFieldEmptyWidth"];
+			m_lblDropDownListFieldEmptyWidth = m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidth"];
+			m_txtDropDownListFieldEmptyWidth = m_grpDropDownListProps.ComboBoxes["txtDropDownListFieldEmptyWidth"];
+			m_lblDropDownListFieldEmptyWidthUnit = m_grpDropDownListProps.Labels["lblDropDownListFieldEmptyWidthUnit"];
+			m_btnNewDropDownListItem = m_grpDropDownListProps.Sections["btnNewDropDownListItem"];
+			m_btnDropDownListFieldRemoveContent = m_grpDropDownListProps.Sections["btnDropDownListFieldRemoveContent"];
+			m_btnDeleteDropDownListItem = m_grpDropDownListProps.Sections["btnDeleteDropDownListItem"];
+			m_lbDropDownListItems = m_grpDropDownListProps.ToggleButtons["lbDropDownListItems"];
+			m_btnDropDownListItemMoveUp = m_grpDropDownListProps.Sections["btnDropDownListItemMoveUp"];
+			m_btnDropDownListItemMoveDown = m_grpDropDownListProps.Sections["btnDropDownListItemMoveDown"];
 
-			m_grpDateFormFieldProps = (RibbonGroup2)Groups["ribbonGroupDateFormFieldProps"]; //DateForm field props
-			m_lblDateFormFieldEmptyWidth = (RibbonLabel)m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidth"];
-			m_txtDateFormFieldEmptyWidth = (RibbonTextBox)m_grpDateFormFieldProps.ComboBoxes["txtDateFormFieldEmptyWidth"];
-			m_lblDateFormFieldEmptyWidthUnit = (RibbonLabel)m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidthUnit"];
-			m_btnDateFormFieldRemoveContent = (RibbonButton)m_grpDateFormFieldProps.Sections["btnDateFormFieldRemoveContent"];
-			m_lblDateFormat = (RibbonLabel)m_grpDateFormFieldProps.Labels["lblDateFormat"];
-			m_cbDateFormat = (RibbonComboBox)m_grpDateFormFieldProps.Galleries["cbDateFormat"];
+			m_grpDateFormFieldProps = Groups["ribbonGroupDateFormFieldProps"]; //DateForm field props
+			m_lblDateFormFieldEmptyWidth = m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidth"];
+			m_txtDateFormFieldEmptyWidth = m_grpDateFormFieldProps.ComboBoxes["txtDateFormFieldEmptyWidth"];
+			m_lblDateFormFieldEmptyWidthUnit = m_grpDateFormFieldProps.Labels["lblDateFormFieldEmptyWidthUnit"];
+			m_btnDateFormFieldRemoveContent = m_grpDateFormFieldProps.Sections["btnDateFormFieldRemoveContent"];
+			m_lblDateFormat = m_grpDateFormFieldProps.Labels["lblDateFormat"];
+			m_cbDateFormat = m_grpDateFormFieldProps.Galleries["cbDateFormat"];
 		}
     }
 }

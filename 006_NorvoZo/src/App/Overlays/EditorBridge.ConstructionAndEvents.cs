@@ -6,38 +6,38 @@ namespace App.Overlays
 	internal partial class EditorBridge : global::NorvoZo.Web.Server.Process.CommandSender, global::System.IDisposable, global::System.ComponentModel.INotifyPropertyChanged {
 
 		private void OnCaretStateChanged(
-		    object a,
-		    NorvoZo.ServerVisualisation.CaretStateEventArgs b)
+		    object sender,
+		    NorvoZo.ServerVisualisation.CaretStateEventArgs e)
 		{
 			var caretState = new global::CaretState<bool, global::System.Drawing.Size, global::System.Drawing.Point, global::NorvoZo.Direction>(
-			b.Visibility, b.Size, b.Location, b.Direction);
+			e.Visibility, e.Size, e.Location, e.Direction);
 		    SendCaretStateChangedCommand(global::NorvoZo.Web.Server.ComponentType.TextView, caretState);
 		}
 
 		private void OnDrawShape(
-		    object a,
-		    NorvoZo.ServerVisualisation.DrawShapeEventArgs b)
+		    object sender,
+		    NorvoZo.ServerVisualisation.DrawShapeEventArgs e)
 		{
 		    var shapeData = new global::DrawShapeData< NorvoZo.ServerVisualisation.DrawShapeEventArgs.Shape, global::System.Drawing.Point, global::System.Drawing.Size>(
-		        b.Kind, b.Location, b.Size);
+		        e.Kind, e.Location, e.Size);
 
             SendDrawShapeCommand(NorvoZo.Web.Server.ComponentType.TextView, shapeData);
 		}
 
-		private void OnHypertextLinkClicked2(object a, global::NorvoZo.HypertextLinkEventArgs b)
+		private void OnHypertextLinkClicked2(object sender, global::NorvoZo.HypertextLinkEventArgs e)
 		{
-		    var linkData = new global::HyperlinkData<string>(b.HypertextLink.Target);
+		    var linkData = new global::HyperlinkData<string>(e.HypertextLink.Target);
 		    SendCommand(NorvoZo.Web.Server.ServerCommand.HypertextLinkClicked, linkData);
 		}
 
-		private void OnDocumentLinkClicked2(object a, global::NorvoZo.DocumentLinkEventArgs b)
+		private void OnDocumentLinkClicked2(object sender, global::NorvoZo.DocumentLinkEventArgs e)
 		{
-			this.OnDocumentLinkClicked(b);
+			this.OnDocumentLinkClicked(e);
 		}
 
 		private void OnHeaderFooterActivated2(
-		    object a,
-		    NorvoZo.HeaderFooterEventArgs b)
+		    object sender,
+		    NorvoZo.HeaderFooterEventArgs e)
 		{
 			// Item 12 is set to state 1 here; the deactivation handler sets item 12 back to 0.
 			SendCommand(
@@ -48,8 +48,8 @@ namespace App.Overlays
 		}
 
 		private void OnHeaderFooterDeactivated2(
-		    object a,
-		    NorvoZo.HeaderFooterEventArgs b)
+		    object sender,
+		    NorvoZo.HeaderFooterEventArgs e)
 		{
 		    // The deactivation state is sent only when the input position has moved into a text
 		    // part that is not a header or footer. Leaving one header for another therefore keeps
@@ -65,15 +65,15 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldEntered2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
 			// The as cast leaves the field null when the entered field is not a FormField.
-			this.activeFormField = b.TextField as global::NorvoZo.FormField;
-			this.SendTextFieldItem(b.TextField, false);
+			this.activeFormField = e.TextField as global::NorvoZo.FormField;
+			this.SendTextFieldItem(e.TextField, false);
 
 			if (this.fieldNavOpen) {
-				var applicationField = b.TextField as global::NorvoZo.ApplicationField;
+				var applicationField = e.TextField as global::NorvoZo.ApplicationField;
 				// A merge field state is sent only for application fields that have a field
 				// adapter, and only while the field navigator is open.
 				if ((null != applicationField)
@@ -85,8 +85,8 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldLeft2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
 			this.activeFormField = null;
 			this.SendTextFieldItem(null, false);
@@ -99,8 +99,8 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldDeleted2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
 			this.activeFormField = null;
 
@@ -108,10 +108,10 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldCreated2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
-		    var applicationField = b.TextField as global::NorvoZo.ApplicationField;
+		    var applicationField = e.TextField as global::NorvoZo.ApplicationField;
 		    if ((null != applicationField)
 		        && (null != applicationField.ToFieldAdapter()))
 		    {
@@ -120,45 +120,45 @@ namespace App.Overlays
 		}
 
 		private void OnTextFieldClicked2(
-		    object a,
-		    NorvoZo.TextFieldEventArgs b)
+		    object sender,
+		    NorvoZo.TextFieldEventArgs e)
 		{
-			this.SendTextFieldItem(b.TextField, true);
+			this.SendTextFieldItem(e.TextField, true);
 		}
 
 		private void OnTextFrameDeactivated2(
-		    object a,
-		    NorvoZo.TextFrameEventArgs b)
+		    object sender,
+		    NorvoZo.TextFrameEventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnTextFrameActivated2(
-		    object a,
-		    NorvoZo.TextFrameEventArgs b)
+		    object sender,
+		    NorvoZo.TextFrameEventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnFootnoteSectionDeactivated2(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnFootnoteSectionActivated2(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			RefreshStatus();
 		}
 
 		private void OnSubTextPartEntered2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
-			this.SyncMergeBlockSelection(b.SubTextPart);
+			this.SyncMergeBlockSelection(e.SubTextPart);
 
 			if (this.fieldNavOpen)
 			{
@@ -173,14 +173,14 @@ namespace App.Overlays
 			    }
 			    else
 			    {
-			        this.SendMergeBlockState(new int?(b.SubTextPart.GetHashCode()));
+			        this.SendMergeBlockState(new int?(e.SubTextPart.GetHashCode()));
 			    }
 			}
 		}
 
 		private void OnSubTextPartLeft2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
 			// Clearing the block selection happens before the navigator update, so the navigator
 			// never shows the block that was just left.
@@ -202,41 +202,41 @@ namespace App.Overlays
 		}
 
 		private void OnSubTextPartDeleted2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
 			this.RefreshFieldNavigator();
 		}
 
 		private void OnSubTextPartCreated2(
-		    object a,
-		    NorvoZo.SubTextPartEventArgs b)
+		    object sender,
+		    NorvoZo.SubTextPartEventArgs e)
 		{
 			this.RefreshFieldNavigator();
 		}
 
 		private void OnEditModeChanged(
-		    object a,
-		    global::System.ComponentModel.PropertyChangedEventArgs b)
+		    object sender,
+		    global::System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			// This handler is attached to the generator's PropertyChanged, so every property
 			// change arrives here; only EditMode is forwarded.
-			if (b.PropertyName == "EditMode")
+			if (e.PropertyName == "EditMode")
 			{
 				this.SendEditMode();
 			}
 		}
 
 		private void OnShowErrorMessage(
-		    object a,
-		    NorvoZo.ServerVisualisation.ShowErrorMessageEventArgs b)
+		    object sender,
+		    NorvoZo.ServerVisualisation.ShowErrorMessageEventArgs e)
 		{
-			this.ShowMessageBox(b.Caption, b.ErrorMessage);
+			this.ShowMessageBox(e.Caption, e.ErrorMessage);
 		}
 
 		private void OnTrackedChangesChanged(
-		    object a,
-		    object b)
+		    object sender,
+		    object e)
 		{
 		    SendCommand(NorvoZo.Web.Server.ServerCommand.TrackedChangesCount, 
                 this.textViewGenerator.TrackedChanges.Count);
@@ -324,21 +324,21 @@ namespace App.Overlays
 		}
 
 		private void OnContentsReset(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
 			// A reset contents and a newly loaded document both drop the cached form field and
 			// resend permissions, because the old field no longer belongs to the document.
-			this.activeFormField = (global::NorvoZo.FormField) null;
+			this.activeFormField = null;
 			this.SendDocumentPermissions();
 			RefreshStatus();
 		}
 
 		private void OnDocumentLoaded(
-		    object a,
-		    global::System.EventArgs b)
+		    object sender,
+		    global::System.EventArgs e)
 		{
-			this.activeFormField = (global::NorvoZo.FormField) null;
+			this.activeFormField = null;
 			this.SendDocumentPermissions();
 			RefreshStatus();
 		}
@@ -439,7 +439,7 @@ namespace App.Overlays
 			case global::NorvoZo.Web.Server.ItemType.HypertextLink:
 			case global::NorvoZo.Web.Server.ItemType.DocumentLink:
 			case global::NorvoZo.Web.Server.ItemType.Link:
-				// GetLinkItem may change a, so the command sent below carries the resolved link
+				// GetLinkItem may change itemType, so the command sent below carries the resolved link
 				// type.
 				o = this.GetLinkItem(ref a);
 				break;
@@ -489,7 +489,7 @@ namespace App.Overlays
 		}
 
 		private object GetLinkItem(
-		    ref global::NorvoZo.Web.Server.ItemType a)
+		    ref global::NorvoZo.Web.Server.ItemType itemType)
 		{
 			object linkData = null;
 			var documentLink = ((global::NorvoZo.ServerObteZo) this.ObteZo).DocumentLinks.GetItem();
@@ -499,15 +499,15 @@ namespace App.Overlays
 			// actually found, so the GetItem command reports the real link type rather than the
 			// generic one requested.
 			if ((null != hypertextLink)
-				&& a != global::NorvoZo.Web.Server.ItemType.DocumentLink)
+				&& itemType != global::NorvoZo.Web.Server.ItemType.DocumentLink)
 			{
 				linkData = new global::HypertextLinkData<string, string>(hypertextLink.Text, hypertextLink.Target);
-				a = global::NorvoZo.Web.Server.ItemType.HypertextLink;
+				itemType = global::NorvoZo.Web.Server.ItemType.HypertextLink;
 			}
-			else if ((null != documentLink) && 0 != (int) a)
+			else if ((null != documentLink) && 0 != (int) itemType)
 			{
 				linkData = new global::DocumentLinkData<string, string>(documentLink.Text, documentLink.DocumentTarget.TargetName);
-				a = global::NorvoZo.Web.Server.ItemType.DocumentLink;
+				itemType = global::NorvoZo.Web.Server.ItemType.DocumentLink;
 			}
 			return linkData;
 		}
@@ -521,9 +521,9 @@ namespace App.Overlays
                 this.ViewStateFlags, state);
 		}
 
-		private void AddInputPosition(global::System.Collections.Generic.Dictionary<string, object> a)
+		private void AddInputPosition(global::System.Collections.Generic.Dictionary<string, object> state)
 		{
-		    a["InputPosition"] = new global::InputPositionData<int, int, int, int, int>(
+		    state["InputPosition"] = new global::InputPositionData<int, int, int, int, int>(
 		        ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.Column, 
                 ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.Line, 
                 ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.Page, 
@@ -531,11 +531,11 @@ namespace App.Overlays
                 ((global::NorvoZo.ServerObteZo) this.ObteZo).InputPosition.TextPosition);
 		}
 
-		private void AddTableState(global::System.Collections.Generic.Dictionary<string, object> a)
+		private void AddTableState(global::System.Collections.Generic.Dictionary<string, object> state)
 		{
 		    // IsInTable is always set, so the client can rely on the key. The Table entry is added
 		    // only when the input position is inside a table.
-		    a["IsInTable"] = false;
+		    state["IsInTable"] = false;
 		    var table = ((global::NorvoZo.ServerObteZo) this.textViewGenerator).Tables.GetItem();
 		    if (null == table)
 		    {
@@ -544,10 +544,10 @@ namespace App.Overlays
 		    // Each table capability is ANDed with CanTableFormat, so nothing is offered when table
 		    // formatting is disabled at this position.
 		    var canTableFormat = this.textViewGenerator.CanTableFormat;
-		    a["IsInTable"] = true;
+		    state["IsInTable"] = true;
 		    var tableState = new 
                 global::System.Collections.Generic.Dictionary<string, object>();
-		    a["Table"] = tableState;
+		    state["Table"] = tableState;
 		    tableState["CanSplit"] = table.CanSplit & canTableFormat;
 		    tableState["CanMergeCells"] = table.CanMergeCells & canTableFormat;
 		    tableState["CanSplitCells"] = table.CanSplitCells & canTableFormat;
@@ -619,8 +619,8 @@ namespace App.Overlays
 			bodyCellColor = global::System.Drawing.Color.FromArgb(255, 230, 230, 230);
 		}
 
-		public EditorBridge(global::System.IO.Stream a)
-            : base(a)
+		public EditorBridge(global::System.IO.Stream stream)
+            : base(stream)
 		{
 			this.initLock = new object();
 			this.isActive = true;
@@ -791,7 +791,7 @@ namespace App.Overlays
 
 		private void InitializeSideBars()
 		{
-			this.contextMenuState = new global::ClientDialogs.DialogResourceSender(this);
+			this.dialogResourceSender = new global::ClientDialogs.DialogResourceSender(this);
 			// ApplicationMode is assigned through the property, so this already sends SetAppMode
 			// during setup.
 			this.ApplicationMode = global::NorvoZo.Web.Server.ApplicationMode.Normal;
@@ -805,10 +805,10 @@ namespace App.Overlays
 		}
 
 		/// <summary>
-		/// a is the resolution in dots per inch, defaulting to 96, and it is applied to both rulers
+		/// dpi is the resolution in dots per inch, defaulting to 96, and it is applied to both rulers
 		/// and the status bar.
 		/// </summary>
-		private void InitializeViews(int a = 96)
+		private void InitializeViews(int dpi = 96)
 		{
 			// The views are built under dataLock, the same lock DisposeResources takes, so
 			// disposal cannot interleave with construction.
@@ -822,7 +822,7 @@ namespace App.Overlays
 				this.verticalRuler.Create();
 				this.statusBarGenerator.Create();
 				int resolution;
-				this.verticalRuler.Resolution = (resolution = (this.statusBarGenerator.Resolution = a));
+				this.verticalRuler.Resolution = (resolution = (this.statusBarGenerator.Resolution = dpi));
 				this.horizontalRuler.Resolution = resolution;
 				this.rulerFormulaMode = this.horizontalRuler.FormulaMode;
 				this.statusBarGenerator.SectionText = NorvoZo.Web.Server.Process.Properties.Resources.SECTION_TEXT;
@@ -888,13 +888,13 @@ namespace App.Overlays
 			this.DisposeResources(true);
 		}
 
-		protected virtual void DisposeResources(bool a)
+		protected virtual void DisposeResources(bool disposing)
 		{
-			// Repeated calls do nothing. Generators are released only when a is true, and each
+			// Repeated calls do nothing. Generators are released only when disposing is true, and each
 			// field is set to null so later null checks see it as gone.
 			if (!this.isDisposed)
 			{
-				if (a)
+				if (disposing)
 				{
 					lock (this.dataLock)
 					{
@@ -990,11 +990,11 @@ namespace App.Overlays
 		{
 			add
 			{
-				this.commentsChangedHandler += value;
+				this.zoomedHandlers += value;
 			}
 			remove
 			{
-				this.commentsChangedHandler -= value;
+				this.zoomedHandlers -= value;
 			}
 		}
 
@@ -1010,41 +1010,41 @@ namespace App.Overlays
 			}
 		}
 
-		protected virtual void RaiseSideBarClosed(global::NorvoZo.Web.Server.SideBarType a)
+		protected virtual void RaiseSideBarClosed(global::NorvoZo.Web.Server.SideBarType sideBarType)
 		{
 			if (null != this.sideBarClosedHandlers)
 			{
-				this.sideBarClosedHandlers(this, new global::NorvoZo.Web.Server.Process.GenericEventArgs<global::NorvoZo.Web.Server.SideBarType>(a));
+				this.sideBarClosedHandlers(this, new global::NorvoZo.Web.Server.Process.GenericEventArgs<global::NorvoZo.Web.Server.SideBarType>(sideBarType));
 			}
 		}
 
 		protected virtual void RaiseZoomed()
 		{
-			if (null != this.commentsChangedHandler)
+			if (null != this.zoomedHandlers)
 			{
-				this.commentsChangedHandler(this, global::System.EventArgs.Empty);
+				this.zoomedHandlers(this, global::System.EventArgs.Empty);
 			}
 		}
 
-		protected virtual void RaisePropertyChanged(string a)
+		protected virtual void RaisePropertyChanged(string propertyName)
 		{
 			if (null != this.propertyChangedHandler)
 			{
-				this.propertyChangedHandler(this, new global::System.ComponentModel.PropertyChangedEventArgs(a));
+				this.propertyChangedHandler(this, new global::System.ComponentModel.PropertyChangedEventArgs(propertyName));
 			}
 		}
 
-		private void OnZoomChanged2(object a, global::System.EventArgs b)
+		private void OnZoomChanged2(object sender, global::System.EventArgs e)
 		{
 			this.RaiseZoomed();
 			this.RaisePropertyChanged("ZoomFactor");
 		}
 
 		private void OnPropertyChangedRelay(
-		    object a,
-		    global::System.ComponentModel.PropertyChangedEventArgs b)
+		    object sender,
+		    global::System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			this.RaisePropertyChanged(b.PropertyName);
+			this.RaisePropertyChanged(e.PropertyName);
 		}
 		
 		private partial class ConditionData
