@@ -41,8 +41,8 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			// The getter returns the view's value as an object and the setter casts it back to
 			// ActivationState, so a value of any other type throws on assignment.
-			get{ return ((TextViewGenerator)m_wrapped).ActivationState; }
-			set { ((TextViewGenerator)m_wrapped).ActivationState = (ActivationState)value; }
+			get{ return m_wrapped.ActivationState; }
+			set { m_wrapped.ActivationState = (ActivationState)value; }
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanCharacterFormat;
+				return m_wrapped.CanCharacterFormat;
 			}
 		}
 
@@ -91,7 +91,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanCopy;
+				return m_wrapped.CanCopy;
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanDocumentFormat;
+				return m_wrapped.CanDocumentFormat;
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanEdit;
+				return m_wrapped.CanEdit;
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanParagraphFormat;
+				return m_wrapped.CanParagraphFormat;
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanPaste;
+				return m_wrapped.CanPaste;
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanPrint;
+				return m_wrapped.CanPrint;
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanRedo;
+				return m_wrapped.CanRedo;
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanStyleFormat;
+				return m_wrapped.CanStyleFormat;
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanTableFormat;
+				return m_wrapped.CanTableFormat;
 			}
 		}
 
@@ -163,7 +163,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return ((TextViewGenerator)m_wrapped).CanUndo;
+				return m_wrapped.CanUndo;
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			// Each read wraps the view's current Colors object in a new adapter, so changes made
 			// through it go straight to the view.
-			get { return new TextViewGeneratorColorsAdapter(((TextViewGenerator)m_wrapped).DisplayColors); }
+			get { return new TextViewGeneratorColorsAdapter(m_wrapped.DisplayColors); }
 		}
 
 		public bool DocumentTargetMarkers
@@ -190,7 +190,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return new DocumentPermissionsAdapter(((TextViewGenerator)m_wrapped).DocumentPermissions);
+				return new DocumentPermissionsAdapter(m_wrapped.DocumentPermissions);
 			}
 		}
 
@@ -214,8 +214,8 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		/// </summary>
 		public int EditMode
 		{
-			get { return (int)((TextViewGenerator)m_wrapped).EditMode; }
-			set { ((TextViewGenerator)m_wrapped).EditMode = (NorvoZo.EditMode)value; }
+			get { return (int)m_wrapped.EditMode; }
+			set { m_wrapped.EditMode = (NorvoZo.EditMode)value; }
 		}
 
 		public FootnoteCollectionAdapter Footnotes
@@ -225,7 +225,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public InputFormatAdapter InputFormat
 		{
-			get { return new InputFormatAdapter(((TextViewGenerator)m_wrapped).InputFormat); }
+			get { return new InputFormatAdapter(m_wrapped.InputFormat); }
 		}
 
 		public InputPositionAdapter InputPosition
@@ -253,7 +253,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public string RedoActionName
 		{
-			get { return ((TextViewGenerator)m_wrapped).RedoActionName; }
+			get { return m_wrapped.RedoActionName; }
 		}
 
 		public int RenderMode
@@ -266,7 +266,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return new RulerBarViewGeneratorAdapter(((TextViewGenerator)m_wrapped).RulerBar);
+				return new RulerBarViewGeneratorAdapter(m_wrapped.RulerBar);
 			}
 		}
 
@@ -277,8 +277,8 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public bool SelectObjects
 		{
-			get { return ((TextViewGenerator)m_wrapped).SelectObjects; }
-			set { ((TextViewGenerator)m_wrapped).SelectObjects = value; }
+			get { return m_wrapped.SelectObjects; }
+			set { m_wrapped.SelectObjects = value; }
 		}
 
 		public SignatureFieldCollectionAdapter SignatureFields
@@ -290,7 +290,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return new StatusBarViewGeneratorAdapter(((TextViewGenerator)m_wrapped).StatusBar);
+				return new StatusBarViewGeneratorAdapter(m_wrapped.StatusBar);
 			}
 		}
 
@@ -307,7 +307,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public string UndoActionName
 		{
-			get { return ((TextViewGenerator)m_wrapped).UndoActionName; }
+			get { return m_wrapped.UndoActionName; }
 		}
 
 		public int ViewMode
@@ -319,7 +319,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		public object[] UserNames
 		{
 			get {
-				var names = ((TextViewGenerator)m_wrapped).UserNames;
+				var names = m_wrapped.UserNames;
 				return names; }
 		}
 
@@ -327,7 +327,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			get
 			{
-				return new RulerBarViewGeneratorAdapter(((TextViewGenerator)m_wrapped).VerticalRulerBar);
+				return new RulerBarViewGeneratorAdapter(m_wrapped.VerticalRulerBar);
 			}
 		}
 
@@ -348,14 +348,14 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public int CommentHighlightMode
 		{
-			get { return (int)((TextViewGenerator)m_wrapped).CommentHighlightMode; }
-			set { ((TextViewGenerator)m_wrapped).CommentHighlightMode = (HighlightMode)value; }
+			get { return (int)m_wrapped.CommentHighlightMode; }
+			set { m_wrapped.CommentHighlightMode = (HighlightMode)value; }
 		}
 
 		public int EditableRegionHighlightMode
 		{
-			get { return (int)((TextViewGenerator)m_wrapped).EditableRegionHighlightMode; }
-			set { ((TextViewGenerator)m_wrapped).EditableRegionHighlightMode = (HighlightMode)value; }
+			get { return (int)m_wrapped.EditableRegionHighlightMode; }
+			set { m_wrapped.EditableRegionHighlightMode = (HighlightMode)value; }
 		}
 
 		public int FontUnderlineStyle
@@ -536,17 +536,17 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public void BeginUndoAction(string actionName)
 		{
-			((TextViewGenerator)m_wrapped).BeginUndoAction(actionName);
+			m_wrapped.BeginUndoAction(actionName);
 		}
 
 		public void ClearUndo()
 		{
-			((TextViewGenerator)m_wrapped).ClearUndo();
+			m_wrapped.ClearUndo();
 		}
 
 		public void EndUndoAction()
 		{
-			((TextViewGenerator)m_wrapped).EndUndoAction();
+			m_wrapped.EndUndoAction();
 		}
 
 		// wrapper class methods
@@ -568,12 +568,12 @@ namespace NorvoZo.Web.Server.Process.Adapters
 
 		public void Redo()
 		{
-			((TextViewGenerator)m_wrapped).Redo();
+			m_wrapped.Redo();
 		}
 
 		public void Undo()
 		{
-			((TextViewGenerator)m_wrapped).Undo();
+			m_wrapped.Undo();
 		}
 
 		public void Zoom(int z)
@@ -582,7 +582,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 			// from SpecialZoomFactor.
 			if (z >= 0)
 			{
-				((TextViewGenerator)m_wrapped).Zoom(z);
+				m_wrapped.Zoom(z);
 				return;
 			}
 			ZoomSpecial(z);
@@ -593,18 +593,18 @@ namespace NorvoZo.Web.Server.Process.Adapters
 			switch ((SpecialZoomFactor)z)
 			{
 				case SpecialZoomFactor.PageWidth:
-					((TextViewGenerator)m_wrapped).Zoom(ZoomOption.PageWidth);
+					m_wrapped.Zoom(ZoomOption.PageWidth);
 					return;
 				case SpecialZoomFactor.WholePage:
-					((TextViewGenerator)m_wrapped).Zoom(ZoomOption.WholePage);
+					m_wrapped.Zoom(ZoomOption.WholePage);
 					return;
 				case SpecialZoomFactor.TextWidth:
-					((TextViewGenerator)m_wrapped).Zoom(ZoomOption.TextWidth);
+					m_wrapped.Zoom(ZoomOption.TextWidth);
 					return;
 				// A negative value that matches none of the fit modes still reaches Zoom as a
 				// number.
 				default:
-					((TextViewGenerator)m_wrapped).Zoom(z);
+					m_wrapped.Zoom(z);
 					return;
 			}
 		}
