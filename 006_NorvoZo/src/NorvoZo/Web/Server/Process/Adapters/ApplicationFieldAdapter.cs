@@ -54,8 +54,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
             {
                 try
                 {
-                    var ret = m_wrapped.Parameters;
-                    return ret;
+                    return m_wrapped.Parameters;
                 }
                 catch
                 {

@@ -195,8 +195,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
             if (fields == null)
                 return new dynamic[] { };
 
-            dynamic[] result = fields.Select(f => TextFieldAdapter.Adapt(f).Serialize()).ToArray();
-            return result;
+            return fields.Select(f => TextFieldAdapter.Adapt(f).Serialize()).ToArray();
         }
 
         public override dynamic PrepareForJsApi()

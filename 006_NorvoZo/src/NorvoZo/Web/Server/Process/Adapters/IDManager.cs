@@ -63,8 +63,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
             if (!this.m_ids.ContainsValue(hashcode))
                 return null;
 
-            int uid = m_ids.First(kv => kv.Value == hashcode).Key;
-            return uid;
+            return m_ids.First(kv => kv.Value == hashcode).Key;
         }
 
         private int? GetRegisteredHashCode(int uid)

@@ -319,8 +319,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		public object[] UserNames
 		{
 			get {
-				var names = m_wrapped.UserNames;
-				return names; }
+				return m_wrapped.UserNames; }
 		}
 
 		public RulerBarViewGeneratorAdapter VerticalRulerBar
@@ -624,8 +623,7 @@ namespace NorvoZo.Web.Server.Process.Adapters
 		{
 			// Only the name, height and width of each paper size are projected into anonymous
 			// objects, so the client receives just those three fields.
-			var paperSizes = ((ServerObteZo)m_wrapped).GetSupportedPaperSizes().Select(paperSize => new { paperSize.Name, paperSize.Height, paperSize.Width }).ToArray();
-			return paperSizes;
+			return ((ServerObteZo)m_wrapped).GetSupportedPaperSizes().Select(paperSize => new { paperSize.Name, paperSize.Height, paperSize.Width }).ToArray();
 		}
 
 		public Dictionary<string, object> Load(string docDataB64, int nStreamType, Dictionary<string, object> dictLoadSettings)

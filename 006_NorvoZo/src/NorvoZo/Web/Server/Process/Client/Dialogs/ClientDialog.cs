@@ -81,8 +81,7 @@ namespace NorvoZo.Web.Server.Process.Client.Dialogs
             JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
             // A string passed in takes the other overload and is sent as it is, so an empty string
             // sends an empty payload rather than a JSON string.
-            string dialogData2 = javaScriptSerializer.Serialize(dialogData);
-            this.InvokeClientDialog(dialogData2);
+            this.InvokeClientDialog(javaScriptSerializer.Serialize(dialogData));
         }
         [Obfuscation(Exclude = true)]
         protected void InvokeClientDialog(string dialogData)
