@@ -20,7 +20,7 @@ namespace ClientDialogs
             this.Text2 = prompt;
             // DefaultValue is stored but not included in the data sent to the client.
             this.DefaultValue = defValue;
-            this.Caption = type;
+            this.InputType = type;
             this.IsMultiline = false;
         }
 
@@ -55,7 +55,7 @@ namespace ClientDialogs
         /// <summary>
         /// Gets/ sets the user's input type.
         /// </summary>
-        public string Caption { get; private set; }
+        public string InputType { get; private set; }
 
         /// <summary>
         /// Sent to the client as isFindAndReplaceDialog; false unless the caller sets it before
@@ -81,7 +81,7 @@ namespace ClientDialogs
             {
                 title = this.Title,
                 text = this.Text2,
-                type = this.Caption,
+                type = this.InputType,
                 isFindAndReplaceDialog = this.IsMultiline
             };
 

@@ -213,10 +213,10 @@ namespace TrackedChangeViews {
 
 		private void UpdateActiveEntry(int hashcode) {
 			LastUsedChangeHashCode = hashcode;
-			TrackedChangeEntry foo;
-			items.FindByHash(hashcode, out foo);
-			if (foo != null)
-				txControl.InputPosition = new InputPosition(foo.Position);
+			TrackedChangeEntry entry;
+			items.FindByHash(hashcode, out entry);
+			if (entry != null)
+				txControl.InputPosition = new InputPosition(entry.Position);
 			// The marker is set even when no entry matches the hash, such as for a hidden entry.
 			txControl.InputPosition.InactiveMarker = true;
 		}

@@ -74,7 +74,7 @@ namespace NorvoZo.Web.Server.Process.Sidebars
                                                                               select s;
 
             // Return the first nonzero enum, other than the combination of all, that is set in flags.
-            foreach (var asIssSupportedAndPowerOfTwoAscending in ascendingPowerOfTwoFlags) if (flags.HasFlag(asIssSupportedAndPowerOfTwoAscending)) return asIssSupportedAndPowerOfTwoAscending;
+            foreach (var flag in ascendingPowerOfTwoFlags) if (flags.HasFlag(flag)) return flag;
             // Also reached when flags is zero or holds no listed member.
             return default(TFlags);
         }
