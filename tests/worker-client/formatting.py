@@ -1,4 +1,4 @@
-"""Issue 8, groups 1 and 3 by hand: builds the ribbon as the browser does, then sends formatting
+"""Formatting by hand: builds the ribbon as the browser does, then sends formatting
 commands, ribbon events, table commands, breaks and items, and prints what comes back (images and
 pings left out). Through the service: python3 formatting.py; without it: python3 formatting.py direct
 (the worker under Mono on two pipes; run under xvfb-run for the chart and drawing parts)."""

@@ -1,10 +1,10 @@
-"""Jobs 1-4 of issue 7 through the real service (002, TCP 4281)."""
+"""A session through the real service (002, TCP 4281): start, load, edit, save."""
 import txclient as t, session as s, json, time, base64, subprocess, sys, os
 
 out = sys.argv[1] if len(sys.argv) > 1 else 'out'; os.makedirs(out, exist_ok=True)
 def names(pk): return [t.NAME.get(p[0], p[0]) for p in pk if p]
 
-print('== job 1: start')
+print('== start')
 r = subprocess.run(['mono', os.path.join(t.ROOT, '006_NorvoZo/bin/Debug/net48/NorvoZo.Web.Server.Process.exe'), 'x'], capture_output=True, text=True)
 print('wrong arguments -> exit', r.returncode, '|', r.stderr.strip())
 c = t.Client()
@@ -24,7 +24,7 @@ c.send('ComponentActivationState', 0, 1)
 pk = c.drain(3)
 print('WindowResized ->', sorted(set(names(pk))))
 
-print('== job 2: load')
+print('== load')
 c.send('LoadText', 16, 0, 0, 'Hello NorvoZo.\nSecond paragraph of plain text.')
 pk = c.drain(4)
 p = [x for x in pk if x and x[0] == t.CMD['LoadText']][0]
@@ -37,7 +37,7 @@ p = [x for x in pk if x and x[0] == t.CMD['LoadText']][0]
 print('LoadText HTML ->', p[4].decode())
 tl = s.last_text_tile(pk); open(out + '/html.png', 'wb').write(tl[2]); print('tile', tl[1], len(tl[2]), 'bytes PNG ->', out + '/html.png')
 
-print('== job 3: edit')
+print('== edit')
 def text(): 
     r, _ = s.save(c, 16); return base64.b64decode(r['data']).decode()
 s.type_text(c, 'ABC'); pk = c.drain(2)
@@ -49,7 +49,7 @@ tl = s.last_text_tile(pk); open(out + '/edited.png', 'wb').write(tl[2])
 c.send('Undo'); pk = c.drain(1); print('Undo ->', repr(text()), len(s.tiles(pk)), 'tiles')
 c.send('Redo'); pk = c.drain(1); print('Redo ->', repr(text()), len(s.tiles(pk)), 'tiles')
 
-print('== job 4: save')
+print('== save')
 for st, name in ((16, 'PlainText'), (4, 'HTMLFormat'), (512, 'AdobePDF'), (2, 'InternalFormat')):
     r, _ = s.save(c, st)
     data = base64.b64decode(r['data']) if r and r['data'] else b''

@@ -1,4 +1,4 @@
-"""The JS object API (issue 8, group 2): AccessObteZoMember as the browser client sends it, and
+"""The JS object API: AccessObteZoMember as the browser client sends it, and
 ObteZoEvent subscriptions. Run as a script it tries one member of each adapter family on a worker
 started directly under Mono (direct.py) and prints what comes back."""
 import json, sys, uuid

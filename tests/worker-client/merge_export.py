@@ -1,4 +1,4 @@
-"""Issue 8, groups 5, 7 and 8 by hand: proofing with the spell checker absent, mail merge (JSON
+"""By hand: proofing with the spell checker absent, mail merge (JSON
 data, merge field and block, preview and its navigation, finish and merge) and the exports
 (PrintToPDF with and without the print script, saves in each format).
 

@@ -1,4 +1,4 @@
-"""Dialogs and review (issue 8, groups 4 and 6) as the browser drives them, on a worker started
+"""Dialogs and review as the browser drives them, on a worker started
 directly under Mono (direct.py): dialog resources, an HTML dialog and its result, an engine dialog
 closed by Enter, tracked changes and comments through the review tab and the sidebars, and
 CannotTrackChange. Prints each command sent and what came back."""

@@ -1,4 +1,4 @@
-"""Issue 16 by hand: spell checking on the stand-in of the spell checker assembly (stubs/txspell).
+"""Spell checking by hand, on the stand-in of the spell checker assembly (stubs/txspell).
 
     tests/worker-client/txspell_key.sh STORE
     MONO_REGISTRY_PATH=STORE NORVOZO_WORKER=… dotnet run --project 002_NorvoZo &

@@ -15,8 +15,7 @@ using ServerCommand = worker::NorvoZo.Web.Server.ServerCommand;
 namespace NorvoZo.Tests.Worker
 {
     /// <summary>
-    /// The worker's dialogs (issue 8, group 4) and review sidebars (group 6) as the browser drives
-    /// them, through the pipe framing.
+    /// The worker's dialogs and review sidebars as the browser drives them, through the pipe framing.
     /// </summary>
     public class DialogReviewTests
     {

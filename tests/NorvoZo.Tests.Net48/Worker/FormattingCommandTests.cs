@@ -9,7 +9,7 @@ using ServerCommand = worker::NorvoZo.Web.Server.ServerCommand;
 namespace NorvoZo.Tests.Worker
 {
     /// <summary>
-    /// Issue 8, groups 1 and 3: the formatting commands and the ribbon state that follows the
+    /// The worker's formatting commands and the ribbon state that follows the
     /// selection; tables, breaks, items and document targets. One session per test.
     /// </summary>
     public class FormattingCommandTests
