@@ -195,6 +195,6 @@ if __name__ == '__main__':
     print('text part 0 (main text) Selection.Text:', access_text_part(c, 0, 1, [prop("Selection"), prop("Text")]))
     print('text part 1 (text frame) Selection.Start:', access_text_part(c, 1, 3, [prop("Selection"), prop("Start")]))
     c.drain(1.5)
-    evs = [p for p in c.log if p and p[0] == t.CMD['ObteZoEvent']]
-    print('events:', sorted(set(t.show(p) for p in evs)))
+    events = [p for p in c.log if p and p[0] == t.CMD['ObteZoEvent']]
+    print('events:', sorted(set(t.show(p) for p in events)))
     c.send('Close')

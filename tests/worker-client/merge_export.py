@@ -62,9 +62,9 @@ def main():
         name = os.path.join(out, 'print%d.pdf' % script)
         open(name, 'wb').write(p[4])
         print(name, len(p[4]), 'bytes', 'with print script' if b'/JavaScript' in p[4] else '')
-    for st in (4, 8, 16, 32, 64, 512, 1024):
-        r, _ = s.save(c, st)
-        print(st, r['excMsg'] or '%d bytes' % len(base64.b64decode(r['data'])))
+    for stream_type in (4, 8, 16, 32, 64, 512, 1024):
+        r, _ = s.save(c, stream_type)
+        print(stream_type, r['excMsg'] or '%d bytes' % len(base64.b64decode(r['data'])))
     c.send('Close')
 
 if __name__ == '__main__':

@@ -37,5 +37,5 @@ def save(c, stream_type, timeout=10):
     return (json.loads(p[4].decode('utf-8')) if p else None), got
 
 def last_text_tile(packets):
-    ts = [x for x in tiles(packets) if x[1] and x[1].get('Width', 0) > 1]
-    return ts[-1] if ts else None
+    text_tiles = [x for x in tiles(packets) if x[1] and x[1].get('Width', 0) > 1]
+    return text_tiles[-1] if text_tiles else None

@@ -74,10 +74,10 @@ class Client:
         if cmd == CMD['Ping']:
             self.send('Pong', p1)
         elif cmd in (CMD['Image'], CMD['ImageRegions']):
-            try: ct = json.loads(d.decode('utf-8')).get('componentType', 0)
-            except Exception: ct = 0
-            self.send('ImageDataReceived', ct, p1)
-            self.send('ImageLoaded', ct, len(d), p1)
+            try: component_type = json.loads(d.decode('utf-8')).get('componentType', 0)
+            except Exception: component_type = 0
+            self.send('ImageDataReceived', component_type, p1)
+            self.send('ImageLoaded', component_type, len(d), p1)
 
     def send(self, cmd, p1=0, p2=0, p3=0, data=b''):
         if isinstance(cmd, str): cmd = CMD[cmd]
@@ -103,7 +103,7 @@ class Client:
 def show(p, maxdata=160):
     if p is None: return 'EOF'
     cmd, p1, p2, p3, d = p
-    try: ds = d.decode('utf-8')
-    except Exception: ds = '<%d bytes binary>' % len(d)
-    if len(ds) > maxdata: ds = ds[:maxdata] + '...(%d bytes)' % len(d)
-    return '%s(%d) p=%d,%d,%d %s' % (NAME.get(cmd, '?'), cmd, p1, p2, p3, ds)
+    try: text = d.decode('utf-8')
+    except Exception: text = '<%d bytes binary>' % len(d)
+    if len(text) > maxdata: text = text[:maxdata] + '...(%d bytes)' % len(d)
+    return '%s(%d) p=%d,%d,%d %s' % (NAME.get(cmd, '?'), cmd, p1, p2, p3, text)
