@@ -24,18 +24,18 @@ namespace NorvoZo.Tests.OidServer
         /// <summary>Everything the program wrote before it ended (a failed start ends at Console.ReadKey, which has no console here).</summary>
         static string Output(params string[] args)
         {
-            var p = Start(args);
-            var output = p.StandardOutput.ReadToEnd();
-            Assert.True(p.WaitForExit(30000));
+            var process = Start(args);
+            var output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(30000));
             return output;
         }
 
         static int FreePort()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
             return port;
         }
 
