@@ -56,8 +56,8 @@ namespace NorvoZo.Tests.Forms
             Action<int, int, int> send = (msg, wParam, lParam) => Send(obteZo, msg, wParam, lParam);
 
             // A left click after "Hello" (1 inch margin, 8 pixels a character), a typed comma.
-            send(0x0201, 1, (96 + 5 * 8) | (96 + 5) << 16);
-            send(0x0102, ',', 0);
+            send((int)LibManaged.WM.LBUTTONDOWN, 1, (96 + 5 * 8) | (96 + 5) << 16);
+            send((int)LibManaged.WM.CHAR, ',', 0);
             Assert.Equal("Hello, world", obteZo.Text);
             Assert.Equal(6, obteZo.Selection.Start);
             Assert.NotEqual(0, invalidated);
@@ -82,7 +82,7 @@ namespace NorvoZo.Tests.Forms
             obteZo.Size = new Size(300, 150);
             obteZo.Text = "Hello world";
             Action<int, int, int> send = (msg, wParam, lParam) => Send(obteZo, msg, wParam, lParam);
-            Action<int> click = column => send(0x0201, 1, (96 + column * 8) | (96 + 5) << 16);
+            Action<int> click = column => send((int)LibManaged.WM.LBUTTONDOWN, 1, (96 + column * 8) | (96 + 5) << 16);
 
             // Read and select: a click moves the caret; a typed character, Backspace, Enter and
             // Delete change nothing.
@@ -90,18 +90,18 @@ namespace NorvoZo.Tests.Forms
             click(3);
             Assert.Equal(3, obteZo.Selection.Start);
             foreach (char c in ",\b\r")
-                send(0x0102, c, 0);
-            send(0x0100, 0x2E, 0);
+                send((int)LibManaged.WM.CHAR, c, 0);
+            send((int)LibManaged.WM.KEYDOWN, (int)Keys.Delete, 0);
             Assert.Equal("Hello world", obteZo.Text);
 
             // Read only: typing goes in inside the editable region over "world", not outside it.
             obteZo.EditMode = EditMode.ReadOnly;
             Assert.Equal(EditableRegionCollection.AddResult.Success, obteZo.EditableRegions.Add(new EditableRegion("me", 1, 7, 5)));
             click(8);
-            send(0x0102, 'o', 0);
+            send((int)LibManaged.WM.CHAR, 'o', 0);
             Assert.Equal("Hello woorld", obteZo.Text);
             click(2);
-            send(0x0102, 'o', 0);
+            send((int)LibManaged.WM.CHAR, 'o', 0);
             Assert.Equal("Hello woorld", obteZo.Text);
         }
 
