@@ -753,7 +753,7 @@ namespace ObteZoAutomation
 
 					Boolean readOnly = (protectionFlags & EditContentProtected) != 0;
 
-					returnValue = (Boolean)readOnly;
+					returnValue = readOnly;
 				}
 				else if (TextPatternIdentifiers.IsSubscriptAttribute.Id == iIdentifier)
 				{

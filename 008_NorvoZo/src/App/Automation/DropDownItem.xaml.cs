@@ -328,15 +328,15 @@ namespace App.Automation
 			row1.SetValue(RowDefinition.HeightProperty, new GridLength());
 
 			// label
-			textblock.SetValue(Grid.ColumnProperty, (int)0);
-			textblock.SetValue(Grid.RowProperty, (int)0);
+			textblock.SetValue(Grid.ColumnProperty, 0);
+			textblock.SetValue(Grid.RowProperty, 0);
 			textblock.SetValue(Grid.HorizontalAlignmentProperty, HorizontalAlignment.Stretch);
 			textblock.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Center);
 			textblock.SetValue(Grid.VerticalAlignmentProperty, VerticalAlignment.Center);
 
 			// combobox
-			combobox.SetValue(Grid.ColumnProperty, (int)2);
-			combobox.SetValue(Grid.RowProperty, (int)0);
+			combobox.SetValue(Grid.ColumnProperty, 2);
+			combobox.SetValue(Grid.RowProperty, 0);
 			combobox.SetValue(Grid.HorizontalAlignmentProperty, HorizontalAlignment.Right);
 			// Vertical padding of 0.75 counts toward the combo box's maximum height set in
 			// OnApplyTemplate.

@@ -638,7 +638,7 @@ namespace App.Automation
                     iittemm.ParagraphFormat.HangingIndent = 0;
                     iittemm.ParagraphFormat.LeftIndent = 0;
                     iittemm.ParagraphFormat.RightIndent = 0;
-                    ParagraphStyles_temp.Add((ParagraphStyle)iittemm);
+                    ParagraphStyles_temp.Add(iittemm);
                 }
                 else
                 {

@@ -700,7 +700,7 @@ namespace NorvoZo.WPF
 								// If All was set, it comes back as the individual flags rather
 								// than as All itself.
 								bool allControlChars = (this.obteZo.PermanentControlChars & PermanentControlChar.All) == PermanentControlChar.All;
-								PermanentControlChar permanentControlChars = (PermanentControlChar)(
+								PermanentControlChar permanentControlChars = (
 									(allControlChars || (this.obteZo.PermanentControlChars & PermanentControlChar.PageBreak) == PermanentControlChar.PageBreak ? PermanentControlChar.PageBreak : 0) |
 									(allControlChars || (this.obteZo.PermanentControlChars & PermanentControlChar.SectionBreak) == PermanentControlChar.SectionBreak ? PermanentControlChar.SectionBreak : 0) |
 									(allControlChars || (this.obteZo.PermanentControlChars & PermanentControlChar.ColumnBreak) == PermanentControlChar.ColumnBreak ? PermanentControlChar.ColumnBreak : 0) |
