@@ -561,9 +561,9 @@ namespace ObteZoAutomation
                         // move to next char
                         if (count > 0)
                         {
-                            int _document = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
+                            int textLength = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
                             // Forward movement is limited by the distance to the text length.
-                            moved = Math.Min(_document - currentCursor, count);
+                            moved = Math.Min(textLength - currentCursor, count);
                         }
 
                         // move cursor posisition
@@ -610,12 +610,12 @@ namespace ObteZoAutomation
                         // move to next word
                         if (count > 0)
                         {
-                            int _document = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
+                            int textLength = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
 
                             int[] words2 = new int[3];
                             int j = count;
 
-                            for (; currentCursor < _document && j > 0; j--)
+                            for (; currentCursor < textLength && j > 0; j--)
                             {
                                 // The word that contains the endpoint gives the word's end as the
                                 // new position.
@@ -762,9 +762,9 @@ namespace ObteZoAutomation
 
                         if (endpoint == TextPatternRangeEndpoint.End && count > 0)
                         {
-                            int _document = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
+                            int textLength = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
 
-                            _endPosition = _document;
+                            _endPosition = textLength;
                             moved = 1;
                         }
                     }
@@ -895,10 +895,10 @@ namespace ObteZoAutomation
             switch (unit)
             {
                 case TextUnit.Character:
-                    int _sel = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
+                    int charCount = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
 
                     // At or past the text end, the range is left as is and 0 is returned.
-                    if (_startPosition < _sel)
+                    if (_startPosition < charCount)
                     {
                         _endPosition = _startPosition + 1;
                         // For example, a start of 4 gives the range [4, 5) and a cursor of 5.
@@ -956,11 +956,11 @@ namespace ObteZoAutomation
 
                 case TextUnit.Format:
                 case TextUnit.Document:
-                    int _document = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
+                    int textLength = _obteZo.InnerControl.PerformAction(_textPart, GetTextLengthMessage, 0, 0);
                     // The range becomes the whole text part, and the cursor 1 stands for its
                     // single unit.
                     _startPosition = 0;
-                    _endPosition = _document;
+                    _endPosition = textLength;
                     cursor = 1;
                     break;
             }

@@ -1817,12 +1817,12 @@ namespace App.Automation
                         {
                             // A reactivated comment is placed before the next active entry after
                             // its own index, as in AddEntry, so document order is kept.
-                            int changed_texteral_idx = change.Number - 1;
+                            int changedIndex = change.Number - 1;
                             this.viewer.Selection.Start = int.MaxValue;
                             int textPos = Math.Max(0, this.viewer.Selection.Start);
-                            if (changed_texteral_idx < List.Count)
+                            if (changedIndex < List.Count)
                             {
-                                for (int i = changed_texteral_idx; i < List.Count; i++)
+                                for (int i = changedIndex; i < List.Count; i++)
                                 {
                                     if ((List[i] as CommentsContentPanel.CommentEntry).Active)
                                     {
@@ -1834,7 +1834,7 @@ namespace App.Automation
                             if (textPos >= 0)
                             {
                                 int delta2 = found.InsertIntoDocument(textPos);
-                                ShiftStarts(changed_texteral_idx + 1, delta2);
+                                ShiftStarts(changedIndex + 1, delta2);
                             }
                             // Active is set after insertion because InsertIntoDocument sets start
                             // itself and the setter only resets positions when deactivating.

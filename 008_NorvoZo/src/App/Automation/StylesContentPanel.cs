@@ -634,11 +634,11 @@ namespace App.Automation
                     baseStyle = fs.BaseStyle;
                     // Indents are zeroed on the copy only, so the preview starts at the left edge;
                     // the document's own style is left unchanged.
-                    ParagraphStyle iittemm = new ParagraphStyle(fs as ParagraphStyle);
-                    iittemm.ParagraphFormat.HangingIndent = 0;
-                    iittemm.ParagraphFormat.LeftIndent = 0;
-                    iittemm.ParagraphFormat.RightIndent = 0;
-                    ParagraphStyles_temp.Add(iittemm);
+                    ParagraphStyle previewStyle = new ParagraphStyle(fs as ParagraphStyle);
+                    previewStyle.ParagraphFormat.HangingIndent = 0;
+                    previewStyle.ParagraphFormat.LeftIndent = 0;
+                    previewStyle.ParagraphFormat.RightIndent = 0;
+                    ParagraphStyles_temp.Add(previewStyle);
                 }
                 else
                 {

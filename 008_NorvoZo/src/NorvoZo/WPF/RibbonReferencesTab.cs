@@ -432,8 +432,8 @@ namespace NorvoZo.WPF {
                 // control. Text that does not parse as an int, such as an empty box or an
                 // overflowing value, is left as it is and nothing is applied.
                 if (startNumber < 1) {
-                    int watterMark = _ObteZo != null ? _ObteZo.Footnotes.StartNumber : 1;
-                    StartNumberTextBox.Text = watterMark.ToString();
+                    int currentStartNumber = _ObteZo != null ? _ObteZo.Footnotes.StartNumber : 1;
+                    StartNumberTextBox.Text = currentStartNumber.ToString();
                 }
                 else {
                     _FOOTNOTES_SetStartNumber(startNumber);
