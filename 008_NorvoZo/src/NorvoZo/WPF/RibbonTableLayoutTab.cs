@@ -516,26 +516,26 @@ namespace NorvoZo.WPF
         /// <summary>
         /// The gallery's SelectedItem will be bound to the desired property of the internally connected ObteZo.
         /// </summary>
-        /// <param name="e">The gallery to bind.</param>
-        /// <param name="s">The binding path relative to the ObteZo.</param>
-        private void BindGallerySelectedItem(RibbonGallery e, string s) 
+        /// <param name="gallery">The gallery to bind.</param>
+        /// <param name="path">The binding path relative to the ObteZo.</param>
+        private void BindGallerySelectedItem(RibbonGallery gallery, string path) 
         {
             // TwoWay, so picking a colour in the gallery writes it into the ObteZo, and
             // colour changes in the editor reselect the gallery item. ColorConverter translates
             // between the two representations.
-            Binding b = new Binding() { Source = this.internalObteZo, Path = new System.Windows.PropertyPath(s), Mode = BindingMode.TwoWay };
+            Binding b = new Binding() { Source = this.internalObteZo, Path = new System.Windows.PropertyPath(path), Mode = BindingMode.TwoWay };
             b.Converter = new ColorConverter();
-            e.SetBinding(RibbonGallery.SelectedItemProperty, b);
+            gallery.SetBinding(RibbonGallery.SelectedItemProperty, b);
         }
 
         /// <summary>
         /// React on change of CanEdit property
         /// </summary>
-        private void ObteZo_PropertyChanged(object e, PropertyChangedEventArgs s)
+        private void ObteZo_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only CanEdit changes are handled here; other property changes leave the item states
             // as they are.
-            if (s.PropertyName == "CanEdit")  this.UpdateTableItems(this.internalObteZo.Tables.GetItem());
+            if (e.PropertyName == "CanEdit")  this.UpdateTableItems(this.internalObteZo.Tables.GetItem());
         }
 
         /// <summary>
@@ -586,7 +586,7 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Loaded handler to determine device independent resolution.        
 		/// </summary>
-		private void RibbonTableLayoutTab_Loaded(object e, RoutedEventArgs s)
+		private void RibbonTableLayoutTab_Loaded(object sender, RoutedEventArgs e)
 		{
             PresentationSource p = PresentationSource.FromVisual(this);
             // PresentationSource is null while the tab is not connected to a window. The DPI then
@@ -601,7 +601,7 @@ namespace NorvoZo.WPF
             }
 		}
 
-        private void Ribbon_SelectedItemChanged(object e, EventArgs s)
+        private void Ribbon_SelectedItemChanged(object sender, EventArgs e)
         {
             // The items are only refreshed when this tab becomes the selected tab. Changes to the
             // Ribbon selection while another tab is shown are ignored.
@@ -612,11 +612,11 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Selects the current table cell, column, row or the whole table.
 		/// </summary>
-        private void SelectTable_Click(object e, RoutedEventArgs s)
+        private void SelectTable_Click(object sender, RoutedEventArgs e)
         {
 			if (this.internalObteZo != null)
 			{
-				RibbonMenuItem menuItem = s.OriginalSource as RibbonMenuItem;
+				RibbonMenuItem menuItem = e.OriginalSource as RibbonMenuItem;
 				if (menuItem != null)
 				{
 					Table pTable = this.internalObteZo.Tables.GetItem();
@@ -656,11 +656,11 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Switches the table grid lines on or off.
 		/// </summary>
-        private void TableGridLines_Click(object e, RoutedEventArgs s)
+        private void TableGridLines_Click(object sender, RoutedEventArgs e)
         {
 			if (this.internalObteZo != null)
 			{
-				RibbonToggleButton toggleButton = s.OriginalSource as RibbonToggleButton;
+				RibbonToggleButton toggleButton = e.OriginalSource as RibbonToggleButton;
 				if (toggleButton != null)
 				{
 					// IsChecked is a nullable bool, so an indeterminate state counts as off.
@@ -672,7 +672,7 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Opens the table format dialog.
 		/// </summary>
-        private void TableProperties_Click(object e, RoutedEventArgs s)
+        private void TableProperties_Click(object sender, RoutedEventArgs e)
         {
 			// The dialog only opens while the input position is inside a table.
 			if (this.internalObteZo != null && this.internalObteZo.Tables.GetItem() != null)
@@ -684,11 +684,11 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Deletes the current table cell, column, row or the whole table.
 		/// </summary>
-        private void DeleteTable_Click(object e, RoutedEventArgs s)
+        private void DeleteTable_Click(object sender, RoutedEventArgs e)
         {
 			if (this.internalObteZo != null)
 			{
-				RibbonMenuItem pItem = s.OriginalSource as RibbonMenuItem;
+				RibbonMenuItem pItem = e.OriginalSource as RibbonMenuItem;
 				if (pItem != null)
 				{
 					Table pTable = this.internalObteZo.Tables.GetItem();
@@ -728,7 +728,7 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Inserts a table row above or below or a column left or right of the current position.
 		/// </summary>
-        private void InsertRowsAndColumns_Click(object e, RoutedEventArgs s)
+        private void InsertRowsAndColumns_Click(object sender, RoutedEventArgs e)
         {
 			if (this.internalObteZo != null)
 			{
@@ -738,7 +738,7 @@ namespace NorvoZo.WPF
                     // Enum.Parse throws ArgumentException for a name that is not a RibbonItem
                     // member, so only the four insert buttons may be wired to this handler. The
                     // click source must also be a Control with that name.
-                    switch ((RibbonItem)Enum.Parse(typeof(RibbonItem), (s.OriginalSource as Control).Name))
+                    switch ((RibbonItem)Enum.Parse(typeof(RibbonItem), (e.OriginalSource as Control).Name))
                     {
                         case RibbonItem.TXITEM_InsertTableRowAbove:
                             // Always inserts exactly one row at the current position.
@@ -767,7 +767,7 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Merges or splits table cells or splits the table.
 		/// </summary>
-        private void MergeAndSplit_Click(object e, RoutedEventArgs s)
+        private void MergeAndSplit_Click(object sender, RoutedEventArgs e)
         {
 			if (this.internalObteZo != null)
 			{
@@ -777,7 +777,7 @@ namespace NorvoZo.WPF
                     // These literals must match the Name values given to the merge and split items
                     // in InitializeComponent. An unknown name falls through to the default and
                     // does nothing.
-                    switch ((s.OriginalSource as Control).Name)
+                    switch ((e.OriginalSource as Control).Name)
                     {
                         case "TXITEM_MergeTableCells":
                             pTable.MergeCells();
@@ -805,12 +805,12 @@ namespace NorvoZo.WPF
 		/// <summary>
 		/// Sets the table frame line width given by the item's tag.
 		/// </summary>
-        private void TableLineWidth_Click(object e, RoutedEventArgs s)
+        private void TableLineWidth_Click(object sender, RoutedEventArgs e)
         {
 			// Line widths are only applied while the input position is inside a table.
 			if (this.internalObteZo != null && this.internalObteZo.Tables.GetItem() != null)
 			{
-				RibbonMenuItem menuItem = s.OriginalSource as RibbonMenuItem;
+				RibbonMenuItem menuItem = e.OriginalSource as RibbonMenuItem;
 				if (menuItem != null)
 				{
 					int parseValue;
@@ -831,11 +831,11 @@ namespace NorvoZo.WPF
         /// <summary>
         /// Opens the frame line or frame fill color dialog.
         /// </summary>
-        private void MoreColors_Click(object e, RoutedEventArgs s)
+        private void MoreColors_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null && this.internalObteZo.Tables.GetItem() != null)
             {
-                RibbonMenuItem pItem = s.OriginalSource as RibbonMenuItem;
+                RibbonMenuItem pItem = e.OriginalSource as RibbonMenuItem;
                 if (pItem != null)
                 {
                     // Only the two "more colors" items are wired here; any other name would make
@@ -861,7 +861,7 @@ namespace NorvoZo.WPF
         /// <summary>
         /// Sets the cell alignment and updates the state of the clicked toggle button.
         /// </summary>
-        private void CellAlignTopLeft_Click(object e, RoutedEventArgs s)
+        private void CellAlignTopLeft_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -873,7 +873,7 @@ namespace NorvoZo.WPF
             }
         }
         
-        private void CellAlignTopCentered_Click(object e, RoutedEventArgs s)
+        private void CellAlignTopCentered_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -883,7 +883,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignTopRight_Click(object e, RoutedEventArgs s)
+        private void CellAlignTopRight_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -893,7 +893,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignTopJustified_Click(object e, RoutedEventArgs s)
+        private void CellAlignTopJustified_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -903,7 +903,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignMiddleLeft_Click(object e, RoutedEventArgs s)
+        private void CellAlignMiddleLeft_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -913,7 +913,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignMiddleCentered_Click(object e, RoutedEventArgs s)
+        private void CellAlignMiddleCentered_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -923,7 +923,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignMiddleRight_Click(object e, RoutedEventArgs s)
+        private void CellAlignMiddleRight_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -933,7 +933,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignMiddleJustified_Click(object e, RoutedEventArgs s)
+        private void CellAlignMiddleJustified_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -943,7 +943,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignBottomLeft_Click(object e, RoutedEventArgs s)
+        private void CellAlignBottomLeft_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -953,7 +953,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignBottomCentered_Click(object e, RoutedEventArgs s)
+        private void CellAlignBottomCentered_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -963,7 +963,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignBottomRight_Click(object e, RoutedEventArgs s)
+        private void CellAlignBottomRight_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -973,7 +973,7 @@ namespace NorvoZo.WPF
             }
         }
 
-        private void CellAlignBottomJustified_Click(object e, RoutedEventArgs s)
+        private void CellAlignBottomJustified_Click(object sender, RoutedEventArgs e)
         {
             if (this.internalObteZo != null)
             {
@@ -985,31 +985,31 @@ namespace NorvoZo.WPF
         #endregion
 
         #region event handlers for delayed tasks        
-        private void ObteZo_InputPositionChanged(object e, EventArgs s)
+        private void ObteZo_InputPositionChanged(object sender, EventArgs e)
         {
             // This handler is registered only while a control is attached, so internalObteZo
             // is not null here.
             this.UpdateTableItems(this.internalObteZo.Tables.GetItem());
         }
 
-        private void InputFormat_FrameLineWidthChanged(object e, EventArgs s)
+        private void InputFormat_FrameLineWidthChanged(object sender, EventArgs e)
         {
             this.UpdateLineWidthCheckState();
         }
 
-        private void InputFormat_FrameFillColorChanged(object e, EventArgs s)
+        private void InputFormat_FrameFillColorChanged(object sender, EventArgs e)
         {
             // Rebuilds the button image in the current fill colour at the stored DPI. The stored
             // DPI is 96 until the Loaded event runs.
             ResourceProvider.ᜀ(this.BackColorMenuButton, ImageProvider.ImageKind.Standard, this.deviceIndependentDPI.X, this.internalObteZo.InputFormat.FrameFillColor);
         }
 
-        private void InputFormat_FrameLineColorChanged(object e, EventArgs s)
+        private void InputFormat_FrameLineColorChanged(object sender, EventArgs e)
         {
             ResourceProvider.ᜀ(this.LineColorMenuButton, ImageProvider.ImageKind.Standard, this.deviceIndependentDPI.X, this.internalObteZo.InputFormat.FrameLineColor);
         }
 
-        private void InputFormat_AlignmentChanged(object e, EventArgs s)
+        private void InputFormat_AlignmentChanged(object sender, EventArgs e)
         {
             // Every horizontal and vertical alignment event calls this, so all twelve toggles are
             // recomputed on each change.
