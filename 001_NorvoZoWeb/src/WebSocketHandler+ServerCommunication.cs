@@ -265,11 +265,17 @@ namespace NorvoZo.Web
 
         void SendConsoleLogMessage(string message, ConsoleLogType logType)
         {
-            // Dropped after teardown so that logging never throws during shutdown.
+            // Dropped after teardown so that logging never throws during shutdown, also when
+            // teardown completes the queue between this check and the Add.
             if (m_serverCommands == null || m_serverCommands.IsAddingCompleted || string.IsNullOrEmpty(message))
                 return;
 
-            m_serverCommands.Add(new DataContainer(ServerCommand.ConsoleLog, (int)logType, new { Message = message }));
+            try
+            {
+                m_serverCommands.Add(new DataContainer(ServerCommand.ConsoleLog, (int)logType, new { Message = message }));
+            }
+            catch (InvalidOperationException)
+            { }
         }
 
         // Close the browser connection in case of the timeout

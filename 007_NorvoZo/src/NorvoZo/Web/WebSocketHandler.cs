@@ -2509,13 +2509,18 @@ namespace NorvoZo.Web
 
         private void SendConsoleLogMessage(string message, MessageType logType)
         {
-            // Messages are dropped when the queue is already completed, because adding to a
-            // completed BlockingCollection would throw.
+            // Messages are dropped when the queue is already completed, or is completed between
+            // this check and the Add, because adding to a completed BlockingCollection would throw.
             if (m_serverCommands == null || m_serverCommands.IsAddingCompleted || string.IsNullOrEmpty(message))
                 return;
 
             // redirect error message to console.log
-            m_serverCommands.Add(new ServerMessage(ServerCommand.ConsoleLog, (int)logType, new { message = message }));
+            try
+            {
+                m_serverCommands.Add(new ServerMessage(ServerCommand.ConsoleLog, (int)logType, new { message = message }));
+            }
+            catch (InvalidOperationException)
+            { }
         }
 
         async void ConnectionMonitor_Elapsed(object s, ElapsedEventArgs e)
