@@ -156,6 +156,7 @@ namespace NorvoZo.DataVisualization
                 if (blnRet)
                 {
                     this.internalControl.ᜀ(this.internalTX, REMOVE_OBJECT, frm.wa, 0);
+                    blnRet = false;
                 }
             }
 
