@@ -149,7 +149,7 @@ namespace NorvoZo.Web.Server.Process.Ribbon
             area.Area3DStyle.Rotation = rotation - 180;
         }
 
-        internal static void SetTransparency(this Color color, int txTransparency)
+        internal static void SetTransparency(this ref Color color, int txTransparency)
         {
             color = Color.FromArgb(txTransparency.ToAlpha(), color);
         }
