@@ -704,16 +704,16 @@ namespace NorvoZo.WPF
             string[] strNames = strName.Split('_');
 
             // The second underscore-separated part names the InputFormat property, so
-            // "TXITEM_NumberedList_Gallery_RomanNumbers" binds NumberedList and
+            // "TXITEM_NumberedList_Gallery_RomanNumbers" binds NumberedListFormat and
             // "TXITEM_BulletCharacter_00B7" binds BulletCharacter.
-            Binding bindingSelected = new Binding("InputFormat." + strNames[1]) { Source = m_norvoZo, Mode = BindingMode.TwoWay };
+            Binding bindingSelected = new Binding("InputFormat." + strNames[1] + (isFormat ? "Format" : "")) { Source = m_norvoZo, Mode = BindingMode.TwoWay };
             bindingSelected.Converter = new BooleanConverter();
-            // The suffix after the second underscore is the converter parameter. A suffix starting
-            // with '0' is read as a hexadecimal code point and turned into a one-character string,
-            // so "TXITEM_BulletCharacter_002D" binds BulletCharacter with parameter "-"; any other
-            // suffix, such as "ArabicNumbers", is passed unchanged. A name with fewer than three
-            // underscore-separated parts throws here.
-            bindingSelected.ConverterParameter = strNames[2][0] == '0' ? new String(Convert.ToChar(Convert.ToInt32(strNames[2], 16)), 1) : strNames[2];
+            // The last part is the converter parameter. A suffix starting with '0' is read as a
+            // hexadecimal code point and turned into a one-character string, so
+            // "TXITEM_BulletCharacter_002D" binds BulletCharacter with parameter "-"; a list
+            // style name, such as "ArabicNumbers", is passed unchanged. A name with fewer than
+            // three underscore-separated parts throws here.
+            bindingSelected.ConverterParameter = strNames[2][0] == '0' ? new String(Convert.ToChar(Convert.ToInt32(strNames[2], 16)), 1) : strNames[strNames.Length - 1];
             lgiItem.SetBinding(RibbonGalleryItem.IsSelectedProperty, bindingSelected);
             return lgiItem;
         }
