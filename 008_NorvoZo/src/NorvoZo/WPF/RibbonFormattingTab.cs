@@ -311,7 +311,7 @@ namespace NorvoZo.WPF
 
 					// Without a bound obtezo, the sidebar is linked later, when
 					// BoundObteZo is set.
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_findHorizontalSidebar_sidebar != null)
 						sender.m_findHorizontalSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -361,7 +361,7 @@ namespace NorvoZo.WPF
 					sender.m_findSidebar_sidebar = RibbonTabHelper.FindItemOutsideRibbon(sender, newId, 
 						typeof(Sidebar)) as Sidebar;
 
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_findSidebar_sidebar != null)
 						sender.m_findSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -409,7 +409,7 @@ namespace NorvoZo.WPF
 					sender.m_gotoHorizontalSidebar_sidebar = RibbonTabHelper.FindItemOutsideRibbon(sender, newId, 
 						typeof(Sidebar)) as Sidebar;
 
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_gotoHorizontalSidebar_sidebar != null)
 						sender.m_gotoHorizontalSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -458,7 +458,7 @@ namespace NorvoZo.WPF
 					sender.m_gotoSidebar_sidebar = RibbonTabHelper.FindItemOutsideRibbon(sender, newId, 
 						typeof(Sidebar)) as Sidebar;
 
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_gotoSidebar_sidebar != null)
 						sender.m_gotoSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -507,7 +507,7 @@ namespace NorvoZo.WPF
 					sender.m_replaceHorizontalSidebar_sidebar = RibbonTabHelper.FindItemOutsideRibbon(sender, newId, 
 						typeof(Sidebar)) as Sidebar;
 
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_replaceHorizontalSidebar_sidebar != null)
 						sender.m_replaceHorizontalSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -557,7 +557,7 @@ namespace NorvoZo.WPF
 					sender.m_replaceSidebar_sidebar = RibbonTabHelper.FindItemOutsideRibbon(sender, newId, 
 						typeof(Sidebar)) as Sidebar;
 
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_replaceSidebar_sidebar != null)
 						sender.m_replaceSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -606,7 +606,7 @@ namespace NorvoZo.WPF
 					sender.m_stylesSidebar_sidebar = RibbonTabHelper.FindItemOutsideRibbon(sender, newId, 
 						typeof(Sidebar)) as Sidebar;
 
-					if (sender.BoundObteZo != null)
+					if (sender.BoundObteZo != null && sender.m_stylesSidebar_sidebar != null)
 						sender.m_stylesSidebar_sidebar.ObteZo = sender.BoundObteZo.Name;
 				}
 
@@ -786,9 +786,9 @@ namespace NorvoZo.WPF
 
 					if (name == "Underline")
 					{
-						// The underline style items are appended on every registration.
-						// UnregisterObteZo clears only their bindings, so registering a
-						// second control adds another set.
+						// UnregisterObteZo clears only the bindings of the underline style
+						// items, so clearing first keeps a second control from adding another set.
+						btn.Items.Clear();
 						FontUnderlineStyle[] styles = _currentObteZo.InputFormat.UnderlineStyles;
                         TypeConverter converter = new UnderlineStyleConverter();
 
@@ -909,7 +909,9 @@ namespace NorvoZo.WPF
 
 			// The values are line spacing in percent. Each one becomes a checkable item whose
 			// header is the factor: 100 gives "1.0", 115 gives "1.15" (F2, because 115 is not a
-			// multiple of 10) and 150 gives "1.5".
+			// multiple of 10) and 150 gives "1.5". Clearing first keeps the menu from growing
+			// with each registration.
+			TXITEM_LineSpacing.Items.Clear();
 			foreach (int lineSpacing in new int[] { 100, 115, 150, 200, 250, 300 })
 			{
 				RibbonMenuItem menuItem = new RibbonMenuItem();
@@ -927,8 +929,6 @@ namespace NorvoZo.WPF
 
 				menuItem.SetBinding(RibbonMenuItem.IsCheckedProperty, b);
 
-				// These items are appended on each registration. Unregistering clears their
-				// bindings but keeps the items.
 				TXITEM_LineSpacing.Items.Add(menuItem);
 			}
 

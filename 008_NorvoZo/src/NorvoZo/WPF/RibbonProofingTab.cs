@@ -2284,7 +2284,7 @@ namespace NorvoZo.WPF {
                     // An empty name leaves the horizontal comments sidebar unset.
                     if (value.Length > 0) {
                         (d as RibbonProofingTab).m_commentsHorizontalTXSidebar = RibbonTabHelper.FindItemOutsideRibbon(d as RibbonProofingTab, value, typeof(Sidebar)) as Sidebar;
-                        if ((d as RibbonProofingTab).ActiveObteZo != null) {
+                        if ((d as RibbonProofingTab).ActiveObteZo != null && (d as RibbonProofingTab).m_commentsHorizontalTXSidebar != null) {
                             (d as RibbonProofingTab).m_commentsHorizontalTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
@@ -2304,7 +2304,7 @@ namespace NorvoZo.WPF {
                     }
                     if (value.Length > 0) {
                         (d as RibbonProofingTab).m_commentsTXSidebar = RibbonTabHelper.FindItemOutsideRibbon(d as RibbonProofingTab, value, typeof(Sidebar)) as Sidebar;
-                        if ((d as RibbonProofingTab).ActiveObteZo != null) {
+                        if ((d as RibbonProofingTab).ActiveObteZo != null && (d as RibbonProofingTab).m_commentsTXSidebar != null) {
                             (d as RibbonProofingTab).m_commentsTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
@@ -2323,7 +2323,7 @@ namespace NorvoZo.WPF {
                     }
                     if (value.Length > 0) {
                         (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar = RibbonTabHelper.FindItemOutsideRibbon(d as RibbonProofingTab, value, typeof(Sidebar)) as Sidebar;
-                        if ((d as RibbonProofingTab).ActiveObteZo != null) {
+                        if ((d as RibbonProofingTab).ActiveObteZo != null && (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar != null) {
                             (d as RibbonProofingTab).m_trackedChangesHorizontalTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }
@@ -2342,7 +2342,7 @@ namespace NorvoZo.WPF {
                     }
                     if (value.Length > 0) {
                         (d as RibbonProofingTab).m_trackedChangesTXSidebar = RibbonTabHelper.FindItemOutsideRibbon(d as RibbonProofingTab, value, typeof(Sidebar)) as Sidebar;
-                        if ((d as RibbonProofingTab).ActiveObteZo != null) {
+                        if ((d as RibbonProofingTab).ActiveObteZo != null && (d as RibbonProofingTab).m_trackedChangesTXSidebar != null) {
                             (d as RibbonProofingTab).m_trackedChangesTXSidebar.ObteZo = (d as RibbonProofingTab).ActiveObteZo.Name;
                         }
                     }

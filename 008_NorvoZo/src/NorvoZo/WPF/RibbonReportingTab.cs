@@ -142,7 +142,7 @@ namespace NorvoZo.WPF
 					reportingTab._fieldNavigatorSidebar = RibbonTabHelper.FindItemOutsideRibbon(reportingTab,
                         newValue, typeof(Sidebar)) as Sidebar;
 
-					if (reportingTab.ActiveObteZo != null)
+					if (reportingTab.ActiveObteZo != null && reportingTab._fieldNavigatorSidebar != null)
 					{
 						reportingTab._fieldNavigatorSidebar.ObteZo = reportingTab.ActiveObteZo.Name;
 					}
