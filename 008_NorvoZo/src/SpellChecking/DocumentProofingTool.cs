@@ -113,12 +113,7 @@ namespace SpellChecking
 			TextPointer startMarker =
 				GetTextStart().GetPositionAtOffset(_start);
 
-			// The end marker is counted back from the document end, so the text after the word
-			// keeps its length; with 20 characters, _start 4 and _length 5, the offset is -11.
-			TextPointer endMarker =
-				fullRange.End.GetPositionAtOffset(
-				-(fullRange.Text.Length - (_start + _length)),
-				LogicalDirection.Backward);
+			TextPointer endMarker = GetWordEnd(startMarker);
 
 			// The two checks are independent, so with an empty word both can move the caret, and
 			// the end marker wins.
@@ -145,10 +140,7 @@ namespace SpellChecking
 			TextPointer startMarker =
 				GetTextStart().GetPositionAtOffset(_start);
 
-			TextPointer endMarker =
-				fullRange.End.GetPositionAtOffset(
-				-(fullRange.Text.Length - (_start + _length)),
-				LogicalDirection.Backward);
+			TextPointer endMarker = GetWordEnd(startMarker);
 
 			// Captures the current word text before the key is processed, whether or not the caret
 			// is inside the span.
@@ -253,10 +245,7 @@ namespace SpellChecking
 				TextPointer startMarker =
 					GetTextStart().GetPositionAtOffset(_start);
 
-				TextPointer endMarker =
-					fullRange.End.GetPositionAtOffset(
-					-(fullRange.Text.Length - (_start + _length)),
-					LogicalDirection.Backward);
+				TextPointer endMarker = GetWordEnd(startMarker);
 
 				if (currentCaretPosition.CompareTo(startMarker) <= 0)
 				{
@@ -279,6 +268,20 @@ namespace SpellChecking
 			}
 
 			return startPos;
+		}
+
+		/// <summary>
+		/// Counts the word's _length characters on from its start, stepping over the run and
+		/// paragraph edges that symbol offsets would count.
+		/// </summary>
+		private TextPointer GetWordEnd(TextPointer startMarker)
+		{
+			TextPointer endPos = startMarker;
+
+			for (int i = 0; i < _length; i++)
+				endPos = endPos.GetNextInsertionPosition(LogicalDirection.Forward);
+
+			return endPos;
 		}
 
 		void _ignoredObteZo_LostFocus(object sender, RoutedEventArgs e)
