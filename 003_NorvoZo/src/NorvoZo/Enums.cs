@@ -286,8 +286,8 @@ namespace NorvoZo
         ArabicNumbers = 1,
         CapitalLetters = 2,
         Letters = 3,
-        CapitalRomanNumbers = 4,
-        RomanNumbers = 5
+        RomanNumbers = 4,
+        SmallRomanNumbers = 5
     }
 
     public enum TableAddPosition
