@@ -351,7 +351,15 @@ namespace NorvoZo.Web.Server.Process
             if (!RibbonCommandsEnabled && command.Command.IsRibbonCommand())
                 return;
 
-            m_commands.Add(command);
+            // A command sent after FinishSending, such as the rest of a selection transfer that
+            // was still running when the session closed, is dropped: no one reads it any more.
+            try
+            {
+                m_commands.Add(command);
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         [System.Reflection.Obfuscation(Exclude = true)]
