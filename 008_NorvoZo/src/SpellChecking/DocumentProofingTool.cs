@@ -272,14 +272,14 @@ namespace SpellChecking
 
 		/// <summary>
 		/// Counts the word's _length characters on from its start, stepping over the run and
-		/// paragraph edges that symbol offsets would count.
+		/// paragraph edges that symbol offsets would count, and stops at the document's end.
 		/// </summary>
 		private TextPointer GetWordEnd(TextPointer startMarker)
 		{
 			TextPointer endPos = startMarker;
 
 			for (int i = 0; i < _length; i++)
-				endPos = endPos.GetNextInsertionPosition(LogicalDirection.Forward);
+				endPos = endPos.GetNextInsertionPosition(LogicalDirection.Forward) ?? endPos;
 
 			return endPos;
 		}
